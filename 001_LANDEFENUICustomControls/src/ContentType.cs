@@ -1,0 +1,11 @@
+namespace LANDEFEN.UI.CustomControls
+{
+    /// <summary>
+    /// Kind of content a palette holds.
+    /// </summary>
+    public enum ContentType
+    {
+        Palette,
+        Toolbar
+    }
+}
