@@ -8,6 +8,8 @@ namespace LANDEFEN.UI.CustomControls
     [Flags]
     public enum AutoLayoutControlFlags
     {
+        None=0,
+
         /// <summary>
         /// if anyone level control's flags includes Anchor***, ignore the middle controls' hints
         /// </summary>

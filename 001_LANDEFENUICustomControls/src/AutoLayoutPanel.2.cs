@@ -18,7 +18,7 @@ namespace LANDEFEN.UI.CustomControls {
     //          height：    panel.Height = panel.PreferredHeight = panel.CalcAutoLayoutSize().Height; (在CalcScrollTargetSize()之前)
     // 除了特别需求，请不要用PreferredHeight。
     //
-    public partial class AutoLayoutPanel : ScrollableControl, IAutoLayoutControl, IScrollControl {
+    public partial class AutoLayoutPanel : Panel, IAutoLayoutControl, IScrollControl {
 
         #region Dispose
 

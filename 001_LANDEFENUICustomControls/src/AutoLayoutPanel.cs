@@ -7,7 +7,7 @@ using System.IO;
 
 namespace LANDEFEN.UI.CustomControls
 {
-	public class AutoLayoutPanel : Panel, IAutoLayoutControl
+	public partial class AutoLayoutPanel : Panel, IAutoLayoutControl
 	{
 		/// <summary>
 		/// Proportional widths are stored as integers in thousandths: 0.5 is stored as 500.
@@ -1826,7 +1826,7 @@ namespace LANDEFEN.UI.CustomControls
 				if( value && IsHandleCreated && Visible ) {
 					// if never locked, send the WM_SETREDRAW message with false wParam
 					if( mPaintFrozen++ == 0 ) {
-						Win32.SendMessage( Handle, (uint)Win32.Msgs.WM_SETREDRAW, 0, 0 );
+						Win32.SendMessage( Handle, (uint)Win32.WM_SETREDRAW, 0, 0 );
 					}
 				}
 
@@ -1835,7 +1835,7 @@ namespace LANDEFEN.UI.CustomControls
 						// if last unlock is requested, send the WM_SETREDRAW message with true wParam
 						// and invalidate the control with erasing in order to bring it back to repainting
 						if( --mPaintFrozen == 0 ) {
-							Win32.SendMessage( Handle, (uint)Win32.Msgs.WM_SETREDRAW, 1, 0 );
+							Win32.SendMessage( Handle, (uint)Win32.WM_SETREDRAW, 1, 0 );
 							this.Invalidate( true );
 						}
 					}

@@ -12,7 +12,7 @@ public class AutoLayoutVScrollBar : System.Windows.Forms.VScrollBar, IAutoLayout
     {
         // The helper keeps this control's layout state, so every member below reads or writes
         // through it.
-        this.mAutoLayoutControl = new AutoLayoutControl(this, AutoLayoutControlFlags.Undefined, true);
+        this.mAutoLayoutControl = new AutoLayoutControl(this, AutoLayoutControlFlags.None, true);
     }
 
     public bool ShowControl

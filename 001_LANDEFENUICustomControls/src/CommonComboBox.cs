@@ -3,8 +3,6 @@ using System.Collections;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using LANDEFEN.Core;
-using V12Interfaces;
 
 namespace LANDEFEN.UI.CustomControls
 {

@@ -5,7 +5,6 @@ using System.Collections.Specialized;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
-using WindowsFormsAPIInMac;
 
 #endregion
 

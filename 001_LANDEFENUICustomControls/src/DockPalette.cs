@@ -5,9 +5,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Collections.Generic;
-using V12UidLib;
-using LANDEFEN.Common;
-using LANDEFEN.Core;
 
 namespace LANDEFEN.UI.CustomControls
 {

@@ -1373,7 +1373,7 @@ namespace LANDEFEN.UI.CustomControls
                 DockPalette dockPalette = dragSource as DockPalette;
                 DockedFrame dockedFrame = dragSource as DockedFrame;
 
-                if (dragSource.CurrentDockState == DockState.Floated)
+                if (dragSource.CurrentDockState == DockState.Undocked)
                 {
                     if ((dockPalette != null && !dockPalette.ForToolbar && dockPalette.MaximumHeight != dockPalette.MinimumHeight && !dockPalette.InCompactState) ||
                          (dockedFrame != null && !dockedFrame.FixedHeight))
@@ -1448,7 +1448,7 @@ namespace LANDEFEN.UI.CustomControls
 
         private void ProcessPaletteDocking(IDockPanel dockPanel, DockPalette palette, DragSourceState newState)
         {
-            if (palette.CurrentDockState == DockState.Floated)
+            if (palette.CurrentDockState == DockState.Undocked)
             {
                 FloatPaletteForm paletteForm = (FloatPaletteForm)palette.Contents.TopLevelContainer;
                 Control oldActiveControl = paletteForm.ActiveControl;
@@ -1482,7 +1482,7 @@ namespace LANDEFEN.UI.CustomControls
 
         private void ProcessFrameDocking(IDockPanel dockPanel, DockedFrame frame, DragSourceState newState)
         {
-            if (frame.CurrentDockState == DockState.Floated && newState.DockState == this.CurrentDockState)
+            if (frame.CurrentDockState == DockState.Undocked && newState.DockState == this.CurrentDockState)
             {
                 FloatPaletteForm paletteForm = (FloatPaletteForm)frame.TopLevelContainer;
                 Control oldActiveControl = paletteForm.ActiveControl;
@@ -1515,7 +1515,7 @@ namespace LANDEFEN.UI.CustomControls
             }
             else if (frame.CurrentDockState == this.CurrentDockState)
             {
-                if (newState.ChangeType == DragSourceStateChangeType.DockStateChanged && newState.DockState == DockState.Floated)
+                if (newState.ChangeType == DragSourceStateChangeType.DockStateChanged && newState.DockState == DockState.Undocked)
                 {
                     // Focus is captured before the frame leaves this form, so it can be handed to
                     // the floating window if it was inside the frame.

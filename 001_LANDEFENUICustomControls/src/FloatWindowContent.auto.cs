@@ -1,8 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
 
-using WeifenLuo.WinFormsUI;
-using WeifenLuo.WinFormsUI.ThemeVS2003;
 
 namespace LANDEFEN.UI.CustomControls
 {

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using LANDEFEN.UI;
-using V12Interfaces.V12Controls.Properties;
 
 namespace LANDEFEN.UI.CustomControls
 {

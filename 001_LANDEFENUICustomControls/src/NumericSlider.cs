@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
-using V12Graphics;
 using LANDEFEN.UI.CustomControls.Properties;
 
 namespace LANDEFEN.UI.CustomControls

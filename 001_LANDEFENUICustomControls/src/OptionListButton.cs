@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Collections;
 
-using ManagedUtilities;
 
 namespace LANDEFEN.UI.CustomControls {
 

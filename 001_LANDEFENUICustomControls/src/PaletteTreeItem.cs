@@ -1121,7 +1121,7 @@ namespace LANDEFEN.UI.CustomControls {
 			}
 		}
 		
-		public PaletteTreeItem FindItem(MouseEventArgs e, int yOffset, int epsilon) {
+		public PaletteTreeItem FindItem(MouseEventArgs e, int yOffset, int epsilon = 0) {
 			if ((mChildren == null) || Skip) return null;
 			for (int i = 0; i < mChildren.Count; ++i) {
 				PaletteTreeItem curItem = mChildren[i];

@@ -5,7 +5,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
 using LANDEFEN.UI;
-using MathLib;
 
 namespace LANDEFEN.UI.CustomControls
 {
@@ -274,27 +273,27 @@ namespace LANDEFEN.UI.CustomControls
             // Only the parent chain up to four levels is searched; a ToolShelf any further up is
             // not detected. Each null check stops the walk before it dereferences a missing
             // parent.
-            if (Parent is ToolShelf)
+            if (Parent is ColumnShelfPanel)
                 return true;
 
            if (Parent == null)
                return false;
 
 
-            if (Parent.Parent is ToolShelf)
+            if (Parent.Parent is ColumnShelfPanel)
                 return true;
 
             if (Parent.Parent == null)
                return false;
 
 
-            if (Parent.Parent.Parent is ToolShelf)
+            if (Parent.Parent.Parent is ColumnShelfPanel)
                 return true;
 
             if ((Parent.Parent.Parent) == null)
                 return false;
 
-            if ((Parent.Parent.Parent.Parent) is ToolShelf)
+            if ((Parent.Parent.Parent.Parent) is ColumnShelfPanel)
                 return true;
             
             return false;

@@ -18,5 +18,7 @@ namespace LANDEFEN.UI.CustomControls
         Vertical = 48,
 
         All = 51,
+
+        Diagonal = 64,
     }
 }

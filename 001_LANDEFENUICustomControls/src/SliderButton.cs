@@ -206,7 +206,7 @@ namespace LANDEFEN.UI.CustomControls
 		/// </summary>
 		private bool OnToolShelf()
 		{
-			if(this.Parent is ToolShelf)
+			if(this.Parent is ColumnShelfPanel)
 			{
 				return true;
 			}
@@ -214,7 +214,7 @@ namespace LANDEFEN.UI.CustomControls
 			{
 				return false;
 			}
-			if(this.Parent.Parent is ToolShelf)
+			if(this.Parent.Parent is ColumnShelfPanel)
 			{
 				return true;
 			}
@@ -222,7 +222,7 @@ namespace LANDEFEN.UI.CustomControls
 			{
 				return false;
 			}
-			if(this.Parent.Parent.Parent is ToolShelf)
+			if(this.Parent.Parent.Parent is ColumnShelfPanel)
 			{
 				return true;
 			}
@@ -230,7 +230,7 @@ namespace LANDEFEN.UI.CustomControls
 			{
 				return false;
 			}
-			if(this.Parent.Parent.Parent.Parent is ToolShelf)
+			if(this.Parent.Parent.Parent.Parent is ColumnShelfPanel)
 			{
 				return true;
 			}

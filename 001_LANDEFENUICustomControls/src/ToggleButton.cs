@@ -85,25 +85,25 @@ namespace LANDEFEN.UI.CustomControls
 		/// </summary>
 		private bool OnToolShelf()
 		{
-			if ( Parent is ToolShelf ) {
+			if ( Parent is ColumnShelfPanel ) {
 				return true;
 			}
 			if ( null == Parent ) {
 				return false;
 			}
-			if ( Parent.Parent is ToolShelf ) {
+			if ( Parent.Parent is ColumnShelfPanel ) {
 				return true;
 			}
 			if ( null == Parent.Parent ) {
 				return false;
 			}
-			if ( Parent.Parent.Parent is ToolShelf ) {
+			if ( Parent.Parent.Parent is ColumnShelfPanel ) {
 				return true;
 			}
 			if ( null == Parent.Parent.Parent ) {
 				return false;
 			}
-			if ( Parent.Parent.Parent.Parent is ToolShelf ) {
+			if ( Parent.Parent.Parent.Parent is ColumnShelfPanel ) {
 				return true;
 			}
 			return false;

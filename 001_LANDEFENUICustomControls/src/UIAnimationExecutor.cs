@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using LANDEFEN;
-using LANDEFEN.Core;
 
 
 namespace LANDEFEN.UI.CustomControls

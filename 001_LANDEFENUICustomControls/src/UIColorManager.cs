@@ -9,7 +9,6 @@ using System.Drawing.Text;
 using System.Globalization;
 using System.Text;
 
-using LANDEFEN.Core;
 using LANDEFEN.MathLib;
 
 namespace LANDEFEN.UI.CustomControls

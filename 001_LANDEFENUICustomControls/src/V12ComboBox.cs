@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using V12Interfaces.V12Controls.Properties;
 using LANDEFEN.UI.CustomControls;
 
 namespace LANDEFEN.UI.CustomControls

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 
-using ManagedUtilities;
 
 namespace LANDEFEN.UI.CustomControls {
 	/// <summary>

@@ -11,7 +11,7 @@ public class V12Panel : Panel, IAutoLayoutControl, IMetaTipProvider {
 	private AutoLayoutControl mAutoLayoutControl;
 
 	public V12Panel() {
-		mAutoLayoutControl = new AutoLayoutControl(this, AutoLayoutControlFlags.NONE, true);
+		mAutoLayoutControl = new AutoLayoutControl(this, AutoLayoutControlFlags.None, true);
 		MetaTip.AttachMetaTip(this);
 	}
 
@@ -231,7 +231,7 @@ public class V12Panel : Panel, IAutoLayoutControl, IMetaTipProvider {
 			// unfreeze at zero does nothing.
 			if (value && IsHandleCreated && Visible) {
 				if (mPaintFrozen++ == 0) {
-					Win32.SendMessage(Handle, (int) Win32.Message.WM_SETREDRAW, 0, 0);
+					Win32.SendMessage(Handle, (int) Win32.WM_SETREDRAW, 0, 0);
 				}
 			}
 			if (!value) {
@@ -239,7 +239,7 @@ public class V12Panel : Panel, IAutoLayoutControl, IMetaTipProvider {
 					return;
 				}
 				if (--mPaintFrozen == 0) {
-					Win32.SendMessage(Handle, (int) Win32.Message.WM_SETREDRAW, 1, 0);
+					Win32.SendMessage(Handle, (int) Win32.WM_SETREDRAW, 1, 0);
 					// Children are invalidated too, since all redrawing was suppressed while
 					// frozen.
 					Invalidate(true);

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using ManagedUtilities;
 
 namespace LANDEFEN.UI.CustomControls {
     /// <summary>

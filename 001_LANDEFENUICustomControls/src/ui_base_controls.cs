@@ -819,7 +819,7 @@ namespace LANDEFEN.UI.CustomControls
             // The shared UI font is only applied when a top-level form is registered; otherwise
             // the designer font stays.
             if (CustomControlDefaults.TopLevelForm != null)
-                Font = LANDEFEN.UI.CustomControlDefaults.DefaultUIFont;
+                Font = LANDEFEN.UI.CustomControls.CustomControlDefaults.DefaultUIFont;
         }
 
         #endregion

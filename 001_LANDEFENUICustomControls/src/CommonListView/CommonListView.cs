@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using LANDEFEN.Control;
 
 namespace LANDEFEN.UI.CustomControls.CommonListView {
     using Control = System.Windows.Forms.Control;
@@ -3241,7 +3240,7 @@ namespace LANDEFEN.UI.CustomControls.CommonListView {
             {
                 // Items added or reset into the list get this control as their Parent. Removed
                 // items get null.
-                case BindingListChangeTypes.Reset:
+                case BindingListChangeTypes.Appended: case BindingListChangeTypes.Replaced:
                     foreach(ICommonListViewItem item in args.AffectedItems)
                     {
                         item.Parent = this;
@@ -3363,7 +3362,7 @@ namespace LANDEFEN.UI.CustomControls.CommonListView {
                     RenameItem(mRenameItem);
                     mRenameItemTextBox.SelectAll();
                 }
-                else if(eventArgs.RenameAction==RenameAction.NameChanged)
+                else if(eventArgs.RenameAction==RenameAction.Continue)
                 {
                     mRenameItem.ItemName=eventArgs.NewName;
                 }

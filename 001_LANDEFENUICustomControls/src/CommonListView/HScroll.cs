@@ -25,7 +25,7 @@ namespace LANDEFEN.UI.CustomControls.CommonListView {
             set { Value = value; }
         }
 
-        int IScrollService.MaxValue {
+        public int MaxValue {
             get { return Maximum; }
         }
 

@@ -4,8 +4,6 @@ using System.Drawing.Text;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using System.Drawing.Drawing2D;
-using LANDEFEN.UI.UIControls;
-using WindowsFormsAPIInMac;
 
 namespace LANDEFEN.UI.CustomControls.CommonListView
 {

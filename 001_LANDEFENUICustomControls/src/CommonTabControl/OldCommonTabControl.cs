@@ -282,7 +282,7 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
 				if(mVirtualCloseMenuItem == null)
 				{
 					mVirtualCloseMenuItem = new V12MenuItem();
-					mVirtualCloseMenuItem.Text = CommonTab.StringTable.CloseTabPage;
+					mVirtualCloseMenuItem.Text = StringTable.CloseTabPage;
 					mVirtualCloseMenuItem.Click += new System.EventHandler(this.VirtualCloseMenuItemClick);
 					mVirtualCloseMenuItem.Popup += new  System.EventHandler(this.VirtualCloseMenuItemPopup);
 				}
@@ -297,7 +297,7 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
 				if(mVirtualMoveLeftMenuItem == null)
 				{
 					mVirtualMoveLeftMenuItem = new V12MenuItem();
-					mVirtualMoveLeftMenuItem.Text = CommonTab.StringTable.MoveTabPageLeft;
+					mVirtualMoveLeftMenuItem.Text = StringTable.MoveTabPageLeft;
 					mVirtualMoveLeftMenuItem.Click += new System.EventHandler(this.VirtualMoveLeftMenuItemClick);
 					mVirtualMoveLeftMenuItem.Popup += new  System.EventHandler(this.VirtualMoveLeftMenuItemPopup);
 				}
@@ -312,7 +312,7 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
 				if(mVirtualMoveRightMenuItem == null)
 				{
 					mVirtualMoveRightMenuItem = new V12MenuItem();
-					mVirtualMoveRightMenuItem.Text = CommonTab.StringTable.MoveTabPageRight;
+					mVirtualMoveRightMenuItem.Text = StringTable.MoveTabPageRight;
 					mVirtualMoveRightMenuItem.Click += new System.EventHandler(this.VirtualMoveRightMenuItemClick);
 					mVirtualMoveRightMenuItem.Popup += new  System.EventHandler(this.VirtualMoveRightMenuItemPopup);
 				}

@@ -14,7 +14,7 @@ namespace LANDEFEN.UI.CustomControls.SchematicControl
 	/// </summary>
 	/// <param name="sender">The object that raised the event</param>
 	/// <param name="e">Event arguments</param>
-	public delegate void NodeEventHandler(object sender, NodeChangedEventArgs e);
+	public delegate void NodeEventHandler(object sender, SchematicControl.NodeChangedEventArgs e);
 
 	/// <summary>
 	/// Delegate raised when an object needs redrawing.

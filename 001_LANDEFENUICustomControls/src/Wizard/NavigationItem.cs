@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.ComponentModel;
 using System.Drawing.Imaging;
 using System.Collections.Generic;
-using LANDEFEN.Core.Config;
 
 namespace LANDEFEN.UI.CustomControls.Wizard
 {

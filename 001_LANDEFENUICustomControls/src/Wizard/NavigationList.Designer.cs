@@ -262,7 +262,7 @@ namespace LANDEFEN.UI.CustomControls.Wizard {
         return;
       }
 
-      if (args.ListChangeType == BindingListChangeTypes.Added) {
+      if (args.ListChangeType == BindingListChangeTypes.Appended) {
         AppendItems(args.AffectedItems);
       }
 
@@ -378,7 +378,7 @@ namespace LANDEFEN.UI.CustomControls.Wizard {
       if (mToolTipTimer == null) {
         mToolTipTimer = new Timer();
         mToolTipTimer.Enabled = true;
-        mToolTipTimer.Interval = CommonTabControl.V12ToolTip.StandardDelay;
+        mToolTipTimer.Interval = V12ToolTip.StandardDelay;
         mToolTipTimer.Tick += ToolTipTimerTick;
       }
       mToolTipTimer.Start();
@@ -392,7 +392,7 @@ namespace LANDEFEN.UI.CustomControls.Wizard {
 
       if (mToolTip == null) {
         mToolTip = new ToolTip();
-        CommonTabControl.V12ToolTip.InitializeToolTipStyle(mToolTip);
+        V12ToolTip.InitializeToolTipStyle(mToolTip);
       }
 
       var pos = PointToClient(Cursor.Position);

@@ -4,7 +4,6 @@ namespace LANDEFEN.UI.CustomControls.Wizard {
 
     using System.ComponentModel;
     using System.Drawing;
-    using LANDEFEN.UI.MienApplicationServices;
     public class WizardForm : CustomModalDialog {
         private const string kWizarFormCategory = "WizardFormCategory";
         private const string kShowSummary = "ShowSummary";
@@ -56,18 +55,18 @@ namespace LANDEFEN.UI.CustomControls.Wizard {
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources =
                 new System.ComponentModel.ComponentResourceManager(typeof(WizardForm));
-            LANDEFEN.UI.CustomControls.Wizard.TipInfo tipInfo1 = new LANDEFEN.UI.CustomControls.Wizard.TipInfo();
+            LANDEFEN.UI.CustomControls.TipInfo tipInfo1 = new LANDEFEN.UI.CustomControls.TipInfo();
             tableLayoutPanel2 = new System.Windows.Forms.TableLayoutPanel();
-            this.mCancelButton = new LANDEFEN.UI.CustomControls.Wizard.V12Button();
-            this.mBackButton = new LANDEFEN.UI.CustomControls.Wizard.V12Button();
-            this.mNextButton = new LANDEFEN.UI.CustomControls.Wizard.V12Button();
-            this.mFinishButton = new LANDEFEN.UI.CustomControls.Wizard.V12Button();
+            this.mCancelButton = new LANDEFEN.UI.CustomControls.V12Button();
+            this.mBackButton = new LANDEFEN.UI.CustomControls.V12Button();
+            this.mNextButton = new LANDEFEN.UI.CustomControls.V12Button();
+            this.mFinishButton = new LANDEFEN.UI.CustomControls.V12Button();
             this.mSplitContainer = new System.Windows.Forms.SplitContainer();
             this.mNavigationList = new LANDEFEN.UI.CustomControls.Wizard.NavigationList();
             this.panel1 = new System.Windows.Forms.Panel();
-            this.mRestoreDefaultsButton = new LANDEFEN.UI.CustomControls.Wizard.ImageButton();
-            this.mShowSettingsLinkLabel = new LANDEFEN.UI.CustomControls.Wizard.RolloverLinkLabel();
-            this.mRichToolTip = new LANDEFEN.UI.CustomControls.Wizard.RichToolTip(this.components);
+            this.mRestoreDefaultsButton = new LANDEFEN.UI.CustomControls.ImageButton();
+            this.mShowSettingsLinkLabel = new LANDEFEN.UI.CustomControls.RolloverLinkLabel();
+            this.mRichToolTip = new LANDEFEN.UI.CustomControls.RichToolTip(this.components);
             tableLayoutPanel2.SuspendLayout();
             this.mSplitContainer.Panel1.SuspendLayout();
             this.mSplitContainer.SuspendLayout();

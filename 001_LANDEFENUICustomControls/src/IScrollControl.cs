@@ -1,0 +1,9 @@
+namespace LANDEFEN.UI.CustomControls
+{
+    /// <summary>
+    /// A control that scrolls its content (see the note in AutoLayoutPanel.2.cs).
+    /// </summary>
+    public interface IScrollControl
+    {
+    }
+}

@@ -1,0 +1,43 @@
+// Stand-in for the application core (LANDEFEN.Kernel.ManagedUtilities); not part of the product.
+using System;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using System.Text;
+
+namespace LANDEFEN.Kernel.ManagedUtilities
+{
+	public static class Win32Constants
+	{
+		public const int WM_KEYDOWN = 0x0100;
+		public const int WM_KEYUP = 0x0101;
+		public const int WM_SYSKEYDOWN = 0x0104;
+		public const int WM_SYSKEYUP = 0x0105;
+		public const int WM_MOUSEMOVE = 0x0200;
+		public const int WM_LBUTTONDOWN = 0x0201;
+		public const int WM_LBUTTONUP = 0x0202;
+		public const int WM_RBUTTONDOWN = 0x0204;
+		public const int WM_RBUTTONUP = 0x0205;
+		public const int WM_MOUSEWHEEL = 0x020A;
+		public const int VK_CONTROL = 0x11;
+	}
+
+	public static class Win32Util
+	{
+		static readonly Stopwatch msClock = Stopwatch.StartNew();
+
+		/// <summary>Milliseconds since the process started.</summary>
+		public static int GetHighResolutionCounter()
+		{
+			return (int)msClock.ElapsedMilliseconds;
+		}
+
+		[DllImport("user32.dll", CharSet = CharSet.Unicode)]
+		static extern int GetClassName(IntPtr hWnd, StringBuilder lpClassName, int nMaxCount);
+
+		public static string GetWin32ClassName(IntPtr wnd)
+		{
+			StringBuilder sb = new StringBuilder(256);
+			return GetClassName(wnd, sb, sb.Capacity) > 0 ? sb.ToString() : null;
+		}
+	}
+}
