@@ -68,7 +68,7 @@ namespace LANDEFEN.UI.CustomControls
         else
         {
           // The loaded Bitmap stays cached, so the file remains open for the life of the process.
-          result = (System.Drawing.Bitmap) Image.FromFile(fileName, true);
+          result = (System.Drawing.Bitmap) Image.FromStream(File.OpenRead(fileName), true);
           msBitmapCache[file] = result;
         }
       }
