@@ -31,6 +31,24 @@ namespace LANDEFEN.Kernel.ManagedUtilities
 			return (int)msClock.ElapsedMilliseconds;
 		}
 
+		/// <summary>Wall-clock time now, in milliseconds (same scale as ProcesStartTime).</summary>
+		public static long CurrentTime()
+		{
+			return DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
+		}
+
+		/// <summary>Wall-clock time the process started, in milliseconds.</summary>
+		public static long ProcesStartTime()
+		{
+			return Process.GetCurrentProcess().StartTime.Ticks / TimeSpan.TicksPerMillisecond;
+		}
+
+		/// <summary>Milliseconds since the core's utilities were initialised in this process.</summary>
+		public static long UnmanagedProcessTime()
+		{
+			return msClock.ElapsedMilliseconds;
+		}
+
 		[DllImport("user32.dll", CharSet = CharSet.Unicode)]
 		static extern int GetClassName(IntPtr hWnd, StringBuilder lpClassName, int nMaxCount);
 

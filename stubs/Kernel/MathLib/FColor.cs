@@ -15,6 +15,30 @@ namespace LANDEFEN.MathLib
 
 		public FColor(Color color) : this(color.R / 255f, color.G / 255f, color.B / 255f, color.A / 255f) { }
 
+		/// <summary>The colour book and colour name this colour was picked from; never null.</summary>
+		public ColorBookInfo ColorBookInfo
+		{
+			get { return mColorBookInfo; }
+		}
+
+		public void SetColorBookInfo(string colorBook, string colorName)
+		{
+			mColorBookInfo = new ColorBookInfo(colorBook, colorName);
+		}
+
+		public void ClearColorBookInfo()
+		{
+			mColorBookInfo = new ColorBookInfo(null, null);
+		}
+
+		public bool ColorBookInfoEquals(FColor other)
+		{
+			return other != null && mColorBookInfo.ColorBook == other.mColorBookInfo.ColorBook &&
+				mColorBookInfo.ColorName == other.mColorBookInfo.ColorName;
+		}
+
+		ColorBookInfo mColorBookInfo = new ColorBookInfo(null, null);
+
 		public Color SystemColor
 		{
 			get { return Color.FromArgb(ToByte(A), ToByte(R), ToByte(G), ToByte(B)); }

@@ -5,9 +5,9 @@ namespace LANDEFEN.MathLib
 {
 	public struct Vector3
 	{
-		public double X, Y, Z;
+		public float X, Y, Z;
 
-		public Vector3(double x, double y, double z)
+		public Vector3(float x, float y, float z)
 		{
 			X = x; Y = y; Z = z;
 		}
@@ -17,6 +17,21 @@ namespace LANDEFEN.MathLib
 		{
 			double angle = Math.Atan2(b.Y, b.X) - Math.Atan2(a.Y, a.X);
 			return angle < 0 ? angle + 2 * Math.PI : angle;
+		}
+
+		public static Vector3 operator +(Vector3 a, Vector3 b)
+		{
+			return new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
+		}
+
+		public static Vector3 operator -(Vector3 a, Vector3 b)
+		{
+			return new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
+		}
+
+		public static Vector3 operator *(Vector3 v, float s)
+		{
+			return new Vector3(v.X * s, v.Y * s, v.Z * s);
 		}
 	}
 }

@@ -21,6 +21,8 @@ namespace LANDEFEN.Kernel.V12Interfaces
 	/// <summary>Thrown when a file of the installation is missing.</summary>
 	public class AppReinstallException : Exception
 	{
+		public AppReinstallException() { }
+
 		public AppReinstallException(string message) : base(message) { }
 	}
 }

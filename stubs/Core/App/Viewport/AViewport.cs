@@ -1,0 +1,183 @@
+// Stand-in for the application core (LANDEFEN.Components.Viewport.ViewPanelAPI); not part of the product.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using LANDEFEN.CoreApi;
+using LANDEFEN.CoreApi.SceneGraph;
+using LANDEFEN.MathLib;
+
+namespace LANDEFEN.Components.Viewport.ViewPanelAPI
+{
+	/// <summary>
+	/// The viewport of the main window: paints the active document's page at the current zoom,
+	/// with each visible entity as its outline on the page (selected ones in the selection colour,
+	/// highlighted ones thicker). One page unit is shown at its real size on the screen at a zoom
+	/// factor of 1. The viewport last clicked (or the first one made) is the active one.
+	/// </summary>
+	public class AViewport : AView3D
+	{
+		private const float kPageMargin = 0.9f;
+
+		private static AViewport msActiveViewport;
+
+		private float mPixelsPerUnit;
+
+		public AViewport()
+		{
+			if (msActiveViewport == null)
+			{
+				msActiveViewport = this;
+			}
+		}
+
+		/// <summary>The viewport that has the user's attention, or null.</summary>
+		public static AViewport ActiveViewport
+		{
+			get { return msActiveViewport; }
+			set { msActiveViewport = value; }
+		}
+
+		/// <summary>Screen pixels per page unit at a zoom of 1: the unit's length in inches times the screen resolution.</summary>
+		public override float PixelsPerUnit
+		{
+			get
+			{
+				if (mPixelsPerUnit == 0)
+				{
+					float dpi = 96f;
+					if (SceneVisualizer.Window.IsHandleCreated)
+					{
+						using (Graphics g = SceneVisualizer.Window.CreateGraphics())
+						{
+							dpi = g.DpiX;
+						}
+					}
+					mPixelsPerUnit = Core.UnitsManager.InchesConverter.ConvertTo(1f) * dpi;
+				}
+				return mPixelsPerUnit;
+			}
+		}
+
+		/// <summary>Centres the page and zooms so that it fills the view, less a small margin.</summary>
+		public void ZoomPageSize()
+		{
+			Document document = ActiveDocument;
+			Size client = SceneVisualizer.Window.ClientSize;
+			if (document == null || client.Width <= 0 || client.Height <= 0)
+			{
+				return;
+			}
+			SizeF page = document.PageSize;
+			if (page.Width <= 0 || page.Height <= 0)
+			{
+				return;
+			}
+			float pixels = Math.Min(client.Width / page.Width, client.Height / page.Height) * kPageMargin;
+			Center = PointF.Empty;
+			ZoomFactor = pixels / PixelsPerUnit;
+		}
+
+		private static Document ActiveDocument
+		{
+			get { return Core.ActiveUIContext == null ? null : Core.ActiveUIContext.Document; }
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && msActiveViewport == this)
+			{
+				msActiveViewport = null;
+			}
+			base.Dispose(disposing);
+		}
+
+		protected override void OnViewMouseDown(MouseEventArgs e)
+		{
+			msActiveViewport = this;
+			SceneVisualizer.Window.Focus();
+		}
+
+		protected override void PaintScene(Graphics g)
+		{
+			g.Clear(SystemColors.AppWorkspace);
+			Document document = ActiveDocument;
+			if (document == null)
+			{
+				return;
+			}
+
+			SizeF page = document.PageSize;
+			PointF topLeft = MapPageToScreen(-page.Width / 2, page.Height / 2);
+			PointF bottomRight = MapPageToScreen(page.Width / 2, -page.Height / 2);
+			RectangleF pageRect = RectangleF.FromLTRB(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y);
+			using (Brush canvas = new SolidBrush(document.CanvasColor.SystemColor))
+			{
+				g.FillRectangle(canvas, pageRect);
+			}
+			g.DrawRectangle(Pens.Black, pageRect.X, pageRect.Y, pageRect.Width, pageRect.Height);
+
+			List<KeyValuePair<AEntityNode, Box3>> entities = ShownEntities(Core.ActiveUIContext);
+			for (int i = 0; i < entities.Count; i++)
+			{
+				AEntityNode entity = entities[i].Key;
+				Box3 box = entities[i].Value;
+				PointF min = MapPageToScreen(box.Min.X, box.Max.Y);
+				PointF max = MapPageToScreen(box.Max.X, box.Min.Y);
+				Color color = entity.Selected ? SystemColors.Highlight : Color.Black;
+				using (Pen pen = new Pen(color, entity.IsHighlighted ? 3f : 1f))
+				{
+					g.DrawRectangle(pen, min.X, min.Y, Math.Max(1f, max.X - min.X), Math.Max(1f, max.Y - min.Y));
+				}
+				ReportProgress((i + 1) / (float)entities.Count);
+			}
+		}
+
+		/// <summary>
+		/// The entities of the context's root that are shown (not deleted, not in a hidden figure
+		/// or layer), with their boxes on the page, in drawing order.
+		/// </summary>
+		internal static List<KeyValuePair<AEntityNode, Box3>> ShownEntities(AUIContext context)
+		{
+			List<KeyValuePair<AEntityNode, Box3>> entities = new List<KeyValuePair<AEntityNode, Box3>>();
+			if (context != null && context.RootNode != null)
+			{
+				AddShownEntities(context, context.RootNode, entities);
+			}
+			return entities;
+		}
+
+		private static void AddShownEntities(AUIContext context, ANodeContainer container, List<KeyValuePair<AEntityNode, Box3>> entities)
+		{
+			AttributedNodeContainer attributed = container as AttributedNodeContainer;
+			if (attributed != null && !attributed.Visibility)
+			{
+				return;
+			}
+			foreach (INode node in container.Nodes)
+			{
+				AEntityNode entity = node as AEntityNode;
+				if (entity != null)
+				{
+					if (!entity.IsDeleted)
+					{
+						Box3 box = entity.GetBoundingBox() * entity.Transform;
+						ViewTransform view = context.GetViewTransform(entity);
+						if (view != null)
+						{
+							box = box * view.FigureToPage;
+						}
+						if (!box.IsEmpty)
+						{
+							entities.Add(new KeyValuePair<AEntityNode, Box3>(entity, box));
+						}
+					}
+				}
+				else if (node is ANodeContainer)
+				{
+					AddShownEntities(context, (ANodeContainer)node, entities);
+				}
+			}
+		}
+	}
+}
