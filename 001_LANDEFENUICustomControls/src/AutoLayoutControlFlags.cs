@@ -45,6 +45,17 @@ namespace LANDEFEN.UI.CustomControls
         /// Value 0x200 leaves 0x80 and 0x100 unused, so flags remain single bits.
         /// </summary>
         DontShow=0x200,
+
+        /// <summary>
+        /// Asks for the control to be laid out again; the Row and Column layouts place every
+        /// control on each pass, so they do not read it.
+        /// </summary>
+        NeedsLayout=0x400,
+        /// <summary>
+        /// Line break before the control in flowing layouts; carried over when a control is
+        /// replaced, not read by the Row and Column layouts.
+        /// </summary>
+        Break=0x800,
     }
 
     /// <summary>

@@ -6,6 +6,8 @@ namespace LANDEFEN.UI.CustomControls
     public enum ContentType
     {
         Palette,
-        Toolbar
+        Toolbar,
+        None,
+        Material
     }
 }

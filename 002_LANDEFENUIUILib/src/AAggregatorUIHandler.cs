@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using LANDEFEN.AppApi.ModalDialog;
 
 namespace LANDEFEN.UI.UILib
 {

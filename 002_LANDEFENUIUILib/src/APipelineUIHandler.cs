@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using LANDEFEN.AppApi.PropertyGrid;
 using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.Appearances;
 

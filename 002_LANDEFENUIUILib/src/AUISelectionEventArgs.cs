@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using LANDEFEN.UI.CustomControls.CommonListView;
 
 namespace LANDEFEN.UI.UILib
 {
@@ -130,8 +131,8 @@ namespace LANDEFEN.UI.UILib
         /// UIEventsManager.AddHandler(UIEventIDs.XXX, EventHandlerA);
         /// UIEventsManager.AddHandler(UIEventIDs.XXX, EventHandlerB);
         /// </example>
-        /// <seealso cref="ContentManagement.ChangeViewOptionsEventArgs">ChangeViewOptionsEventArgs</seealso>
-        public static void AddHandler(string eventID, EventHandler<ContentManagement.ChangeViewOptionsEventArgs> e)
+        /// <seealso cref="ViewOptionsChangedEventArgs">ViewOptionsChangedEventArgs</seealso>
+        public static void AddHandler(string eventID, EventHandler<ViewOptionsChangedEventArgs> e)
         {
             mEventHandlers.AddHandler(eventID, e);
         }
@@ -139,8 +140,8 @@ namespace LANDEFEN.UI.UILib
         /// <summary>remove an event handler for ChangeViewOptionsEventHandler eventID</summary>
         /// <param name="eventID">*use UIEventIDs consts if possible</param>
 
-        /// <seealso cref="ContentManagement.ChangeViewOptionsEventArgs">ChangeViewOptionsEventArgs</seealso>
-        public static void RemoveHandler(string eventID, EventHandler<ContentManagement.ChangeViewOptionsEventArgs> e)
+        /// <seealso cref="ViewOptionsChangedEventArgs">ViewOptionsChangedEventArgs</seealso>
+        public static void RemoveHandler(string eventID, EventHandler<ViewOptionsChangedEventArgs> e)
         {
             mEventHandlers.RemoveHandler(eventID, e);
         }
@@ -150,12 +151,12 @@ namespace LANDEFEN.UI.UILib
         /// <param name="sender">this object</param>
         /// <param name="e">arguments include information for event handlers</param>
 
-        /// <seealso cref="ContentManagement.ChangeViewOptionsEventArgs">ChangeViewOptionsEventArgs</seealso>
-        public static void TriggerEvent(string eventID, object sender, ContentManagement.ChangeViewOptionsEventArgs e)
+        /// <seealso cref="ViewOptionsChangedEventArgs">ViewOptionsChangedEventArgs</seealso>
+        public static void TriggerEvent(string eventID, object sender, ViewOptionsChangedEventArgs e)
         {
             // Callers such as AContentUI pass a cloned options object, so handlers receive their
             // own copy.
-            EventHandler<ContentManagement.ChangeViewOptionsEventArgs> handler = (EventHandler<ContentManagement.ChangeViewOptionsEventArgs>)mEventHandlers[eventID];
+            EventHandler<ViewOptionsChangedEventArgs> handler = (EventHandler<ViewOptionsChangedEventArgs>)mEventHandlers[eventID];
             if (handler != null)
             {
                 handler(sender, e);

@@ -1,5 +1,4 @@
 using LANDEFEN.CoreApi;
-using LANDEFEN.ToolApi;
 
 namespace LANDEFEN.UI.UILib
 {

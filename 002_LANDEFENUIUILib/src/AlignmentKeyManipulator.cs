@@ -6,7 +6,6 @@ using LANDEFEN.CoreApi;
 using LANDEFEN.GeomTypes.GizmoGraphics;
 using LANDEFEN.MathLib;
 using LANDEFEN.CoreApi.SceneGraph;
-using LANDEFEN.Components.UI.Layout.LayoutSession;
 using LANDEFEN.Components.DeviceManager;
 
 namespace LANDEFEN.UI.UILib

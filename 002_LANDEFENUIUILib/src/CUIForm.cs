@@ -44,7 +44,7 @@ namespace LANDEFEN.UI.UILib
 
 		public CUIForm()
 			{
-			AutoLayoutPanel toolbar = new AutoLayoutPanel( AutoLayoutPanelStyle.Horizontal);
+			AutoLayoutPanel toolbar = new AutoLayoutPanel( AutoLayoutPanelStyle.Column);
 			toolbar.OffsetTop = 10;
 			toolbar.OffsetLeft = UIInfo.ColumnWidth(1)/2;
 			AddCUIControls( toolbar );
@@ -618,7 +618,7 @@ namespace LANDEFEN.UI.UILib
 			{
 			public ToolForm( Control owner )
 				{
-				AutoLayoutPanel toolbar = new AutoLayoutPanel( AutoLayoutPanelStyle.Horizontal );
+				AutoLayoutPanel toolbar = new AutoLayoutPanel( AutoLayoutPanelStyle.Column );
 
 				StartPosition = FormStartPosition.Manual;
 				Owner = (Form)owner;
@@ -684,7 +684,7 @@ namespace LANDEFEN.UI.UILib
 			bool mDropSuccesful;
 
 			public LayoutPanel( SplittableView sv ) :
-				base( AutoLayoutPanelStyle.Horizontal )
+				base( AutoLayoutPanelStyle.Column )
 				{
 				BackColor = Color.Black;
 				mView = sv;
@@ -739,18 +739,18 @@ namespace LANDEFEN.UI.UILib
 				if (sv == null)
 					return curLevel + 1;
 
-				if (sv.Style == AutoLayoutPanelStyle.Vertical)
+				if (sv.Style == AutoLayoutPanelStyle.Row)
 					{
 					// for the first control we have with style of vertical the lines on the
 					//  left come from the parents left
-					if ( i == 0 && childALC.TestFlag( AutoLayoutControlFlags.AlignLeft ) )
+					if ( i == 0 && childALC.TestFlag( AutoLayoutControlFlags.AnchorLeft ) )
 						return curLevel + 1;
 					else
 						return 0;
 					}
 				else
 					{
-					if ( childALC.TestFlag( AutoLayoutControlFlags.AlignLeft ) )
+					if ( childALC.TestFlag( AutoLayoutControlFlags.AnchorLeft ) )
 						return curLevel + 1;
 					else
 						return curLevel;
@@ -766,19 +766,19 @@ namespace LANDEFEN.UI.UILib
 				if (sv == null)
 					return curLevel + 1;
 
-				if (sv.Style == AutoLayoutPanelStyle.Vertical)
+				if (sv.Style == AutoLayoutPanelStyle.Row)
 					{
 					// for the last control we have with style of vertical the lines on the
 					//  right come from the parents right
 					if ( sv.LastControl == childALC &&
-						childALC.TestFlag( AutoLayoutControlFlags.AlignRight ) )
+						childALC.TestFlag( AutoLayoutControlFlags.AnchorRight ) )
 						return curLevel + 1;
 					else
 						return 0;
 					}
 				else
 					{
-					if ( childALC.TestFlag( AutoLayoutControlFlags.AlignRight ) )
+					if ( childALC.TestFlag( AutoLayoutControlFlags.AnchorRight ) )
 						return curLevel + 1;
 					else
 						return curLevel;
@@ -794,18 +794,18 @@ namespace LANDEFEN.UI.UILib
 				if (sv == null)
 					return curLevel + 1;
 
-				if (sv.Style == AutoLayoutPanelStyle.Horizontal)
+				if (sv.Style == AutoLayoutPanelStyle.Column)
 					{
 					// for the first control we have with style of horizontal the lines on the
 					//  top comes from the parents top
-					if ( i == 0 && childALC.TestFlag( AutoLayoutControlFlags.AlignTop ) )
+					if ( i == 0 && childALC.TestFlag( AutoLayoutControlFlags.AnchorTop ) )
 						return curLevel + 1;
 					else
 						return 0;
 					}
 				else
 					{
-					if ( childALC.TestFlag( AutoLayoutControlFlags.AlignTop ) )
+					if ( childALC.TestFlag( AutoLayoutControlFlags.AnchorTop ) )
 						return curLevel + 1;
 					else
 						return curLevel;
@@ -821,19 +821,19 @@ namespace LANDEFEN.UI.UILib
 				if (sv == null)
 					return curLevel + 1;
 
-				if (sv.Style == AutoLayoutPanelStyle.Horizontal)
+				if (sv.Style == AutoLayoutPanelStyle.Column)
 					{
 					// for the last control we have with style of horizontal the lines at the
 					//  bottom comes from the parents bottom
 					if ( sv.LastControl == childALC &&
-						childALC.TestFlag( AutoLayoutControlFlags.AlignBottom ) )
+						childALC.TestFlag( AutoLayoutControlFlags.AnchorBottom ) )
 						return curLevel + 1;
 					else
 						return 0;
 					}
 				else
 					{
-					if ( childALC.TestFlag( AutoLayoutControlFlags.AlignBottom ) )
+					if ( childALC.TestFlag( AutoLayoutControlFlags.AnchorBottom ) )
 						return curLevel + 1;
 					else
 						return curLevel;
@@ -1245,9 +1245,9 @@ namespace LANDEFEN.UI.UILib
 				//other child of the parent sv and make a new sv for it and replace
 				//this controldesc with the new CUI
 				if ( (windowToSplit.HitLeftOrRight &&
-					sv.Style == AutoLayoutPanelStyle.Horizontal) ||
+					sv.Style == AutoLayoutPanelStyle.Column) ||
 					(!windowToSplit.HitLeftOrRight &&
-					sv.Style == AutoLayoutPanelStyle.Vertical) )
+					sv.Style == AutoLayoutPanelStyle.Row) )
 					{
 					ControlDesc parentToSplit = FindControlDesc(sv);
 
@@ -1395,7 +1395,7 @@ namespace LANDEFEN.UI.UILib
 
 				IAutoLayoutControl alc;
 
-				if ( tb.Style == AutoLayoutPanelStyle.Horizontal )
+				if ( tb.Style == AutoLayoutPanelStyle.Column )
 					alc = tb.Append( cont );
 				else
 					{
@@ -1445,7 +1445,7 @@ namespace LANDEFEN.UI.UILib
 
 				IAutoLayoutControl alc;
 
-				if ( tb.Style == AutoLayoutPanelStyle.Horizontal)
+				if ( tb.Style == AutoLayoutPanelStyle.Column)
 					alc = tb.AddControlLeftRightTop( sep, 10 );
 				else
 					alc = tb.AddControlLeftTopBottom( sep, 10 );
@@ -1472,7 +1472,7 @@ namespace LANDEFEN.UI.UILib
 					// Horizontal panel Y against each bottom edge; the first control still past
 					// the point gives the insertion index, and -1 keeps the appended position at
 					// the end.
-					if (panel.Style == AutoLayoutPanelStyle.Vertical)
+					if (panel.Style == AutoLayoutPanelStyle.Row)
 						{
 						if ( clientPoint.X < cont.Location.X + cont.Size.Width )
 							return i;
@@ -1532,16 +1532,16 @@ namespace LANDEFEN.UI.UILib
 
 			void CopyFlags( IAutoLayoutControl src, IAutoLayoutControl alcDest )
 				{
-				if (src.TestFlag( AutoLayoutControlFlags.AlignLeft ) )
-					alcDest.SetFlag( AutoLayoutControlFlags.AlignLeft );
-				if (src.TestFlag( AutoLayoutControlFlags.AlignRight ) )
-					alcDest.SetFlag( AutoLayoutControlFlags.AlignRight );
-				if (src.TestFlag( AutoLayoutControlFlags.AlignTop ) )
-					alcDest.SetFlag( AutoLayoutControlFlags.AlignTop );
-				if (src.TestFlag( AutoLayoutControlFlags.AlignBottom ) )
-					alcDest.SetFlag( AutoLayoutControlFlags.AlignBottom );
-				if (src.TestFlag( AutoLayoutControlFlags.NoVisibleLayout ) )
-					alcDest.SetFlag( AutoLayoutControlFlags.NoVisibleLayout );
+				if (src.TestFlag( AutoLayoutControlFlags.AnchorLeft ) )
+					alcDest.SetFlag( AutoLayoutControlFlags.AnchorLeft );
+				if (src.TestFlag( AutoLayoutControlFlags.AnchorRight ) )
+					alcDest.SetFlag( AutoLayoutControlFlags.AnchorRight );
+				if (src.TestFlag( AutoLayoutControlFlags.AnchorTop ) )
+					alcDest.SetFlag( AutoLayoutControlFlags.AnchorTop );
+				if (src.TestFlag( AutoLayoutControlFlags.AnchorBottom ) )
+					alcDest.SetFlag( AutoLayoutControlFlags.AnchorBottom );
+				if (src.TestFlag( AutoLayoutControlFlags.DontShow ) )
+					alcDest.SetFlag( AutoLayoutControlFlags.DontShow );
 				}
 
 			IAutoLayoutControl GetDroppedControl( Control cont, ACustomControlClassDesc cd )
@@ -1603,7 +1603,7 @@ namespace LANDEFEN.UI.UILib
 				// works the same way with the styles swapped.
 				if (cccd.FixedCreationHeight &&
 					currentHint.Height != cccd.Height &&
-					splitParent.Style == AutoLayoutPanelStyle.Horizontal)
+					splitParent.Style == AutoLayoutPanelStyle.Column)
 					{
 					// The new control is excluded, so it cannot become rubber and then stretch
 					// away from its fixed size.
@@ -1611,11 +1611,11 @@ namespace LANDEFEN.UI.UILib
 					droppedControl.SizeHintHeight = cccd.Height;
 					}
 				else if (cccd.FixedCreationHeight &&
-					splitParent.Style == AutoLayoutPanelStyle.Vertical)
+					splitParent.Style == AutoLayoutPanelStyle.Row)
 					{
 					SplittableView parent = splitParent.Parent as SplittableView;
 
-					if (parent != null && parent.Style == AutoLayoutPanelStyle.Horizontal)
+					if (parent != null && parent.Style == AutoLayoutPanelStyle.Column)
 						{
 						SetLargestToRubber( parent, splitParent, false );
 						splitParent.SizeHintHeight = cccd.Height;
@@ -1625,17 +1625,17 @@ namespace LANDEFEN.UI.UILib
 
 				if (cccd.FixedCreationWidth &&
 					controlToReplace.SizeHint.Width != cccd.Width &&
-					splitParent.Style == AutoLayoutPanelStyle.Vertical)
+					splitParent.Style == AutoLayoutPanelStyle.Row)
 					{
 					SetLargestToRubber( splitParent, (Control)droppedControl, false );
 					droppedControl.SizeHintWidth = cccd.Width;
 					}
 				else if (cccd.FixedCreationWidth &&
-					splitParent.Style == AutoLayoutPanelStyle.Horizontal)
+					splitParent.Style == AutoLayoutPanelStyle.Column)
 					{
 					SplittableView parent = splitParent.Parent as SplittableView;
 
-					if (parent != null && parent.Style == AutoLayoutPanelStyle.Vertical)
+					if (parent != null && parent.Style == AutoLayoutPanelStyle.Row)
 						{
 						SetLargestToRubber( parent, splitParent, false );
 						splitParent.SizeHintWidth = cccd.Width;
@@ -1684,7 +1684,7 @@ namespace LANDEFEN.UI.UILib
 
 				// A Vertical view lays panes out across its width, so width is the fixed
 				// dimension; a Horizontal view uses height.
-				if ( sv.Style == AutoLayoutPanelStyle.Vertical )
+				if ( sv.Style == AutoLayoutPanelStyle.Row )
 					return cd.FixedWidth;
 
 				return cd.FixedHeight;
@@ -1698,7 +1698,7 @@ namespace LANDEFEN.UI.UILib
 				if (vf != null)
 					cd = vf.ClassDesc;
 
-				if ( sv.Style == AutoLayoutPanelStyle.Vertical )
+				if ( sv.Style == AutoLayoutPanelStyle.Row )
 					return cd.FixedCreationWidth;
 
 				return cd.FixedCreationHeight;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 
 using LANDEFEN.UI.CustomControls;
 using LANDEFEN.UI.UILib.ColorUILib;
-using LANDEFEN.UI.UILib.Utilities;
 using LANDEFEN.MathLib;
 
 using Core = LANDEFEN.CoreApi.Core;
@@ -246,7 +245,7 @@ namespace LANDEFEN.UI.UILib
 
         private void ItemsBindingListChanged(object sender, BindingListChangedEventArgs<ColorItem> args)
         {
-            if (args.ListChangeType == BindingListChangeTypes.ItemsAdded)
+            if (args.ListChangeType == BindingListChangeTypes.Appended)
             {
                 foreach (ColorItem item in args.AffectedItems)
                 {
@@ -255,7 +254,7 @@ namespace LANDEFEN.UI.UILib
                 }
             }
 
-            if (args.ListChangeType == BindingListChangeTypes.ItemsRemoved)
+            if (args.ListChangeType == BindingListChangeTypes.Removed)
             {
                 foreach (ColorItem item in args.AffectedItems)
                 {

@@ -15,7 +15,7 @@ namespace LANDEFEN.UI.UILib
 	{
         #region Constructors
 
-		public ColumnToolbar() : base(AutoLayoutPanelStyle.VerticalTopLeftScroll)
+		public ColumnToolbar() : base(AutoLayoutPanelStyle.Column)
 		{
 			OffsetLeft = 5;
 			OffsetTop = 4;

@@ -4,10 +4,8 @@ using System.Drawing;
 using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
 using LANDEFEN.Display;
-using LANDEFEN.MathApi;
 using LANDEFEN.UI.CustomControls;
-using LANDEFEN.UI.CustomControls.Curves;
-using LANDEFEN.UI.CustomControls.ParameterControl;
+using System.Collections;
 
 namespace LANDEFEN.UI.UILib
 {

@@ -390,10 +390,10 @@ namespace LANDEFEN.UI.UILib
 
         void ClearFlags(IAutoLayoutControl alc)
         {
-            alc.ClearFlag(AutoLayoutControlFlags.AutoLayoutControlFlagLeft);
-            alc.ClearFlag(AutoLayoutControlFlags.AutoLayoutControlFlagRight);
-            alc.ClearFlag(AutoLayoutControlFlags.AutoLayoutControlFlagTop);
-            alc.ClearFlag(AutoLayoutControlFlags.AutoLayoutControlFlagBottom);
+            alc.ClearFlag(AutoLayoutControlFlags.AnchorLeft);
+            alc.ClearFlag(AutoLayoutControlFlags.AnchorRight);
+            alc.ClearFlag(AutoLayoutControlFlags.AnchorTop);
+            alc.ClearFlag(AutoLayoutControlFlags.AnchorBottom);
         }
 
         /// <summary>
@@ -403,16 +403,16 @@ namespace LANDEFEN.UI.UILib
         void CopyFlags(IAutoLayoutControl alc, SplittableView sv)
         {
             ClearFlags(sv);
-            if (alc.TestFlag(AutoLayoutControlFlags.AutoLayoutControlFlagLeft))
-                sv.SetFlag(AutoLayoutControlFlags.AutoLayoutControlFlagLeft);
-            if (alc.TestFlag(AutoLayoutControlFlags.AutoLayoutControlFlagRight))
-                sv.SetFlag(AutoLayoutControlFlags.AutoLayoutControlFlagRight);
-            if (alc.TestFlag(AutoLayoutControlFlags.AutoLayoutControlFlagTop))
-                sv.SetFlag(AutoLayoutControlFlags.AutoLayoutControlFlagTop);
-            if (alc.TestFlag(AutoLayoutControlFlags.AutoLayoutControlFlagBottom))
-                sv.SetFlag(AutoLayoutControlFlags.AutoLayoutControlFlagBottom);
-            if (alc.TestFlag(AutoLayoutControlFlags.AutoLayoutControlFlagBreak))
-                sv.SetFlag(AutoLayoutControlFlags.AutoLayoutControlFlagBreak);
+            if (alc.TestFlag(AutoLayoutControlFlags.AnchorLeft))
+                sv.SetFlag(AutoLayoutControlFlags.AnchorLeft);
+            if (alc.TestFlag(AutoLayoutControlFlags.AnchorRight))
+                sv.SetFlag(AutoLayoutControlFlags.AnchorRight);
+            if (alc.TestFlag(AutoLayoutControlFlags.AnchorTop))
+                sv.SetFlag(AutoLayoutControlFlags.AnchorTop);
+            if (alc.TestFlag(AutoLayoutControlFlags.AnchorBottom))
+                sv.SetFlag(AutoLayoutControlFlags.AnchorBottom);
+            if (alc.TestFlag(AutoLayoutControlFlags.Break))
+                sv.SetFlag(AutoLayoutControlFlags.Break);
         }
 
         /// <summary>
@@ -427,7 +427,7 @@ namespace LANDEFEN.UI.UILib
             if (cancel)
                 return;
 
-            AutoLayoutPanelStyle style = mHitLeftOrRight ? AutoLayoutPanelStyle.AutoLayoutPanelStyleTopRight : AutoLayoutPanelStyle.AutoLayoutPanelStyleTopBottom;
+            AutoLayoutPanelStyle style = mHitLeftOrRight ? AutoLayoutPanelStyle.Column : AutoLayoutPanelStyle.Row;
             SplittableView alp = new SplittableView(style);
             CustomControlsManager.RegisterInstance(alp, SplittableViewClassDesc.msCD);
 
@@ -526,7 +526,7 @@ namespace LANDEFEN.UI.UILib
         {
             // A split across the container's own direction would need a nested panel, so it is
             // passed to SplitLeaf.
-            AutoLayoutPanelStyle style = mHitLeftOrRight ? AutoLayoutPanelStyle.AutoLayoutPanelStyleTopRight : AutoLayoutPanelStyle.AutoLayoutPanelStyleTopBottom;
+            AutoLayoutPanelStyle style = mHitLeftOrRight ? AutoLayoutPanelStyle.Column : AutoLayoutPanelStyle.Row;
             SplittableView sv = (SplittableView)mControl;
             if (style != sv.Style)
             {
@@ -556,7 +556,7 @@ namespace LANDEFEN.UI.UILib
             int rubberIndex = sv.RubberIndex;
             bool useRubberIndex = false;
 
-            if (sv.Style == AutoLayoutPanelStyle.AutoLayoutPanelStyleTopBottom)
+            if (sv.Style == AutoLayoutPanelStyle.Row)
             {
                 // hint is the mouse offset from the child's start and hint1 the rest of its width;
                 // the two halves go to the existing child and the new pane.
@@ -569,7 +569,7 @@ namespace LANDEFEN.UI.UILib
                 {
                     // Remove the rubber flag, set the flags to left, top and bottom then we become the rubber guy
                     ClearFlags(alc);
-                    alc.SetFlag(AutoLayoutControlFlags.AutoLayoutControlFlagLeft | AutoLayoutControlFlags.AutoLayoutControlFlagTop | AutoLayoutControlFlags.AutoLayoutControlFlagBottom);
+                    alc.SetFlag(AutoLayoutControlFlags.AnchorLeft | AutoLayoutControlFlags.AnchorTop | AutoLayoutControlFlags.AnchorBottom);
                     alc.SizeHintWidth = hint;
                 }
                 else
@@ -582,7 +582,7 @@ namespace LANDEFEN.UI.UILib
                     sv.AddControlLeftRightTopBottom(empty);
                     useRubberIndex = true;
                 }
-                else if (alc.TestFlag(AutoLayoutControlFlags.AutoLayoutControlFlagLeft))
+                else if (alc.TestFlag(AutoLayoutControlFlags.AnchorLeft))
                 {
                     sv.AddControlLeftTopBottom(empty, left ? hint1 : hint);
                 }
@@ -599,7 +599,7 @@ namespace LANDEFEN.UI.UILib
                 {
                     // Remove the rubber flag, set the flags to left, right and top then we become the rubber guy
                     ClearFlags(alc);
-                    alc.SetFlag(AutoLayoutControlFlags.AutoLayoutControlFlagLeft | AutoLayoutControlFlags.AutoLayoutControlFlagRight | AutoLayoutControlFlags.AutoLayoutControlFlagTop);
+                    alc.SetFlag(AutoLayoutControlFlags.AnchorLeft | AutoLayoutControlFlags.AnchorRight | AutoLayoutControlFlags.AnchorTop);
                     alc.SizeHintHeight = hint;
                 }
                 else
@@ -612,7 +612,7 @@ namespace LANDEFEN.UI.UILib
                     sv.AddControlLeftRightTopBottom(empty);
                     useRubberIndex = true;
                 }
-                else if (alc.TestFlag(AutoLayoutControlFlags.AutoLayoutControlFlagTop))
+                else if (alc.TestFlag(AutoLayoutControlFlags.AnchorTop))
                 {
                     sv.AddControlLeftRightTop(empty, left ? hint1 : hint);
                 }
@@ -654,7 +654,7 @@ namespace LANDEFEN.UI.UILib
                 p0 = new Point(p.X + cont.Size.Width, cont.Location.Y + cont.Size.Height);
                 Point ptD = LocalToView2(p0);
 
-                if (parent.Style == AutoLayoutPanelStyle.AutoLayoutPanelStyleTopBottom)
+                if (parent.Style == AutoLayoutPanelStyle.Row)
                 {
                     if (mMouseX < ptD.X && mMouseX >= ptA.X)
                     {

@@ -7,10 +7,8 @@ using LANDEFEN.Kernel.V12Interfaces;
 using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.AppApi;
-using LANDEFEN.Tools;
 
 using RedrawModeType = LANDEFEN.Display.ADisplayManager.RedrawModeType;
-using SelectActionGroup = LANDEFEN.Tools.CommandConstraints.SelectActionGroup;
 
 namespace LANDEFEN.UI.UILib
 {

@@ -4,7 +4,6 @@ using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
 using LANDEFEN.UI.CustomControls;
 
-using MathLib;
 
 namespace LANDEFEN.UI.UILib
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using LANDEFEN.CoreApi;
 using LANDEFEN.UI.CustomControls;
-using LANDEFEN.UI.UILib.Containers;
 using System.Collections;
 
 

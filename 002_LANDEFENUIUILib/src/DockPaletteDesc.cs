@@ -132,7 +132,7 @@ namespace LANDEFEN.UI.UILib
             // Only docked or undocked palettes record their z-order; other dock states keep the
             // stored value.
             if ((this.mPaletteContent.StateInfo.DockState != DockState.Undocked) &&
-                (this.mPaletteContent.StateInfo.DockState != DockState.Docked))
+                (this.mPaletteContent.StateInfo.DockState != DockState.PaletteGroup))
             {
                 return;
             }

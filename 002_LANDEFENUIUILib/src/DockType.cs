@@ -14,7 +14,7 @@ namespace LANDEFEN.UI.UILib
         /// <summary>
         /// Try to inner dock by detecting whether <paramref name="fromRect"/> can be anchored two the inner four borders of <paramref name="toRect"/>.
         /// </summary>
-        /// <param name="oldRect">The rectangle before resizing, is used only when the <paramref name="direction"/> is not <see cref="ResizeDirection.Move"/> .</param>
+        /// <param name="oldRect">The rectangle before resizing, is used only when the <paramref name="direction"/> is not <see cref="ResizeDirection.None"/> .</param>
         /// <param name="fromRect">The rectangle of <see cref="PaletteController"/> that be considered being anchored</param>
         /// <param name="toRect">The rectangle of <see cref="IAnchoringProvider"/> that will receive anchoring <paramref name="fromRect"/></param>
         /// <param name="cap">The dock capabilities</param>
@@ -31,7 +31,7 @@ namespace LANDEFEN.UI.UILib
             DockType dockType = DockType.None;
             targetRect = fromRect;
             // when move (ie. no resize direction) `from` the palette, loose the dock distance
-            int dockExtra = (direction == ResizeDirection.Move) ? dockDistance : 0;
+            int dockExtra = (direction == ResizeDirection.None) ? dockDistance : 0;
 
             // Edges are tested in place on targetRect, so a right snap can move the left edge out
             // of reach. Example: toRect (0,0,300,400), fromRect at X 5 with width 290, distance 8,
@@ -44,7 +44,7 @@ namespace LANDEFEN.UI.UILib
                 {
                     // Move is matched exactly, while resize values are tested by flag bits, so a
                     // direction with several edge bits can snap several edges in one call.
-                    if (direction == ResizeDirection.Move)
+                    if (direction == ResizeDirection.None)
                     {
                         targetRect.X = toRect.Right - targetRect.Width;
                         dockType |= DockType.RightToRight;
@@ -58,7 +58,7 @@ namespace LANDEFEN.UI.UILib
 
                 if (Math.Abs(targetRect.Left - toRect.Left) <= dockDistance)
                 {
-                    if (direction == ResizeDirection.Move)
+                    if (direction == ResizeDirection.None)
                     {
                         targetRect.X = toRect.Left;
                         dockType |= DockType.LeftToLeft;
@@ -81,7 +81,7 @@ namespace LANDEFEN.UI.UILib
             {
                 if (Math.Abs(targetRect.Bottom - toRect.Bottom) <= dockDistance)
                 {
-                    if (direction == ResizeDirection.Move)
+                    if (direction == ResizeDirection.None)
                     {
                         targetRect.Y = toRect.Bottom - targetRect.Height;
                         dockType |= DockType.BottomToBottom;
@@ -96,7 +96,7 @@ namespace LANDEFEN.UI.UILib
 
                 if (Math.Abs(targetRect.Top - toRect.Top) <= dockDistance)
                 {
-                    if (direction == ResizeDirection.Move)
+                    if (direction == ResizeDirection.None)
                     {
                         targetRect.Y = toRect.Y;
                         dockType |= DockType.TopToTop;
@@ -116,7 +116,7 @@ namespace LANDEFEN.UI.UILib
         /// <summary>
         /// Try to outer dock by detecting whether <paramref name="fromRect"/> can be anchored two the outer four borders of <paramref name="toRect"/>.
         /// </summary>
-        /// <param name="oldRect">The rectangle before resizing, is used only when the <paramref name="direction"/> is not <see cref="ResizeDirection.Move"/> .</param>        
+        /// <param name="oldRect">The rectangle before resizing, is used only when the <paramref name="direction"/> is not <see cref="ResizeDirection.None"/> .</param>        
         /// <param name="fromRect">The rectangle of <see cref="PaletteController"/> that be considered being anchored</param>
         /// <param name="toRect">The rectangle of <see cref="IAnchoringProvider"/> that will receive anchoring <paramref name="fromRect"/></param>
         /// <param name="cap">The dock capabilities</param>
@@ -135,7 +135,7 @@ namespace LANDEFEN.UI.UILib
             DockType dockType = DockType.None;
             targetRect = fromRect;
             // when move (ie. no resize direction) `from` the palette, loose the dock distance
-            int dockExtra = (direction == ResizeDirection.Move) ? dockDistance : 0;
+            int dockExtra = (direction == ResizeDirection.None) ? dockDistance : 0;
 
             // While moving, dockExtra lets rectangles that miss each other vertically by up to
             // dockDistance still snap sideways. While resizing it is 0, so they must overlap or
@@ -145,7 +145,7 @@ namespace LANDEFEN.UI.UILib
             {
                 if (Math.Abs(targetRect.Right - toRect.Left) <= dockDistance)
                 {
-                    if (direction == ResizeDirection.Move)
+                    if (direction == ResizeDirection.None)
                     {
                         targetRect.X = toRect.Left - targetRect.Width;
                         dockType |= DockType.RightToLeft;
@@ -163,7 +163,7 @@ namespace LANDEFEN.UI.UILib
                 // rectangle, and its X is the one kept.
                 if (Math.Abs(targetRect.Left - toRect.Right) <= dockDistance)
                 {
-                    if (direction == ResizeDirection.Move)
+                    if (direction == ResizeDirection.None)
                     {
                         targetRect.X = toRect.Right;
                         dockType |= DockType.LeftToRight;
@@ -182,7 +182,7 @@ namespace LANDEFEN.UI.UILib
             {
                 if (Math.Abs(targetRect.Bottom - toRect.Top) <= dockDistance)
                 {
-                    if (direction == ResizeDirection.Move)
+                    if (direction == ResizeDirection.None)
                     {
                         targetRect.Y = toRect.Y - targetRect.Height;
                         dockType |= DockType.BottomToTop;
@@ -196,7 +196,7 @@ namespace LANDEFEN.UI.UILib
 
                 if (Math.Abs(targetRect.Top - toRect.Bottom) <= dockDistance)
                 {
-                    if (direction == ResizeDirection.Move)
+                    if (direction == ResizeDirection.None)
                     {
                         targetRect.Y = toRect.Bottom;
                         dockType |= DockType.TopToBottom;
@@ -218,7 +218,7 @@ namespace LANDEFEN.UI.UILib
         /// <summary>
         /// Try to outer dock by detecting whether the left border of <paramref name="fromRect"/> can be anchored two the left border (inner dock) or right border (outer dock) of <paramref name="toRect"/>.
         /// </summary>
-        /// <param name="oldRect">The rectangle before resizing, is used only when the <paramref name="direction"/> is not <see cref="ResizeDirection.Move"/> .</param>  
+        /// <param name="oldRect">The rectangle before resizing, is used only when the <paramref name="direction"/> is not <see cref="ResizeDirection.None"/> .</param>  
         /// <param name="fromRect">The rectangle of <see cref="PaletteController"/> that be considered being anchored</param>
         /// <param name="toRect">The rectangle of <see cref="IAnchoringProvider"/> that will receive anchoring <paramref name="fromRect"/></param>
         /// <param name="dockDistance">the distance in parameter space that triggers the anchoring</param>
@@ -259,7 +259,7 @@ namespace LANDEFEN.UI.UILib
         /// <summary>
         /// Process anchoring for the right border.<br></br>
         /// </summary>
-        /// <param name="oldRect">The rectangle before resizing, is used only when the <paramref name="direction"/> is not <see cref="ResizeDirection.Move"/> .</param> 
+        /// <param name="oldRect">The rectangle before resizing, is used only when the <paramref name="direction"/> is not <see cref="ResizeDirection.None"/> .</param> 
         /// <param name="fromRect">The rectangle of <see cref="PaletteController"/> that be considered being anchored</param>
         /// <param name="toRect">The rectangle of <see cref="IAnchoringProvider"/> that will receive anchoring <paramref name="fromRect"/></param>
         /// <param name="dockDistance">the distance in parameter space that triggers the anchoring</param>
@@ -298,7 +298,7 @@ namespace LANDEFEN.UI.UILib
         /// <summary>
         /// Process anchoring for the top border.<br></br>
         /// </summary>
-        /// <param name="oldRect">The rectangle before resizing, is used only when the <paramref name="direction"/> is not <see cref="ResizeDirection.Move"/> .</param> 
+        /// <param name="oldRect">The rectangle before resizing, is used only when the <paramref name="direction"/> is not <see cref="ResizeDirection.None"/> .</param> 
         /// <param name="fromRect">The rectangle of <see cref="PaletteController"/> that be considered being anchored</param>
         /// <param name="toRect">The rectangle of <see cref="IAnchoringProvider"/> that will receive anchoring <paramref name="fromRect"/></param>
         /// <param name="dockDistance">the distance in parameter space that triggers the anchoring</param>
@@ -336,7 +336,7 @@ namespace LANDEFEN.UI.UILib
         /// <summary>
         /// Process anchoring for the bottom border.<br></br>
         /// </summary>
-        /// <param name="oldRect">The rectangle before resizing, is used only when the <paramref name="direction"/> is not <see cref="ResizeDirection.Move"/> .</param> 
+        /// <param name="oldRect">The rectangle before resizing, is used only when the <paramref name="direction"/> is not <see cref="ResizeDirection.None"/> .</param> 
         /// <param name="fromRect">The rectangle of <see cref="PaletteController"/> that be considered being anchored</param>
         /// <param name="toRect">The rectangle of <see cref="IAnchoringProvider"/> that will receive anchoring <paramref name="fromRect"/></param>
         /// <param name="dockDistance">the distance in parameter space that triggers the anchoring</param>
@@ -447,7 +447,7 @@ namespace LANDEFEN.UI.UILib
         {
             // WM_WINDOWPOSCHANGING is answered here with a zero result and never reaches
             // base.WndProc; every other message is forwarded.
-            if (m.Msg == NativeConstants.WM_WINDOWPOSCHANGING)
+            if (m.Msg == Win32.WM_WINDOWPOSCHANGING)
             {
                 Win32.WINDOWPOS windowPos = (Win32.WINDOWPOS)Marshal.PtrToStructure(m.LParam,
                     typeof(Win32.WINDOWPOS));

@@ -3,11 +3,9 @@ using System.Threading;
 using System.Windows.Forms;
 
 using LANDEFEN.CoreApi;
-using LANDEFEN.CoreApi.Debug;
 using LANDEFEN.AppApi;
 using LANDEFEN.Display;
 using LANDEFEN.UI.CustomControls;
-using LANDEFEN.ManagedMC;
 
 namespace LANDEFEN.UI.UILib
 {

@@ -90,22 +90,22 @@ namespace LANDEFEN.UI.UILib
       // An unknown direction leaves the footer and grip as they were.
       switch( direction )
       {
-        case AnchorDirection.UpRight:
+        case AnchorDirection.NorthEast:
           panel.FooterInBottom = false;
           panel.GripOnLeft = false;
           break;
 
-        case AnchorDirection.UpLeft:
+        case AnchorDirection.NorthWest:
           panel.FooterInBottom = false;
           panel.GripOnLeft = true;
           break;
 
-        case AnchorDirection.DownLeft:
+        case AnchorDirection.SouthWest:
           panel.FooterInBottom = true;
           panel.GripOnLeft = true;
           break;
 
-        case AnchorDirection.DownRight:
+        case AnchorDirection.SouthEast:
           panel.FooterInBottom = true;
           panel.GripOnLeft = false;
           break;
@@ -128,7 +128,7 @@ namespace LANDEFEN.UI.UILib
 
       switch( anchorStyle.AnchorDirection )
       {
-        case AnchorDirection.UpRight:
+        case AnchorDirection.NorthEast:
           {
             // Example: anchor Y 500 and height 200 put the top at 300, so the bottom edge touches
             // the anchor.
@@ -137,7 +137,7 @@ namespace LANDEFEN.UI.UILib
           }
           break;
 
-        case AnchorDirection.UpLeft:
+        case AnchorDirection.NorthWest:
           {
             int x = anchor.X - panel.Width;
             int y = anchor.Y - panel.Height;
@@ -145,14 +145,14 @@ namespace LANDEFEN.UI.UILib
           }
           break;
 
-        case AnchorDirection.DownLeft:
+        case AnchorDirection.SouthWest:
           {
             int x = anchor.X - panel.Width;
             location = new Point( x, anchor.Y );
           }
           break;
 
-        case AnchorDirection.DownRight:
+        case AnchorDirection.SouthEast:
           {
             location = anchor;
           }
@@ -192,7 +192,7 @@ namespace LANDEFEN.UI.UILib
       panel.SuspendLayout();
       switch( style.AnchorDirection )
       {
-        case AnchorDirection.UpRight:
+        case AnchorDirection.NorthEast:
           {
             // clip any width needed to ensure all is visible
             if( workingArea.Right - position.X < panel.Width )
@@ -210,7 +210,7 @@ namespace LANDEFEN.UI.UILib
           }
           break;
 
-        case AnchorDirection.UpLeft:
+        case AnchorDirection.NorthWest:
           {
             // clip any width needed to ensure all is visible
             if( anchor.X - position.X < panel.Width )
@@ -226,7 +226,7 @@ namespace LANDEFEN.UI.UILib
           }
           break;
 
-        case AnchorDirection.DownLeft:
+        case AnchorDirection.SouthWest:
           {
             // clip any width needed to ensure all is visible
             if( anchor.X - position.X < panel.Width )
@@ -242,7 +242,7 @@ namespace LANDEFEN.UI.UILib
           }
           break;
 
-        case AnchorDirection.DownRight:
+        case AnchorDirection.SouthEast:
           {
             // clip any width needed to ensure all is visible
             if( workingArea.Right - position.X < panel.Width )

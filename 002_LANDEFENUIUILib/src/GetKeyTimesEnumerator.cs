@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using LANDEFEN.CoreApi;
 using LANDEFEN.MathLib;
-using LANDEFEN.ToolApi;
-using LANDEFEN.ToolApi.Commands;
 
 namespace LANDEFEN.UI.UILib
 {

@@ -1,4 +1,4 @@
-using LANDEFEN.CoreApi.SceneGraph.Document;
+using static LANDEFEN.CoreApi.SceneGraph.Document;
 
 namespace LANDEFEN.UI.UILib
 {

@@ -8,7 +8,6 @@ using System.IO;
 using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.SceneGraph;
-using LANDEFEN.ScriptingUILib;
 using LANDEFEN.UI.CustomControls;
 using LANDEFEN.UI.UILib.FileDialog;
 

@@ -2,12 +2,8 @@ using System;
 using System.Windows.Forms;
 using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.Appearances;
-using LANDEFEN.CoreApi.Commands;
-using LANDEFEN.CoreApi.Commands.Util;
-using LANDEFEN.CoreApi.General;
 using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.MathLib;
-using LANDEFEN.MathLib.Collections;
 using LANDEFEN.AppApi;
 
 namespace LANDEFEN.UI.UILib

@@ -477,7 +477,7 @@ namespace LANDEFEN.UI.UILib
             {
                 DockState previousState = App.DockPanel.GetMasterGroupDockState();
 
-                if (previousState == DockState.DockLeft || previousState == DockState.DockRight)
+                if (previousState == DockState.WindowLeft || previousState == DockState.WindowRight)
                 {
                     foreach (PaletteDesc palette in msPalettes)
                     {
@@ -921,7 +921,7 @@ namespace LANDEFEN.UI.UILib
 				mOrderedPalettes.Remove(pd);
 				mOrderedPalettes.Add(pd);
 
-				CheckDockOn(pd.Controller, BorderChangingType.Move);
+				CheckDockOn(pd.Controller, BorderChangingType.Moving);
 				this.CheckMainWindowDock(pd.Controller);
 			}
 		}
@@ -1116,16 +1116,16 @@ namespace LANDEFEN.UI.UILib
 			PaletteController controller = (PaletteController) sender;
 			switch (e.ChangingType)
 			{
-				case BorderChangingType.Move:
+				case BorderChangingType.Moving:
 					this.ProcessPaletteMoving(controller, e);
 					break;
-				case BorderChangingType.Size:
+				case BorderChangingType.Resizing:
 					this.ProcessPaletteResizing(controller, e);
 					break;
-				case BorderChangingType.Expand:
+				case BorderChangingType.Expanding:
 					this.ProcessPaletteExpanding(controller, e);
 					break;
-				case BorderChangingType.Collapse:
+				case BorderChangingType.Collapsing:
 					this.ProcessPaletteCollapsing(controller, e);
 					break;
 			}
@@ -1395,7 +1395,7 @@ namespace LANDEFEN.UI.UILib
 		/// </summary>
 		private void CheckDockOff(PaletteController controller, BorderChangingType type)
 		{
-			if (type == BorderChangingType.Size || type == BorderChangingType.Move)
+			if (type == BorderChangingType.Resizing || type == BorderChangingType.Moving)
 			{
 				CompositePaletteController composite = GetParentController(controller);
 				if (composite != null)
@@ -1443,9 +1443,9 @@ namespace LANDEFEN.UI.UILib
 
 			// Only a move or a resize that changes the top edge can break the stack order; other
 			// resize directions always anchor.
-			if (e.ChangingType == BorderChangingType.Move
-				|| (e.ChangingType == BorderChangingType.Size
-				&& (e.Direction & BorderChangingDirection.Top) != BorderChangingDirection.None))
+			if (e.ChangingType == BorderChangingType.Moving
+				|| (e.ChangingType == BorderChangingType.Resizing
+				&& (e.Direction & ResizeDirection.Top) != ResizeDirection.None))
 			{
 				CompositePaletteController composite = GetParentController(controller);
 				if (composite == null)

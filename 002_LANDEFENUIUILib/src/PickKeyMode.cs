@@ -247,7 +247,7 @@ namespace LANDEFEN.UI.UILib
             {
                 // Shortcuts are handled only while this mode is the base mode, and only when a key
                 // is pressed down.
-                if (App.CommandModeManager.BaseMode == mMode && keyState == KeyState.Down)
+                if (App.CommandModeManager.BaseMode == mMode && keyState == KeyState.KeyDown)
                 {
                     switch (virtKey)
                     {

@@ -1,7 +1,6 @@
 using System;
 using LANDEFEN.CoreApi;
 using LANDEFEN.MathLib;
-using LANDEFEN.ToolApi;
 using LANDEFEN.UI.CustomControls;
 
 namespace LANDEFEN.UI.UILib

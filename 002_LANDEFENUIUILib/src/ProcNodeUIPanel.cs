@@ -11,7 +11,7 @@ namespace LANDEFEN.UI.UILib
 {
 	public class ProcNodeUIPanel : AutoLayoutPanel
 	{
-		public ProcNodeUIPanel(bool showWholeNetwork) : 	base(AutoLayoutPanelStyle.vertical)
+		public ProcNodeUIPanel(bool showWholeNetwork) : 	base(AutoLayoutPanelStyle.Column)
 		{
 			mShowWholeNetwork = showWholeNetwork;
 		}
@@ -74,7 +74,7 @@ namespace LANDEFEN.UI.UILib
 				FreezePainting = false;
 				return;
 			}
-			mUI = new AutoLayoutPanel(AutoLayoutPanelStyle.vertical);
+			mUI = new AutoLayoutPanel(AutoLayoutPanelStyle.Column);
 			mUI.Scrollable = true;
 			// Disposing mUI also disposes every ProcNodeUI in mStack, with their controls and
 			// branches.

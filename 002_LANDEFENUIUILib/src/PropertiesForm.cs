@@ -101,7 +101,7 @@ namespace LANDEFEN.UI.UILib
 	{
 		private AutoLayoutPanel mUI;
 		private Properties mProperties;
-		public PropertiesUIPanel(Properties prefs): base(AutoLayoutPanelStyle.Grid)
+		public PropertiesUIPanel(Properties prefs): base(AutoLayoutPanelStyle.Column)
 		{
 			mProperties = prefs;
 			BuildUI();
@@ -128,7 +128,7 @@ namespace LANDEFEN.UI.UILib
 				return;
 			}
 
-			mUI = new AutoLayoutPanel(AutoLayoutPanelStyle.Grid);
+			mUI = new AutoLayoutPanel(AutoLayoutPanelStyle.Column);
 			mUI.Scrollable=true;
 			UIManager.GenerateUI(mUI,mProperties);
 			mUI.Size = ClientSize;
@@ -215,7 +215,7 @@ namespace LANDEFEN.UI.UILib
 
 			V12Label skipLeft = new V12Label();
 			V12Label skipRight = new V12Label();
-			AutoLayoutPanel okCancelPanel = new AutoLayoutPanel(AutoLayoutPanelStyle.Flow);
+			AutoLayoutPanel okCancelPanel = new AutoLayoutPanel(AutoLayoutPanelStyle.Column);
 			// Each of the four cells takes a quarter of the width, so the two buttons fill the
 			// middle half between blank labels.
 			okCancelPanel.Append(new Control[]{skipLeft,okButton,cancelButton,skipRight},new float[]{.25f,.25f,.25f,.25f});
@@ -223,7 +223,7 @@ namespace LANDEFEN.UI.UILib
 			// mUIPanel still points at the inner panel, so OKHandler reads the edited clone from
 			// it.
 			AutoLayoutPanel oldPanel = mPanel;
-			mPanel = new AutoLayoutPanel(AutoLayoutPanelStyle.Grid);
+			mPanel = new AutoLayoutPanel(AutoLayoutPanelStyle.Column);
 			mPanel.AppendOnBottom(okCancelPanel);
 			mPanel.AddControlLeftRightTopBottom(oldPanel);
 		}

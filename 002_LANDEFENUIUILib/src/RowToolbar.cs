@@ -14,7 +14,7 @@ namespace LANDEFEN.UI.UILib
     {
         #region Constructors
 
-		public RowToolbar() : base(AutoLayoutPanelStyle.OnePointHorizontalTopLeft)
+		public RowToolbar() : base(AutoLayoutPanelStyle.Row)
 		{
 			OffsetTop = 8;
 		}

@@ -48,7 +48,7 @@ namespace LANDEFEN.UI.UILib
     public class SecondaryView : AutoLayoutPanel, IViewChangeNotification
     {
         public SecondaryView()
-            : base(AutoLayoutPanelStyle.Traditional)
+            : base(AutoLayoutPanelStyle.Row)
         {
         }
 
@@ -179,13 +179,13 @@ namespace LANDEFEN.UI.UILib
 
                 vf = control as ViewFrame;
 
-                control.SetFlag(AutoLayoutControlFlags.ChangeLeft | AutoLayoutControlFlags.ChangeTop | AutoLayoutControlFlags.ChangeBottom);
+                control.SetFlag(AutoLayoutControlFlags.AnchorLeft | AutoLayoutControlFlags.AnchorTop | AutoLayoutControlFlags.AnchorBottom);
 
                 // This dereferences vf before its null check, so the last control is expected to
                 // be a frame.
                 if (last && vf.ClassDesc != null && !vf.ClassDesc.FixedCreationWidth)
                 {
-                    control.SetFlag(AutoLayoutControlFlags.ChangeRight);
+                    control.SetFlag(AutoLayoutControlFlags.AnchorRight);
                 }
                 
                 if (vf != null)
@@ -239,12 +239,12 @@ namespace LANDEFEN.UI.UILib
 
         private void ClearAllFlags(IAutoLayoutControl cont)
         {
-            cont.ClearFlag(AutoLayoutControlFlags.ChangeLeft);
-            cont.ClearFlag(AutoLayoutControlFlags.ChangeRight);
-            cont.ClearFlag(AutoLayoutControlFlags.ChangeTop);
-            cont.ClearFlag(AutoLayoutControlFlags.ChangeBottom);
-            cont.ClearFlag(AutoLayoutControlFlags.MoveLeft);
-            cont.ClearFlag(AutoLayoutControlFlags.MoveTop);
+            cont.ClearFlag(AutoLayoutControlFlags.AnchorLeft);
+            cont.ClearFlag(AutoLayoutControlFlags.AnchorRight);
+            cont.ClearFlag(AutoLayoutControlFlags.AnchorTop);
+            cont.ClearFlag(AutoLayoutControlFlags.AnchorBottom);
+            cont.ClearFlag(AutoLayoutControlFlags.AnchorLeft);
+            cont.ClearFlag(AutoLayoutControlFlags.AnchorTop);
         }
 
         /// <summary>
@@ -300,7 +300,7 @@ namespace LANDEFEN.UI.UILib
     public class ViewFrame : AutoLayoutPanel
     {
         public ViewFrame(ACustomControlClassDesc cd, bool docked, bool includeCloseButton)
-            : base(AutoLayoutPanelStyle.Toolbar)
+            : base(AutoLayoutPanelStyle.Column)
         {
             OffsetTop = 2;
             OffsetLeft = 0;

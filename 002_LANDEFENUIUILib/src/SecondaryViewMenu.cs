@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using LANDEFEN.CoreApi;
 using LANDEFEN.UI.CustomControls;
 using LANDEFEN.Kernel.V12Interfaces;
-using LANDEFEN.UI.UILib.ComponentUI;
 
 namespace LANDEFEN.UI.UILib
 {

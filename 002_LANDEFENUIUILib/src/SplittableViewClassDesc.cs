@@ -34,7 +34,7 @@ namespace LANDEFEN.UI.UILib
 
         public override Control GetCustomControl()
         {
-            return new SplittableView(AutoLayoutPanelStyle.AutoLayoutPanelStyleTopRight);
+            return new SplittableView(AutoLayoutPanelStyle.Column);
         }
 
         public override ClassDesc ClassDesc

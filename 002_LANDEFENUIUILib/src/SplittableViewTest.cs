@@ -22,7 +22,7 @@ namespace LANDEFEN.UI.UILib
 			 CategoryID="Category.Actions.UserInterface")]
 		public static void CreateSplittableViewForm()
 		{
-			SplittableView sv = new SplittableView(AutoLayoutPanelStyle.Columns);
+			SplittableView sv = new SplittableView(AutoLayoutPanelStyle.Column);
 			CustomControlsManager.RegisterInstance(sv, SplittableViewClassDesc.msCD);
 
 			V12Label label = (V12Label)EmptyControlClassDesc.msCD.GetCustomControl();

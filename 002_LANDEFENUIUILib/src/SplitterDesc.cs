@@ -37,7 +37,7 @@ namespace LANDEFEN.UI.UILib
             if (preRubber)
             {
                 mControl = c0;
-                if (parent.Style == AutoLayoutPanelStyle.AutoLayoutPanelStyleTopBottom)
+                if (parent.Style == AutoLayoutPanelStyle.Row)
                 {
                     mP0 = new Point(c0.Location.X + c0.Size.Width, c0.Location.Y);
                     mP1 = new Point(c0.Location.X + c0.Size.Width, c0.Location.Y + c0.Height);
@@ -51,7 +51,7 @@ namespace LANDEFEN.UI.UILib
             else
             {
                 mControl = c1;
-                if (parent.Style == AutoLayoutPanelStyle.AutoLayoutPanelStyleTopBottom)
+                if (parent.Style == AutoLayoutPanelStyle.Row)
                 {
                     mP0 = new Point(c1.Location.X, c1.Location.Y);
                     mP1 = new Point(c1.Location.X, c1.Location.Y + c1.Height);
@@ -82,7 +82,7 @@ namespace LANDEFEN.UI.UILib
 
             int radius = kSplitterWidth / 2;
             SplittableView parent = (SplittableView)mControl.Parent;
-            if (parent.Style == AutoLayoutPanelStyle.AutoLayoutPanelStyleTopBottom)
+            if (parent.Style == AutoLayoutPanelStyle.Row)
                 mHit = y >= mP0.Y && y <= mP1.Y && x >= (mP0.X - radius) && x <= (mP0.X + radius);
             else
                 mHit = x >= mP0.X && x <= mP1.X && y >= mP0.Y-radius && y <= (mP0.Y + radius);
@@ -99,7 +99,7 @@ namespace LANDEFEN.UI.UILib
             SplittableView parent = (SplittableView)mControl.Parent;
             IAutoLayoutControl alc = (IAutoLayoutControl)mControl;
 
-            if (parent.Style == AutoLayoutPanelStyle.AutoLayoutPanelStyleTopBottom)
+            if (parent.Style == AutoLayoutPanelStyle.Row)
             {
                 if (mPreRubber)
                     alc.SizeHintWidth += deltaX;

@@ -39,7 +39,7 @@ namespace LANDEFEN.UI.UILib
 			if (panel == null)
 				return;
 
-			if (panel.Style == AutoLayoutPanelStyle.VerticalTopLeftScroll)
+			if (panel is ColumnToolbar)
 				panel.Scrollable = true;
 		}
 
@@ -62,7 +62,7 @@ namespace LANDEFEN.UI.UILib
 				{
 					// Leaves room for the drawn header: 20 + 2 + 4 = 26 pixels above the first
 					// button, and turns scrolling off for the toolbar itself.
-					if (Style == AutoLayoutPanelStyle.VerticalTopLeftScroll)
+					if (Style == AutoLayoutPanelStyle.Column)
 					{
 						OffsetTop = kHeaderHeight + kHeaderRoom + 4;
 						Scrollable = false;

@@ -85,30 +85,30 @@ namespace LANDEFEN.UI.UILib
 		#endregion
 
 		/// <summary>
-		/// Copies only the Show, LocX, LocY, SizeX and Hidden flags plus the size and location
+		/// Copies only the four anchor flags and DontShow plus the size and location
 		/// hints; flags that are clear here are left as they are on the destination.
 		/// </summary>
 		private void CopyFlags(IAutoLayoutControl alcDest)
 		{
-			if (mAutoLayoutControl.TestFlag(AutoLayoutControlFlags.Show))
+			if (mAutoLayoutControl.TestFlag(AutoLayoutControlFlags.AnchorLeft))
 			{
-				alcDest.SetFlag(AutoLayoutControlFlags.Show);
+				alcDest.SetFlag(AutoLayoutControlFlags.AnchorLeft);
 			}
-			if (mAutoLayoutControl.TestFlag(AutoLayoutControlFlags.LocX))
+			if (mAutoLayoutControl.TestFlag(AutoLayoutControlFlags.AnchorRight))
 			{
-				alcDest.SetFlag(AutoLayoutControlFlags.LocX);
+				alcDest.SetFlag(AutoLayoutControlFlags.AnchorRight);
 			}
-			if (mAutoLayoutControl.TestFlag(AutoLayoutControlFlags.LocY))
+			if (mAutoLayoutControl.TestFlag(AutoLayoutControlFlags.AnchorTop))
 			{
-				alcDest.SetFlag(AutoLayoutControlFlags.LocY);
+				alcDest.SetFlag(AutoLayoutControlFlags.AnchorTop);
 			}
-			if (mAutoLayoutControl.TestFlag(AutoLayoutControlFlags.SizeX))
+			if (mAutoLayoutControl.TestFlag(AutoLayoutControlFlags.AnchorBottom))
 			{
-				alcDest.SetFlag(AutoLayoutControlFlags.SizeX);
+				alcDest.SetFlag(AutoLayoutControlFlags.AnchorBottom);
 			}
-			if (mAutoLayoutControl.TestFlag(AutoLayoutControlFlags.Hidden))
+			if (mAutoLayoutControl.TestFlag(AutoLayoutControlFlags.DontShow))
 			{
-				alcDest.SetFlag(AutoLayoutControlFlags.Hidden);
+				alcDest.SetFlag(AutoLayoutControlFlags.DontShow);
 				if (alcDest as Control != null)
 				{
 					((Control)alcDest).Visible = false;

@@ -516,7 +516,7 @@ namespace LANDEFEN.UI.UILib
 				else if(ww.DoubleWidth)
 				{
 					AutoLayoutPanel lp=c as AutoLayoutPanel;
-					if (lp != null && lp.Style == AutoLayoutPanelStyle.RollupPanel) 
+					if (lp != null && lp.Style == AutoLayoutPanelStyle.Column) 
 					{
 						panel.AddControlLeftRightTop(c, lp.TotalGridHeight + UIInfo.RollupMargin);						
 					}
@@ -611,7 +611,7 @@ namespace LANDEFEN.UI.UILib
 					if(ww.DoubleWidth)
 					{
 						AutoLayoutPanel lp=c as AutoLayoutPanel;
-						if (lp != null && lp.Style == AutoLayoutPanelStyle.RollupPanel) 
+						if (lp != null && lp.Style == AutoLayoutPanelStyle.Column) 
 						{
 							panel.AddControlLeftRightTop(add, lp.TotalGridHeight + UIInfo.RollupMargin);						
 						}
@@ -645,7 +645,7 @@ namespace LANDEFEN.UI.UILib
 			l.TextAlign=ContentAlignment.MiddleLeft;
 			l.BorderStyle=BorderStyle.FixedSingle;
 
-			AutoLayoutPanel add=new AutoLayoutPanel(AutoLayoutPanelStyle.Default);
+			AutoLayoutPanel add=new AutoLayoutPanel(AutoLayoutPanelStyle.Row);
 
 			SocketButton b=new SocketButton(socket,null);			
 			// The button sits at the right, half a column wide and one row high. The label fills
@@ -665,7 +665,7 @@ namespace LANDEFEN.UI.UILib
 			}
 			else
 			{
-				AutoLayoutPanel add=new AutoLayoutPanel(AutoLayoutPanelStyle.Default);
+				AutoLayoutPanel add=new AutoLayoutPanel(AutoLayoutPanelStyle.Row);
 
 				if(Preferences.UseSocketButtons)
 				{
@@ -783,7 +783,7 @@ namespace LANDEFEN.UI.UILib
 	{
 		SocketButton mSocketButton;
 
-		public SocketHolder(IWidget widget,InSocket sock) : base(AutoLayoutPanelStyle.Default)
+		public SocketHolder(IWidget widget,InSocket sock) : base(AutoLayoutPanelStyle.Row)
 		{
 			mSocketButton=new SocketButton(sock,widget);
 			AddControlRightTop(mSocketButton,UIInfo.ColumnWidth(1)/2,UIInfo.RowHeight(1));
@@ -802,7 +802,7 @@ namespace LANDEFEN.UI.UILib
 				if(widget.DoubleWidth)
 				{
 					AutoLayoutPanel lp=c as AutoLayoutPanel;
-					if (lp != null && lp.Style == AutoLayoutPanelStyle.RollupPanel) 
+					if (lp != null && lp.Style == AutoLayoutPanelStyle.Column) 
 					{
 						AddControlLeftRightTop(lp, lp.TotalGridHeight + UIInfo.RollupMargin);						
 					}

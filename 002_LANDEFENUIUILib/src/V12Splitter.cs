@@ -151,7 +151,7 @@ namespace LANDEFEN.UI.UILib
 		{
 			get
 			{
-				return mSV.Style == AutoLayoutPanelStyle.Rows;
+				return mSV.Style == AutoLayoutPanelStyle.Row;
 			}
 		}
 

@@ -13,7 +13,7 @@ namespace LANDEFEN.UI.UILib
     public class ViewFrameToolbar : AutoLayoutPanel
     {
         public ViewFrameToolbar(ViewFrame vf, bool docked, bool includeCloseButton)
-            : base(AutoLayoutPanelStyle.Traditional)
+            : base(AutoLayoutPanelStyle.Row)
         {
             OffsetLeft = 2;
             // The switcher appears only for docked frames whose view allows switching, or when the

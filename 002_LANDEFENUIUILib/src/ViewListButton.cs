@@ -6,7 +6,6 @@ using LANDEFEN.CoreApi;
 using LANDEFEN.UI.CustomControls;
 using LANDEFEN.UI.UILib;
 
-using MathLib;
 
 namespace LANDEFEN.UI.UILib
 {

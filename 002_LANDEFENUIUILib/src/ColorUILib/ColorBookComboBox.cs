@@ -2,9 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using LANDEFEN.Components.Annotation;
 using LANDEFEN.CoreApi;
-using LANDEFEN.DisplayEvaluationApi;
 using LANDEFEN.Kernel.CoreImp;
 using LANDEFEN.UI.CustomControls;
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using LANDEFEN.MathLib;
 using LANDEFEN.CoreApi;
-using LANDEFEN.CommonApi;
 using LANDEFEN.UI.CustomControls;
 
 namespace LANDEFEN.UI.UILib.ColorUILib

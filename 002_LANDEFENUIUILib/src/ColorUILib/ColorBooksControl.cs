@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using LANDEFEN.UI.ToolBox;
 using LANDEFEN.MathLib;
 using LANDEFEN.UI.CustomControls;
-using LANDEFEN.CommandModes;
 using LANDEFEN.UI.UILib.FileDialog;
 using System.IO;
 

@@ -4,7 +4,6 @@ namespace LANDEFEN.UI.UILib.ColorUILib
 	using System.ComponentModel;
 	using System.Drawing;
 	using System.Windows.Forms;
-	using LANDEFEN.CoreApi.MessageSystem;
 
 	using LANDEFEN.UI.CustomControls;
 

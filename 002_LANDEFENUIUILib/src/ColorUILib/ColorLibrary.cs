@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using System.IO;
 using LANDEFEN.CoreApi;
-using LANDEFEN.CoreApi.Colors;
 using LANDEFEN.UI.CustomControls;
 
 namespace LANDEFEN.UI.UILib.ColorUILib

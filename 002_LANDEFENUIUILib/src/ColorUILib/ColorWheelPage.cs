@@ -6,7 +6,6 @@ namespace LANDEFEN.UI.UILib.ColorUILib
 	using System.Windows.Forms;
 
 	using LANDEFEN.UI.CustomControls;
-	using LANDEFEN.UI.CustomControls.Utilities;
 	using LANDEFEN.CoreApi;
 	
 	/// <summary>

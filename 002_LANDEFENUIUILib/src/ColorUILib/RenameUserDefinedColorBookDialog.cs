@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Diagnostics.CodeAnalysis;
 using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.CoreApi;
-using LANDEFEN.CoreApi.UI.UICommands;
 using LANDEFEN.UI.CustomControls;
 
 namespace LANDEFEN.UI.UILib.ColorUILib

@@ -233,7 +233,7 @@ namespace LANDEFEN.UI.UILib.ContentManagement
         public void TriggerChangeViewOptionsEvent(ViewOptions2 viewOptions)
         {
             ThrowHelper.CheckArgumentNull(viewOptions, "viewOptions");
-            UIEventsManager.TriggerEvent(ChangeViewOptionsEventID, this, new ChangeViewOptionsEventArgs((ViewOptions2) viewOptions.Clone()));
+            UIEventsManager.TriggerEvent(ChangeViewOptionsEventID, this, new ViewOptionsChangedEventArgs((ViewOptions2) viewOptions.Clone()));
         }
 
         /// <summary>Export library</summary>

@@ -6,17 +6,10 @@ using LANDEFEN.UI.UILib.ContentManagement;
 using LANDEFEN.UI.CustomControls;
 
 using LANDEFEN.CoreApi;
-using LANDEFEN.CoreApi.Colors;
 using LANDEFEN.CoreApi.Appearances;
-using LANDEFEN.CoreApi.FL;
-using LANDEFEN.CoreApi.MathLib;
 using LANDEFEN.CoreApi.SceneGraph;
 using System.Windows.Forms;
 using System.Collections.ObjectModel;
-using LANDEFEN.CoreApi.DatabaseManagement;
-using LANDEFEN.CoreApi.Layers;
-using LANDEFEN.CoreApi.Linetypes;
-using LANDEFEN.UI.UILib.ContentManagement.StylesExplorer;
 
 namespace LANDEFEN.UI.UILib.ContentManagement
 {

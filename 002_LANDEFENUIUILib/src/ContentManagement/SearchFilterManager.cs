@@ -4,9 +4,7 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using LANDEFEN.Kernel.V12Interfaces;
 using LANDEFEN.CoreApi;
-using LANDEFEN.CoreApi.Core.CoreExceptions;
 using LANDEFEN.CoreApi.SceneGraph;
-using LANDEFEN.CoreApi.UI.UICommands;
 using LANDEFEN.UI.CustomControls;
 
 namespace LANDEFEN.UI.UILib.ContentManagement
@@ -21,7 +19,7 @@ namespace LANDEFEN.UI.UILib.ContentManagement
         /// adds and removes itself here as documents are linked and unlinked.
         /// </summary>
         List<ASearchFilterDataSource> mDataSourceList;
-        BindingList<SearchFilter> mFiltersList;
+        LANDEFEN.UI.CustomControls.BindingList<SearchFilter> mFiltersList;
         string mName;
         Handle mHandle;
 
@@ -31,7 +29,7 @@ namespace LANDEFEN.UI.UILib.ContentManagement
         protected internal SearchFilterManager()
         {
             mDataSourceList = new List<ASearchFilterDataSource>();
-            mFiltersList = new BindingList<SearchFilter>();
+            mFiltersList = new LANDEFEN.UI.CustomControls.BindingList<SearchFilter>();
             // The changing handler is what rejects duplicate filters, so every new list built for
             // this manager must hook it again.
             mFiltersList.BindingListChanging += new BindingListChangingEventHandler<SearchFilter>(mFiltersList_BindingListChanging);
@@ -142,7 +140,7 @@ namespace LANDEFEN.UI.UILib.ContentManagement
             mHandle = (Handle)info.GetObject("Handle", typeof(Handle));
 
             mDataSourceList = new List<ASearchFilterDataSource>();
-            mFiltersList = new BindingList<SearchFilter>();
+            mFiltersList = new LANDEFEN.UI.CustomControls.BindingList<SearchFilter>();
             // Hooked before the loop, so a saved filter equal to one already loaded is silently
             // skipped.
             mFiltersList.BindingListChanging += mFiltersList_BindingListChanging;
@@ -378,8 +376,8 @@ namespace LANDEFEN.UI.UILib.ContentManagement
         /// </summary>
         void mFiltersList_BindingListChanging(object sender, BindingListChangingEventArgs<SearchFilter> args)
         {
-            if (args.ListChangeType == BindingListChangeTypes.Insert ||
-                args.ListChangeType == BindingListChangeTypes.Adding)
+            if (args.ListChangeType == BindingListChangeTypes.Inserted ||
+                args.ListChangeType == BindingListChangeTypes.Appended)
             {
                 // Can't allow duplicate search filters.
                 foreach(SearchFilter filter in args.AffectedItems)

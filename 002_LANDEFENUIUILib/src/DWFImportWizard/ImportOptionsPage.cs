@@ -6,7 +6,6 @@ namespace LANDEFEN.UI.UILib.DWFImportWizard
     using CoreApi.Appearances;
     using CustomControls;
     using CustomControls.Wizard;
-    using Resource.String.UILib;
     using UILib.OpenImportDialog;
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using LANDEFEN.Core;
 using LANDEFEN.UI;
 using LANDEFEN.UI.CustomControls;
 using LANDEFEN.UI.CustomControls.Wizard;

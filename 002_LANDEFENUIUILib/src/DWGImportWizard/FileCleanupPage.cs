@@ -6,7 +6,6 @@ namespace LANDEFEN.UI.UILib.DWGImportWizard
 {
     using CustomControls;
     using CustomControls.Wizard;
-    using Resource.String.UILib;
 
     /// <summary>
     /// Wizard page that maps each discard option in the shared import context to one check box.

@@ -255,9 +255,9 @@ namespace LANDEFEN.UI.UILib.DWGImportWizard
 			}
 
 			mPortraitButton.Image = msPortrait;
-			V12ToolTip.AttachTipToControl(mPortraitButton, StringTable.GetString("PortraitString"));
+			V12ToolTip.AttachTipToControl(mPortraitButton, UILib.OpenImportDialog.StringTable.PortraitToolTip);
 			mLandscapeButton.Image = msLandscape;
-			V12ToolTip.AttachTipToControl(mLandscapeButton, StringTable.GetString("LandscapeString"));
+			V12ToolTip.AttachTipToControl(mLandscapeButton, UILib.OpenImportDialog.StringTable.LandscapeToolTip);
 		}
 
 		private void FillCanvasSizeComboBox()

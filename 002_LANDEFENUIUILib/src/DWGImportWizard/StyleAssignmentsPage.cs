@@ -6,7 +6,7 @@ using System.IO;
 using System.Windows.Forms;
 using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.Appearances;
-using LANDEFEN.CoreApi.Core;
+using static LANDEFEN.CoreApi.Core;
 using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.UI.CustomControls;
 using LANDEFEN.UI.CustomControls.Wizard;

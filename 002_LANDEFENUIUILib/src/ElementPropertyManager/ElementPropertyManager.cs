@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using LANDEFEN.Core.PersistentLibrary;
 using LANDEFEN.CoreApi;
-using LANDEFEN.CoreApi.Commands;
-using LANDEFEN.CoreApi.Core;         //ResourceManager
+using static LANDEFEN.CoreApi.Core;         //ResourceManager
 using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.GeomTypes.Text;
 using LANDEFEN.UI.CustomControls;

@@ -130,8 +130,8 @@ namespace LANDEFEN.UI.UILib.FileDialog
         {
             switch (args.ListChangeType)
             {
-                case BindingListChangeTypes.Add:
-                case BindingListChangeTypes.Remove:
+                case BindingListChangeTypes.Appended:
+                case BindingListChangeTypes.Removed:
                     OnBrowserHistoryChanged(new BrowserHistoryChangedEventArgs());
                     break;
                 default:

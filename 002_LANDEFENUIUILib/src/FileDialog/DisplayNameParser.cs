@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 
 using LANDEFEN.UI.CustomControls;
-using LANDEFEN.UI.CustomControls.Win32;
+using static LANDEFEN.UI.CustomControls.Win32;
 
 
 namespace LANDEFEN.UI.UILib.FileDialog

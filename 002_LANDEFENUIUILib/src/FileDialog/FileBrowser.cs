@@ -6,7 +6,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
-using LANDEFEN.CoreApi.Core;
+using static LANDEFEN.CoreApi.Core;
 using LANDEFEN.Kernel.ManagedUtilities;
 using LANDEFEN.UI.CustomControls;
 using static LANDEFEN.UI.CustomControls.Win32;
@@ -414,7 +414,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
       try
       {
         ShellIDList obj = ShellIDList.FromPIDL(pidl);
-        string objName = mCurrentFolder.GetDisplayNameOf(obj, SHGNO.SHGDN_FORPARSING);
+        string objName = mCurrentFolder.GetDisplayNameOf(obj, SHGNO.FORPARSING);
         SFGAOF query = SFGAOF.SFGAO_FILESYSANCESTOR | SFGAOF.SFGAO_FILESYSTEM |
           SFGAOF.SFGAO_HIDDEN | SFGAOF.SFGAO_LINK;
         SFGAOF attr = mCurrentFolder.GetAttributesOf(obj, query);

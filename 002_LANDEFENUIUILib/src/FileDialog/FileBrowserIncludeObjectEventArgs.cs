@@ -2,7 +2,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
 {
    using System;
 
-   using LANDEFEN.UI.CustomControls.Win32;
+   using static LANDEFEN.UI.CustomControls.Win32;
 
 
    /// <summary>

@@ -1272,20 +1272,20 @@ namespace LANDEFEN.UI.UILib.FileDialog
         {
             switch (args.ListChangeType)
             {
-                case BindingListChangeTypes.Add:
+                case BindingListChangeTypes.Appended:
                     foreach (ShellIDList f in args.AffectedItems)
                     {
                         mRecentComboBox.CommonItems.Add(new ShellComboBoxItem(ShellIDList.GetFullName(f), f));
                     }
                     break;
-                case BindingListChangeTypes.Insert:
+                case BindingListChangeTypes.Inserted:
                     foreach (ShellIDList f in args.AffectedItems)
                     {
                         mRecentComboBox.CommonItems.Insert(args.AffectedIndex,
                             new ShellComboBoxItem(ShellIDList.GetFullName(f), f));
                     }
                     break;
-                case BindingListChangeTypes.Remove:
+                case BindingListChangeTypes.Removed:
                     int oldSelectedIndex = mRecentComboBox.SelectedIndex;
                     foreach (ShellIDList f in args.AffectedItems)
                     {
@@ -1754,8 +1754,8 @@ namespace LANDEFEN.UI.UILib.FileDialog
                 // Any append, or a first insert into an empty list, resets the selection to the
                 // first filter. So a Filter assignment always ends with index 0 selected until
                 // FilterIndex or LoadDefaults changes it.
-                if ((this.Count == 0 && args.ListChangeType == BindingListChangeTypes.Insert)
-                        || args.ListChangeType == BindingListChangeTypes.Add)
+                if ((this.Count == 0 && args.ListChangeType == BindingListChangeTypes.Inserted)
+                        || args.ListChangeType == BindingListChangeTypes.Appended)
                     SelectedIndex = 0;
             }
         }
@@ -2096,7 +2096,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
             void ContextMenu_Popup(object sender, EventArgs e)
             {
                 Point point = mDialog.mPlacesListView.PointToClient(Cursor.Position);
-                CommonListView.CommonListViewHitTestInfo info = this.mDialog.mPlacesListView.ActiveViewMode.CommonListViewUI.HitTest(point);
+                CustomControls.CommonListView.CommonListViewHitTestInfo info = this.mDialog.mPlacesListView.ActiveViewMode.CommonListViewUI.HitTest(point);
                 // A right-click on empty space gives a null item. The Tag stores it so the menu
                 // handlers act on the item under the cursor when the menu opened, not where the
                 // cursor is at click time.
@@ -2619,9 +2619,9 @@ namespace LANDEFEN.UI.UILib.FileDialog
                 mDialog.FolderTree.BindingListChanged += new BindingListChangedEventHandler<ShellComboBoxItem>(FolderTree_BindingListChanged);
                 mDialog.FolderTree.SelectedIndexChanged += new EventHandler(FolderTree_SelectedIndexChanged);
 
-                mDialog.mThumbnailsMenuItem.Tag = Win32.FolderViewMode.FVM_THUMBNAIL;
-                mDialog.mListMenuItem.Tag = Win32.FolderViewMode.FVM_LIST;
-                mDialog.mDetailsMenuItem.Tag = Win32.FolderViewMode.FVM_DETAILS;
+                mDialog.mThumbnailsMenuItem.Tag = Win32.FolderViewMode.Thumbnail;
+                mDialog.mListMenuItem.Tag = Win32.FolderViewMode.List;
+                mDialog.mDetailsMenuItem.Tag = Win32.FolderViewMode.Details;
                 mDialog.mViewsDropdownMenu.DropDownOpening += new EventHandler(ViewsDropdownMenu_DropDownOpening);
                 mDialog.mThumbnailsMenuItem.Click += new EventHandler(ChangeViewModes);
                 mDialog.mListMenuItem.Click += new EventHandler(ChangeViewModes);
@@ -2647,13 +2647,13 @@ namespace LANDEFEN.UI.UILib.FileDialog
                 mDialog.mDetailsMenuItem.Checked = false;
                 switch (mBrowser.ViewMode)
                 {
-                    case Win32.FolderViewMode.FVM_THUMBNAIL:
+                    case Win32.FolderViewMode.Thumbnail:
                         mDialog.mThumbnailsMenuItem.Checked = true;
                         break;
-                    case Win32.FolderViewMode.FVM_LIST:
+                    case Win32.FolderViewMode.List:
                         mDialog.mListMenuItem.Checked = true;
                         break;
-                    case Win32.FolderViewMode.FVM_DETAILS:
+                    case Win32.FolderViewMode.Details:
                         mDialog.mDetailsMenuItem.Checked = true;
                         break;
                     default:
@@ -2849,13 +2849,13 @@ namespace LANDEFEN.UI.UILib.FileDialog
                 {
                     switch (args.ListChangeType)
                     {
-                        case BindingListChangeTypes.Add:
+                        case BindingListChangeTypes.Appended:
                             foreach (AFileNameFilter f in args.AffectedItems)
                             {
                                 menu.CommonItems.Add(new CommonComboBoxItem(f.ToString(), f));
                             }
                             break;
-                        case BindingListChangeTypes.Insert:
+                        case BindingListChangeTypes.Inserted:
                             // Items are inserted at the same index in reverse order, so they end
                             // up in their original order. For example, inserting [A, B] at 1 gives
                             // A at 1 and B at 2.
@@ -2866,7 +2866,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
                                         args.AffectedItems[i]));
                             }
                             break;
-                        case BindingListChangeTypes.Remove:
+                        case BindingListChangeTypes.Removed:
                             foreach (AFileNameFilter f in args.AffectedItems)
                             {
                                 int index = GetIndexByTag(menu, f);
@@ -2874,16 +2874,16 @@ namespace LANDEFEN.UI.UILib.FileDialog
                                     menu.Items.RemoveAt(index);
                             }
                             break;
-                        case BindingListChangeTypes.Clear:
-                        case BindingListChangeTypes.Move:
-                        case BindingListChangeTypes.InitBatchOperation:
+                        case BindingListChangeTypes.Sorted:
+                        case BindingListChangeTypes.Moved:
+                        case BindingListChangeTypes.Swaped:
                             menu.Items.Clear();
                             foreach (AFileNameFilter f in mDialog.FiltersList)
                             {
                                 menu.CommonItems.Add(new CommonComboBoxItem(f.ToString(), f));
                             }
                             break;
-                        case BindingListChangeTypes.Replace:
+                        case BindingListChangeTypes.Replaced:
                             if (args.AffectedItems != null && args.AffectedItems.Count > 0)
                             {
                                 int index = GetIndexByTag(menu, args.AffectedItems[0]);
@@ -2926,7 +2926,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
             {
                 switch (args.ListChangeType)
                 {
-                    case BindingListChangeTypes.Remove:
+                    case BindingListChangeTypes.Removed:
                         foreach (ShellIDList item in args.AffectedItems)
                             item.Dispose();
                         break;

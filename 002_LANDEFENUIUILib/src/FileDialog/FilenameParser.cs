@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 
-using LANDEFEN.UI.CustomControls.Win32;
+using static LANDEFEN.UI.CustomControls.Win32;
 using LANDEFEN.UI.CustomControls;
 
 namespace LANDEFEN.UI.UILib.FileDialog

@@ -155,9 +155,9 @@ namespace LANDEFEN.UI.UILib.FileDialog
 					ShellIDList subFolder = desktopIDList.Combine(iter.Current);
 					// Only desktop children that are ancestors of file system folders are kept, so
 					// virtual items are skipped.
-					Win32.SFGAOF sfgaoFlags = Win32.SFGAOF.FILESYSANCESTOR;
+					Win32.SFGAOF sfgaoFlags = Win32.SFGAOF.SFGAO_FILESYSANCESTOR;
 					sfgaoFlags = shellFolder.GetAttributesOf(subFolder, sfgaoFlags);
-					if (sfgaoFlags != Win32.SFGAOF.NULL)
+					if (sfgaoFlags != Win32.SFGAOF.NONE)
 						folderList.Add(subFolder);
 				}
 			}
@@ -177,9 +177,9 @@ namespace LANDEFEN.UI.UILib.FileDialog
 				{
 					ShellIDList subFolder = myComputerIDList.Combine(iter.Current);
 					// Only file system children of the computer folder, such as drives, are kept.
-					Win32.SFGAOF sfgaoFlags = Win32.SFGAOF.FILESYSTEM;
+					Win32.SFGAOF sfgaoFlags = Win32.SFGAOF.SFGAO_FILESYSTEM;
 					sfgaoFlags = ShellIDList.GetAttributes(subFolder, sfgaoFlags);
-					if (sfgaoFlags != Win32.SFGAOF.NULL)
+					if (sfgaoFlags != Win32.SFGAOF.NONE)
 						folderList.Add(subFolder);
 				}
 			}

@@ -1,7 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Drawing;
-using LANDEFEN.UI.CustomControls.Win32;
+using LANDEFEN.UI.CustomControls;
+using static LANDEFEN.UI.CustomControls.Win32;
 
 namespace LANDEFEN.UI.UILib.FileDialog
 {

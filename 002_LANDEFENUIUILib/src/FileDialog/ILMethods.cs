@@ -752,7 +752,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
             Guid gType = type.GUID;
             IntPtr pidl = idList.PIDL;
 
-            IShellFolder.GetUIObjectOf(hwndOwner, 1, ref pidl, ref gType, i, out ptr);
+            IShellFolder.GetUIObjectOf(hwndOwner, 1, ref pidl, ref gType, (IntPtr)i, out ptr);
             object comObj = Marshal.GetTypedObjectForIUnknown(ptr, type);
             return comObj;
         }
@@ -923,7 +923,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
         {
             // The browser is passed as a raw interface pointer taken from the managed object.
             IntPtr browserPtr = Marshal.GetComInterfaceForObject(shellBrowser, typeof(IShellBrowser));
-            RECT rect = RECT.FromRectangle(bounds);
+            RECT rect = new RECT { left = bounds.Left, top = bounds.Top, right = bounds.Right, bottom = bounds.Bottom };
             IntPtr hwnd = new IntPtr();
             // A missing earlier view is passed as null, which the view treats as having no view to
             // take over from.

@@ -7,10 +7,8 @@ using System.Threading;
 using System.Windows.Forms;
 using LANDEFEN.Components.FileTranslatorAPI;
 using LANDEFEN.UI.CustomControls;
-using LANDEFEN.CoreApi.Core;
+using static LANDEFEN.CoreApi.Core;
 using LANDEFEN.CoreApi.SceneGraph;
-using LANDEFEN.Components.AddinCommands;
-using LANDEFEN.Components.ThumbnailManager;
 
 namespace LANDEFEN.UI.UILib.FileDialog
 {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using LANDEFEN.Core;
 using LANDEFEN.CoreApi;
 using LANDEFEN.UI.CustomControls;
 using LANDEFEN.UI.UILib.FileDialog;

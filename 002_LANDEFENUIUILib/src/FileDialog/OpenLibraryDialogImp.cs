@@ -7,7 +7,7 @@ using System.IO;
 using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
 using LANDEFEN.UI.CustomControls;
-using LANDEFEN.UI.CustomControls.Win32;
+using static LANDEFEN.UI.CustomControls.Win32;
 
 namespace LANDEFEN.UI.UILib.FileDialog
 {
@@ -917,7 +917,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
     /// </summary>
     private void SingleSelectionDefaultCommand(ShellIDList idFolder, ShellIDList idItem)
     {
-      const SFGAOF query = SFGAOF.LINK | SFGAOF.FOLDER | SFGAOF.FILESYSANCESTOR | SFGAOF.FILESYSTEM;
+      const SFGAOF query = SFGAOF.SFGAO_LINK | SFGAOF.SFGAO_FOLDER | SFGAOF.SFGAO_FILESYSANCESTOR | SFGAOF.SFGAO_FILESYSTEM;
       var id = idFolder.Combine(idItem);
       var attrs = ShellIDList.GetAttributes(id, query);
       if (attrs != SFGAOF.NONE)
@@ -953,10 +953,10 @@ namespace LANDEFEN.UI.UILib.FileDialog
     {
       switch (args.Changes)
       {
-        case CDBOSC.RENAME:
+        case CDBOSC.CDBOSC_RENAME:
           OnRename();
           break;
-        case CDBOSC.SELCHANGE:
+        case CDBOSC.CDBOSC_SELCHANGE:
           this.OnBrowserSelectionChanged();
           break;
       }
@@ -983,7 +983,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
         using (var parentFolder = new ShellFolder(selected[0]))
         {
           var childID = selected[1];
-          const SFGAOF queryFlags = SFGAOF.FILESYSTEM | SFGAOF.FILESYSANCESTOR | SFGAOF.LINK;
+          const SFGAOF queryFlags = SFGAOF.SFGAO_FILESYSTEM | SFGAOF.SFGAO_FILESYSANCESTOR | SFGAOF.SFGAO_LINK;
           SFGAOF attrs = parentFolder.GetAttributesOf(childID, queryFlags);
           var idList = selected[0].Combine(selected[1]);
           try
@@ -1126,7 +1126,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
     private void mPlacesListContextMenu_Opening(object sender, System.ComponentModel.CancelEventArgs e)
     {
       Point cursorLocation = this.mPlacesListView.PointToClient(Cursor.Position);
-      CommonListView.CommonListViewHitTestInfo info = mPlacesListView.ActiveViewMode.CommonListViewUI.HitTest(cursorLocation);
+      CustomControls.CommonListView.CommonListViewHitTestInfo info = mPlacesListView.ActiveViewMode.CommonListViewUI.HitTest(cursorLocation);
       PlaceItem item = (PlaceItem)info.Item;
       this.mPlacesListViewContextMenu.Tag = item;
 

@@ -167,14 +167,14 @@ namespace LANDEFEN.UI.UILib.FileDialog
         {
             switch (args.ListChangeType)
             {
-                case BindingListChangeTypes.Append:
+                case BindingListChangeTypes.Appended:
                     foreach (PlaceItem item in args.AffectedItems)
                     {
                         Items.Add(item);
                     }
                     break;
 
-                case BindingListChangeTypes.InsertItem:
+                case BindingListChangeTypes.Inserted:
                     foreach (PlaceItem item in args.AffectedItems)
                     {
                         // Every affected item goes in at the same AffectedIndex, so with several
@@ -183,7 +183,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
                     }
                     break;
 
-                case BindingListChangeTypes.DeleteItem:
+                case BindingListChangeTypes.Removed:
                     foreach (PlaceItem item in args.AffectedItems)
                     {
                         // The item is disposed before it is removed from Items.

@@ -491,7 +491,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
 
             string iconLocation = ie.GetIconLocation(
                                         Win32.GILInput.NOTFILENAME, 
-                                        out iconIndex, 
+                                        ref iconIndex, 
                                         out dummy);
             // Any failure along the way, including missing interfaces, yields null rather than an
             // exception.

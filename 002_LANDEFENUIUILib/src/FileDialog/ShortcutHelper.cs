@@ -3,7 +3,7 @@ using System.IO;
 using System.Text;
 using System.Runtime.InteropServices;
 using LANDEFEN.CoreApi;
-using LANDEFEN.UI.CustomControls.Win32;
+using static LANDEFEN.UI.CustomControls.Win32;
 
 namespace LANDEFEN.UI.UILib.FileDialog
 {

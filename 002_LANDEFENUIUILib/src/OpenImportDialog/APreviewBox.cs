@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using LANDEFEN.CoreApi;
 using LANDEFEN.Display;
-using LANDEFEN.FileTranslatorApi;
 using LANDEFEN.UI.CustomControls;
 
 namespace LANDEFEN.UI.UILib.OpenImportDialog

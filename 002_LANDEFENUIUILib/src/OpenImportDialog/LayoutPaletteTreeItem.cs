@@ -1,10 +1,6 @@
 using System;
 using System.Drawing;
 using LANDEFEN.CoreApi;
-using LANDEFEN.CoreApi.Core;
-using LANDEFEN.CoreApi.Kernel;
-using LANDEFEN.CoreApi.UI.UICommands;
-using LANDEFEN.Kernel.V12Support;
 using LANDEFEN.UI.CustomControls;
 
 

@@ -10,7 +10,6 @@ using LANDEFEN.UI.CustomControls;
 
 using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.Appearances;
-using LANDEFEN.UI.CustomControls.PaletteTree;
 
 namespace LANDEFEN.UI.UILib.OpenImportDialog {
 

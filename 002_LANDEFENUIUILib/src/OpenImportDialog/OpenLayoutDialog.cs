@@ -21,7 +21,6 @@ using LANDEFEN.UI.CustomControls;
 
 using LANDEFEN.UI.UILib;
 using LANDEFEN.UI.UILib.FileDialog;
-using LANDEFEN.CoreApi.Attributes;
 using LANDEFEN.CoreApi.SceneGraph;
 #endregion
 

@@ -8,7 +8,7 @@ namespace LANDEFEN.UI.UILib.PerformanceTunning
     /// Borderless popup whose visible area is clipped to a rounded rectangle of kWidth by kHeight,
     /// centred inside the form's own client area.
     /// </summary>
-    public class CanvasWorkingNotificationForm : Form
+    public partial class CanvasWorkingNotificationForm : Form
     {
         const int kWidth = 220;
         const int kHeight = 90;

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.ComponentModel;
 using LANDEFEN.UI.CustomControls;
 using LANDEFEN.CoreApi.SceneGraph;
-using LANDEFEN.CoreApi.Core;
+using static LANDEFEN.CoreApi.Core;
 
 namespace LANDEFEN.UI.UILib.PerformanceTunning
 {

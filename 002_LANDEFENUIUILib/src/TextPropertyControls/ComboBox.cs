@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Collections;
 using System.Collections.Generic;
 using LANDEFEN.UI.CustomControls;
-using LANDEFEN.AppApi.App;
+using LANDEFEN.AppApi;
 
 namespace LANDEFEN.UI.UILib.TextPropertyControls
 {

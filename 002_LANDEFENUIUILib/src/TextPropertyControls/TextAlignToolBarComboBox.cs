@@ -16,7 +16,7 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls
 
 		#region Constructors
 
-		public TextAlignToolBarComboBox(ToolBar parent, XmlNode controlNode, XmlNode stringTableNode)
+		public TextAlignToolBarComboBox(System.Windows.Forms.ToolBar parent, XmlNode controlNode, XmlNode stringTableNode)
 			: base(parent, controlNode, stringTableNode)
 		{
 		}

@@ -1,5 +1,4 @@
 using System;
-using LANDEFEN.InternalsInterface.UILib;
 using LANDEFEN.GeomTypes.Text;
 
 namespace LANDEFEN.UI.UILib.TextPropertyControls

@@ -2,8 +2,6 @@ using System;
 using System.Resources;
 using System.Reflection;
 using System.Windows.Forms;
-using LANDEFEN.CoreApi.Core;
-using LANDEFEN.UI.CommandModes;
 
 // Handles String resources
 namespace LANDEFEN.UI.UILib.ToolBar

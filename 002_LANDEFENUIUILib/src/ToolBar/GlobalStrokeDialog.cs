@@ -319,7 +319,7 @@ namespace LANDEFEN.UI.UILib.ToolBar
             this.mStrokeScale.Name = "mStrokeScale";
             this.mStrokeScale.NameLabelTextAlign = System.Drawing.ContentAlignment.MiddleRight;
             this.mStrokeScale.NumericUpDownTextAlign = System.Windows.Forms.HorizontalAlignment.Right;
-            this.mStrokeScale.PixelSnap = LANDEFEN.UI.CustomControls.ControlPaintingMode.All;
+            this.mStrokeScale.PixelSnap = 1;
             this.mStrokeScale.ShowControl = true;
             this.mStrokeScale.SizeHint = new System.Drawing.Size(0, 0);
             this.mStrokeScale.SizeHintHeight = 0;

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
-using LANDEFEN.CoreApi.Collections;
 using LANDEFEN.CoreApi.Appearances;
 using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.GeomTypes.Text;
@@ -290,7 +289,7 @@ namespace LANDEFEN.UI.UILib.ToolBar
             {
                 if (mComboBox != null && mComboBox.IsHandleCreated)
                 {
-                    Win32.COMBOBOXINFO info = new Win32.COMBOBOXINFO();
+                    Win32.ComboBoxInfo info = new Win32.ComboBoxInfo();
                     info.cbSize = System.Runtime.InteropServices.Marshal.SizeOf(info);
                     if (Win32.GetComboBoxInfo(mComboBox.Handle, ref info))
                     {
@@ -1079,7 +1078,7 @@ namespace LANDEFEN.UI.UILib.ToolBar
                 if (value && IsHandleCreated && Visible)
                 {
                     if (mPaintFrozen++ == 0)
-                        Win32.SendMessage(Handle, (int)Win32.WM.SETREDRAW, 0, 0);
+                        Win32.SendMessage(Handle, (int)Win32.WM_SETREDRAW, 0, 0);
                 }
                 else if (!value)
                 {
@@ -1090,7 +1089,7 @@ namespace LANDEFEN.UI.UILib.ToolBar
 
                     if (--mPaintFrozen == 0)
                     {
-                        Win32.SendMessage(Handle, (int)Win32.WM.SETREDRAW, 1, 0);
+                        Win32.SendMessage(Handle, (int)Win32.WM_SETREDRAW, 1, 0);
                         // Redraw is switched back on only at the outermost unfreeze. The control
                         // and its children are then invalidated, because the changes made while
                         // frozen were never painted.

@@ -491,7 +491,7 @@ namespace LANDEFEN.UI.UILib.ToolBar
 		{
 			FlyoutPanelAnchorStyle style = new FlyoutPanelAnchorStyle();
 			style.AnchorPoint = PointToScreen(new Point(info.ToolBounds.Location.X, info.ToolBounds.Location.Y + kArrowTabWith));
-			style.AnchorDirection = AnchorDirection.Right;
+			style.AnchorDirection = AnchorDirection.SouthEast;
 			return style;
 		}
 

@@ -1,4 +1,3 @@
-using LANDEFEN.CoreApi.ContentManagement;
 using LANDEFEN.CoreApi.SceneGraph;
 
 namespace LANDEFEN.UI.UILib.ContentManagement.FilterPredicate

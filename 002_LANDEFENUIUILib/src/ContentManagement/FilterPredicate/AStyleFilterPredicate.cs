@@ -1,5 +1,4 @@
 using LANDEFEN.CoreApi.Appearances;
-using LANDEFEN.CoreApi.ContentManagement;
 
 namespace LANDEFEN.UI.UILib.ContentManagement.FilterPredicate
 {
