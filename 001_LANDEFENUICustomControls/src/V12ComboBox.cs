@@ -18,7 +18,7 @@ namespace LANDEFEN.UI.CustomControls
             BackColor = UIColorManager.GetColor("ListBoxBackground");
             // The helper is given this control; it must exist before any interface member is used,
             // since each one calls it.
-            mAutoLayoutControl=new AutoLayoutControl(this);
+            mAutoLayoutControl=new AutoLayoutControl(this, AutoLayoutControlFlags.None, false);
         }
 
         #region IAutoLayoutControl member

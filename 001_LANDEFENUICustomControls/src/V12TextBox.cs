@@ -18,7 +18,7 @@ namespace LANDEFEN.UI.CustomControls
 		{					
 			BackColor = UIColorManager.GetColor("EditableTextBackground");
 			ForeColor = UIColorManager.GetColor("EditableTextForeground");
-            mAutoLayoutControl = new AutoLayoutControl(this);										  						  
+            mAutoLayoutControl = new AutoLayoutControl(this, AutoLayoutControlFlags.None, false);										  						  
 		}
 		/// <summary>
 		/// Selects everything on focus so typing replaces the whole entry.

@@ -50,7 +50,7 @@ namespace LANDEFEN.UI.UILib
     {
         public SecondarySplitter()
         {
-            mAutoLayoutControl = new AutoLayoutControl(this);
+            mAutoLayoutControl = new AutoLayoutControl(this, AutoLayoutControlFlags.None, true);
             Dock = DockStyle.Bottom;
             BackColor = UIColorManager.GetColor("SplitterBar");
         }

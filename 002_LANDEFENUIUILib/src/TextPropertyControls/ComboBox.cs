@@ -63,7 +63,7 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls
             
 			TabStop = true;
 
-			mAutoLayoutControl = new AutoLayoutControl(this);
+			mAutoLayoutControl = new AutoLayoutControl(this, AutoLayoutControlFlags.None, false);
 
 			mStringFormat = new StringFormat(StringFormatFlags.NoWrap);
 			mForeColorBrush = new SolidBrush(ForeColor);                  

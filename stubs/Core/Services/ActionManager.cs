@@ -12,7 +12,7 @@ namespace LANDEFEN.CoreApi
 	/// </summary>
 	public class ActionManager
 	{
-		private const string kDefaultContext = "Default";
+		private const string kDefaultContext = "LANDEFEN.CoreApi.IActionManager";
 
 		private Dictionary<string, AActionItem> mItems = new Dictionary<string, AActionItem>(StringComparer.Ordinal);
 		private Dictionary<Type, ActionExecutor> mExecutors = new Dictionary<Type, ActionExecutor>();

@@ -1,0 +1,70 @@
+// The host's main window; stands in for the host program; not part of the product.
+using System.Windows.Forms;
+using LANDEFEN.UI.CustomControls;
+using LANDEFEN.UI.UILib;
+
+namespace LANDEFEN.Host
+{
+	/// <summary>
+	/// Main window: the palette dock panel fills it, and the desktop, which the UI adds to the form
+	/// itself, is kept over the dock panel's middle cell.
+	/// </summary>
+	public class MainForm : AAppForm
+	{
+		private DockPanel mDockPanel;
+		private Panel mDesktopArea;
+
+		public MainForm()
+		{
+			Text = "LANDEFEN";
+			Size = new System.Drawing.Size(1024, 720);
+			mDockPanel = new DockPanel();
+			mDesktopArea = new Panel();
+			mDesktopArea.Dock = DockStyle.Fill;
+			mDockPanel.Controls.Add(mDesktopArea, 1, 1);
+			Controls.Add(mDockPanel);
+			mDesktopArea.SizeChanged += delegate { PlaceDesktops(); };
+			mDesktopArea.LocationChanged += delegate { PlaceDesktops(); };
+		}
+
+		public DockPanel DockPanel
+		{
+			get { return mDockPanel; }
+		}
+
+		public void BuildMainMenu()
+		{
+			MenuItem site = UIManager.GetMenuSite(Program.MainMenuSite).Menu;
+			MainMenu menu = new MainMenu();
+			while (site.MenuItems.Count > 0)
+			{
+				MenuItem item = site.MenuItems[0];
+				site.MenuItems.RemoveAt(0);
+				menu.MenuItems.Add(item);
+			}
+			Menu = menu;
+		}
+
+		protected override void OnControlAdded(ControlEventArgs e)
+		{
+			base.OnControlAdded(e);
+			if (e.Control != mDockPanel)
+			{
+				e.Control.Anchor = AnchorStyles.Top | AnchorStyles.Left;
+				e.Control.BringToFront();
+				PlaceDesktops();
+			}
+		}
+
+		private void PlaceDesktops()
+		{
+			foreach (Control control in Controls)
+			{
+				if (control != mDockPanel)
+				{
+					control.Bounds = mDesktopArea.Bounds;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,91 @@
+// The program's start: stands in for the host program that loads the UI; not part of the product.
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using LANDEFEN.AppApi;
+using LANDEFEN.BitmapApi;
+using LANDEFEN.Components.FileTranslatorAPI;
+using LANDEFEN.CoreApi;
+using LANDEFEN.PlugIns.FileTranslators;
+using LANDEFEN.UI.CustomControls;
+using LANDEFEN.UI.UILib;
+
+namespace LANDEFEN.Host
+{
+	public static class Program
+	{
+		public const string MainMenuSite = "MainMenu";
+
+		[STAThread]
+		public static void Main()
+		{
+			Application.Run(Start());
+			Core.Shutdown();
+		}
+
+		/// <summary>
+		/// Loads the UI as the host does and returns the shown main window.
+		/// </summary>
+		public static MainForm Start()
+		{
+			CustomControlDefaults.Manager = new DefaultsAdapter();
+			Core.CorePreferencesManager.DebugFlag["UseNewPalettes"] = true;
+			Core.RegisterService(typeof(ABitmapManager), new BitmapManager());
+			Core.RegisterService(typeof(IBitmapRender), new BitmapRender());
+			FileTranslatorManager.RegisterFileTranslator(new IRFTranslator());
+
+			LoadPlugIn(typeof(AAppForm).Assembly);
+			LoadPlugIn(typeof(Program).Assembly);
+			Core.PreferencesManager.RegisterPreferences(typeof(UIPreferences));
+			Core.PreferencesManager.RegisterPreferences(typeof(AutoSavePreferences));
+			Core.PreferencesManager.RegisterPreferences(typeof(DocumentPreferences));
+			Core.TypeManager.PlugInsLoaded();
+
+			MainForm form = new MainForm();
+			App.TopLevelForm = form;
+			App.DockPanel = form.DockPanel;
+			MessageFilter.InstallMessageFilter(form);
+
+			ActionGroupManager.LoadFile(ActionGroupManager.StandardActionGroupFile);
+			UIManager.RegisterMenuSite(MainMenuSite, "Main Menu", "Action.Menus.MainMenu");
+			App.MainMenuBuilder = form.BuildMainMenu;
+			form.BuildMainMenu();
+			KeyboardManager.LoadStandardKeyboardFile();
+
+			LANDEFEN.CoreApi.SceneGraph.Document document = Core.Scene.Document;
+			form.Show();
+			DesktopManager.CurDesktop = DesktopManager.StandardFile;
+
+			PaletteManager palettes = new PaletteManager();
+			App.PaletteFinder = palettes.GetPalette;
+			App.CleanScreenToggler = palettes.ToggleCleanScreen;
+			palettes.RegisterPalette(typeof(ToolsPalette).FullName, ToolsPalette.ActionID, "Tools", "Tools",
+				"The tools, their options and the style and layer lists",
+				new PaletteStateInfo(new System.Drawing.Point(40, 120), 260, 120));
+			palettes.MakeActionItems();
+			palettes.ShowInitialPalettes();
+
+			Core.Startup();
+			return form;
+		}
+
+		/// <summary>
+		/// Registers a plug-in assembly: its types and actions with the core, its custom controls
+		/// and layout commands with the UI.
+		/// </summary>
+		static void LoadPlugIn(Assembly assembly)
+		{
+			Core.ActionManager.RegisterAssembly(assembly);
+			Core.TypeManager.RegisterAssembly(assembly);
+			foreach (Type t in assembly.GetTypes())
+			{
+				if (t.IsAbstract)
+					continue;
+				if (t.IsSubclassOf(typeof(ACustomControlClassDesc)))
+					ACustomControlClassDesc.RegisterCustomControl(t);
+				else if (t.IsSubclassOf(typeof(ALayoutCommand)))
+					ALayoutCommand.RegisterCommand(t);
+			}
+		}
+	}
+}

@@ -1,0 +1,40 @@
+// The host's viewport control descriptor; stands in for the host program's viewport plug-in; not part of the product.
+using System.Windows.Forms;
+using LANDEFEN.Components.Viewport.ViewPanelAPI;
+using LANDEFEN.CoreApi;
+using LANDEFEN.UI.UILib;
+
+namespace LANDEFEN.Host
+{
+	/// <summary>
+	/// Lets a desktop's view frame show the core's viewport.
+	/// </summary>
+	class ViewportClassDesc : ACustomControlClassDesc
+	{
+		public static ViewportClassDesc msCD = new ViewportClassDesc();
+
+		public ViewportClassDesc()
+		{
+			Name = "Viewport";
+			ActionCategoryID = "Category.Actions.Views";
+			ActionID = "Action.CustomControls.Viewport";
+			ActionDescription = "The drawing's page";
+			FixedWidth = false;
+			FixedHeight = false;
+			Dockable = true;
+			Floatable = false;
+			CreateFloaterAction = false;
+			CreateSecondaryViewAction = false;
+		}
+
+		public override Control GetCustomControl()
+		{
+			return new AViewport();
+		}
+
+		public override ClassDesc ClassDesc
+		{
+			get { return msCD; }
+		}
+	}
+}
