@@ -599,7 +599,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
                 using (ShellIDList newIdList = idList.FindChild(DesktopShellIDList))
                 {
                     DesktopInternal.BindToObject(newIdList.PIDL, IntPtr.Zero, ref msIShellFolderGuid, out iunkPtr);
-                    mIShellFolder = (IShellFolder)Marshal.GetTypedObjectForIUnknown(iunkPtr, typeof(IShellFolder));
+                    mIShellFolder = (IShellFolder)Marshal.GetObjectForIUnknown(iunkPtr);
                 }
             }
         }
@@ -753,7 +753,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
             IntPtr pidl = idList.PIDL;
 
             IShellFolder.GetUIObjectOf(hwndOwner, 1, ref pidl, ref gType, (IntPtr)i, out ptr);
-            object comObj = Marshal.GetTypedObjectForIUnknown(ptr, type);
+            object comObj = Marshal.GetObjectForIUnknown(ptr);
             return comObj;
         }
 

@@ -1,0 +1,28 @@
+/* Stand-in for Windows' user32.dll on machines without Windows; not part of the product.
+ * Exports the user32 functions the program declares; LANDEFEN.Win32Host.User32 answers them. */
+#include "bridge.h"
+
+W32_EXPORT(SendMessage)
+W32_EXPORT(ShowWindow)
+W32_EXPORT(SetWindowPos)
+W32_EXPORT(MoveWindow)
+W32_EXPORT(EnableWindow)
+W32_EXPORT(SetFocus)
+W32_EXPORT(WindowFromPoint)
+W32_EXPORT(GetWindowThreadProcessId)
+W32_EXPORT(GetKeyState)
+W32_EXPORT(MapWindowPoints)
+W32_EXPORT(GetComboBoxInfo)
+W32_EXPORT(ScrollWindowEx)
+W32_EXPORT(LoadCursorFromFile)
+W32_EXPORT(GetWindow)
+W32_EXPORT(GetDC)
+W32_EXPORT(ReleaseDC)
+W32_EXPORT(InvalidateRect)
+W32_EXPORT(SetForegroundWindow)
+W32_EXPORT(SetWindowsHookEx)
+W32_EXPORT(UnhookWindowsHookEx)
+W32_EXPORT(RegisterClipboardFormat)
+W32_EXPORT(DestroyIcon)
+W32_EXPORT(SetWindowRgn)
+W32_EXPORT(GetClassName)
