@@ -330,6 +330,7 @@ namespace LANDEFEN.UI.CustomControls
 			boundPath.AddLine(bottomRight, bottomLeft);
 			boundPath.AddArc(left + 1, bottom - 2 * mRadius - 1, 2 * mRadius, 2 * mRadius, 90, 90);
 			boundPath.AddLine(leftBottom, leftTop);
+			boundPath.CloseFigure();
 
 			boundPath.Transform(matrix);
 

@@ -626,11 +626,6 @@ namespace LANDEFEN.UI.CustomControls
 				state &= GetChecked(child);
 			}
 
-			if (state == CheckState.Checked) 
-			{
-				state = CheckState.PartiallyChecked; 
-			}
-
 			//we update the state and we call ChangeParent for the parent of the parent
 			if (InternalSetChecked(node, state))
 			{

@@ -165,7 +165,7 @@ namespace LANDEFEN.UI.CustomControls
 				loc = control.PointToClient(Cursor.Position);
 				// Pushes the tip below the cursor image, e.g. a 32-pixel cursor moves it down 24
 				// pixels.
-				loc.Y += (Cursor.Current.Size.Height - 8);
+				loc.Y += (SystemInformation.CursorSize.Height - 8);
 			}
 
 

@@ -358,7 +358,7 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
 					tabIndex = 0;
 				mPagesCollection.Insert(tabIndex, page);
 
-				SelectedIndex = tabIndex;
+				mSelectedIndex = tabIndex; OnSelectedIndexChanged();
 			
 
 		}
@@ -378,7 +378,7 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
 				tabIndex++;
 				mPagesCollection.Insert(tabIndex, page);
 
-				SelectedIndex = tabIndex;
+				mSelectedIndex = tabIndex; OnSelectedIndexChanged();
 			
 		}
 		void VirtualMoveRightMenuItemPopup(object sender, EventArgs e)
