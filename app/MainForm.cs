@@ -17,7 +17,7 @@ namespace LANDEFEN.Host
 		public MainForm()
 		{
 			Text = "LANDEFEN";
-			Size = new System.Drawing.Size(1024, 720);
+			ClientSize = new System.Drawing.Size(1024, 720);
 			mDockPanel = new DockPanel();
 			mDesktopArea = new Panel();
 			mDesktopArea.Dock = DockStyle.Fill;
@@ -43,6 +43,15 @@ namespace LANDEFEN.Host
 				menu.MenuItems.Add(item);
 			}
 			Menu = menu;
+		}
+
+		protected override void OnFormClosing(FormClosingEventArgs e)
+		{
+			base.OnFormClosing(e);
+			if (!e.Cancel && !FileIO.CheckForSave())
+			{
+				e.Cancel = true;
+			}
 		}
 
 		protected override void OnControlAdded(ControlEventArgs e)

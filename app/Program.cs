@@ -16,10 +16,15 @@ namespace LANDEFEN.Host
 	{
 		public const string MainMenuSite = "MainMenu";
 
+		private static PaletteManager msPalettes;
+
 		[STAThread]
 		public static void Main()
 		{
 			Application.Run(Start());
+			msPalettes.ShuttingDown();
+			DesktopManager.DisposeDesktops();
+			((CIPManager)Core.CIPManager).UninitCIP();
 			Core.Shutdown();
 		}
 
@@ -49,23 +54,28 @@ namespace LANDEFEN.Host
 			ActionGroupManager.LoadFile(ActionGroupManager.StandardActionGroupFile);
 			UIManager.RegisterMenuSite(MainMenuSite, "Main Menu", "Action.Menus.MainMenu");
 			App.MainMenuBuilder = form.BuildMainMenu;
-			form.BuildMainMenu();
 			KeyboardManager.LoadStandardKeyboardFile();
 
-			LANDEFEN.CoreApi.SceneGraph.Document document = Core.Scene.Document;
 			form.Show();
 			DesktopManager.CurDesktop = DesktopManager.StandardFile;
+			// The scene's first document makes its UI context the active one.
+			LANDEFEN.CoreApi.SceneGraph.Document document = Core.Scene.Document;
 
-			PaletteManager palettes = new PaletteManager();
+			PaletteManager palettes = msPalettes = new PaletteManager();
 			App.PaletteFinder = palettes.GetPalette;
 			App.CleanScreenToggler = palettes.ToggleCleanScreen;
 			palettes.RegisterPalette(typeof(ToolsPalette).FullName, ToolsPalette.ActionID, "Tools", "Tools",
 				"The tools, their options and the style and layer lists",
-				new PaletteStateInfo(new System.Drawing.Point(40, 120), 260, 120));
+				new PaletteStateInfo(true, false, false, DockState.WindowRight, 0, 1f, 0, 1f,
+					new System.Drawing.Point(40, 120), 260, 300, 260, 300));
 			palettes.MakeActionItems();
+			form.BuildMainMenu();
 			palettes.ShowInitialPalettes();
 
 			Core.Startup();
+			((CIPManager)Core.CIPManager).InitCIP(form.Handle);
+			LANDEFEN.ToolAPI.ATool.ActiveTool = Tools.SelectTool.msCD.GetTool();
+			App.ActiveViewport.ZoomPageSize();
 			return form;
 		}
 
@@ -85,6 +95,8 @@ namespace LANDEFEN.Host
 					ACustomControlClassDesc.RegisterCustomControl(t);
 				else if (t.IsSubclassOf(typeof(ALayoutCommand)))
 					ALayoutCommand.RegisterCommand(t);
+				else if (t.IsSubclassOf(typeof(LANDEFEN.ToolAPI.ATool)))
+					LANDEFEN.ToolAPI.ATool.AddToolClass((LANDEFEN.ToolAPI.AToolClassDesc)Core.TypeManager.GetClassDesc(t));
 			}
 		}
 	}

@@ -17,9 +17,12 @@ namespace LANDEFEN.Host
 			Text = "Tools";
 			MinimumWidth = 200;
 			MinimumHeight = 100;
-			Controls.Add(new ToolsPanel());
-			Controls.Add(new StyleDropDownPanel());
-			Controls.Add(new LayerDropDownPanel());
+			ToolsPanel tools = new ToolsPanel();
+			AddControlLeftRightTop(tools, tools.Height);
+			StyleDropDownPanel styles = new StyleDropDownPanel();
+			AddControlLeftRightTop(styles, styles.Height);
+			LayerDropDownPanel layers = new LayerDropDownPanel();
+			AddControlLeftRightTop(layers, layers.Height);
 		}
 	}
 }

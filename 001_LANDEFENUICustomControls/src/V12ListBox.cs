@@ -12,7 +12,7 @@ namespace LANDEFEN.UI.CustomControls {
 			this.ForeColor = UIColorManager.GetColor("ListBoxForeground");
 			// Created last so the hint and margin members have an object to forward to. Before
 			// this point they would fail on a null reference.
-			mAutoLayoutControl = new AutoLayoutControl (this);
+			mAutoLayoutControl = new AutoLayoutControl (this, AutoLayoutControlFlags.None, false);
 		}
 
 		public bool ShowControl {

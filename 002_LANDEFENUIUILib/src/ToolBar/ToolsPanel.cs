@@ -1070,6 +1070,8 @@ namespace LANDEFEN.UI.UILib.ToolBar
 						mDummyTextBox.Width = maxWidth;
 						mDummyTextBox.Text = text;
 						int lastLine = mDummyTextBox.GetLineFromCharIndex(text.Length - 1);
+						// Mono's TextBox may count one line past the text.
+						while (lastLine > 0 && mDummyTextBox.GetFirstCharIndexFromLine(lastLine) < 0) lastLine--;
 						for (int i = 0; i <= lastLine; i++)
 						{
 							int currentIndex = mDummyTextBox.GetFirstCharIndexFromLine(i);

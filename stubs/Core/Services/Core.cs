@@ -51,6 +51,9 @@ namespace LANDEFEN.CoreApi
 		{
 			msThreadManager = new ThreadManager();
 			msResourceManager = new CoreResourceManager();
+			System.Resources.ResourceManager coreStrings = new System.Resources.ResourceManager("LANDEFEN.CoreApi.CoreStrings", typeof(Core).Assembly);
+			msResourceManager.RegisterResourceManager("Resource.Kernel.CoreImp", coreStrings);
+			msResourceManager.RegisterResourceManager("Resource.UnitNameTable", coreStrings);
 			msCategoryManager = new CategoryManager();
 			msActionManager = new ActionManager();
 			msTypeManager = new TypeManager();

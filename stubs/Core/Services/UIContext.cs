@@ -8,15 +8,18 @@ using LANDEFEN.MathLib;
 
 namespace LANDEFEN.CoreApi
 {
-	/// <summary>Kind of editor a UI context belongs to.</summary>
+	/// <summary>
+	/// Kind of editor a UI context belongs to. The drawing's normal editor answers to the names
+	/// the UI uses for it (Lite, Drawing, ModelSpace); the block editor to Block and BlockEditor.
+	/// </summary>
 	public enum UIContextEditorType
 	{
 		Full,
 		Lite,
-		Drawing,
-		ModelSpace,
+		Drawing = Lite,
+		ModelSpace = Lite,
 		Block,
-		BlockEditor,
+		BlockEditor = Block,
 		ThreeDView
 	}
 

@@ -142,6 +142,7 @@ namespace LANDEFEN.CoreApi
 		private static void UndoAction()
 		{
 			Core.UndoManager.Undo();
+			LANDEFEN.AppApi.App.DisplayManager.RequestRedrawViews(LANDEFEN.Display.ADisplayManager.RedrawModeType.Invalidate);
 		}
 
 		[ActionDesc(ID = "Action.UndoManager.Redo", UIName = "Redo", Description = "Redoes the last undone change",
@@ -149,6 +150,7 @@ namespace LANDEFEN.CoreApi
 		private static void RedoAction()
 		{
 			Core.UndoManager.Redo();
+			LANDEFEN.AppApi.App.DisplayManager.RequestRedrawViews(LANDEFEN.Display.ADisplayManager.RedrawModeType.Invalidate);
 		}
 	}
 }

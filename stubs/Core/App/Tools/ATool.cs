@@ -86,7 +86,7 @@ namespace LANDEFEN.ToolAPI
 			get { return 0; }
 		}
 
-		/// <summary>True when the tools panel starts a new group with this tool.</summary>
+		/// <summary>True when the tools panel puts a separator after this tool.</summary>
 		public virtual bool NeedSeperator
 		{
 			get { return false; }

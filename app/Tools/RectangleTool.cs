@@ -1,0 +1,241 @@
+// The host's Rectangle tool; stands in for the host program's tool plug-ins; not part of the product.
+using System.Drawing;
+using System.Windows.Forms;
+using LANDEFEN.AppApi;
+using LANDEFEN.Components.UI.CommandModes;
+using LANDEFEN.Components.Viewport.ViewPanelAPI;
+using LANDEFEN.CoreApi;
+using LANDEFEN.CoreApi.Appearances;
+using LANDEFEN.CoreApi.SceneGraph;
+using LANDEFEN.Display;
+using LANDEFEN.MathLib;
+using LANDEFEN.ToolAPI;
+using LANDEFEN.UI.CustomControls;
+using LANDEFEN.UI.UILib;
+
+namespace LANDEFEN.Host.Tools
+{
+	/// <summary>
+	/// Draws rectangles: a drag in the viewport creates a rectangle over the dragged area (or,
+	/// with the "from centre" option, around the point where the drag started) on the layer the
+	/// object creation manager chooses, as one undoable step.
+	/// </summary>
+	public class RectangleTool : ATool
+	{
+		public static readonly RectangleToolClassDesc msCD = new RectangleToolClassDesc();
+		private static readonly RectangleTool msTool = new RectangleTool();
+
+		private readonly RectangleMode mMode = new RectangleMode();
+		private V12Icon mIcon;
+		private RectangleOptions mOptions;
+
+		public override ClassDesc ClassDesc
+		{
+			get { return msCD; }
+		}
+
+		public override ACommandMode CommandMode
+		{
+			get { return mMode; }
+		}
+
+		public override V12Icon SmallIcon
+		{
+			get
+			{
+				if (mIcon == null)
+				{
+					mIcon = new V12Icon(ToolIcons.File, ToolIcons.RectangleIndex, ToolIcons.Size, ToolIcons.Size);
+				}
+				return mIcon;
+			}
+		}
+
+		public override int UIPriority
+		{
+			get { return 10; }
+		}
+
+		public override Control OptionsUI
+		{
+			get
+			{
+				if (mOptions == null)
+				{
+					mOptions = new RectangleOptions(mMode);
+				}
+				return mOptions;
+			}
+		}
+
+		public class RectangleToolClassDesc : AToolClassDesc
+		{
+			public RectangleToolClassDesc()
+			{
+				Name = "Rectangle";
+				ActionID = "Action.Tools.Rectangle";
+				ActionDescription = "Rectangle";
+				ActionDescriptionToolTip = "Draw a rectangle: drag in the viewport";
+				ActionCategoryID = "Category.Actions.Objects";
+				IconFile = ToolIcons.File;
+				IconIndex = ToolIcons.RectangleIndex;
+			}
+
+			public override ATool GetTool()
+			{
+				return msTool;
+			}
+		}
+
+		/// <summary>The viewport mode of the Rectangle tool.</summary>
+		private class RectangleMode : CommandMode
+		{
+			private readonly DragRectangle mDrag = new DragRectangle();
+			/// <summary>Rectangles drawn so far; numbers their names so the node picker tells them apart.</summary>
+			private int mCount;
+
+			/// <summary>When set, the drag starts at the rectangle's centre.</summary>
+			public bool FromCenter
+			{
+				get { return mDrag.FromCenter; }
+				set { mDrag.FromCenter = value; }
+			}
+
+			public override bool Transparent
+			{
+				get { return false; }
+			}
+
+			public override ClassDesc ClassDesc
+			{
+				get { return msCD; }
+			}
+
+			public override CommandModeCategory Category
+			{
+				get { return CommandModeCategory.Edit; }
+			}
+
+			public override Cursor StandardCursor
+			{
+				get { return Cursors.Cross; }
+			}
+
+			public override void EnterMode()
+			{
+				ObjectCreationManager.StartObjectCreation();
+				base.EnterMode();
+			}
+
+			public override void ExitMode()
+			{
+				ObjectCreationManager.EndObjectCreation();
+				base.ExitMode();
+			}
+
+			public override bool HitTest(AView3D viewport, MouseEventArgs mea, bool mouseWheel, ref float hitDist)
+			{
+				if (mDrag.Dragging && (mea.Button & MouseButtons.Left) != 0)
+				{
+					mDrag.Drag(mea.Location);
+				}
+				return true;
+			}
+
+			public override void OnMouseDown(AView3D viewport, MouseEventArgs mea)
+			{
+				if (mea.Button == MouseButtons.Left)
+				{
+					ObjectCreationManager.ObjectCreateMouseDown();
+					mDrag.Start(viewport, mea.Location);
+				}
+			}
+
+			public override void OnMouseUp(AView3D viewport, MouseEventArgs mea)
+			{
+				if (mea.Button != MouseButtons.Left || !mDrag.Dragging)
+				{
+					return;
+				}
+				mDrag.Stop(mea.Location);
+				if (mDrag.IsClick)
+				{
+					return;
+				}
+				Rectangle r = mDrag.Bounds;
+				Point3 min = viewport.MapScreenToPage(r.Left, r.Bottom);
+				Point3 max = viewport.MapScreenToPage(r.Right, r.Top);
+
+				Core.UndoManager.Begin();
+				Layer layer = ObjectCreationManager.GetObjectCreationLayer();
+				RectangleEntity rectangle = new RectangleEntity(PageToFigure(layer, min), PageToFigure(layer, max));
+				rectangle.Name = msCD.Name + " " + (++mCount);
+				layer.AddItem(rectangle);
+				IAppearanceStyle style = ObjectCreationManager.Style;
+				if (style != null)
+				{
+					rectangle.SetStyle(style);
+				}
+				Core.UndoManager.Accept("Create " + msCD.Name);
+				App.DisplayManager.RequestRedrawViews(ADisplayManager.RedrawModeType.Invalidate);
+			}
+
+			/// <summary>A page point in the space of the figure holding the layer.</summary>
+			private static Point3 PageToFigure(Layer layer, Point3 page)
+			{
+				Figure figure = Document.FindFigure(layer);
+				if (figure == null)
+				{
+					return page;
+				}
+				ViewTransform view = figure.ViewTransform;
+				return new Point3((page.X - view.Position.X) * view.ViewportScale,
+					(page.Y - view.Position.Y) * view.ViewportScale,
+					(page.Z - view.Position.Z) * view.ViewportScale);
+			}
+		}
+
+		/// <summary>The Rectangle tool's options in the tools panel's flyout.</summary>
+		private class RectangleOptions : Panel
+		{
+			private readonly RectangleMode mMode;
+			private readonly V12CheckBox mFromCenter;
+
+			public RectangleOptions(RectangleMode mode)
+			{
+				mMode = mode;
+				mFromCenter = new V12CheckBox();
+				mFromCenter.Text = "Draw from the centre";
+				mFromCenter.Location = new Point(8, 2);
+				mFromCenter.AutoSize = true;
+				mFromCenter.Checked = mMode.FromCenter;
+				mFromCenter.CheckedChanged += FromCenterCheckedChanged;
+				Controls.Add(mFromCenter);
+				Size = new Size(180, 28);
+			}
+
+			private void FromCenterCheckedChanged(object sender, System.EventArgs e)
+			{
+				mMode.FromCenter = mFromCenter.Checked;
+			}
+		}
+	}
+
+	/// <summary>A rectangle: an entity whose extents are the rectangle's corners in its figure.</summary>
+	public class RectangleEntity : Entity
+	{
+		private readonly Point3 mMin;
+		private readonly Point3 mMax;
+
+		public RectangleEntity(Point3 min, Point3 max)
+		{
+			mMin = min;
+			mMax = max;
+		}
+
+		public override Box3 GetBoundingBox()
+		{
+			return new Box3(mMin, mMax);
+		}
+	}
+}
