@@ -645,22 +645,33 @@ namespace LANDEFEN.Win32Host
 			if (a[1] == IntPtr.Zero || brush == null || brush.Kind != Kind.Brush)
 				return IntPtr.Zero;
 			int w = a.Int(3), h = a.Int(4);
-			using (Region region = Region.FromHrgn(a[1]))
-			using (Region inner = region.Clone())
+			RectangleF[] scans;
+			using (Region given = Region.FromHrgn(a[1]))
+				scans = given.GetRegionScans(new Matrix());
+			// The shifted copies are built from the region's scan rectangles: libgdiplus combines
+			// a translated region that holds a mask bitmap whole bytes (8 pixels) off.
+			using (Region region = FromScans(scans, 0, 0))
+			using (Region inner = FromScans(scans, 0, 0))
 			{
 				foreach (Point offset in new Point[] { new Point(w, 0), new Point(-w, 0), new Point(0, h), new Point(0, -h) })
 				{
-					using (Region shifted = region.Clone())
-					{
-						shifted.Translate(offset.X, offset.Y);
+					using (Region shifted = FromScans(scans, offset.X, offset.Y))
 						inner.Intersect(shifted);
-					}
 				}
 				region.Exclude(inner);
 				if (brush.Tool != null)
 					OnDc(dc, g => g.FillRegion((Brush)brush.Tool, region));
 			}
 			return new IntPtr(1);
+		}
+
+		static Region FromScans(RectangleF[] scans, int dx, int dy)
+		{
+			Region region = new Region();
+			region.MakeEmpty();
+			foreach (RectangleF scan in scans)
+				region.Union(new RectangleF(scan.X + dx, scan.Y + dy, scan.Width, scan.Height));
+			return region;
 		}
 
 		[Export]
