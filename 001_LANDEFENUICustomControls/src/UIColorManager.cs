@@ -537,7 +537,7 @@ namespace LANDEFEN.UI.CustomControls
                 mBrush = null;
                 mPen = null;
 
-                CustomControlDefaults.SetDefault("Colors", typeof(UIColorManager), mName, mColor);
+                CustomControlDefaults.SetDefault("Colors", typeof(UIColorManager), mName, mColor.SystemColor);
             }
         }
 

@@ -5,8 +5,10 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using LANDEFEN.UI.CustomControls;
+using LANDEFEN.UI.CustomControls.CommonListView;
 using LANDEFEN.UI.CustomControls.CommonTabControl;
 using LANDEFEN.UI.CustomControls.SchematicControl;
+using LANDEFEN.UI.CustomControls.Wizard;
 using CheckState = LANDEFEN.UI.CustomControls.CheckState;
 
 namespace LANDEFEN.CustomControlsExample
@@ -58,6 +60,9 @@ namespace LANDEFEN.CustomControlsExample
 			AddPart("Bitmap form", BuildBitmapFormPage);
 			AddPart("Password dialog", BuildPasswordPage);
 			AddPart("Help tips", BuildHelpTipsPage);
+			AddPart("Message box", BuildMessageBoxPage);
+			AddPart("Wizard", BuildWizardPage);
+			AddPart("List view", BuildListViewPage);
 		}
 
 		protected override void OnLoad(EventArgs e)
@@ -729,6 +734,127 @@ namespace LANDEFEN.CustomControlsExample
 			lookup.Controls.Add(NewLabel("Key:"));
 			lookup.Controls.Add(keyBox);
 			lookup.Controls.Add(look);
+			return page;
+		}
+
+		#endregion
+		#region Message box
+
+		private const string kDontShowID = "ExampleSaveQuestion";
+
+		private Control BuildMessageBoxPage()
+		{
+			Panel page = NewPage("Message box (V12MessageBox)",
+				"The library's message box: standard or own button labels, and a \"don't show again\" box. Once that box is ticked, " +
+				"the question is answered without showing until \"Ask again\" clears the stored choice.");
+			FlowLayoutPanel row = AddRow(page, false);
+			row.Controls.Add(NewButton("Yes / No with \"don't show again\"...", delegate
+			{
+				DialogResult result = V12MessageBox.Show(this, "Save the changes to the drawing before closing?", "Message box",
+					MessageBoxButtons.YesNo, kDontShowID, MessageBoxIcon.Question);
+				Log("Message box answered " + result + (V12MessageBox.CheckDontShow(kDontShowID) ? " (not shown again)" : ""));
+			}));
+			row.Controls.Add(NewButton("Own button labels...", delegate
+			{
+				DialogResult result = V12MessageBox.Show(this, "A file of this name already exists.", "Message box",
+					new string[] { "Replace", "Keep both", "Skip" }, 0, 2);
+				Log("Message box answered " + result + ", button \"" + V12MessageBox.ClickedButtonName + "\"");
+			}));
+			row.Controls.Add(NewButton("Ask again", delegate
+			{
+				CustomControlDefaults.Manager.RemoveDefault("DontShowThisToMeAgain", typeof(V12MessageBox), "DontShowAgain_" + kDontShowID);
+				Log("The stored \"don't show again\" choice is cleared");
+			}));
+			return page;
+		}
+
+		#endregion
+
+		#region Wizard
+
+		private Control BuildWizardPage()
+		{
+			Panel page = NewPage("Wizard (WizardForm, SimplePathModel)",
+				"A three-step wizard: Next checks the step (the name must not be empty), Back returns, the list on the left jumps " +
+				"to a step (the steps before it are checked first) and Finish closes it with the values entered.");
+			FlowLayoutPanel row = AddRow(page, false);
+			row.Controls.Add(NewButton("Run the wizard...", delegate
+			{
+				SimplePathModel model = new SimplePathModel();
+				ExampleStep name = new ExampleStep("Name", "Name the new layer.", new TextBox());
+				ExampleStep kind = new ExampleStep("Kind", "Pick what the layer holds.", new CheckBox());
+				ExampleStep done = new ExampleStep("Done", "Press Finish to make the layer.", null);
+				name.Input.Text = "Layer 1";
+				kind.Input.Text = "Printable";
+				model.Steps.Add(name);
+				model.Steps.Add(kind);
+				model.Steps.Add(done);
+				using (WizardForm wizard = new WizardForm(model))
+				{
+					wizard.Text = "New layer";
+					DialogResult result = wizard.ShowWizard(this);
+					Log("Wizard closed with " + result + (result == DialogResult.OK ? ": layer \"" + name.Input.Text + "\", printable " +
+						((CheckBox)kind.Input).Checked : ""));
+				}
+			}));
+			return page;
+		}
+
+		#endregion
+
+		#region List view
+
+		private Control BuildListViewPage()
+		{
+			Panel page = NewPage("List view (CommonListView)",
+				"Click an item to select it, Ctrl+click or drag on empty space to select more, arrow keys move the selection. " +
+				"F2 (or a second slow click) renames the selected item; a name that is already taken is refused.");
+			FlowLayoutPanel row = AddRow(page, false);
+			CommonListView list = new CommonListView();
+			list.Dock = DockStyle.Fill;
+			list.BackColor = Color.White;
+			list.MultiSelect = true;
+			list.LabelEdit = true;
+			list.ViewModes.Add(new IconTextModeDesc());
+			list.ViewModes.Add(new OneColumnIconTextModeDesc());
+			list.ViewModes.Add(new MultiColumnIconTextModeDesc());
+			list.ViewModes.Add(new IconOnlyModeDesc());
+			list.IconSizes.Add(new Size(32, 32));
+			list.IconSizes.SelectedIndex = 0;
+			list.ViewModes.SelectedIndex = 0;
+			string[] names = { "Walls", "Doors", "Windows", "Furniture", "Dimensions", "Text", "Grid", "Plants", "Lights", "Pipes" };
+			Color[] colors = { Color.SteelBlue, Color.Peru, Color.SkyBlue, Color.OliveDrab, Color.Crimson, Color.DimGray, Color.Silver, Color.ForestGreen, Color.Gold, Color.Teal };
+			for (int i = 0; i < names.Length; i++)
+				list.Items.Add(new ExampleItem(list, names[i], colors[i]));
+			list.SelectedIndexChanged += delegate
+			{
+				List<string> selected = new List<string>();
+				foreach (ICommonListViewItem item in list.SelectedItems)
+					selected.Add(item.ItemName);
+				Log("Selected items: " + (selected.Count == 0 ? "none" : string.Join(", ", selected.ToArray())));
+			};
+			list.ItemRenaming += delegate(CommonListViewRenameEventArgs e)
+			{
+				foreach (ICommonListViewItem item in list.Items)
+					if (item != e.Item && item.ItemName == e.NewName)
+					{
+						e.RenameAction = RenameAction.BackEdit;
+						Log("\"" + e.NewName + "\" is taken; pick another name");
+						return;
+					}
+				Log("Renamed \"" + e.OriginalName + "\" to \"" + e.NewName + "\"");
+			};
+			ComboBox mode = new ComboBox();
+			mode.DropDownStyle = ComboBoxStyle.DropDownList;
+			mode.Width = 200;
+			foreach (AViewModeDesc desc in list.ViewModes)
+				mode.Items.Add(desc.UIName);
+			mode.SelectedIndex = 0;
+			mode.SelectedIndexChanged += delegate { list.ViewModes.SelectedIndex = mode.SelectedIndex; };
+			row.Controls.Add(NewLabel("View:"));
+			row.Controls.Add(mode);
+			page.Controls.Add(list);
+			list.BringToFront();
 			return page;
 		}
 
