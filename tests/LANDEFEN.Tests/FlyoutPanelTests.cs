@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using LANDEFEN.UI.CustomControls;
@@ -9,33 +8,11 @@ namespace LANDEFEN.Tests
 {
 	public class FlyoutPanelTests
 	{
-		/// <summary>The defaults the host gives the controls (CustomControlDefaults.Manager).</summary>
-		class Defaults : ICustomControlsDefaultsManager
-		{
-			readonly Dictionary<string, object> mValues = new Dictionary<string, object>();
-
-			public object GetDefault(string category, Type key, string id, object defaultValue)
-			{
-				object value;
-				return mValues.TryGetValue(category + key + id, out value) ? value : defaultValue;
-			}
-
-			public void SetDefault(string category, Type key, string id, object value) { mValues[category + key + id] = value; }
-			public bool HasDefault(string category, Type key) { return false; }
-			public bool HasDefault(string category, Type key, string id) { return mValues.ContainsKey(category + key + id); }
-			public void RemoveDefault(string category, Type key) { }
-			public void RemoveDefault(string category, Type key, string id) { mValues.Remove(category + key + id); }
-			public bool ShowInfoButtonDefault { get { return false; } }
-			public Form TopLevelForm { get { return null; } }
-			public Font DefaultUIFont { get { return Control.DefaultFont; } }
-			public Font GetUIFont(float size, FontStyle style) { return new Font(Control.DefaultFont.FontFamily, size, style); }
-		}
-
 		[Fact]
 		public void FlyoutShownWithoutActivationBecomesVisible()
 		{
 			if (CustomControlDefaults.Manager == null)
-				CustomControlDefaults.Manager = new Defaults();
+				CustomControlDefaults.Manager = new ControlDefaults();
 			using (Form main = new Form())
 			{
 				TextBox box = new TextBox();
