@@ -60,6 +60,21 @@ namespace LANDEFEN.Tests
 			Mouse(control, "Up", button, to.X, to.Y);
 		}
 
+		/// <summary>The control of the given name (or, with a title, the one whose Title property
+		/// has it) anywhere under the parent.</summary>
+		public static T Find<T>(Control parent, string name) where T : Control
+		{
+			foreach (Control child in parent.Controls)
+			{
+				PropertyInfo title = child.GetType().GetProperty("Title");
+				bool named = child.Name == name || (title != null && Equals(title.GetValue(child, null), name));
+				Control found = named ? child : Find<Control>(child, name);
+				if (found != null)
+					return (T)found;
+			}
+			return null;
+		}
+
 		public static void Raise(Control control, string handler, EventArgs e)
 		{
 			typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { e.GetType() }, null)

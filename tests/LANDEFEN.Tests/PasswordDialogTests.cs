@@ -6,17 +6,6 @@ namespace LANDEFEN.Tests
 {
 	public class PasswordDialogTests
 	{
-		static T Find<T>(Control parent, string name) where T : Control
-		{
-			foreach (Control child in parent.Controls)
-			{
-				Control found = child.Name == name ? child : Find<Control>(child, name);
-				if (found != null)
-					return (T)found;
-			}
-			return null;
-		}
-
 		[Fact]
 		public void OkGivesTheTypedPassword()
 		{
@@ -24,8 +13,8 @@ namespace LANDEFEN.Tests
 			using (PasswordDialog dialog = new PasswordDialog("Protected file"))
 			{
 				dialog.Show();
-				TextBox box = Find<TextBox>(dialog, "mPasswordTextBox");
-				Button ok = Find<Button>(dialog, "mOKButton");
+				TextBox box = UserInput.Find<TextBox>(dialog, "mPasswordTextBox");
+				Button ok = UserInput.Find<Button>(dialog, "mOKButton");
 				Assert.False(ok.Enabled);
 				box.Text = "secret";
 				Assert.True(ok.Enabled);
@@ -47,9 +36,9 @@ namespace LANDEFEN.Tests
 			{
 				dialog.Message = PasswordDialog.PasswordTryAgainMessage;
 				dialog.Show();
-				Assert.Equal(PasswordDialog.PasswordTryAgainMessage, Find<Label>(dialog, "mMessageLabel").Text);
-				Find<TextBox>(dialog, "mPasswordTextBox").Text = "wrong";
-				Find<Button>(dialog, "mCancelButton").PerformClick();
+				Assert.Equal(PasswordDialog.PasswordTryAgainMessage, UserInput.Find<Label>(dialog, "mMessageLabel").Text);
+				UserInput.Find<TextBox>(dialog, "mPasswordTextBox").Text = "wrong";
+				UserInput.Find<Button>(dialog, "mCancelButton").PerformClick();
 				Assert.Equal(DialogResult.Cancel, dialog.DialogResult);
 				Assert.Null(dialog.Password);
 			}
