@@ -32,6 +32,13 @@ namespace LANDEFEN.Tests
 				Assert.Equal(new Point(480, 300), balloon.Location);
 				Assert.True(balloon.Region.IsVisible(20, 4));
 				Assert.False(balloon.Region.IsVisible(2, 2));
+				// The outline is one pixel wide: black on the edge, the balloon's colour inside.
+				using (Bitmap picture = new Bitmap(balloon.Width, balloon.Height))
+				{
+					balloon.DrawToBitmap(picture, new Rectangle(Point.Empty, balloon.Size));
+					Assert.Equal(Color.Black.ToArgb(), picture.GetPixel(1, 48).ToArgb());
+					Assert.Equal(balloon.BackColor.ToArgb(), picture.GetPixel(3, 48).ToArgb());
+				}
 
 				balloon.Activate(false);
 				Assert.False(balloon.Visible);
