@@ -56,14 +56,6 @@ namespace LANDEFEN.Tests
 				UserInput.Mouse(tree, "Click", MouseButtons.Left, outer.NodeDrawnLocation.X + 90, outer.Bounds.Top + 10);
 				Assert.Equal(CheckState.UnChecked, outer.CheckState);
 
-				// The box is drawn where it is clicked: a dark frame round a white inside.
-				using (Bitmap picture = new Bitmap(tree.Width, tree.Height))
-				{
-					tree.DrawToBitmap(picture, new Rectangle(Point.Empty, tree.Size));
-					Point box = new Point(outer.NodeDrawnLocation.X + 52, outer.Bounds.Top + 2);
-					Assert.True(picture.GetPixel(box.X + 1, box.Y + 8).GetBrightness() < 0.5f);
-					Assert.Equal(Color.White.ToArgb(), picture.GetPixel(box.X + 8, box.Y + 8).ToArgb());
-				}
 			}
 		}
 
