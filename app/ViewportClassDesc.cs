@@ -22,9 +22,9 @@ namespace LANDEFEN.Host
 			FixedWidth = false;
 			FixedHeight = false;
 			Dockable = true;
-			Floatable = false;
-			CreateFloaterAction = false;
-			CreateSecondaryViewAction = false;
+			Floatable = true;
+			CreateFloaterAction = true;
+			CreateSecondaryViewAction = true;
 		}
 
 		public override Control GetCustomControl()

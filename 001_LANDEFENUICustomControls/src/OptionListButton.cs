@@ -395,7 +395,9 @@ namespace LANDEFEN.UI.CustomControls {
 			/// </summary>
 			protected override void OnLostFocus (EventArgs e) {
 				base.OnLostFocus (e);
-				if (mButton.mListForm != null) {
+				// Mono raises this while the form is being disposed; disposing it again would
+				// recurse without end.
+				if (mButton.mListForm != null && !mButton.mListForm.Disposing) {
 					mButton.mListForm.Dispose ();
 				}
 			}

@@ -599,6 +599,9 @@ namespace LANDEFEN.UI.CustomControls
         {
             // record the clicked button name
             mClickedButtonName = ((Button)sender).Text;
+            // Set before DialogResult: Mono closes a modal form as soon as DialogResult is set, and
+            // OnClosed must then already know that a button chose the result.
+            mButtonCloseMessageBox = true;
 
             // record this clicked button index in the button list
             Button clickButton = (Button)sender;
@@ -641,8 +644,6 @@ namespace LANDEFEN.UI.CustomControls
                 // also reports OK. Callers tell such buttons apart through ClickedButtonName.
                 DialogResult = DialogResult.OK;
             }
-
-            mButtonCloseMessageBox = true;
 
             Close();
         }

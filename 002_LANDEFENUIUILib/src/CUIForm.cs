@@ -466,7 +466,7 @@ namespace LANDEFEN.UI.UILib
 
 		string GetFilePart( string path )
 			{
-			return path.Substring( path.LastIndexOf( '\\' ) + 1 );
+			return path.Substring( path.LastIndexOfAny( new char[] { '\\', '/' } ) + 1 );
 			}
 
 		void ResetHander( object sender, EventArgs args )
@@ -641,6 +641,51 @@ namespace LANDEFEN.UI.UILib
 				// edge and 20 down.
 				Location = new Point( bounds.Right - toolbar.Width - 10, 20 );
 				Controls.Add( toolbar );
+				AddControlButtons( toolbar );
+				}
+
+			// One button per dockable custom control, grouped by category; a button dragged onto
+			// a pane drops a new instance of its control there.
+			void AddControlButtons( AutoLayoutPanel toolbar )
+				{
+				Hashtable tables = new Hashtable();
+				ArrayList cats = new ArrayList();
+				foreach ( ACustomControlClassDesc cd in ACustomControlClassDesc.CustomControlClassDescs )
+					{
+					if ( !cd.Dockable )
+						continue;
+					string cat = cd.ActionCategoryID == null ? "" : cd.ActionCategoryID;
+					CatTable ct = (CatTable) tables[cat];
+					if ( ct == null )
+						{
+						ct = new CatTable( cat );
+						tables[cat] = ct;
+						cats.Add( ct );
+						}
+					ct.Add( cd );
+					}
+				cats.Sort();
+				foreach ( CatTable ct in cats )
+					{
+					V12Label label = new V12Label();
+					label.Text = ct.ToString();
+					toolbar.Append( label, UIInfo.ColumnWidth(6) );
+					ct.Sort();
+					foreach ( ACustomControlClassDesc cd in ct )
+						{
+						PushButton but = new PushButton();
+						but.Text = cd.Name;
+						but.Tag = cd;
+						but.MouseDown += new MouseEventHandler( DragHandler );
+						toolbar.Append( but, UIInfo.ColumnWidth(6) );
+						}
+					}
+				}
+
+			void DragHandler( object sender, MouseEventArgs args )
+				{
+				Control but = (Control) sender;
+				but.DoDragDrop( new ControlContainer( (ACustomControlClassDesc) but.Tag ), DragDropEffects.Copy );
 				}
 			}
 

@@ -32,17 +32,24 @@ namespace LANDEFEN.UI.UILib
 		}
 
 		/// <summary>
-		/// Takes the text after the last backslash and before the first dot, so "a\b.c.cui" gives
-		/// "b". A name with no dot throws.
+		/// Takes the text after the last backslash (or slash) and before the first dot, so
+		/// "a\b.c.cui" gives "b". A name with no dot throws.
 		/// </summary>
 		public static string GetDesktopName(string file)
 		{
-			string n = file.Substring(file.LastIndexOf('\\')+1);
+			string n = file.Substring(file.LastIndexOfAny(new char[] {'\\', '/'})+1);
 			return n.Substring(0, n.IndexOf('.'));
 		}
 
 		internal static void CreateActionItems()
 		{
+			// Each desktop file gets its command, named as StandardFile names the start-up desktop.
+			string folder = AppDomain.CurrentDomain.BaseDirectory + @"\User Interface\Desktops\";
+			foreach (string file in System.IO.Directory.GetFiles(folder, "*.cui"))
+			{
+				DesktopActionItem dai = new DesktopActionItem(folder + System.IO.Path.GetFileName(file));
+				Core.ActionManager[dai.ID] = dai;
+			}
 		}
 
 		public override object DoInvoke(object instance, Type classType, Type returnType, params object[] iparameters)

@@ -481,18 +481,6 @@ namespace LANDEFEN.UI.UILib
             mViewScale.AutoToolTip = true;
             mViewScale.DropDownItemClicked += new ToolStripItemClickedEventHandler(viewScale_DropDownItemClicked);
 
-            // If the core UI context is not ready yet, setup is deferred to the startup event.
-            // Either way Setup uses mSnapButton, which is only assigned later in this constructor.
-            // So the immediate path depends on the order in which these lines run.
-            if (Core.ActiveUIContext != null)
-            {
-                Setup();
-            }
-            else
-            {
-                Core.StartupEvent += new StartupEventHandler(Core_StartupEvent);
-            }
-
             mViewScale.AutoSize = true;
             this.Items.Add(mViewScale);
 
@@ -702,6 +690,17 @@ namespace LANDEFEN.UI.UILib
             space.AutoSize = false;
             space.Width = kSpaceWidth;
             this.Items.Add(space);
+
+            // If the core UI context is not ready yet, setup is deferred to the startup event.
+            // Setup uses the buttons made above, so it comes last.
+            if (Core.ActiveUIContext != null)
+            {
+                Setup();
+            }
+            else
+            {
+                Core.StartupEvent += new StartupEventHandler(Core_StartupEvent);
+            }
         }
 
         #endregion Construction Code
