@@ -44,6 +44,8 @@ namespace LANDEFEN.Host
 			Core.PreferencesManager.RegisterPreferences(typeof(UIPreferences));
 			Core.PreferencesManager.RegisterPreferences(typeof(AutoSavePreferences));
 			Core.PreferencesManager.RegisterPreferences(typeof(DocumentPreferences));
+			// The core's category of the desktop commands, which the UI files them under.
+			Core.CategoryManager.RegisterCategory("Category.Actions.UserInterface.Desktops", "Desktops");
 			Core.TypeManager.PlugInsLoaded();
 
 			MainForm form = new MainForm();

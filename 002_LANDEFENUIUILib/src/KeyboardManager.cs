@@ -144,7 +144,7 @@ namespace LANDEFEN.UI.UILib {
       msfd.FilterIndex = 0;
 
       if(msfd.ShowDialog() == DialogResult.OK) {
-        LoadFile(shortcuts, msfd.FileName);
+        LoadFile(msShortcuts, msfd.FileName, false); // the tables of every context, as SaveFile writes them
       }
     }
 

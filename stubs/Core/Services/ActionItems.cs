@@ -297,6 +297,10 @@ namespace LANDEFEN.CoreApi
 		public bool Public = true;
 		public bool AutoBeginAccept;
 		public bool InitEnabled = true;
+		/// <summary>The action also wants the key-up of its shortcut (a sticky key).</summary>
+		public bool WantsKeyUp;
+		/// <summary>Sticky-key interval in seconds.</summary>
+		public float StickyKeyInterval;
 		public SupportedEditorModes SupportedEditorModes = SupportedEditorModes.Normal;
 	}
 
@@ -452,6 +456,8 @@ namespace LANDEFEN.CoreApi
 		public override SupportedEditorModes SupportedEditorModes { get { return mDesc.SupportedEditorModes; } }
 		public override bool Public { get { return mDesc.Public; } }
 		public override bool AutoBeginAccept { get { return mDesc.AutoBeginAccept; } }
+		public override bool WantsKeyUp { get { return mDesc.WantsKeyUp; } }
+		public override float StickyKeyInterval { get { return mDesc.StickyKeyInterval; } }
 	}
 
 	/// <summary>

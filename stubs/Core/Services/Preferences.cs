@@ -501,7 +501,7 @@ namespace LANDEFEN.CoreApi
 		}
 
 		[ActionDesc(ID = "Action.DrawingGuides.OSnap", UIName = "Object Snap", Description = "Turns object snap on or off",
-			CategoryID = "Category.Actions.DrawingGuides")]
+			CategoryID = "Category.Actions.DrawingGuides", WantsKeyUp = true, StickyKeyInterval = 0.25f)]
 		private static void ToggleObjectSnap()
 		{
 			LivePreferences.SnapOn = !LivePreferences.SnapOn;
