@@ -241,5 +241,277 @@ namespace LANDEFEN.Tests
 				Core.DefaultsManager.RemoveDefault("Desktop", typeof(DesktopManager), "Startup");
 			}
 		}
+
+		[Fact]
+		public void ViewsShowInTheSecondaryViewSwitchAndFloat()
+		{
+			Menu("View", "Desktops", "Secondary").PerformClick();
+			Assert.True(Menu("View", "All Views", "Viewport").Enabled);
+			Menu("View", "All Views", "Viewport").PerformClick();
+			SecondaryView secondary = (SecondaryView)App.SecondaryView;
+			ViewFrame frame = secondary.Controls.OfType<ViewFrame>().Single();
+			Assert.IsAssignableFrom<LANDEFEN.Components.Viewport.ViewPanelAPI.AViewport>(frame.View);
+
+			ViewListButton views = frame.ViewToolbar.ViewListButton;
+			Mouse(views, "OnMouseDown", 5, 5);
+			ListBox list = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<ListBox>()).Single();
+			int tools = list.Items.Cast<object>().ToList().FindIndex(item => item.ToString() == "Tools");
+			Mouse(list, "OnMouseDown", 5, list.GetItemRectangle(tools).Top + 2);
+			Assert.True(list.IsDisposed);
+			Assert.Equal("Tools", frame.ClassDesc.Name);
+			Control view = frame.View;
+
+			// Dragging the frame's toolbar down takes the view out into a window of its own.
+			Mouse(frame.ViewToolbar, "OnMouseDown", 300, 5);
+			Mouse(frame.ViewToolbar, "OnMouseMove", 300, 50);
+			Mouse(frame.ViewToolbar, "OnMouseUp", 300, 50);
+			CustomControlForm floater = Application.OpenForms.OfType<CustomControlForm>().Single();
+			Assert.Same(view, floater.ViewFrame.View);
+			Assert.Empty(secondary.Controls);
+			Button(floater, "X").PerformClick();
+			Assert.True(floater.IsDisposed);
+			Menu("View", "Desktops", "Viewport").PerformClick();
+		}
+
+		[Fact]
+		public void SecondaryActionsFollowTheSecondaryViewAndTiledFramesKeepTheirSplitters()
+		{
+			AActionItem viewport = Core.ActionManager["Action.CustomControls.Viewport.Secondary"];
+			Assert.False(viewport.Enabled);
+			Menu("View", "Desktops", "Secondary").PerformClick();
+			Assert.True(viewport.Enabled);
+			SecondaryView secondary = (SecondaryView)App.SecondaryView;
+
+			SecondaryView.TileFrames = true;
+			viewport.Invoke();
+			Core.ActionManager["Action.CustomControls.Tools.Secondary"].Invoke();
+			Assert.Equal(new[] { "ViewFrame", "ViewSplitter", "ViewFrame" }, secondary.Controls.Cast<Control>().Select(c => c.GetType().Name));
+			Button(secondary.Controls[0], "X").PerformClick();
+			Assert.Equal("Tools", ((ViewFrame)secondary.Controls.Cast<Control>().Single()).ClassDesc.Name);
+
+			SecondaryView.TileFrames = false;
+			viewport.Invoke();
+			Assert.Equal("Viewport", ((ViewFrame)secondary.Controls.Cast<Control>().Single()).ClassDesc.Name);
+			Button(secondary.Controls[0], "X").PerformClick();
+			Assert.Empty(secondary.Controls);
+			Menu("View", "Desktops", "Viewport").PerformClick();
+			Assert.False(viewport.Enabled);
+		}
+
+		[Fact]
+		public void FloaterActionShowsTheViewModelessOrModal()
+		{
+			AActionItem floater = Core.ActionManager["Action.CustomControls.Tools.Floater"];
+			CustomControlForm form = (CustomControlForm)floater.Invoke();
+			Assert.True(form.Visible);
+			Assert.Equal("Tools", form.Text);
+			Assert.IsType<LANDEFEN.Host.ToolsPalette>(form.ViewFrame.View);
+			form.Close();
+
+			// Shown modally, the form is handed back only when it closes with OK.
+			WhenOpen(f => f as CustomControlForm, f => f.DialogResult = DialogResult.Cancel);
+			Assert.Null(floater.Invoke(null, true));
+			WhenOpen(f => f as CustomControlForm, f => f.DialogResult = DialogResult.OK);
+			form = (CustomControlForm)floater.Invoke(null, true);
+			Assert.NotNull(form);
+			form.Dispose();
+		}
+
+		class Mark : RestoreObject
+		{
+			public bool Done = true;
+
+			public override void Restore()
+			{
+				Done = false;
+			}
+
+			public override void Redo()
+			{
+				Done = true;
+			}
+		}
+
+		static ActionItemButton ToolbarButton(Control desktop, string action)
+		{
+			return Find<ActionItemButton>(desktop, b => b.ActionName == action);
+		}
+
+		[Fact]
+		public void ToolbarButtonsMenusAndTogglesRunTheirActions()
+		{
+			Mark mark = new Mark();
+			Core.UndoManager.Begin();
+			Core.UndoManager.Put(mark);
+			Core.UndoManager.Accept("Mark");
+			ToolbarButton(Desktop, "Action.UndoManager.Undo").PerformClick();
+			Assert.False(mark.Done);
+			Menu("Edit", "Redo").PerformClick();
+			Assert.True(mark.Done);
+
+			bool snap = OSnapPreferences.ObjectSnapOn;
+			using (ActionItemToggle toggle = new ActionItemToggle("Action.DrawingGuides.OSnap"))
+			{
+				MethodInfo click = typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance);
+				click.Invoke(toggle, new object[] { EventArgs.Empty });
+				Assert.Equal(!snap, OSnapPreferences.ObjectSnapOn);
+				click.Invoke(toggle, new object[] { EventArgs.Empty });
+				Assert.Equal(snap, OSnapPreferences.ObjectSnapOn);
+			}
+		}
+
+		[Fact]
+		public void ActionStateReachesTheLinkedMenuItemsAndButtons()
+		{
+			AActionItem undo = Core.ActionManager["Action.UndoManager.Undo"];
+			ActionItemButton button = ToolbarButton(Desktop, "Action.UndoManager.Undo");
+			MenuItem item = Menu("Edit", "Undo");
+			undo.Enabled = false;
+			undo.Checked = true;
+			Assert.False(button.Enabled);
+			Assert.False(item.Enabled);
+			Assert.True(button.Checked);
+			Assert.True(item.Checked);
+			undo.Checked = false;
+			undo.Enabled = true;
+			Assert.True(button.Enabled && item.Enabled);
+			Assert.False(button.Checked || item.Checked);
+		}
+
+		[Fact]
+		public void ButtonsAndMenusTakeTheirLookFromTheirActions()
+		{
+			using (ActionItemButton missing = new ActionItemButton("Action.NoSuch"))
+			using (ActionItemToggle missingToggle = new ActionItemToggle("Action.NoSuch"))
+			using (ActionItemButton snap = new ActionItemButton("Action.DrawingGuides.OSnap"))
+			using (ActionItemButton desktops = new ActionItemButton("Actions.Category.Actions.UserInterface.Desktops"))
+			{
+				Assert.Equal(System.Drawing.Color.Red, missing.ForeColor);
+				Assert.Equal("Missing Action Item: Action.NoSuch", missing.GetTip());
+				Assert.False(missingToggle.Enabled);
+				Assert.Equal("Turns object snap on or off (F3)", snap.GetTip());
+				Assert.False(snap.MenuButton);
+				Assert.True(desktops.MenuButton);
+			}
+
+			// A menu built from a group leaves out the IDs no action answers to.
+			ActionGroup group = new ActionGroup("Action.Tests.Group", "Group", "Category.Actions.Groups", "Group");
+			group.Add("Action.NoSuch", false);
+			group.Add("Action.DrawingGuides.OSnap", false);
+			MenuItem menu = ActionGroupManager.ConvertToMenu(group);
+			Assert.Equal(new[] { "Object Snap     \tF3" }, menu.MenuItems.Cast<MenuItem>().Select(i => i.Text));
+			menu.Dispose();
+		}
+
+		static bool Tap(Keys key)
+		{
+			bool down = MessageFilter.DispatchShortcut((int)key, KeyState.KeyDown);
+			return MessageFilter.DispatchShortcut((int)key, KeyState.KeyUp) || down;
+		}
+
+		[Fact]
+		public void ShortcutsRunTheirActionsAndKeyboardFilesSaveAndLoad()
+		{
+			ShortcutTable keys = KeyboardManager.StandardShortcuts;
+			bool snap = OSnapPreferences.ObjectSnapOn;
+			Assert.True(Tap(Keys.F3));
+			Assert.Equal(!snap, OSnapPreferences.ObjectSnapOn);
+			Tap(Keys.F3);
+			Assert.Equal(snap, OSnapPreferences.ObjectSnapOn);
+
+			string file = TempFile("Keys.kbd");
+			AnswerFile(file);
+			Menu("File", "Save Keyboard File").PerformClick();
+			KeyboardManager.RemoveShortcut(KeyboardManager.GetShortcutFor(Keys.F3, keys), keys);
+			Assert.False(Tap(Keys.F3));
+
+			AnswerFile(file);
+			Menu("File", "Load Keyboard File").PerformClick();
+			Assert.Equal("Object Snap", KeyboardManager.GetShortcutFor(Keys.F3, keys).Name);
+			Assert.True(Tap(Keys.F3));
+			Assert.Equal(!snap, OSnapPreferences.ObjectSnapOn);
+			Tap(Keys.F3);
+			Directory.Delete(Path.GetDirectoryName(file), true);
+		}
+
+		static void WaitFor(Func<bool> condition)
+		{
+			for (int i = 0; i < 100 && !condition(); i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(10);
+			}
+		}
+
+		[Fact]
+		public void HeldStickyKeyRunsItsActionAgainAtRelease()
+		{
+			bool snap = OSnapPreferences.ObjectSnapOn;
+			// The timer of an earlier tap of the key must have run out first.
+			WaitFor(() => false);
+			Assert.True(MessageFilter.DispatchShortcut((int)Keys.F3, KeyState.KeyDown));
+			// Held, the key runs its action once; repeated key-downs of the held key do nothing.
+			WaitFor(() => OSnapPreferences.ObjectSnapOn != snap);
+			Assert.Equal(!snap, OSnapPreferences.ObjectSnapOn);
+			Assert.False(MessageFilter.DispatchShortcut((int)Keys.F3, KeyState.KeyDown));
+			Assert.True(MessageFilter.DispatchShortcut((int)Keys.F3, KeyState.KeyUp));
+			Assert.Equal(snap, OSnapPreferences.ObjectSnapOn);
+		}
+
+		[Fact]
+		public void StandardKeyboardFileOfAnotherBuildGivesWayAndUnknownActionsAreDropped()
+		{
+			ShortcutTable keys = KeyboardManager.StandardShortcuts;
+			string user = KeyboardManager.StandardFile;
+			try
+			{
+				KeyboardManager.RemoveShortcut(KeyboardManager.GetShortcutFor(Keys.F3, keys), keys);
+				Core.ActionManager["Action.CUI.SaveStandardKeyboardFile"].Invoke();
+				KeyboardManager.LoadStandardKeyboardFile();
+				Assert.Null(KeyboardManager.GetShortcutFor(Keys.F3, keys));
+
+				string text = File.ReadAllText(user);
+				string version = "\"LANDEFEN.Version\">" + LANDEFEN.Kernel.ManagedUtilities.BuildUtil.GetBuildNumber() + "<";
+				Assert.Contains(version, text);
+				File.WriteAllText(user, text.Replace(version, "\"LANDEFEN.Version\">-5<"));
+				KeyboardManager.LoadStandardKeyboardFile();
+				Assert.NotNull(KeyboardManager.GetShortcutFor(Keys.F3, keys));
+
+				File.WriteAllText(user, text.Replace("Action.Viewport.SelectAll", "Action.NoSuch"));
+				KeyboardManager.LoadStandardKeyboardFile();
+				Assert.Null(KeyboardManager.GetShortcutFor(Keys.Control | Keys.A, keys));
+				Assert.NotNull(KeyboardManager.GetShortcutFor(Keys.Control | Keys.N, keys));
+			}
+			finally
+			{
+				File.Delete(user);
+				KeyboardManager.LoadStandardKeyboardFile();
+			}
+			Assert.NotNull(KeyboardManager.GetShortcutFor(Keys.F3, keys));
+		}
+
+		[Fact]
+		public void KeysTypedIntoTextFieldsAreNoShortcuts()
+		{
+			using (Form form = new Form())
+			{
+				TextBox text = new TextBox();
+				Panel panel = new Panel();
+				form.Controls.Add(text);
+				form.Controls.Add(panel);
+				form.Show();
+				MessageFilter filter = new MessageFilter();
+				bool snap = OSnapPreferences.ObjectSnapOn;
+				foreach (Control target in new Control[] { text, panel })
+				{
+					Message down = Message.Create(target.Handle, 0x0100, (IntPtr)Keys.F3, IntPtr.Zero);
+					Message up = Message.Create(target.Handle, 0x0101, (IntPtr)Keys.F3, IntPtr.Zero);
+					Assert.Equal(target == panel, filter.PreFilterMessage(ref down));
+					Assert.Equal(target == panel, filter.PreFilterMessage(ref up));
+				}
+				Assert.Equal(!snap, OSnapPreferences.ObjectSnapOn);
+				Tap(Keys.F3);
+			}
+		}
 	}
 }
