@@ -420,18 +420,25 @@ namespace LANDEFEN.Tests
 			Assert.Equal(snap, OSnapPreferences.ObjectSnapOn);
 
 			string file = TempFile("Keys.kbd");
-			AnswerFile(file);
-			Menu("File", "Save Keyboard File").PerformClick();
-			KeyboardManager.RemoveShortcut(KeyboardManager.GetShortcutFor(Keys.F3, keys), keys);
-			Assert.False(Tap(Keys.F3));
+			try
+			{
+				AnswerFile(file);
+				Menu("File", "Save Keyboard File").PerformClick();
+				KeyboardManager.RemoveShortcut(KeyboardManager.GetShortcutFor(Keys.F3, keys), keys);
+				Assert.False(Tap(Keys.F3));
 
-			AnswerFile(file);
-			Menu("File", "Load Keyboard File").PerformClick();
-			Assert.Equal("Object Snap", KeyboardManager.GetShortcutFor(Keys.F3, keys).Name);
-			Assert.True(Tap(Keys.F3));
-			Assert.Equal(!snap, OSnapPreferences.ObjectSnapOn);
-			Tap(Keys.F3);
-			Directory.Delete(Path.GetDirectoryName(file), true);
+				AnswerFile(file);
+				Menu("File", "Load Keyboard File").PerformClick();
+				Assert.Equal("Object Snap", KeyboardManager.GetShortcutFor(Keys.F3, keys).Name);
+				Assert.True(Tap(Keys.F3));
+				Assert.Equal(!snap, OSnapPreferences.ObjectSnapOn);
+				Tap(Keys.F3);
+			}
+			finally
+			{
+				KeyboardManager.LoadStandardKeyboardFile();
+				Directory.Delete(Path.GetDirectoryName(file), true);
+			}
 		}
 
 		static void WaitFor(Func<bool> condition)
