@@ -1605,6 +1605,9 @@ namespace LANDEFEN.UI.CustomControls
 
             if ((mDragging & DragState.Moving) != 0)
             {
+                // Moving the palette into or out of a floating form can drop the mouse capture
+                // (the window is unviewable for a moment); taking it back keeps the drag going.
+                Capture = true;
                 DoMouseDragToMove(e);
             }
         }

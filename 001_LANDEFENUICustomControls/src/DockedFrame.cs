@@ -1574,7 +1574,7 @@ namespace LANDEFEN.UI.CustomControls
 
             // Dragging ( in momemnt, means moving only ), cap work area.
             if (mIsDragging)
-            { DoMouseDragToMove(e); }
+            { Capture = true; DoMouseDragToMove(e); }
         }
 
         /// <summary>

@@ -1,0 +1,134 @@
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using LANDEFEN.AppApi;
+using LANDEFEN.CoreApi;
+using LANDEFEN.Host;
+using LANDEFEN.UI.CustomControls;
+using LANDEFEN.UI.UILib;
+using Xunit;
+
+namespace LANDEFEN.Tests
+{
+	[Collection("Program")]
+	public class PaletteTests
+	{
+		readonly ProgramFixture mProgram;
+
+		public PaletteTests(ProgramFixture program)
+		{
+			mProgram = program;
+		}
+
+		static MenuItem PaletteMenuItem(string text)
+		{
+			foreach (MenuItem top in App.TopLevelForm.Menu.MenuItems)
+				foreach (MenuItem item in top.MenuItems)
+					if (top.Text.Replace("&", "") == "Palettes" && item.Text.Split('\t')[0].Replace("&", "").Trim() == text)
+						return item;
+			return null;
+		}
+
+		/// <summary>Presses the palette's title bar, moves the mouse to the screen point and lets go.</summary>
+		internal static void DragTitleBar(Control palette, Point screen)
+		{
+			Mouse(palette, "OnMouseDown", new Point(20, 8), MouseButtons.Left);
+			Cursor.Position = screen;
+			Mouse(palette, "OnMouseMove", palette.PointToClient(screen), MouseButtons.Left);
+			Mouse(palette, "OnMouseMove", palette.PointToClient(screen), MouseButtons.Left);
+			Mouse(palette, "OnMouseUp", palette.PointToClient(screen), MouseButtons.Left);
+			Application.DoEvents();
+		}
+
+		static void Mouse(Control c, string method, Point p, MouseButtons button)
+		{
+			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(c, new object[] { new MouseEventArgs(button, 1, p.X, p.Y, 0) });
+		}
+
+		static Control RightPane()
+		{
+			Control rightPane = null;
+			foreach (Control c in ((Control)App.DockPanel).Controls)
+				if (c is DockPane && (rightPane == null || c.Left > rightPane.Left))
+					rightPane = c;
+			return rightPane;
+		}
+
+		static object Stored(string key)
+		{
+			return Core.DefaultsManager.GetDefault("Palettes", typeof(PaletteManager).Assembly.GetType("LANDEFEN.UI.UILib.DockPaletteDesc"), ToolsPalette.ActionID + key);
+		}
+
+		[Fact]
+		public void PalettesMenuClosesReopensAndADragFloatsAndDocksTheToolsPaletteWhichKeepsItsPlace()
+		{
+			MenuItem tools = PaletteMenuItem("Tools");
+			Assert.True(tools.Checked);
+			tools.PerformClick();
+			Assert.Null(App.GetPalette(ToolsPalette.ActionID));
+			Assert.False(Core.ActionManager[ToolsPalette.ActionID].Checked);
+			Assert.Equal(false, Stored("Opened"));
+			tools.PerformClick();
+			Control palette = App.GetPalette(ToolsPalette.ActionID).Parent;
+			Assert.IsType<DockPalette>(palette);
+			Assert.Same(App.TopLevelForm, palette.FindForm());
+
+			DragTitleBar(palette, App.TopLevelForm.PointToScreen(new Point(300, 200)));
+			Assert.IsType<FloatPaletteForm>(palette.FindForm());
+			Point floated = palette.FindForm().Location;
+
+			tools.PerformClick();
+			Assert.Equal((int)DockState.Undocked, Stored("DockState"));
+			Assert.Equal(floated.X, Stored("LocationX"));
+			tools.PerformClick();
+			palette = App.GetPalette(ToolsPalette.ActionID).Parent;
+			Assert.IsType<FloatPaletteForm>(palette.FindForm());
+			Assert.Equal(floated, palette.FindForm().Location);
+
+			DragTitleBar(palette, RightPane().PointToScreen(new Point(0, 100)));
+			Assert.Same(App.TopLevelForm, palette.FindForm());
+			Assert.Equal(DockState.WindowRight, ((DockPalette)palette).CurrentDockState);
+		}
+	
+		[Fact]
+		public void AFloatingPaletteSnapsToTheWorkAreaEdgeOnlyWithinTheMagnetismDistance()
+		{
+			Control palette = App.GetPalette(ToolsPalette.ActionID).Parent;
+			DragTitleBar(palette, App.TopLevelForm.PointToScreen(new Point(300, 200)));
+			Form form = palette.FindForm();
+			Rectangle area = GraphicsHelper.GetWorkingArea();
+			int grab = Cursor.Position.X - form.Left;
+
+			DragTitleBar(palette, new Point(area.Left + grab + DockParameters.MagnetismDistance - 1, 300));
+			Assert.Equal(area.Left, form.Left);
+			DragTitleBar(palette, new Point(area.Left + grab + DockParameters.MagnetismDistance + 5, 300));
+			Assert.Equal(area.Left + DockParameters.MagnetismDistance + 5, form.Left);
+
+			DragTitleBar(palette, RightPane().PointToScreen(new Point(0, 100)));
+			Assert.Same(App.TopLevelForm, palette.FindForm());
+		}
+
+		[Fact]
+		public void CleanScreenHidesThePalettesAndAPaletteSwitchedOnMeanwhileComesBackWithTheRest()
+		{
+			MenuItem cleanScreen = PaletteMenuItem("Clean Screen");
+			MenuItem tools = PaletteMenuItem("Tools");
+			Control rightPane = RightPane();
+			int width = rightPane.Width;
+			cleanScreen.PerformClick();
+			Assert.True(App.DockPanel.Hidden);
+			Assert.False(tools.Checked);
+			Assert.True(rightPane.Width < width);
+
+			tools.PerformClick();
+			Assert.True(tools.Checked);
+			Assert.NotNull(App.GetPalette(ToolsPalette.ActionID));
+			cleanScreen.PerformClick();
+			Assert.False(App.DockPanel.Hidden);
+			Assert.True(tools.Checked);
+			Assert.Equal(width, rightPane.Width);
+			Assert.Same(rightPane, App.GetPalette(ToolsPalette.ActionID).Parent.Parent.Parent);
+		}
+	}
+}
