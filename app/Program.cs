@@ -75,6 +75,7 @@ namespace LANDEFEN.Host
 			Core.Startup();
 			((CIPManager)Core.CIPManager).InitCIP(form.Handle);
 			LANDEFEN.ToolAPI.ATool.ActiveTool = Tools.SelectTool.msCD.GetTool();
+			QuickTour.ShowAtStart();
 			App.ActiveViewport.ZoomPageSize();
 			return form;
 		}
