@@ -35,6 +35,7 @@ namespace LANDEFEN.Host
 		{
 			CustomControlDefaults.Manager = new DefaultsAdapter();
 			Core.CorePreferencesManager.DebugFlag["UseNewPalettes"] = true;
+			Core.CorePreferencesManager.DebugFlag["PerformanceTuning"] = true;
 			Core.RegisterService(typeof(ABitmapManager), new BitmapManager());
 			Core.RegisterService(typeof(IBitmapRender), new BitmapRender());
 			FileTranslatorManager.RegisterFileTranslator(new IRFTranslator());
@@ -57,6 +58,7 @@ namespace LANDEFEN.Host
 			KeyboardManager.LoadStandardKeyboardFile();
 
 			form.Show();
+			Settings.FollowAutoLayerSettings();
 			DesktopManager.CurDesktop = DesktopManager.StandardFile;
 			// The scene's first document makes its UI context the active one.
 			LANDEFEN.CoreApi.SceneGraph.Document document = Core.Scene.Document;
@@ -69,6 +71,7 @@ namespace LANDEFEN.Host
 				new PaletteStateInfo(true, false, false, DockState.WindowRight, 0, 1f, 0, 1f,
 					new System.Drawing.Point(40, 120), 260, 300, 260, 300));
 			palettes.MakeActionItems();
+			Core.ActionManager["Action.Tool.StatusBar"].Checked = true;
 			form.BuildMainMenu();
 			palettes.ShowInitialPalettes();
 
@@ -96,6 +99,10 @@ namespace LANDEFEN.Host
 					ACustomControlClassDesc.RegisterCustomControl(t);
 				else if (t.IsSubclassOf(typeof(ALayoutCommand)))
 					ALayoutCommand.RegisterCommand(t);
+				else if (t.IsSubclassOf(typeof(AWidgetGenerator)))
+					UIManager.RegisterWidgetHandler(t);
+				else if (t.IsSubclassOf(typeof(AUIHandler)))
+					UIManager.RegisterUIHandler(t);
 				else if (t.IsSubclassOf(typeof(LANDEFEN.ToolAPI.ATool)))
 					LANDEFEN.ToolAPI.ATool.AddToolClass((LANDEFEN.ToolAPI.AToolClassDesc)Core.TypeManager.GetClassDesc(t));
 			}

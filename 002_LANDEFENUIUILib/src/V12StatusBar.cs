@@ -479,7 +479,7 @@ namespace LANDEFEN.UI.UILib
 
             mViewScale.Name = mViewScale.ToolTipText = StringTable.GetString("ZoomScaleString");
             mViewScale.AutoToolTip = true;
-            mViewScale.DropDownItemClicked += new ToolStripItemClickedEventHandler(viewScale_DropDownItemClicked);
+            mViewScale.DropDown.ItemClicked += new ToolStripItemClickedEventHandler(viewScale_DropDownItemClicked);
 
             // If the core UI context is not ready yet, setup is deferred to the startup event.
             // Either way Setup uses mSnapButton, which is only assigned later in this constructor.

@@ -90,7 +90,7 @@ namespace LANDEFEN.Tests
 			Assert.Same(App.TopLevelForm, palette.FindForm());
 			Assert.Equal(DockState.WindowRight, ((DockPalette)palette).CurrentDockState);
 		}
-	
+
 		[Fact]
 		public void AFloatingPaletteSnapsToTheWorkAreaEdgeOnlyWithinTheMagnetismDistance()
 		{
@@ -98,7 +98,7 @@ namespace LANDEFEN.Tests
 			DragTitleBar(palette, App.TopLevelForm.PointToScreen(new Point(300, 200)));
 			Form form = palette.FindForm();
 			Rectangle area = GraphicsHelper.GetWorkingArea();
-			int grab = Cursor.Position.X - form.Left;
+			int grab = 20 + palette.Left;
 
 			DragTitleBar(palette, new Point(area.Left + grab + DockParameters.MagnetismDistance - 1, 300));
 			Assert.Equal(area.Left, form.Left);
