@@ -714,6 +714,16 @@ namespace LANDEFEN.CoreApi.SceneGraph
 		{
 			SceneNodes.Changed(this, new ENNotifyPackage(message, this, null, this));
 		}
+
+		/// <summary>Takes over where and how other draws (a packed batch draws its entities so).</summary>
+		internal void TakeDrawState(AEntityNode other)
+		{
+			mContainer = other.mContainer;
+			mInternalStyle = other.mInternalStyle;
+			mViewMask = other.mViewMask;
+			mIsClipped = other.mIsClipped;
+			mRefreshState = other.mRefreshState;
+		}
 	}
 
 	/// <summary>A plain drawable entity (curve, area, image).</summary>

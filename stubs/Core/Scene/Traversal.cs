@@ -1,5 +1,8 @@
 // Stand-in for the application core (LANDEFEN.CoreApi.SceneGraph traversal); not part of the product.
+using System.Collections.Generic;
 using LANDEFEN.CoreApi;
+using LANDEFEN.GeomTypes.Text;
+using LANDEFEN.MathLib;
 
 namespace LANDEFEN.CoreApi.SceneGraph
 {
@@ -102,7 +105,9 @@ namespace LANDEFEN.CoreApi.SceneGraph
 					container = ((BlockRef)node).BlockDefinition;
 				if (container != null)
 				{
-					foreach (INode child in container.mNodes.ToArray())
+					AttributedNodeContainer attributed = container as AttributedNodeContainer;
+					INode[] children = attributed != null && attributed.Packed ? PackedBatch.Pack(attributed) : container.mNodes.ToArray();
+					foreach (INode child in children)
 					{
 						if (!Visit(child, visitor))
 							return false;
@@ -119,6 +124,79 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			else
 				action = TraversalAction.Continue;
 			return action != TraversalAction.StopTraversing;
+		}
+	}
+
+	/// <summary>
+	/// A run of neighbouring entities of a packed container that draw alike (same style, evaluated
+	/// scales, refresh state, view mask and clipping); the core draws the run, and a walk of the
+	/// container visits it, as one object. Text, images, block references and nested containers
+	/// stay objects of their own.
+	/// </summary>
+	public class PackedBatch : Entity
+	{
+		private readonly List<Entity> mEntities = new List<Entity>();
+
+		private PackedBatch(Entity first)
+		{
+			TakeDrawState(first);
+			Add(first);
+		}
+
+		/// <summary>The entities drawn as this batch.</summary>
+		public IList<Entity> Entities
+		{
+			get { return mEntities.AsReadOnly(); }
+		}
+
+		private void Add(Entity entity)
+		{
+			mEntities.Add(entity);
+			mBounds.Add(entity.GetBoundingBox() * entity.Transform);
+		}
+
+		private static bool Batchable(INode node)
+		{
+			Entity entity = node as Entity;
+			return entity != null && !(entity is TextEntity) && !entity.IsImage;
+		}
+
+		private static bool DrawAlike(Entity a, Entity b)
+		{
+			float aStyleScale, bStyleScale;
+			EvalScale aScale = AEntityNode.CalculateScale(a.Transform, a.StyleScale, out aStyleScale);
+			EvalScale bScale = AEntityNode.CalculateScale(b.Transform, b.StyleScale, out bStyleScale);
+			return a.Style == b.Style && aScale == bScale && aStyleScale == bStyleScale && a.RefreshState == b.RefreshState
+				&& a.ViewMask == b.ViewMask && a.IsClipped == b.IsClipped;
+		}
+
+		/// <summary>The children of a packed container as it is drawn: batches and the objects that stay apart.</summary>
+		internal static INode[] Pack(AttributedNodeContainer container)
+		{
+			List<INode> packed = new List<INode>();
+			PackedBatch batch = null;
+			Entity last = null;
+			foreach (INode child in container.mNodes)
+			{
+				if (!Batchable(child))
+				{
+					packed.Add(child);
+					batch = null;
+					continue;
+				}
+				Entity entity = (Entity)child;
+				if (batch != null && DrawAlike(last, entity))
+				{
+					batch.Add(entity);
+				}
+				else
+				{
+					batch = new PackedBatch(entity);
+					packed.Add(batch);
+				}
+				last = entity;
+			}
+			return packed.ToArray();
 		}
 	}
 }

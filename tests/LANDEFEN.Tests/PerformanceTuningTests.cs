@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using LANDEFEN.AppApi;
+using LANDEFEN.CoreApi;
+using LANDEFEN.CoreApi.SceneGraph;
+using LANDEFEN.Host.Tools;
+using LANDEFEN.MathLib;
+using LANDEFEN.UI.UILib;
+using LANDEFEN.UI.UILib.PerformanceTunning;
+using Xunit;
+
+namespace LANDEFEN.Tests
+{
+	[Collection("Program")]
+	public class PerformanceTuningTests
+	{
+		readonly ProgramFixture mProgram;
+
+		public PerformanceTuningTests(ProgramFixture program)
+		{
+			mProgram = program;
+		}
+
+		static PackLayersContentControl Page()
+		{
+			return PerformanceTuningDialog.DialogInstance.Controls.OfType<PackLayersContentControl>().First();
+		}
+
+		/// <summary>Object counts of the pack page: none packed, all packed, current.</summary>
+		static int[] Counts()
+		{
+			return new[] { "mDocumentNonePackObjectsCount", "mDocumentAllPackedObjectsCount", "mDocumentCurrentObjectsCount" }
+				.Select(f => (int)typeof(PackLayersContentControl).GetField(f, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Page()))
+				.ToArray();
+		}
+
+		/// <summary>The pack page's counts once it caught up (it updates a moment after a change).</summary>
+		static int[] Settled(int index, int count)
+		{
+			for (int i = 0; i < 50 && Counts()[index] != count; i++)
+			{
+				Thread.Sleep(20);
+				Application.DoEvents();
+			}
+			return Counts();
+		}
+
+		static void Open(string file, int objects)
+		{
+			FileIO.LoadFile(file);
+			Settled(0, objects);
+		}
+
+		static string Sample
+		{
+			get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StartExperience/Sample1.irf"); }
+		}
+
+		static void PackAllLayers()
+		{
+			ComboBox packs = (ComboBox)Page().Controls.Find("mPackAllComboBox", true)[0];
+			packs.SelectedIndex = 1;
+			typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(packs, new object[] { EventArgs.Empty });
+			((Button)Page().Controls.Find("mPackButton", true)[0]).PerformClick();
+			Application.DoEvents();
+		}
+
+		[Fact]
+		public void TheTunerPacksTheLayersSoFewerObjectsAreDrawnAndUndoUnpacksThem()
+		{
+			string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".irf");
+			Core.Scene.Document.SaveSceneFile(saved);
+			Open(Sample, 2);
+			Core.ActionManager["Action.Scene.PerformanceTuning.OpenPerformanceTuningDialog"].Invoke();
+			Assert.True(PerformanceTuningDialog.DialogInstance.Visible);
+			Assert.Equal(new[] { 2, 1, 2 }, Counts());
+			Assert.Equal(1f, Page().PerformanceImprovement);
+			float before = PerformanceTuningDialog.DialogInstance.DocumentPerformanceImprovement;
+
+			PackAllLayers();
+			Assert.True(Core.Scene.Document.ActiveLayer.Packed);
+			Assert.Equal(new[] { 2, 1, 1 }, Settled(2, 1));
+			Assert.Equal(0f, Page().PerformanceImprovement);
+			Assert.True(PerformanceTuningDialog.DialogInstance.DocumentPerformanceImprovement < before);
+
+			Core.UndoManager.Undo();
+			Assert.False(Core.Scene.Document.ActiveLayer.Packed);
+			Assert.Equal(new[] { 2, 1, 2 }, Settled(2, 2));
+			PerformanceTuningDialog.DialogInstance.Hide();
+			FileIO.LoadFile(saved);
+		}
+
+		[Fact]
+		public void NeighboursThatDrawAtAnotherScaleAreSeparateObjectsWhenPacked()
+		{
+			string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".irf");
+			Core.Scene.Document.SaveSceneFile(saved);
+			Open(Sample, 2);
+			Layer layer = Core.Scene.Document.ActiveLayer;
+			RectangleEntity big = new RectangleEntity(new Point3(0, 0, 0), new Point3(0.01f, 0.01f, 0));
+			Matrix3 twice = new Matrix3();
+			twice.PostScale(new Vector3(2, 2, 1));
+			big.SetTransform(twice, false);
+			layer.AddItem(big);
+			layer.AddItem(new RectangleEntity(new Point3(0, 0, 0), new Point3(0.01f, 0.01f, 0)));
+			string mixed = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".irf");
+			Core.Scene.Document.SaveSceneFile(mixed);
+			Open(mixed, 4);
+
+			Assert.Equal(new[] { 4, 3, 4 }, Counts());
+			PerformanceTuningDialog.OpenPerformanceTuningDialog();
+			PackAllLayers();
+			Assert.Equal(new[] { 4, 3, 3 }, Settled(2, 3));
+			Core.UndoManager.Undo();
+			PerformanceTuningDialog.DialogInstance.Hide();
+			FileIO.LoadFile(saved);
+		}
+	}
+}
