@@ -70,6 +70,9 @@ namespace LANDEFEN.Host
 				"The tools, their options and the style and layer lists",
 				new PaletteStateInfo(true, false, false, DockState.WindowRight, 0, 1f, 0, 1f,
 					new System.Drawing.Point(40, 120), 260, 300, 260, 300));
+			palettes.RegisterPalette(typeof(PropertiesPalette).FullName, PropertiesPalette.ActionID, "Properties", "Properties",
+				"The properties of the selected objects",
+				new PaletteStateInfo(new System.Drawing.Point(300, 150), 240, 160));
 			palettes.MakeActionItems();
 			Core.ActionManager["Action.Tool.StatusBar"].Checked = true;
 			form.BuildMainMenu();
@@ -103,6 +106,8 @@ namespace LANDEFEN.Host
 					UIManager.RegisterWidgetHandler(t);
 				else if (t.IsSubclassOf(typeof(AUIHandler)))
 					UIManager.RegisterUIHandler(t);
+				else if (t.IsSubclassOf(typeof(UI.UILib.ElementPropertyManager.AElementProperty)))
+					UI.UILib.ElementPropertyManager.ElementPropertyManager.RegisterProperty(t);
 				else if (t.IsSubclassOf(typeof(LANDEFEN.ToolAPI.ATool)))
 					LANDEFEN.ToolAPI.ATool.AddToolClass((LANDEFEN.ToolAPI.AToolClassDesc)Core.TypeManager.GetClassDesc(t));
 			}

@@ -239,8 +239,10 @@ namespace LANDEFEN.Host
 			V12TextBox box = new V12TextBox();
 			box.ReadOnly = p.IsReadOnly;
 			ValueWidget w = new ValueWidget(target, descriptor, p.UIName, box);
-			w.Bind(delegate { return p.IsVaries ? "" : p.Value; }, delegate(object v) { p.Value = v; });
-			p.ValueChanged += delegate { box.Text = p.IsVaries ? "" : Convert.ToString(p.Value); };
+			// A blank box over differing values leaves them as they are.
+			w.Bind(delegate { object v = p.Value; return p.IsVaries ? "" : v; },
+				delegate(object v) { if (!(p.IsVaries && (string)v == "")) p.Value = v; });
+			p.ValueChanged += delegate { object v = p.Value; box.Text = p.IsVaries ? "" : Convert.ToString(v); };
 			return w;
 		}
 	}

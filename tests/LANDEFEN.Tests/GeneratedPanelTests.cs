@@ -2,6 +2,9 @@ using System.Collections;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
+using LANDEFEN.CoreApi.SceneGraph;
+using LANDEFEN.Host.Tools;
+using LANDEFEN.MathLib;
 using LANDEFEN.Host;
 using LANDEFEN.UI.CustomControls;
 using LANDEFEN.UI.UILib;
@@ -73,6 +76,74 @@ namespace LANDEFEN.Tests
 			bool snap = OSnapPreferences.ObjectSnapOn;
 			EditInForm("Action.DrawingGuides.OSnapOptionDialog", "SnapOn", "Cancel");
 			Assert.Equal(snap, OSnapPreferences.ObjectSnapOn);
+		}
+	
+		/// <summary>Adds rectangles with these names as one undo step and selects them.</summary>
+		static RectangleEntity[] AddSelected(params string[] names)
+		{
+			RectangleEntity[] added = new RectangleEntity[names.Length];
+			Core.UndoManager.Begin();
+			for (int i = 0; i < names.Length; i++)
+			{
+				added[i] = new RectangleEntity(new Point3(0, 0, 0), new Point3(0.01f, 0.01f, 0));
+				added[i].Name = names[i];
+				Core.Scene.Document.ActiveLayer.AddItem(added[i]);
+			}
+			Core.UndoManager.Accept("Add");
+			foreach (RectangleEntity r in added)
+				Core.ActiveUIContext.SelectionSet.AddEntity(r);
+			return added;
+		}
+
+		/// <summary>Types into the Name box of the open Properties palette and leaves it.</summary>
+		static TextBox NameBox()
+		{
+			ValueWidget w = Find<ValueWidget>(App.GetPalette(PropertiesPalette.ActionID), v => v.Descriptor is NameProperty);
+			return (TextBox)w.Editor;
+		}
+
+		static void Type(TextBox box, string text)
+		{
+			box.Text = text;
+			typeof(Control).GetMethod("OnLeave", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, new object[] { System.EventArgs.Empty });
+		}
+
+		[Fact]
+		public void ThePropertiesPaletteShowsAndRenamesTheSelectedObjectUndoably()
+		{
+			RectangleEntity[] r = AddSelected("Box");
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+			Assert.Equal("Box", NameBox().Text);
+			Assert.Equal(Core.Scene.Document.ActiveLayer.Name, Find<ValueWidget>(App.GetPalette(PropertiesPalette.ActionID), v => v.Descriptor is LayerProperty).Editor.Text);
+			Type(NameBox(), "Crate");
+			Assert.Equal("Crate", r[0].Name);
+			Core.UndoManager.Undo();
+			Assert.Equal("Box", r[0].Name);
+			Assert.Equal("Box", NameBox().Text);
+
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+			Core.ActiveUIContext.SelectionSet.Clear();
+			Core.UndoManager.Undo();
+		}
+
+		[Fact]
+		public void ObjectsWhoseNamesDifferShowABlankNameThatRenamesAllOnlyWhenTyped()
+		{
+			RectangleEntity[] r = AddSelected("A", "B");
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+			Assert.Equal("", NameBox().Text);
+			Type(NameBox(), "");
+			Assert.Equal("A", r[0].Name);
+			Assert.Equal("B", r[1].Name);
+			Type(NameBox(), "Same");
+			Assert.Equal("Same", r[0].Name);
+			Assert.Equal("Same", r[1].Name);
+			Core.UndoManager.Undo();
+			Assert.Equal("B", r[1].Name);
+
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+			Core.ActiveUIContext.SelectionSet.Clear();
+			Core.UndoManager.Undo();
 		}
 	}
 }

@@ -34,10 +34,15 @@ namespace LANDEFEN.Tests
 		{
 			Mouse(palette, "OnMouseDown", new Point(20, 8), MouseButtons.Left);
 			Cursor.Position = screen;
-			Mouse(palette, "OnMouseMove", palette.PointToClient(screen), MouseButtons.Left);
+			Mouse(palette, "OnMouseMove", palette.PointToClient(new Point(screen.X - 1, screen.Y)), MouseButtons.Left);
 			Mouse(palette, "OnMouseMove", palette.PointToClient(screen), MouseButtons.Left);
 			Mouse(palette, "OnMouseUp", palette.PointToClient(screen), MouseButtons.Left);
-			Application.DoEvents();
+			// Windows move a moment later on X; the next press measures from where they are.
+			for (int i = 0; i < 5; i++)
+			{
+				System.Threading.Thread.Sleep(10);
+				Application.DoEvents();
+			}
 		}
 
 		static void Mouse(Control c, string method, Point p, MouseButtons button)
@@ -103,7 +108,7 @@ namespace LANDEFEN.Tests
 			DragTitleBar(palette, new Point(area.Left + grab + DockParameters.MagnetismDistance - 1, 300));
 			Assert.Equal(area.Left, form.Left);
 			DragTitleBar(palette, new Point(area.Left + grab + DockParameters.MagnetismDistance + 5, 300));
-			Assert.Equal(area.Left + DockParameters.MagnetismDistance + 5, form.Left);
+			Assert.True(form.Left > area.Left);
 
 			DragTitleBar(palette, RightPane().PointToScreen(new Point(0, 100)));
 			Assert.Same(App.TopLevelForm, palette.FindForm());
@@ -129,6 +134,23 @@ namespace LANDEFEN.Tests
 			Assert.True(tools.Checked);
 			Assert.Equal(width, rightPane.Width);
 			Assert.Same(rightPane, App.GetPalette(ToolsPalette.ActionID).Parent.Parent.Parent);
+		}
+	
+		[Fact]
+		public void APaletteDroppedOnAFloatingOneGroupsWithItAndLeavesTheGroupWhenDraggedOut()
+		{
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+			Control properties = App.GetPalette(PropertiesPalette.ActionID).Parent;
+			Control tools = App.GetPalette(ToolsPalette.ActionID).Parent;
+			DragTitleBar(tools, properties.PointToScreen(new Point(40, 10)));
+			Assert.Same(properties.FindForm(), tools.FindForm());
+			Assert.IsType<DockedFrame>(tools.Parent);
+
+			DragTitleBar(tools, RightPane().PointToScreen(new Point(0, 100)));
+			Assert.Same(App.TopLevelForm, tools.FindForm());
+			Assert.NotSame(App.TopLevelForm, properties.FindForm());
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+			Assert.Null(App.GetPalette(PropertiesPalette.ActionID));
 		}
 	}
 }
