@@ -479,7 +479,7 @@ namespace LANDEFEN.UI.UILib
 
             mViewScale.Name = mViewScale.ToolTipText = StringTable.GetString("ZoomScaleString");
             mViewScale.AutoToolTip = true;
-            mViewScale.DropDownItemClicked += new ToolStripItemClickedEventHandler(viewScale_DropDownItemClicked);
+            mViewScale.DropDown.ItemClicked += new ToolStripItemClickedEventHandler(viewScale_DropDownItemClicked);
 
             mViewScale.AutoSize = true;
             this.Items.Add(mViewScale);
