@@ -37,6 +37,27 @@ namespace LANDEFEN.Win32Host
 		static readonly FieldInfo msHwndHandle = msHwnd.GetField("handle", kInstance);
 		static readonly PropertyInfo msCreateParams = typeof(Control).GetProperty("CreateParams", kInstance);
 
+		static readonly FieldInfo msWindowCollection = typeof(NativeWindow).GetField("window_collection", kStatic);
+
+		/// <summary>Releases the windows (NativeWindow) assigned to a window's handle other than its
+		/// control's own.</summary>
+		public static void ReleaseSubclasses(IntPtr hWnd)
+		{
+			System.Collections.Hashtable table = (System.Collections.Hashtable)msWindowCollection.GetValue(null);
+			System.Collections.ArrayList windows = new System.Collections.ArrayList();
+			lock (table)
+			{
+				object entry = table[hWnd];
+				if (entry is System.Collections.ArrayList)
+					windows.AddRange((System.Collections.ArrayList)entry);
+				else if (entry != null)
+					windows.Add(entry);
+			}
+			foreach (NativeWindow window in windows)
+				if (window.GetType().DeclaringType != typeof(Control))
+					window.ReleaseHandle();
+		}
+
 		static object X11Field(string name)
 		{
 			return msX11.GetField(name, kStatic).GetValue(null);

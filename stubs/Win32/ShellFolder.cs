@@ -111,7 +111,9 @@ namespace LANDEFEN.Win32Host
 			ppv = IntPtr.Zero;
 			if (riid != typeof(Win32.IExtractIcon).GUID || cidl != 1)
 				throw new COMException("No such interface", Ole32.E_NOINTERFACE);
-			Ole32.QueryInterface(new ExtractIcon(Child(apidl)), riid, out ppv);
+			// Its IUnknown: the caller is managed code, which gets the object back from it, and
+			// Mono cannot build the COM wrapper of an interface with an LPWStr StringBuilder.
+			ppv = Marshal.GetIUnknownForObject(new ExtractIcon(Child(apidl)));
 		}
 
 		public void GetDisplayNameOf(IntPtr pidl, Win32.SHGNO uFlags, out Win32.STRRET pName)

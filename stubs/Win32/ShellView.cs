@@ -70,6 +70,14 @@ namespace LANDEFEN.Win32Host
 				base.WndProc(ref m);
 			}
 
+			/// <summary>Windows detaches the windows that subclass a window when it goes; Mono keeps
+			/// them and hands them the messages still queued for it.</summary>
+			protected override void OnHandleDestroyed(EventArgs e)
+			{
+				MonoWindows.ReleaseSubclasses(Handle);
+				base.OnHandleDestroyed(e);
+			}
+
 			protected override void Dispose(bool disposing)
 			{
 				base.Dispose(disposing);
