@@ -7,15 +7,14 @@ using LANDEFEN.CoreApi;
 
 namespace LANDEFEN.CoreApi
 {
-	/// <summary>Groups of units. Length, kLength, Lineal and eLength all name the length units.</summary>
+	/// <summary>Groups of units. Length, kLength, Lineal, eLength and English all name the length units.</summary>
 	public enum Units
 	{
 		Length,
 		kLength = Length,
 		Lineal = Length,
 		eLength = Length,
-		/// <summary>The English (imperial and typographic) length units.</summary>
-		English
+		English = Length
 	}
 
 	/// <summary>
@@ -106,7 +105,7 @@ namespace LANDEFEN.CoreApi
 		public AUnitsConverter DefaultDimensionlessConverter { get { return mDimensionless; } }
 
 		/// <summary>
-		/// The converters of a group, a new list each call. Both lists end with points and picas.
+		/// The length converters, a new list each call; it ends with points and picas.
 		/// </summary>
 		public ArrayList GetConverters(Units units)
 		{
@@ -115,16 +114,13 @@ namespace LANDEFEN.CoreApi
 			list.Add(mFeet);
 			list.Add(mYards);
 			list.Add(mMiles);
-			if (units == Units.Length)
-			{
-				list.Add(mMillimeters);
-				list.Add(mCentimeters);
-				list.Add(mDecimeters);
-				list.Add(mMeters);
-				list.Add(mDekameters);
-				list.Add(mHectometers);
-				list.Add(mKilometers);
-			}
+			list.Add(mMillimeters);
+			list.Add(mCentimeters);
+			list.Add(mDecimeters);
+			list.Add(mMeters);
+			list.Add(mDekameters);
+			list.Add(mHectometers);
+			list.Add(mKilometers);
 			list.Add(mPoints);
 			list.Add(mPicas);
 			return list;
