@@ -105,6 +105,13 @@ namespace LANDEFEN.Tests
 			combo.DroppedDown = false;
 		}
 
+		/// <summary>Types the name into a file dialog and presses its OK button.</summary>
+		public static void TypeFile(Form dialog, string file)
+		{
+			Get<Control>(dialog, "mFilenameComboBox").Text = file;
+			Get<Button>(dialog, "mOkButton").PerformClick();
+		}
+
 		public static MenuItem Menu(Menu menu, params string[] path)
 		{
 			foreach (string text in path)

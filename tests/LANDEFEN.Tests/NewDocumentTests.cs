@@ -92,9 +92,9 @@ namespace LANDEFEN.Tests
 				Core.Scene.Document.SaveSceneFile(template);
 				File.WriteAllText(broken, "not a drawing");
 				Run(() => Menu(mProgram.Form.Menu, "File", "New from Template...").PerformClick(),
-					On<UI.UILib.FileDialog.OpenFileDialog>(d => Open(d, broken)),
+					On<UI.UILib.FileDialog.OpenFileDialog>(d => TypeFile(d, broken)),
 					Answer("OK", messages),
-					On<UI.UILib.FileDialog.OpenFileDialog>(d => Open(d, template)));
+					On<UI.UILib.FileDialog.OpenFileDialog>(d => TypeFile(d, template)));
 				Assert.Contains("The template could not be opened.", messages[0]);
 				Assert.Equal(0.42f, Core.Scene.Document.PageSize.Width, 3);
 				Assert.Null(Core.Scene.CurrentFileName);
@@ -102,12 +102,6 @@ namespace LANDEFEN.Tests
 			}
 			File.Delete(template);
 			File.Delete(broken);
-		}
-
-		static void Open(Form dialog, string file)
-		{
-			Get<Control>(dialog, "mFilenameComboBox").Text = file;
-			Get<Button>(dialog, "mOkButton").PerformClick();
 		}
 	}
 }

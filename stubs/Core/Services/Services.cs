@@ -270,10 +270,15 @@ namespace LANDEFEN.CoreApi
 				mProcessIdle(this, e);
 		}
 
-		/// <summary>Runs task(data) on a pool thread.</summary>
+		/// <summary>Runs task(data) later, in queue order, on the main window's thread (the tasks
+		/// update the views); on a pool thread while there is no main window.</summary>
 		public void QueueBackgroundTask(BackgroundTaskHandler task, object data, bool exclusive, float priority)
 		{
-			ThreadPool.QueueUserWorkItem(delegate(object state) { task(state); }, data);
+			Form form = LANDEFEN.AppApi.App.TopLevelForm;
+			if (form != null && form.IsHandleCreated)
+				form.BeginInvoke((MethodInvoker)delegate { task(data); });
+			else
+				ThreadPool.QueueUserWorkItem(delegate(object state) { task(state); }, data);
 		}
 	}
 

@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using LANDEFEN.AppApi;
+using LANDEFEN.Components.FileTranslatorAPI;
+using LANDEFEN.CoreApi;
+using LANDEFEN.CoreApi.SceneGraph;
+using LANDEFEN.Host.Tools;
+using LANDEFEN.MathLib;
+using LANDEFEN.UI.UILib;
+using Xunit;
+using static LANDEFEN.Tests.ModalSteps;
+using OpenFileDialog = LANDEFEN.UI.UILib.FileDialog.OpenFileDialog;
+using SaveFileDialog = LANDEFEN.UI.UILib.FileDialog.SaveFileDialog;
+
+namespace LANDEFEN.Tests
+{
+	[Collection("Program")]
+	public class FileIOTests : IDisposable
+	{
+		readonly ProgramFixture mProgram;
+		readonly string mFolder = Path.Combine(Path.GetTempPath(), "FileIOTests-" + Guid.NewGuid().ToString("N"));
+
+		public FileIOTests(ProgramFixture program)
+		{
+			mProgram = program;
+			Directory.CreateDirectory(mFolder);
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(mFolder, true);
+		}
+
+		bool ProgressShown
+		{
+			get { return Application.OpenForms.OfType<CommonProgressDialog>().Any(f => f.Visible); }
+		}
+
+		[Fact]
+		public void SaveAsThenOpenGoThroughTheFileDialogsAndTheTranslator()
+		{
+			using (new KeptDocument())
+			{
+				Document doc = Core.Scene.Document;
+				doc.PageSize = new SizeF(0.42f, 0.297f);
+				string file = Path.Combine(mFolder, "site.irf");
+				Run(() => Menu(mProgram.Form.Menu, "File", "Save As...").PerformClick(),
+					On<SaveFileDialog>(d => TypeFile(d, Path.Combine(mFolder, "site"))));
+				Assert.Equal(file, Core.Scene.CurrentFileName);
+				Assert.False(doc.IsModified);
+
+				doc.PageSize = new SizeF(0.2794f, 0.2159f);
+				Run(() => Menu(mProgram.Form.Menu, "File", "Open...").PerformClick(),
+					Answer("No"),
+					On<OpenFileDialog>(d => TypeFile(d, file)));
+				Assert.Equal(0.42f, doc.PageSize.Width, 3);
+				Assert.Equal(file, Core.Scene.CurrentFileName);
+				Assert.False(doc.IsModified);
+				Assert.Equal(file, App.MRUFileList.FileList[0]);
+				Assert.False(ProgressShown);
+				Assert.True(mProgram.Form.Enabled);
+			}
+		}
+
+		[Fact]
+		public void ProgressShowsWhileTheTranslatorWorksAndClosesAtTheEndOrWhenTheBinderGoes()
+		{
+			AFileTranslator translator = FileTranslatorManager.GetFileTranslator("irf", FileTranslatorCapabilities.Open);
+			string file = Path.Combine(mFolder, "progress.irf");
+			using (new KeptDocument())
+			{
+				using (new ProgressDialogBinder("Saving", translator))
+				{
+					translator.SaveFile(file, Core.Scene.Document, null);
+					Assert.False(ProgressShown);
+					Assert.True(mProgram.Form.Enabled);
+				}
+				ProgressDialogBinder binder = new ProgressDialogBinder("Opening", translator, false);
+				translator.OpenFile(file, null, true, true);
+				CommonProgressDialog dialog = Application.OpenForms.OfType<CommonProgressDialog>().Single(f => f.Visible);
+				Assert.Equal("Opening", dialog.Title);
+				Assert.Equal(100, dialog.Value);
+				Assert.False(mProgram.Form.Enabled);
+				binder.Dispose();
+				Application.DoEvents();
+				Assert.True(dialog.IsDisposed);
+				Assert.True(mProgram.Form.Enabled);
+			}
+		}
+
+		[Fact]
+		public void OpenReportsNewerAndUnreadableFilesAndOffersTheDialogAgain()
+		{
+			string newer = Path.Combine(mFolder, "newer.irf");
+			string broken = Path.Combine(mFolder, "broken.irf");
+			List<string> messages = new List<string>();
+			using (new KeptDocument())
+			{
+				string name = Core.Scene.CurrentFileName;
+				Core.Scene.Document.SaveSceneFile(newer);
+				File.WriteAllText(newer, File.ReadAllText(newer).Replace("<Int32 Name=\"Version\">1<", "<Int32 Name=\"Version\">2<"));
+				File.WriteAllText(broken, "not a drawing");
+				Core.Scene.Document.ModifiedFlag = false;
+				Run(() => FileIO.Open(),
+					On<OpenFileDialog>(d => TypeFile(d, newer)),
+					Answer("OK", messages),
+					On<OpenFileDialog>(d => TypeFile(d, broken)),
+					Answer("OK", messages),
+					On<OpenFileDialog>(d => d.DialogResult = DialogResult.Cancel));
+				Assert.Contains("saved by a newer version", messages[0]);
+				Assert.Equal("The file could not be opened.", messages[1]);
+				Assert.Equal(name, Core.Scene.CurrentFileName);
+				Assert.False(ProgressShown);
+			}
+		}
+
+		[Fact]
+		public void SaveACopyAndSaveSelectionWriteFilesButKeepTheDocumentsName()
+		{
+			string plan = Path.Combine(mFolder, "plan.irf");
+			using (new KeptDocument())
+			{
+				Document doc = Core.Scene.Document;
+				doc.DataManager.CurrentFileName = plan;
+				RectangleEntity rectangle = new RectangleEntity(new Point3(0, 0, 0), new Point3(0.2f, 0.3f, 0));
+				doc.ActiveLayer.AddItem(rectangle);
+				Core.ActiveUIContext.SelectionSet.AddEntity(rectangle);
+				Run(() => Menu(mProgram.Form.Menu, "File", "Save a Copy...").PerformClick(),
+					On<SaveFileDialog>(d =>
+					{
+						Assert.Equal("Copy of plan", Get<Control>(d, "mFilenameComboBox").Text);
+						TypeFile(d, Path.Combine(mFolder, "copy"));
+					}));
+				Run(() => Menu(mProgram.Form.Menu, "File", "Save Selection As...").PerformClick(),
+					On<SaveFileDialog>(d => TypeFile(d, Path.Combine(mFolder, "part"))));
+				Core.ActiveUIContext.SelectionSet.Clear();
+				Assert.Equal(plan, Core.Scene.CurrentFileName);
+				Assert.True(File.Exists(Path.Combine(mFolder, "copy.irf")));
+
+				// The selection's document gets the standard paper that fits it best.
+				doc.LoadSceneFile(Path.Combine(mFolder, "part.irf"));
+				Assert.Equal("Legal", doc.CanvasName);
+				Assert.Equal(new SizeF(0.2159f, 0.3556f), doc.PageSize);
+			}
+		}
+
+		[Fact]
+		public void ImportAddsTheFileAsOneUndoStepAndKeepsTheName()
+		{
+			string part = Path.Combine(mFolder, "part.irf");
+			using (new KeptDocument())
+			{
+				Document doc = Core.Scene.Document;
+				string name = Core.Scene.CurrentFileName;
+				doc.SaveSceneFile(part);
+				int figures = doc.Nodes.Count;
+				Run(() => Menu(mProgram.Form.Menu, "File", "Import...").PerformClick(),
+					On<UI.UILib.FileDialog.ImportFileDialog>(d => TypeFile(d, part)));
+				Assert.Equal(2 * figures, doc.Nodes.Count);
+				Assert.Equal(name, Core.Scene.CurrentFileName);
+				Assert.Equal(part, App.MRUFileList.FileList[0]);
+				Core.UndoManager.Undo();
+				Assert.Equal(figures, doc.Nodes.Count);
+			}
+		}
+
+		[Fact]
+		public void SavingOverAFileAsksFirstAndUnsavedChangesCanStopAnOpen()
+		{
+			string file = Path.Combine(mFolder, "kept.irf");
+			File.WriteAllText(file, "old");
+			List<string> messages = new List<string>();
+			using (new KeptDocument())
+			{
+				Run(() => Menu(mProgram.Form.Menu, "File", "Save As...").PerformClick(),
+					On<SaveFileDialog>(d => TypeFile(d, file)),
+					Answer("No", messages),
+					On<SaveFileDialog>(d => d.DialogResult = DialogResult.Cancel));
+				Assert.Contains("already exists", messages[0]);
+				Assert.Equal("old", File.ReadAllText(file));
+
+				Core.Scene.Document.ModifiedFlag = true;
+				Run(() => FileIO.Open(), Answer("Cancel", messages));
+				Assert.StartsWith("Save changes to", messages[1]);
+			}
+		}
+	}
+}
