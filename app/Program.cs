@@ -21,6 +21,17 @@ namespace LANDEFEN.Host
 		[STAThread]
 		public static void Main()
 		{
+			// An error nothing handled ends the program; the drawing is kept in a crash backup first.
+			Application.ThreadException += delegate(object sender, System.Threading.ThreadExceptionEventArgs e)
+			{
+				Console.Error.WriteLine(e.Exception);
+				string backup = FileIO.SaveCrashBackupFile();
+				if (backup.Length > 0)
+				{
+					MessageBox.Show("The program has to close. The drawing was saved to " + backup + ".", App.TopLevelForm.Text);
+				}
+				Environment.Exit(1);
+			};
 			Application.Run(Start());
 			msPalettes.ShuttingDown();
 			DesktopManager.DisposeDesktops();
