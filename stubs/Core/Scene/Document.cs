@@ -582,6 +582,14 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			return SceneFile.ReadThumbnail(fileName);
 		}
 
+		/// <summary>The properties (the library display name) saved in the scene file.</summary>
+		public static DocumentProperties LoadProperties(string fileName)
+		{
+			DocumentProperties properties = new DocumentProperties();
+			properties.Name = SceneFile.Read(fileName).PropertiesName;
+			return properties;
+		}
+
 		/// <summary>A new document (not the scene's) with this one's page, styles and blocks and the selected entities.</summary>
 		public Document CopySelectionToNewDocument()
 		{
