@@ -49,6 +49,9 @@ namespace LANDEFEN.Host
 			Core.RegisterService(typeof(ABitmapManager), new BitmapManager());
 			Core.RegisterService(typeof(IBitmapRender), new BitmapRender());
 			FileTranslatorManager.RegisterFileTranslator(new IRFTranslator());
+			FileTranslatorManager.RegisterFileTranslator(new DWGTranslator());
+			FileTranslatorManager.RegisterFileTranslator(new DWFTranslator());
+			FileTranslatorManager.RegisterFileTranslator(new DXFTranslator());
 
 			LoadPlugIn(typeof(AAppForm).Assembly);
 			LoadPlugIn(typeof(Program).Assembly);
