@@ -1,4 +1,5 @@
 // Stand-in for the DWG, DWF and DXF translator plug-ins (outside pieces with no served package); not part of the product.
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
@@ -59,7 +60,9 @@ namespace LANDEFEN.PlugIns.FileTranslators
 				OnCancelSuccessful();
 				return null;
 			}
+			// A new document holding only the drawing.
 			Core.Scene.Reset();
+			document.DeleteObjects(new List<INode>(document.Nodes).ToArray());
 			if (!choice.PageSize.IsEmpty)
 			{
 				document.PageSize = choice.PageSize;

@@ -96,12 +96,12 @@ namespace LANDEFEN.Tests
 			return (T)All(form).First(c => c.Name == name);
 		}
 
-		/// <summary>Picks an item of a combo box as the user does: the list drops down, the item is
-		/// selected, the list closes.</summary>
+		/// <summary>Picks the first item of a combo box that starts with the text, as the user does:
+		/// the list drops down, the item is selected, the list closes.</summary>
 		public static void Pick(ComboBox combo, string text)
 		{
 			combo.DroppedDown = true;
-			combo.SelectedIndex = combo.Items.Cast<object>().Select(i => combo.GetItemText(i)).ToList().IndexOf(text);
+			combo.SelectedIndex = combo.Items.Cast<object>().Select(i => combo.GetItemText(i)).ToList().FindIndex(t => t.StartsWith(text));
 			combo.DroppedDown = false;
 		}
 
