@@ -69,5 +69,88 @@ namespace LANDEFEN.Tests
 			Assert.Equal("0", OnlyLayer(model).Name);
 			Assert.True(OnlyLayer(model).Packed);
 		}
+			[Fact]
+		public void MappingOptionsRefuseAMissingFontAndTheWizardRemembersItsChoicesUntilRestored()
+		{
+			string dwg = Path.Combine(mFolder, "site.dwg"), font = null;
+			List<string> messages = new List<string>();
+			Run(() => Menu(mProgram.Form.Menu, "File", "Import...").PerformClick(),
+				On<ImportFileDialog>(d => TypeFile(d, dwg)),
+				On<DWGImportWizard>(w =>
+				{
+					Get<Button>(w, "mNextButton").PerformClick();
+					Get<Button>(w, "mNextButton").PerformClick();
+					Get<Button>(w, "mMappingOptionsButton").PerformClick();
+				}),
+				On<MappingOptionsDialog>(m =>
+				{
+					Get<ComboBox>(m, "mFontComboBox").Text = "No Such Font";
+					Get<Button>(m, "mOkBbutton").PerformClick();
+				}),
+				Answer("OK", messages),
+				On<MappingOptionsDialog>(m =>
+				{
+					ComboBox fonts = Get<ComboBox>(m, "mFontComboBox");
+					font = fonts.Text = fonts.GetItemText(fonts.Items[0]);
+					Assert.Equal("Dim.shx", Get<ComboBox>(m, "mSHXFontComboBox").Text);
+					Get<Button>(m, "mOkBbutton").PerformClick();
+				}),
+				On<DWGImportWizard>(w => Get<Button>(w, "mFinishButton").PerformClick()));
+			Assert.Single(messages);
+			Assert.Equal(font, new DWGImportWizardContext().SubstitutionFont);
+			Assert.Equal("0", OnlyLayer((Figure)Core.Scene.Document.Nodes.Last()).Name);
+
+			Run(() => Menu(mProgram.Form.Menu, "File", "Import...").PerformClick(),
+				On<ImportFileDialog>(d => TypeFile(d, dwg)),
+				On<DWGImportWizard>(w => Get<Button>(w, "mRestoreDefaultsButton").PerformClick()),
+				Answer("Yes"),
+				On<DWGImportWizard>(w => Get<Button>(w, "mCancelButton").PerformClick()),
+				On<ImportFileDialog>(d => d.DialogResult = DialogResult.Cancel));
+			Assert.Equal("Arial", new DWGImportWizardContext().SubstitutionFont);
+		}
+
+		[Fact]
+		public void ADwfSheetOfOneLayerGetsTheOneLayerStepAndTheWizardsPackChoice()
+		{
+			Run(() => Menu(mProgram.Form.Menu, "File", "Import...").PerformClick(),
+				On<ImportFileDialog>(d => TypeFile(d, Path.Combine(mFolder, "sheet.dwf"))),
+				On<DWFImportWizard>(w =>
+				{
+					for (int i = 0; i < 3; i++)
+						Get<Button>(w, "mNextButton").PerformClick();
+					Assert.True(Get<RadioButton>(w, "mYesRadioButton").Visible);
+					Get<Button>(w, "mNextButton").PerformClick();
+					Get<RadioButton>(w, "mDontPackRadioButton").Checked = true;
+					Get<Button>(w, "mFinishButton").PerformClick();
+				}));
+			Figure sheet = (Figure)Core.Scene.Document.Nodes.Last();
+			Assert.Equal("Sheet 1", sheet.Name);
+			Assert.False(OnlyLayer(sheet).Packed);
+		}
+
+		[Fact]
+		public void TheOpenLayoutDialogOpensTheChosenLayoutOnItsPageAndAFileOfAnotherKindIsRefused()
+		{
+			string dxf = Path.Combine(mFolder, "site.dxf"), fake = Path.Combine(mFolder, "fake.dwg");
+			File.WriteAllText(fake, "not a drawing");
+			List<string> messages = new List<string>();
+			Run(() => Menu(mProgram.Form.Menu, "File", "Open...").PerformClick(),
+				On<OpenFileDialog>(d => TypeFile(d, dxf)),
+				On<OpenLayoutDialog>(d =>
+				{
+					LayoutPaletteTree layouts = All(d).OfType<LayoutPaletteTree>().Single();
+					layouts.SelectedItem = layouts.FindAllTreeItems().OfType<LayoutPaletteTreeItem>().Last();
+					Get<Button>(d, "mOKButton").PerformClick();
+				}));
+			Document doc = Core.Scene.Document;
+			Assert.Equal("Layout1", ((Figure)doc.Nodes.Single()).Name);
+			Assert.Equal(0.2794f, doc.PageSize.Width, 4);
+
+			Run(() => Menu(mProgram.Form.Menu, "File", "Import...").PerformClick(),
+				On<ImportFileDialog>(d => TypeFile(d, fake)),
+				Answer("OK", messages),
+				On<ImportFileDialog>(d => d.DialogResult = DialogResult.Cancel));
+			Assert.Equal("The file could not be imported.", messages.Single());
+		}
 	}
 }
