@@ -21,6 +21,17 @@ namespace LANDEFEN.Host
 		[STAThread]
 		public static void Main()
 		{
+			// An error nothing handled ends the program; the drawing is kept in a crash backup first.
+			Application.ThreadException += delegate(object sender, System.Threading.ThreadExceptionEventArgs e)
+			{
+				Console.Error.WriteLine(e.Exception);
+				string backup = FileIO.SaveCrashBackupFile();
+				if (backup.Length > 0)
+				{
+					MessageBox.Show("The program has to close. The drawing was saved to " + backup + ".", App.TopLevelForm.Text);
+				}
+				Environment.Exit(1);
+			};
 			Application.Run(Start());
 			msPalettes.ShuttingDown();
 			DesktopManager.DisposeDesktops();
@@ -39,6 +50,9 @@ namespace LANDEFEN.Host
 			Core.RegisterService(typeof(ABitmapManager), new BitmapManager());
 			Core.RegisterService(typeof(IBitmapRender), new BitmapRender());
 			FileTranslatorManager.RegisterFileTranslator(new IRFTranslator());
+			FileTranslatorManager.RegisterFileTranslator(new DWGTranslator());
+			FileTranslatorManager.RegisterFileTranslator(new DWFTranslator());
+			FileTranslatorManager.RegisterFileTranslator(new DXFTranslator());
 
 			LoadPlugIn(typeof(AAppForm).Assembly);
 			LoadPlugIn(typeof(Program).Assembly);
