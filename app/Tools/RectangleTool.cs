@@ -195,11 +195,17 @@ namespace LANDEFEN.Host.Tools
 			}
 		}
 
-		/// <summary>The Rectangle tool's options in the tools panel's flyout.</summary>
+		/// <summary>
+		/// The Rectangle tool's options in the tools panel's flyout: drawing from the centre, and
+		/// the style new rectangles take (the object creation style; none: the layer's).
+		/// </summary>
 		private class RectangleOptions : Panel
 		{
+			private const string kLayerStyle = "(Layer's style)";
+
 			private readonly RectangleMode mMode;
 			private readonly V12CheckBox mFromCenter;
+			private readonly ComboBox mStyle;
 
 			public RectangleOptions(RectangleMode mode)
 			{
@@ -211,7 +217,54 @@ namespace LANDEFEN.Host.Tools
 				mFromCenter.Checked = mMode.FromCenter;
 				mFromCenter.CheckedChanged += FromCenterCheckedChanged;
 				Controls.Add(mFromCenter);
-				Size = new Size(180, 28);
+				mStyle = new ComboBox();
+				mStyle.DropDownStyle = ComboBoxStyle.DropDownList;
+				mStyle.Location = new Point(8, 28);
+				mStyle.Width = 164;
+				mStyle.DropDown += StyleDropDown;
+				mStyle.SelectionChangeCommitted += StyleSelectionChangeCommitted;
+				Controls.Add(mStyle);
+				Size = new Size(180, 56);
+			}
+
+			/// <summary>Lists the document's styles, the current creation style selected.</summary>
+			private void StyleDropDown(object sender, System.EventArgs e)
+			{
+				mStyle.Items.Clear();
+				mStyle.Items.Add(kLayerStyle);
+				foreach (IAppearanceStyle style in StyleManager.FindCollection(Core.ActiveUIContext.Document, AppearanceStyleCollectionIDs.DocumentStyles))
+				{
+					mStyle.Items.Add(new StyleItem(style));
+				}
+				mStyle.SelectedIndex = 0;
+				for (int i = 1; i < mStyle.Items.Count; i++)
+				{
+					if (((StyleItem)mStyle.Items[i]).Style == ObjectCreationManager.Style)
+					{
+						mStyle.SelectedIndex = i;
+					}
+				}
+			}
+
+			private void StyleSelectionChangeCommitted(object sender, System.EventArgs e)
+			{
+				StyleItem item = mStyle.SelectedItem as StyleItem;
+				ObjectCreationManager.SetStyle(item == null ? null : item.Style, false);
+			}
+
+			private class StyleItem
+			{
+				public readonly IAppearanceStyle Style;
+
+				public StyleItem(IAppearanceStyle style)
+				{
+					Style = style;
+				}
+
+				public override string ToString()
+				{
+					return Style.Name;
+				}
 			}
 
 			private void FromCenterCheckedChanged(object sender, System.EventArgs e)

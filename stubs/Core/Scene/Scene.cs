@@ -91,6 +91,7 @@ namespace LANDEFEN.CoreApi
 						UIContextChangedReason.Created,
 						UIContextChangedReason.EnterContext,
 						UIContextChangedReason.ContextActivated,
+						UIContextChangedReason.Normal,
 						UIContextChangedReason.AfterChangeReason,
 						UIContextChangedReason.DocumentActivated,
 						UIContextChangedReason.SetCurrent,

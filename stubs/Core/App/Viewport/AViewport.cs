@@ -3,8 +3,10 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using LANDEFEN.Components.UI.CommandModes;
 using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.SceneGraph;
+using LANDEFEN.GeomTypes.GizmoGraphics;
 using LANDEFEN.MathLib;
 
 namespace LANDEFEN.Components.Viewport.ViewPanelAPI
@@ -14,6 +16,8 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 	/// with each visible entity as its outline on the page (selected ones in the selection colour,
 	/// highlighted ones thicker). One page unit is shown at its real size on the screen at a zoom
 	/// factor of 1. The viewport last clicked (or the first one made) is the active one.
+	/// Manipulators added to it are drawn over the scene: their gizmo lines and markers, placed
+	/// on the page.
 	/// </summary>
 	public class AViewport : AView3D
 	{
@@ -22,6 +26,7 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 		private static AViewport msActiveViewport;
 
 		private float mPixelsPerUnit;
+		private readonly List<AManipulator> mManipulators = new List<AManipulator>();
 
 		public AViewport()
 		{
@@ -78,6 +83,23 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 			ZoomFactor = pixels / PixelsPerUnit;
 		}
 
+		/// <summary>Shows the manipulator over the scene until it is removed.</summary>
+		public void AddManipulator(AManipulator manipulator)
+		{
+			mManipulators.Add(manipulator);
+			SceneVisualizer.Window.Invalidate();
+		}
+
+		/// <summary>Takes the manipulator off the screen; it leaves its mode.</summary>
+		public void RemoveManipulator(AManipulator manipulator)
+		{
+			if (mManipulators.Remove(manipulator))
+			{
+				manipulator.ExitMode();
+				SceneVisualizer.Window.Invalidate();
+			}
+		}
+
 		private static Document ActiveDocument
 		{
 			get { return Core.ActiveUIContext == null ? null : Core.ActiveUIContext.Document; }
@@ -130,6 +152,48 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 					g.DrawRectangle(pen, min.X, min.Y, Math.Max(1f, max.X - min.X), Math.Max(1f, max.Y - min.Y));
 				}
 				ReportProgress((i + 1) / (float)entities.Count);
+			}
+
+			foreach (AManipulator manipulator in mManipulators)
+			{
+				GizmoObject gizmo = manipulator.GeometryContainer.Geometry as GizmoObject;
+				if (gizmo != null)
+				{
+					PaintGizmo(g, gizmo.Gizmo);
+				}
+			}
+		}
+
+		/// <summary>Draws the lines and the square markers (5 pixels wide) of a gizmo on the page.</summary>
+		private void PaintGizmo(Graphics g, GizmoGraphics gizmo)
+		{
+			foreach (GizmoItem item in gizmo.Items)
+			{
+				SimpleLine line = item.Shape as SimpleLine;
+				if (line != null)
+				{
+					if (line.Vertices.Count < 2)
+					{
+						continue;
+					}
+					PointF[] points = new PointF[line.Vertices.Count];
+					for (int i = 0; i < points.Length; i++)
+					{
+						points[i] = MapPageToScreen(line.Vertices[i].X, line.Vertices[i].Y);
+					}
+					using (Pen pen = new Pen(item.Color))
+					{
+						g.DrawLines(pen, points);
+					}
+				}
+				else
+				{
+					PointF p = MapPageToScreen(item.Transform.Translation.X, item.Transform.Translation.Y);
+					using (Brush brush = new SolidBrush(item.Color))
+					{
+						g.FillRectangle(brush, p.X - 2.5f, p.Y - 2.5f, 5f, 5f);
+					}
+				}
 			}
 		}
 

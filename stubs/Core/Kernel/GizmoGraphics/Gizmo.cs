@@ -31,6 +31,11 @@ namespace LANDEFEN.GeomTypes.GizmoGraphics
 		{
 			mVertices.Add(vertex);
 		}
+
+		internal IList<Point3> Vertices
+		{
+			get { return mVertices; }
+		}
 	}
 
 	/// <summary>One element of a gizmo: a marker or a line, in a colour, placed by Transform.</summary>
@@ -51,6 +56,17 @@ namespace LANDEFEN.GeomTypes.GizmoGraphics
 		{
 			mShape = line;
 			mColor = color;
+		}
+
+		/// <summary>The marker type or the SimpleLine.</summary>
+		internal object Shape
+		{
+			get { return mShape; }
+		}
+
+		internal Color Color
+		{
+			get { return mColor; }
 		}
 
 		public GizmoFlags Flags
@@ -74,6 +90,11 @@ namespace LANDEFEN.GeomTypes.GizmoGraphics
 		public void AddGizmoItem(GizmoItem item)
 		{
 			mItems.Add(item);
+		}
+
+		internal IList<GizmoItem> Items
+		{
+			get { return mItems; }
 		}
 
 		public void Dispose()
