@@ -221,14 +221,15 @@ namespace LANDEFEN.Host.Tools
 				mStyle.DropDownStyle = ComboBoxStyle.DropDownList;
 				mStyle.Location = new Point(8, 28);
 				mStyle.Width = 164;
-				mStyle.DropDown += StyleDropDown;
+				mStyle.DropDown += FillStyles;
+				VisibleChanged += FillStyles;
 				mStyle.SelectionChangeCommitted += StyleSelectionChangeCommitted;
 				Controls.Add(mStyle);
 				Size = new Size(180, 56);
 			}
 
 			/// <summary>Lists the document's styles, the current creation style selected.</summary>
-			private void StyleDropDown(object sender, System.EventArgs e)
+			private void FillStyles(object sender, System.EventArgs e)
 			{
 				mStyle.Items.Clear();
 				mStyle.Items.Add(kLayerStyle);

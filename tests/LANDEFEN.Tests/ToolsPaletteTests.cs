@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using LANDEFEN.AppApi;
+using LANDEFEN.CoreApi;
+using LANDEFEN.CoreApi.Appearances;
+using LANDEFEN.CoreApi.SceneGraph;
+using LANDEFEN.Host;
+using LANDEFEN.Host.Tools;
+using LANDEFEN.ToolAPI;
+using LANDEFEN.UI.CustomControls;
+using LANDEFEN.UI.UILib;
+using LANDEFEN.UI.UILib.ToolBar;
+using Xunit;
+
+namespace LANDEFEN.Tests
+{
+	[Collection("Program")]
+	public class ToolsPaletteTests
+	{
+		public ToolsPaletteTests(ProgramFixture program)
+		{
+		}
+
+		static T Find<T>(Control parent) where T : Control
+		{
+			foreach (Control c in parent.Controls)
+			{
+				T found = c as T ?? Find<T>(c);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		static object Field(object o, string name)
+		{
+			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+		}
+
+		static void Call(object o, string name, params object[] args)
+		{
+			o.GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Instance)
+				.First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(o, args);
+		}
+
+		[Fact]
+		public void ToolsPanelActivatesAToolShowsItsOptionsAndTheListsRestyleAndMoveTheSelection()
+		{
+			Control palette = App.GetPalette(ToolsPalette.ActionID);
+			ToolsPanel tools = Find<ToolsPanel>(palette);
+			SelectionTests.Mouse(tools, "OnMouseClick", 40, 14);
+			Assert.Same(RectangleTool.msCD.GetTool(), ATool.ActiveTool);
+			FlyoutPanelBinder binder = (FlyoutPanelBinder)Field(tools, "mBinder");
+			binder.ShowFlyout(tools.QueryTool(new MouseEventArgs(MouseButtons.None, 0, 40, 14, 0)), true);
+			ToolsPanel.ToolOptionsFlyoutPanel flyout = (ToolsPanel.ToolOptionsFlyoutPanel)Field(tools, "mFlyoutPanel");
+			flyout.State = ToolsPanel.ToolOptionsFlyoutPanel.ViewState.Options;
+			Assert.True(flyout.Visible);
+			Assert.Same(flyout, ATool.ActiveTool.OptionsUI.FindForm());
+			flyout.HideFlyout();
+
+			SelectionTests.DrawRectangles(100, 100, 150, 140);
+			Document document = Core.ActiveUIContext.Document;
+			IAppearanceStyle thick = StyleManager.GetDefaultStyle(document).DuplicateStyle(document, AppearanceStyleCollectionIDs.DocumentStyles);
+			thick.Name = "Thick";
+			Layer first = Core.ActiveUIContext.ActiveLayer;
+			Layer second = Core.ActiveUIContext.ObjectCreator.CreateLayer(first.Style);
+			second.Name = "Second";
+			first.Container.AddItem(second);
+			SelectionTests.Run("Action.Viewport.SelectAll");
+			AEntityNode rectangle = (AEntityNode)first.Nodes[0];
+
+			CommonComboBox styles = (CommonComboBox)Field(Find<StyleDropDownPanel>(palette), "mComboBox");
+			styles.SelectedIndex = styles.Items.Cast<object>().ToList().FindIndex(i => i.ToString() == "Thick");
+			Call(styles, "OnSelectionChangeCommitted", EventArgs.Empty);
+			Assert.Same(thick, rectangle.InternalStyle);
+
+			TreeListBoxComboBox layers = (TreeListBoxComboBox)Field(Find<LayerDropDownPanel>(palette), "mComboBox");
+			Call(layers, "OnDropDown");
+			layers.ListBox.SelectedIndex = layers.Items.Cast<object>().ToList().FindIndex(i => i.ToString() == "Second");
+			Call(layers, "Commit");
+			Assert.Same(second, rectangle.Layer);
+			Assert.Same(first, Core.ActiveUIContext.ActiveLayer);
+
+			SelectionTests.Undo(3);
+			document.DeleteObject(second);
+			StyleManager.FindCollection(document, AppearanceStyleCollectionIDs.DocumentStyles).Remove(thick);
+		}
+	
+		[Fact]
+		public void WithoutSelectionTheLayerListSetsTheActiveLayerAndByLayerTakesTheLayersStyle()
+		{
+			Control palette = App.GetPalette(ToolsPalette.ActionID);
+			Document document = Core.ActiveUIContext.Document;
+			Layer first = Core.ActiveUIContext.ActiveLayer;
+			Layer second = Core.ActiveUIContext.ObjectCreator.CreateLayer(first.Style);
+			second.Name = "Second";
+			first.Container.AddItem(second);
+			TreeListBoxComboBox layers = (TreeListBoxComboBox)Field(Find<LayerDropDownPanel>(palette), "mComboBox");
+			Call(layers, "OnDropDown");
+			layers.ListBox.SelectedIndex = layers.Items.Cast<object>().ToList().FindIndex(i => i.ToString() == "Second");
+			Call(layers, "Commit");
+			Assert.Same(second, Core.ActiveUIContext.ActiveLayer);
+			Core.ActiveUIContext.ActiveLayer = first;
+
+			IAppearanceStyle thick = StyleManager.GetDefaultStyle(document).DuplicateStyle(document, AppearanceStyleCollectionIDs.DocumentStyles);
+			SelectionTests.DrawRectangles(100, 100, 150, 140);
+			AEntityNode rectangle = (AEntityNode)first.Nodes[0];
+			rectangle.SetStyle(thick);
+			CommonComboBox styles = (CommonComboBox)Field(Find<StyleDropDownPanel>(palette), "mComboBox");
+			styles.SelectedIndex = 0;
+			Call(styles, "OnSelectionChangeCommitted", EventArgs.Empty);
+			Assert.Same(thick, rectangle.InternalStyle);
+			SelectionTests.Run("Action.Viewport.SelectAll");
+			styles.SelectedIndex = styles.Items.Cast<object>().ToList().FindIndex(i => i.ToString() == "ByLayer");
+			Call(styles, "OnSelectionChangeCommitted", EventArgs.Empty);
+			Assert.Null(rectangle.InternalStyle);
+			SelectionTests.Undo(2);
+			document.DeleteObject(second);
+			StyleManager.FindCollection(document, AppearanceStyleCollectionIDs.DocumentStyles).Remove(thick);
+		}
+
+		[Fact]
+		public void ToolsPanelServiceHidesTheOptionsFlyout()
+		{
+			ToolsPanel tools = Find<ToolsPanel>(App.GetPalette(ToolsPalette.ActionID));
+			FlyoutPanelBinder binder = (FlyoutPanelBinder)Field(tools, "mBinder");
+			binder.ShowFlyout(tools.QueryTool(new MouseEventArgs(MouseButtons.None, 0, 40, 14, 0)), false);
+			Form flyout = (Form)Field(tools, "mFlyoutPanel");
+			Assert.True(flyout.Visible);
+			Assert.Null(tools.QueryTool(new MouseEventArgs(MouseButtons.None, 0, 14, 14, 0)));
+			((IToolsPanel)Core.GetService(typeof(IToolsPanel))).HideOptionsUI();
+			Assert.False(flyout.Visible);
+		}
+	}
+}
