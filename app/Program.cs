@@ -68,6 +68,9 @@ namespace LANDEFEN.Host
 				"The tools, their options and the style and layer lists",
 				new PaletteStateInfo(true, false, false, DockState.WindowRight, 0, 1f, 0, 1f,
 					new System.Drawing.Point(40, 120), 260, 300, 260, 300));
+			palettes.RegisterPalette(typeof(TextPalette).FullName, TextPalette.ActionID, "Text", "Text",
+				"The font, size, colour and justification of the selected text or of new text",
+				new PaletteStateInfo(new System.Drawing.Point(760, 420), 220, 140));
 			palettes.MakeActionItems();
 			form.BuildMainMenu();
 			palettes.ShowInitialPalettes();

@@ -8,5 +8,6 @@ namespace LANDEFEN.Host.Tools
 		public const int Size = 24;
 		public const int SelectIndex = 0;
 		public const int RectangleIndex = 1;
+		public const int TextIndex = 2;
 	}
 }

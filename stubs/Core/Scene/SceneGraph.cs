@@ -121,7 +121,7 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			return null;
 		}
 
-		/// <summary>Tells the node's dependents and marks its document modified.</summary>
+		/// <summary>Tells the node's dependents, marks its document modified and has the views drawn again.</summary>
 		public static void Changed(ADependencyNode node, NotificationPackage package)
 		{
 			node.NotifyDependents(package);
@@ -129,6 +129,7 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			if (doc != null)
 			{
 				doc.MarkModified();
+				LANDEFEN.AppApi.App.DisplayManager.RequestRedrawViews(LANDEFEN.Display.ADisplayManager.RedrawModeType.Invalidate);
 			}
 		}
 

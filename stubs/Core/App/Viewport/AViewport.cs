@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Text;
 using System.Windows.Forms;
 using LANDEFEN.Components.UI.CommandModes;
 using LANDEFEN.CoreApi;
@@ -147,9 +148,17 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 				PointF min = MapPageToScreen(box.Min.X, box.Max.Y);
 				PointF max = MapPageToScreen(box.Max.X, box.Min.Y);
 				Color color = entity.Selected ? SystemColors.Highlight : Color.Black;
-				using (Pen pen = new Pen(color, entity.IsHighlighted ? 3f : 1f))
+				ATextObject text = entity is TextEntity ? ((TextEntity)entity).GetGeometry() as ATextObject : null;
+				if (text != null)
 				{
-					g.DrawRectangle(pen, min.X, min.Y, Math.Max(1f, max.X - min.X), Math.Max(1f, max.Y - min.Y));
+					PaintText(g, text.TextChannel, min, (max.Y - min.Y) / text.TextChannel.Count);
+				}
+				if (text == null || entity.Selected || entity.IsHighlighted)
+				{
+					using (Pen pen = new Pen(color, entity.IsHighlighted ? 3f : 1f))
+					{
+						g.DrawRectangle(pen, min.X, min.Y, Math.Max(1f, max.X - min.X), Math.Max(1f, max.Y - min.Y));
+					}
 				}
 				ReportProgress((i + 1) / (float)entities.Count);
 			}
@@ -160,6 +169,26 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 				if (gizmo != null)
 				{
 					PaintGizmo(g, gizmo.Gizmo);
+				}
+			}
+		}
+
+		/// <summary>Draws each paragraph on a line of the height given, in its first character's font and colour.</summary>
+		private static void PaintText(Graphics g, GeomTypes.Text.TextChannel channel, PointF topLeft, float lineHeight)
+		{
+			for (int i = 0; i < channel.Count; i++)
+			{
+				GeomTypes.Text.Char first = channel[i][0];
+				StringBuilder line = new StringBuilder();
+				foreach (GeomTypes.Text.Char c in channel[i])
+				{
+					line.Append(c.Value);
+				}
+				Color color = first.Color == null || first.Color.ByLayer || first.Color.Color.IsEmpty ? Color.Black : first.Color.Color;
+				using (Font font = new Font(first.Font.Name, Math.Max(1f, lineHeight * 0.75f), first.Font.WinStyle, GraphicsUnit.Pixel))
+				using (Brush brush = new SolidBrush(color))
+				{
+					g.DrawString(line.ToString(), font, brush, topLeft.X, topLeft.Y + i * lineHeight);
 				}
 			}
 		}
