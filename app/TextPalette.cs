@@ -1,5 +1,7 @@
 // The host's text palette; stands in for the host program's text plug-in; not part of the product.
 using System.Windows.Forms;
+using LANDEFEN.CoreApi;
+using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.GeomTypes.Text;
 using LANDEFEN.UI.CustomControls;
 using LANDEFEN.UI.UILib.TextPropertyControls;
@@ -9,7 +11,9 @@ namespace LANDEFEN.Host
 	/// <summary>
 	/// Palette with the text property controls: font, size, colour and justification. They show
 	/// the formatting of the selected text (or the settings new text takes when no text is
-	/// selected) and change it through a text properties handler that follows the selection.
+	/// selected) and change it through a text properties handler that follows the selection; the
+	/// handler takes up added objects itself, and the palette hands it the selection when objects
+	/// leave it.
 	/// </summary>
 	public class TextPalette : PaletteContentBase
 	{
@@ -46,8 +50,17 @@ namespace LANDEFEN.Host
 
 			mHandler = new TextPropertiesHandler();
 			mHandler.TextPropertiesChangedEvent += ShowProperties;
+			Core.ActiveUIContext.SelectionSet.SelectionChangedEvent += SelectionChanged;
 			TextProperties properties = mHandler.GetTextProperties();
 			ShowProperties(ref properties);
+		}
+
+		private void SelectionChanged(AEntityNode entity, SceneSelectionChangedEventArgs msg)
+		{
+			if (msg.Message != SceneSelectionChangedMessage.ADD)
+			{
+				mHandler.SetEntities(Core.ActiveUIContext.SelectionSet);
+			}
 		}
 
 		private void Execute(Command command, object data)
@@ -106,6 +119,7 @@ namespace LANDEFEN.Host
 		{
 			if (disposing)
 			{
+				Core.ActiveUIContext.SelectionSet.SelectionChangedEvent -= SelectionChanged;
 				mHandler.Dispose();
 			}
 			base.Dispose(disposing);
