@@ -83,6 +83,15 @@ namespace LANDEFEN.Tests
 			Run("Action.Scene.ClearSelectionUpdate");
 		}
 
+		/// <summary>Undoes until the entity is out of its layer (for steps whose number varies).</summary>
+		internal static void UndoCreation(AEntityNode entity)
+		{
+			Layer layer = entity.Layer;
+			for (int i = 0; i < 50 && layer.Nodes.Contains(entity); i++)
+				Run("Action.UndoManager.Undo");
+			Run("Action.Scene.ClearSelectionUpdate");
+		}
+
 		static float Left(AEntityNode entity)
 		{
 			return (entity.GetBoundingBox() * entity.Transform).Min.X;

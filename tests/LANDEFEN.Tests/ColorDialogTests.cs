@@ -1,0 +1,166 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using LANDEFEN.AppApi;
+using LANDEFEN.CoreApi;
+using LANDEFEN.CoreApi.SceneGraph;
+using LANDEFEN.GeomTypes.Text;
+using LANDEFEN.Host;
+using LANDEFEN.UI.UILib.ColorUILib;
+using LANDEFEN.UI.UILib.TextPropertyControls;
+using Xunit;
+
+namespace LANDEFEN.Tests
+{
+	[Collection("Program")]
+	public class ColorDialogTests
+	{
+		public ColorDialogTests(ProgramFixture program)
+		{
+		}
+
+		static T Field<T>(object o, string name)
+		{
+			for (Type t = o.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+				if (f != null)
+					return (T)f.GetValue(o);
+			}
+			throw new MissingFieldException(name);
+		}
+
+		/// <summary>
+		/// Runs show (which opens modal dialogs) while a timer does each step in turn on the dialogs
+		/// that come up; a step that fails closes the dialogs and fails the test.
+		/// </summary>
+		static void WithDialogs(Action show, params Action[] steps)
+		{
+			int next = 0;
+			Exception failure = null;
+			Timer timer = new Timer { Interval = 150 };
+			timer.Tick += delegate
+			{
+				try
+				{
+					if (next < steps.Length)
+						steps[next++]();
+				}
+				catch (Exception e)
+				{
+					failure = failure ?? e;
+					foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+						f.Close();
+				}
+				if (next >= steps.Length)
+					timer.Stop();
+			};
+			timer.Start();
+			show();
+			timer.Dispose();
+			if (failure != null)
+				throw new Exception("dialog step failed", failure);
+		}
+
+		static T Open<T>() where T : Form
+		{
+			return Application.OpenForms.OfType<T>().Last();
+		}
+
+		static void SetRgb(ColorForm form, int red, int green, int blue)
+		{
+			ColorWheelPage wheel = Field<ColorWheelPage>(form, "mColorWheelPage");
+			Field<LANDEFEN.UI.UILib.ColorUILib.ColorSliderButton>(wheel, "mRedSliderButton").Value = red;
+			Field<LANDEFEN.UI.UILib.ColorUILib.ColorSliderButton>(wheel, "mGreenSliderButton").Value = green;
+			Field<LANDEFEN.UI.UILib.ColorUILib.ColorSliderButton>(wheel, "mBlueSliderButton").Value = blue;
+		}
+
+		static Color TextColorOf(TextEntity text)
+		{
+			return ((ATextObject)text.GetGeometry()).TextChannel[0][0].Color.Color;
+		}
+
+		[Fact]
+		public void OthersInTheTextColourListPicksAColourOnTheWheelForTheSelectedText()
+		{
+			SelectionTests.Run(TextPalette.ActionID);
+			TextColorComboBox colors = TextPropertyTests.Find<TextColorComboBox>(App.GetPalette(TextPalette.ActionID));
+			TextEntity text = TextPropertyTests.PlaceText();
+			WithDialogs(() => TextPropertyTests.Commit(colors, colors.Items.Count - 1),
+				delegate
+				{
+					ColorForm form = Open<ColorForm>();
+					SetRgb(form, 0, 128, 255);
+					Assert.Equal(210, ColorForm.Document.Hue);
+					Field<Button>(form, "mOKButton").PerformClick();
+				});
+			Assert.Equal(Color.FromArgb(0, 128, 255).ToArgb(), TextColorOf(text).ToArgb());
+			Assert.Equal(Color.FromArgb(0, 128, 255).ToArgb(), ((TextColor)colors.SelectedIComboBoxItem.Tag).Color.ToArgb());
+			SelectionTests.UndoCreation(text);
+			Assert.Equal(TextColor.DefaultColor, TextPropertiesHandler.CurrentColor);
+			SelectionTests.Run(TextPalette.ActionID);
+		}
+	
+		[Fact]
+		public void CancelAfterACanvasPreviewPutsTheTextsColourBack()
+		{
+			SelectionTests.Run(TextPalette.ActionID);
+			TextColorComboBox colors = TextPropertyTests.Find<TextColorComboBox>(App.GetPalette(TextPalette.ActionID));
+			TextEntity text = TextPropertyTests.PlaceText();
+			WithDialogs(() => TextPropertyTests.Commit(colors, colors.Items.Count - 1),
+				delegate
+				{
+					ColorForm form = Open<ColorForm>();
+					Assert.True(form.PreviewInCanvas);
+					SetRgb(form, 255, 0, 0);
+					Assert.Equal(Color.Red.ToArgb(), TextColorOf(text).ToArgb());
+					Field<Button>(form, "mCancelButton").PerformClick();
+				});
+			Assert.Equal(Color.Black.ToArgb(), TextColorOf(text).ToArgb());
+			Assert.Equal("Black", colors.Text);
+			SelectionTests.UndoCreation(text);
+			SelectionTests.Run(TextPalette.ActionID);
+		}
+
+		[Fact]
+		public void BookSwatchKeepsItsBookOnOkAndUserBooksAreCreatedRenamedAndDeleted()
+		{
+			using (ColorForm form = new ColorForm())
+			{
+				ColorForm.Document.SetRGB(200, 20, 20);
+				form.Show();
+				Field<TabControl>(form, "mColorTabControl").SelectedIndex = 1;
+				ColorBookSwatchesList swatches = TextPropertyTests.Find<ColorBookSwatchesList>(form);
+				swatches.CurrentColorEntryIndex = 1;
+				LANDEFEN.UI.UILib.ColorUILib.ColorEntry entry = swatches.CurrentColorBook.ColorPages[swatches.CurrentColorPageIndex].ColorEntries[1];
+				Assert.Equal(entry.Name, ColorForm.Document.ColorName);
+				Assert.Equal(entry.Value.SystemColor.ToArgb(), ColorForm.Document.CurrentColor.SystemColor.ToArgb());
+				Field<Button>(form, "mOKButton").PerformClick();
+				Assert.Equal(swatches.CurrentColorBook.Name, form.CurrentColor.ColorBookInfo.ColorBook);
+
+				ColorBookComboBox books = TextPropertyTests.Find<ColorBookComboBox>(form);
+				Func<int, int> command = k => books.Items.IndexOf(books.Items.OfType<CommandItem>().ElementAt(k));
+				WithDialogs(() => books.SetSelectedIndex(command(0)), delegate
+				{
+					CreateNewColorBookDialog dialog = Open<CreateNewColorBookDialog>();
+					Field<TextBox>(dialog, "mColorBookNameTextBox").Text = "Mine";
+					Field<Button>(dialog, "mOKButton").PerformClick();
+				});
+				Assert.Equal("Mine", ColorForm.Document.UserDefinedColorBooks.Single().Name);
+				WithDialogs(() => books.SetSelectedIndex(command(1)), delegate
+				{
+					RenameUserDefinedColorBookDialog dialog = Open<RenameUserDefinedColorBookDialog>();
+					Field<TextBox>(dialog, "mNewColorBookNameTextBox").Text = "Ours";
+					Field<Button>(dialog, "mOKButton").PerformClick();
+				});
+				Assert.Equal("Ours", ColorForm.Document.UserDefinedColorBooks.Single().Name);
+				WithDialogs(() => books.SetSelectedIndex(command(2)),
+					() => Field<Button>(Open<DeleteColorBookDialog>(), "mOKButton").PerformClick());
+				Assert.Empty(ColorForm.Document.UserDefinedColorBooks);
+				form.Close();
+			}
+		}
+	}
+}
