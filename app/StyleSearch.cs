@@ -88,10 +88,10 @@ namespace LANDEFEN.Host
 			get { return msCD; }
 		}
 
-		/// <summary>The text the style names must contain.</summary>
+		/// <summary>The text the style names must contain (the dialog disposes it when it closes).</summary>
 		public override Control GetOptionUI()
 		{
-			if (mOptions == null)
+			if (mOptions == null || mOptions.IsDisposed)
 			{
 				mOptions = new Panel();
 				mOptions.Size = new Size(240, 28);
@@ -131,6 +131,7 @@ namespace LANDEFEN.Host
 	{
 		private static StyleSearchDataSource msSource;
 		private IAppearanceStyleCollection mStyles;
+		private SearchFilterManager mManager;
 
 		public static void ClassInit(Type thisType)
 		{
@@ -171,6 +172,7 @@ namespace LANDEFEN.Host
 			}
 			mStyles = StyleManager.MakeCollection(doc, AppearanceStyleCollectionIDs.DocumentStyles);
 			mStyles.Changed += StylesChanged;
+			mManager = GetTargetSearchFilterManager(doc);
 			base.LinkDocument(doc);
 		}
 
@@ -199,7 +201,7 @@ namespace LANDEFEN.Host
 					styles.Add((IStyleMetadata)item.Style);
 				}
 			}
-			SearchFilterManager.GetStyleSearchFilterManager(Core.ActiveUIContext.Document).NotifyChanges(new StyleDataSourceChangeNotification(type, styles));
+			mManager.NotifyChanges(new StyleDataSourceChangeNotification(type, styles));
 		}
 	}
 }

@@ -14,7 +14,8 @@ namespace LANDEFEN.Host
 	/// Palette with the style search filters of the active document: a list of the filters, the
 	/// styles the chosen one finds, and a button that makes a new filter with the UI's search
 	/// dialog. A new filter becomes the chosen one when the dialog asks the content palette to
-	/// show its page.
+	/// show its page. When the document's contents are replaced (new, open) the palette shows
+	/// the filters of the replacing contents.
 	/// </summary>
 	public class StyleSearchPalette : PaletteContentBase
 	{
@@ -50,9 +51,28 @@ namespace LANDEFEN.Host
 			AddControlLeftRightTop(mResults, 120);
 
 			UIEventsManager.AddHandler("LANDEFEN.UIEvents.ContentPalette.SetActivePage", new EventHandler<SetActivePageEventArgs>(SetActivePage));
+			Core.UIContextManager.UIContextChangedEvent += UIContextChanged;
+			Link();
+		}
+
+		private void Link()
+		{
+			if (mManager != null)
+			{
+				mManager.SearchFilterListChanged -= FiltersChanged;
+			}
 			mManager = SearchFilterManager.GetStyleSearchFilterManager(Core.ActiveUIContext.Document);
 			mManager.SearchFilterListChanged += FiltersChanged;
+			Show(null);
 			FillFilters();
+		}
+
+		private void UIContextChanged(object source, UIContextChangedEventArgs args)
+		{
+			if (args.Reason == UIContextChangedReason.Created && Core.ActiveUIContext.Document != null)
+			{
+				Link();
+			}
 		}
 
 		private void FiltersChanged(object sender, BindingListChangedEventArgs<SearchFilter> args)
@@ -120,6 +140,7 @@ namespace LANDEFEN.Host
 			if (disposing)
 			{
 				UIEventsManager.RemoveHandler("LANDEFEN.UIEvents.ContentPalette.SetActivePage", new EventHandler<SetActivePageEventArgs>(SetActivePage));
+				Core.UIContextManager.UIContextChangedEvent -= UIContextChanged;
 				mManager.SearchFilterListChanged -= FiltersChanged;
 				Show(null);
 			}

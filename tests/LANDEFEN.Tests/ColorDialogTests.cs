@@ -21,7 +21,7 @@ namespace LANDEFEN.Tests
 		{
 		}
 
-		static T Field<T>(object o, string name)
+		internal static T Field<T>(object o, string name)
 		{
 			for (Type t = o.GetType(); t != null; t = t.BaseType)
 			{
@@ -36,7 +36,7 @@ namespace LANDEFEN.Tests
 		/// Runs show (which opens modal dialogs) while a timer does each step in turn on the dialogs
 		/// that come up; a step that fails closes the dialogs and fails the test.
 		/// </summary>
-		static void WithDialogs(Action show, params Action[] steps)
+		internal static void WithDialogs(Action show, params Action[] steps)
 		{
 			int next = 0;
 			Exception failure = null;
