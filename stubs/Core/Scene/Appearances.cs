@@ -275,9 +275,14 @@ namespace LANDEFEN.CoreApi.Appearances
 		}
 	}
 
-	/// <summary>The stand-in style: a name, its pipeline inputs and the block it belongs to.</summary>
+	/// <summary>
+	/// The stand-in style: a name, its pipeline inputs, the block it belongs to, and one input of
+	/// its own, its opacity (0 to 1), which can be animated.
+	/// </summary>
 	internal class AppearanceStyle : AProcNode, IAppearanceStyle, IStyleMetadata
 	{
+		private static readonly FloatInSocketDesc msOpacity = new FloatInSocketDesc("Opacity", "Opacity", 1f, 0f, 1f, 0f, 1f, 0.01f, 2, null);
+
 		internal Document mDocument;
 		internal AppearanceStyleCollection mCollection;
 		internal BlockDefinition mStyleBlock;
@@ -288,6 +293,7 @@ namespace LANDEFEN.CoreApi.Appearances
 		{
 			mDocument = document;
 			SetName(name);
+			AddInSocket(msOpacity);
 		}
 
 		public override string Name

@@ -263,12 +263,40 @@ namespace LANDEFEN.CoreApi
 		}
 	}
 
-	/// <summary>An input of a proc node: a value, or the output of another proc node wired to it.</summary>
+	/// <summary>A key of an animated input: its value, and whether the animation editors have it selected.</summary>
+	public class SocketKey
+	{
+		private object mValue;
+		private bool mSelected;
+
+		public SocketKey(object value)
+		{
+			mValue = value;
+		}
+
+		public object Value
+		{
+			get { return mValue; }
+			set { mValue = value; }
+		}
+
+		public bool Selected
+		{
+			get { return mSelected; }
+			set { mSelected = value; }
+		}
+	}
+
+	/// <summary>
+	/// An input of a proc node: a value, or the output of another proc node wired to it; animated
+	/// when it has keys (values at times).
+	/// </summary>
 	public class InSocket : ASocket
 	{
 		private readonly InSocketDesc mDesc;
 		private object mValue;
 		private OutSocket mConnection;
+		private readonly SortedList<TimeValue, SocketKey> mKeys = new SortedList<TimeValue, SocketKey>();
 
 		internal InSocket(InSocketDesc desc)
 		{
@@ -320,18 +348,105 @@ namespace LANDEFEN.CoreApi
 			get { return mConnection == null ? new EvalNode[0] : new EvalNode[] { mConnection }; }
 		}
 
-		/// <summary>The value at time t (the stand-in's values do not vary over time).</summary>
+		/// <summary>
+		/// The value at time t: without keys the stored value; with keys a float input goes in a
+		/// straight line from key to key, any other the value of the last key at or before t, and
+		/// before the first key and after the last the value stays that key's.
+		/// </summary>
 		public object GetValue(TimeValue t)
 		{
-			return mValue;
+			if (mKeys.Count == 0)
+				return mValue;
+			int after = 0;
+			while (after < mKeys.Count && mKeys.Keys[after] <= t)
+				after++;
+			if (after == 0)
+				return mKeys.Values[0].Value;
+			SocketKey before = mKeys.Values[after - 1];
+			if (after == mKeys.Count || !(before.Value is float))
+				return before.Value;
+			double t0 = mKeys.Keys[after - 1].Seconds, t1 = mKeys.Keys[after].Seconds;
+			float v0 = (float)before.Value, v1 = (float)mKeys.Values[after].Value;
+			return (float)(v0 + (v1 - v0) * (t.Seconds - t0) / (t1 - t0));
 		}
 
-		/// <summary>Stores the value (recorded for undo) and tells the dependents.</summary>
+		/// <summary>
+		/// Stores the value (recorded for undo) and tells the dependents; an animated input (one
+		/// with keys) takes it as a key at t.
+		/// </summary>
 		public void SetValue(TimeValue t, object value)
 		{
+			if (mKeys.Count > 0)
+			{
+				SetKey(t, value);
+				return;
+			}
 			object old = mValue;
 			mValue = value;
 			SceneGraph.SceneUndo.Record(delegate { SetValue(t, old); }, delegate { SetValue(t, value); });
+			Changed();
+		}
+
+		/// <summary>The times of the keys, in order.</summary>
+		public IList<TimeValue> KeyTimes
+		{
+			get { return mKeys.Keys; }
+		}
+
+		/// <summary>The key at time t, or null.</summary>
+		public SocketKey GetKey(TimeValue t)
+		{
+			SocketKey key;
+			mKeys.TryGetValue(t, out key);
+			return key;
+		}
+
+		/// <summary>Puts a key of the value at t, or gives the key there the value (recorded for undo).</summary>
+		public void SetKey(TimeValue t, object value)
+		{
+			SocketKey key = GetKey(t);
+			if (key == null)
+			{
+				PutKey(t, new SocketKey(value));
+				return;
+			}
+			object old = key.Value;
+			key.Value = value;
+			SceneGraph.SceneUndo.Record(delegate { key.Value = old; Changed(); }, delegate { key.Value = value; Changed(); });
+			Changed();
+		}
+
+		/// <summary>Takes the key at t out (recorded for undo).</summary>
+		public void RemoveKey(TimeValue t)
+		{
+			SocketKey key = GetKey(t);
+			if (key == null)
+				return;
+			mKeys.Remove(t);
+			SceneGraph.SceneUndo.Record(delegate { mKeys[t] = key; Changed(); }, delegate { mKeys.Remove(t); Changed(); });
+			Changed();
+		}
+
+		/// <summary>Moves the key at from to to, replacing a key there (recorded for undo).</summary>
+		public void MoveKey(TimeValue from, TimeValue to)
+		{
+			SocketKey key = GetKey(from);
+			if (key == null || from == to)
+				return;
+			RemoveKey(from);
+			RemoveKey(to);
+			PutKey(to, key);
+		}
+
+		private void PutKey(TimeValue t, SocketKey key)
+		{
+			mKeys[t] = key;
+			SceneGraph.SceneUndo.Record(delegate { mKeys.Remove(t); Changed(); }, delegate { mKeys[t] = key; Changed(); });
+			Changed();
+		}
+
+		private void Changed()
+		{
 			NotifyDependents(new NotificationPackage(NotificationPackage.ChangeMessage, this));
 			if (mOwner != null)
 				mOwner.InputChanged(this);

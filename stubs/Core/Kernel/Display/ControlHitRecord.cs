@@ -8,6 +8,8 @@ namespace LANDEFEN.CoreApi
 		{
 			/// <summary>A key that is selected, or that the hit has just selected.</summary>
 			SelectedKey,
+			/// <summary>A key that is not selected.</summary>
+			Key,
 			RangeStart,
 			RangeEnd,
 			RangeBar
@@ -29,6 +31,12 @@ namespace LANDEFEN.CoreApi
 		public object Node
 		{
 			get { return mNode; }
+		}
+
+		/// <summary>The index of the part hit within the element.</summary>
+		public int Index
+		{
+			get { return mIndex; }
 		}
 
 		public HitType Type

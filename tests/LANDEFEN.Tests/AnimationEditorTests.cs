@@ -1,0 +1,99 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using LANDEFEN.AppApi;
+using LANDEFEN.CoreApi;
+using LANDEFEN.Host;
+using LANDEFEN.UI.UILib;
+using Xunit;
+
+namespace LANDEFEN.Tests
+{
+	[Collection("Program")]
+	public class AnimationEditorTests
+	{
+		public AnimationEditorTests(ProgramFixture program)
+		{
+		}
+
+		static void Mouse(Control control, string handler, MouseButtons button, int x, int y)
+		{
+			typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(control, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
+		}
+
+		/// <summary>Presses on a point of the editor, drags by (dx, dy) and lets go.</summary>
+		static void Drag(Control2D editor, int x, int y, int dx, int dy)
+		{
+			Mouse(editor, "OnMouseDown", MouseButtons.Left, x, y);
+			Mouse(editor, "OnMouseMove", MouseButtons.Left, x + dx, y + dy);
+			Mouse(editor, "OnMouseUp", MouseButtons.Left, x + dx, y + dy);
+		}
+
+		/// <summary>Opens the Animation palette and keys the first value at the frames given.</summary>
+		static AnimationPalette Open(out InSocket opacity, params int[] frames)
+		{
+			SelectionTests.Run(AnimationPalette.ActionID);
+			AnimationPalette palette = TextPropertyTests.Find<AnimationPalette>(App.GetPalette(AnimationPalette.ActionID).Parent);
+			opacity = ((ProcNodeInfoStack)palette.Tracks[0]).Socket;
+			foreach (int frame in frames)
+			{
+				TextPropertyTests.Find<NumericUpDown>(palette).Value = frame;
+				TextPropertyTests.Find<Button>(palette).PerformClick();
+			}
+			return palette;
+		}
+
+		static void Close(InSocket opacity)
+		{
+			for (int i = 0; i < 10 && opacity.KeyTimes.Count > 0; i++)
+				SelectionTests.Run("Action.UndoManager.Undo");
+			Core.TimeManager.CurrentTime = TimeValue.Zero;
+			SelectionTests.Run(AnimationPalette.ActionID);
+		}
+
+		[Fact]
+		public void CurveEditorDragsAKeysValueAndTrackEditorDeletesAKey()
+		{
+			InSocket opacity;
+			AnimationPalette palette = Open(out opacity, 0, 30);
+			Assert.Equal(2, opacity.KeyTimes.Count);
+
+			CurveControl curves = TextPropertyTests.Find<CurveControl>(palette);
+			IControl2DViewParams view = curves.ViewParams;
+			Drag(curves, view.XToView(1.0), view.YToView(1.0), 0, 50);
+			Assert.Equal(0.5f, (float)opacity.GetValue(new TimeValue(1.0)), 2);
+			Assert.Equal(0.75f, (float)opacity.GetValue(new TimeValue(0.5)), 2);
+
+			TrackControl tracks = TextPropertyTests.Find<TrackControl>(palette);
+			Drag(tracks, tracks.ViewParams.XToView(0.0), 10, 0, 0);
+			Assert.True(opacity.GetKey(TimeValue.Zero).Selected);
+			typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tracks, new object[] { new KeyEventArgs(Keys.Delete) });
+			Assert.Equal(new[] { new TimeValue(1.0) }, opacity.KeyTimes);
+			Close(opacity);
+			Assert.Empty(opacity.KeyTimes);
+		}
+	
+		[Fact]
+		public void KeysMoveByWholeFramesAsOneStepAndABoxSelectsKeysToDelete()
+		{
+			InSocket opacity;
+			AnimationPalette palette = Open(out opacity, 0, 30);
+			TrackControl tracks = TextPropertyTests.Find<TrackControl>(palette);
+			Drag(tracks, tracks.ViewParams.XToView(1.0), 10, 16, 0);
+			Assert.Equal(new[] { TimeValue.Zero, Core.TimeManager.FrameToTimeValue(46) }, opacity.KeyTimes);
+			Assert.False(opacity.GetKey(TimeValue.Zero).Selected);
+			SelectionTests.Run("Action.UndoManager.Undo");
+			Assert.Equal(new[] { TimeValue.Zero, new TimeValue(1.0) }, opacity.KeyTimes);
+
+			CurveControl curves = TextPropertyTests.Find<CurveControl>(palette);
+			Drag(curves, curves.ViewParams.XToView(0.0) - 10, curves.ViewParams.YToView(1.0) - 10, 60, 20);
+			Assert.True(opacity.GetKey(TimeValue.Zero).Selected && opacity.GetKey(new TimeValue(1.0)).Selected);
+			typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(curves, new object[] { new KeyEventArgs(Keys.Delete) });
+			Assert.Empty(opacity.KeyTimes);
+			SelectionTests.Run("Action.UndoManager.Undo");
+			Assert.Equal(2, opacity.KeyTimes.Count);
+			Close(opacity);
+		}
+	}
+}
