@@ -11,6 +11,7 @@ using LANDEFEN.Host;
 using LANDEFEN.Host.Tools;
 using LANDEFEN.ToolAPI;
 using LANDEFEN.UI.CustomControls;
+using LANDEFEN.UI.CustomControls.Wizard;
 using LANDEFEN.UI.UILib;
 using LANDEFEN.UI.UILib.ToolBar;
 using Xunit;
@@ -133,6 +134,50 @@ namespace LANDEFEN.Tests
 			Assert.Null(tools.QueryTool(new MouseEventArgs(MouseButtons.None, 0, 14, 14, 0)));
 			((IToolsPanel)Core.GetService(typeof(IToolsPanel))).HideOptionsUI();
 			Assert.False(flyout.Visible);
+		}
+	
+		/// <summary>Runs Edit > Replace Strokes with the stroke named (or "None") at the scale, and checks the dialog's first choice.</summary>
+		static void ReplaceStrokes(string stroke, int percent, string preselected)
+		{
+			ColorDialogTests.WithDialogs(() => SelectionTests.Run("Action.Styles.ReplaceStrokes"), delegate
+			{
+				GlobalStrokeDialog dialog = Application.OpenForms.OfType<GlobalStrokeDialog>().Single();
+				ComboBox strokes = ColorDialogTests.Field<ComboBox>(dialog, "mStrokeDropDown");
+				Assert.Equal(preselected, strokes.Text);
+				strokes.SelectedIndex = strokes.FindStringExact(stroke);
+				ColorDialogTests.Field<NumericSlider>(dialog, "mStrokeScale").Value = percent;
+				ColorDialogTests.Field<Button>(dialog, "mOKButton").PerformClick();
+			});
+		}
+
+		static IList<PipelineConnection> DefaultStyleConnections
+		{
+			get { return StyleManager.GetDefaultStyle(Core.ActiveUIContext.Document).Connections; }
+		}
+
+		[Fact]
+		public void ReplaceStrokesPutsTheChosenStrokeScaledInEveryStyle()
+		{
+			ReplaceStrokes("Bold Stroke", 50, "Default Stroke");
+			SolidStroke stroke = (SolidStroke)DefaultStyleConnections.Single().Connection;
+			Assert.Equal("Bold Stroke", stroke.Name);
+			Assert.Equal(1f, stroke.Width);
+			SelectionTests.Run("Action.UndoManager.Undo");
+			Assert.Empty(DefaultStyleConnections);
+			Core.Scene.Reset();
+			Core.DefaultsManager.RemoveDefault("WizardContextCategory", typeof(WizardContext), "DefaultStrokeName");
+		}
+
+		[Fact]
+		public void NoStrokeTakesTheStrokesOutAndIsTheNextFirstChoice()
+		{
+			ReplaceStrokes("Thin Stroke", 100, "Default Stroke");
+			Assert.Equal(0.5f, ((SolidStroke)DefaultStyleConnections.Single().Connection).Width);
+			ReplaceStrokes("None", 100, "Thin Stroke");
+			Assert.Empty(DefaultStyleConnections);
+			ReplaceStrokes("None", 100, "None");
+			Core.Scene.Reset();
+			Core.DefaultsManager.RemoveDefault("WizardContextCategory", typeof(WizardContext), "DefaultStrokeName");
 		}
 	}
 }

@@ -360,6 +360,12 @@ namespace LANDEFEN.CoreApi.Appearances
 			return mCollection;
 		}
 
+		/// <summary>The name, as lists show the style.</summary>
+		public override string ToString()
+		{
+			return Name;
+		}
+
 		public bool IsStyleUsed()
 		{
 			return StyleManager.UsersOf(mDocument, this).Count > 0;
@@ -422,6 +428,21 @@ namespace LANDEFEN.CoreApi.Appearances
 				document.mStyleCollections.Add(collectionID, collection);
 			}
 			return collection;
+		}
+
+		/// <summary>Plugs the pipelines into the style in place of the ones it had (recorded for undo).</summary>
+		public static void SetConnections(IAppearanceStyle style, IList<PipelineConnection> connections)
+		{
+			AppearanceStyle s = (AppearanceStyle)style;
+			List<PipelineConnection> old = new List<PipelineConnection>(s.mConnections);
+			List<PipelineConnection> now = new List<PipelineConnection>(connections);
+			s.mConnections.Clear();
+			s.mConnections.AddRange(now);
+			SceneUndo.Record(delegate { SetConnections(style, old); }, delegate { SetConnections(style, now); });
+			if (s.mCollection != null)
+				s.mCollection.Raise(AppearanceCollectionChangeEventArgs.ChangeType.Changed, s);
+			if (s.mDocument != null)
+				s.mDocument.MarkModified();
 		}
 
 		/// <summary>The collection of the document with the id, or null.</summary>
