@@ -231,5 +231,31 @@ namespace LANDEFEN.Tests
 			layer.Locked = false;
 			Undo(3);
 		}
+	
+		[Fact]
+		public void AltClickOnOverlappingObjectsLetsTheUserPickOneInTheNodePicker()
+		{
+			DrawRectangles(100, 100, 200, 200, 150, 150, 250, 250);
+			AEntityNode back = (AEntityNode)Core.ActiveUIContext.ActiveLayer.Nodes[0];
+			object keyboard = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("Keyboard", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			byte[] keys = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(keyboard);
+			keys[(int)Keys.Menu] = 0x80;
+			try
+			{
+				ColorDialogTests.WithDialogs(() => Drag(175, 175, 175, 175), delegate
+				{
+					NodePicker picker = Application.OpenForms.OfType<NodePicker>().Single();
+					Assert.Equal(2, picker.Count);
+					picker[1] = true;
+					ColorDialogTests.Field<LANDEFEN.UI.CustomControls.PushButton>(picker, "buttonOK").PerformClick();
+				});
+			}
+			finally
+			{
+				keys[(int)Keys.Menu] = 0;
+			}
+			Assert.Equal(new[] { back }, Core.ActiveUIContext.SelectionSet.Cast<AEntityNode>());
+			Undo(2);
+		}
 	}
 }
