@@ -162,5 +162,32 @@ namespace LANDEFEN.Tests
 				form.Close();
 			}
 		}
+	
+		[Fact]
+		public void RgbSliderOpensThePickerAtItsColourAndKeepsItOnCancel()
+		{
+			using (Form host = new Form())
+			{
+				LANDEFEN.UI.UILib.RGBSlider slider = new LANDEFEN.UI.UILib.RGBSlider();
+				host.Controls.Add(slider);
+				host.Show();
+				slider.Color = new LANDEFEN.MathLib.FColor(Color.FromArgb(10, 20, 30));
+				Button open = Field<Button>(slider, "mColorDialogButton");
+				WithDialogs(() => open.PerformClick(), delegate
+				{
+					Assert.Equal(Color.FromArgb(10, 20, 30).ToArgb(), ColorForm.Document.CurrentColor.SystemColor.ToArgb());
+					SetRgb(Open<ColorForm>(), 200, 100, 0);
+					Field<Button>(Open<ColorForm>(), "mCancelButton").PerformClick();
+				});
+				Assert.Equal(Color.FromArgb(10, 20, 30).ToArgb(), slider.Color.SystemColor.ToArgb());
+				WithDialogs(() => open.PerformClick(), delegate
+				{
+					SetRgb(Open<ColorForm>(), 200, 100, 0);
+					Field<Button>(Open<ColorForm>(), "mOKButton").PerformClick();
+				});
+				Assert.Equal(Color.FromArgb(200, 100, 0).ToArgb(), slider.Color.SystemColor.ToArgb());
+				host.Close();
+			}
+		}
 	}
 }
