@@ -89,6 +89,15 @@ namespace LANDEFEN.Host
 			palettes.RegisterPalette(typeof(PropertiesPalette).FullName, PropertiesPalette.ActionID, "Properties", "Properties",
 				"The properties of the selected objects",
 				new PaletteStateInfo(new System.Drawing.Point(300, 150), 240, 160));
+			palettes.RegisterPalette(typeof(TextPalette).FullName, TextPalette.ActionID, "Text", "Text",
+				"The font, size, colour and justification of the selected text or of new text",
+				new PaletteStateInfo(new System.Drawing.Point(760, 420), 220, 140));
+			palettes.RegisterPalette(typeof(StyleSearchPalette).FullName, StyleSearchPalette.ActionID, "Style Search", "Style Search",
+				"Searches of the document's styles and the styles they find",
+				new PaletteStateInfo(new System.Drawing.Point(740, 300), 220, 220));
+			palettes.RegisterPalette(typeof(AnimationPalette).FullName, AnimationPalette.ActionID, "Animation", "Animation",
+				"The track and curve editors of the animated values",
+				new PaletteStateInfo(new System.Drawing.Point(200, 380), 420, 320));
 			palettes.MakeActionItems();
 			Core.ActionManager["Action.Tool.StatusBar"].Checked = true;
 			form.BuildMainMenu();

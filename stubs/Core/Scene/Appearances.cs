@@ -275,9 +275,14 @@ namespace LANDEFEN.CoreApi.Appearances
 		}
 	}
 
-	/// <summary>The stand-in style: a name, its pipeline inputs and the block it belongs to.</summary>
+	/// <summary>
+	/// The stand-in style: a name, its pipeline inputs, the block it belongs to, and one input of
+	/// its own, its opacity (0 to 1), which can be animated.
+	/// </summary>
 	internal class AppearanceStyle : AProcNode, IAppearanceStyle, IStyleMetadata
 	{
+		private static readonly FloatInSocketDesc msOpacity = new FloatInSocketDesc("Opacity", "Opacity", 1f, 0f, 1f, 0f, 1f, 0.01f, 2, null);
+
 		internal Document mDocument;
 		internal AppearanceStyleCollection mCollection;
 		internal BlockDefinition mStyleBlock;
@@ -288,6 +293,7 @@ namespace LANDEFEN.CoreApi.Appearances
 		{
 			mDocument = document;
 			SetName(name);
+			AddInSocket(msOpacity);
 		}
 
 		public override string Name
@@ -354,6 +360,12 @@ namespace LANDEFEN.CoreApi.Appearances
 			return mCollection;
 		}
 
+		/// <summary>The name, as lists show the style.</summary>
+		public override string ToString()
+		{
+			return Name;
+		}
+
 		public bool IsStyleUsed()
 		{
 			return StyleManager.UsersOf(mDocument, this).Count > 0;
@@ -416,6 +428,21 @@ namespace LANDEFEN.CoreApi.Appearances
 				document.mStyleCollections.Add(collectionID, collection);
 			}
 			return collection;
+		}
+
+		/// <summary>Plugs the pipelines into the style in place of the ones it had (recorded for undo).</summary>
+		public static void SetConnections(IAppearanceStyle style, IList<PipelineConnection> connections)
+		{
+			AppearanceStyle s = (AppearanceStyle)style;
+			List<PipelineConnection> old = new List<PipelineConnection>(s.mConnections);
+			List<PipelineConnection> now = new List<PipelineConnection>(connections);
+			s.mConnections.Clear();
+			s.mConnections.AddRange(now);
+			SceneUndo.Record(delegate { SetConnections(style, old); }, delegate { SetConnections(style, now); });
+			if (s.mCollection != null)
+				s.mCollection.Raise(AppearanceCollectionChangeEventArgs.ChangeType.Changed, s);
+			if (s.mDocument != null)
+				s.mDocument.MarkModified();
 		}
 
 		/// <summary>The collection of the document with the id, or null.</summary>
