@@ -299,6 +299,13 @@ namespace LANDEFEN.UI.UILib
                 // The timer fires once per hover, because each tick stops it.
                 mToolTipTimer.Stop();
 
+                // A desktop switched away keeps its status bar off any form; Mono's ToolTip.Show
+                // cannot place a tip for a control without a top-level form.
+                if (this.Parent == null || this.Parent.TopLevelControl == null)
+                {
+                    return;
+                }
+
                 if (mToolTip == null)
                 {
                     mToolTip = new System.Windows.Forms.ToolTip();

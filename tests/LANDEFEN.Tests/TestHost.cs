@@ -25,6 +25,12 @@ namespace LANDEFEN.Tests
 			AppDomainSetup setup = (AppDomainSetup)setupProperty.GetValue(AppDomain.CurrentDomain);
 			if (!setup.ApplicationBase.EndsWith("/"))
 				setup.ApplicationBase += "/";
+			// Mono's file dialogs keep their last folder in the user's home; a run starts from a
+			// file of its own, so a folder removed since an earlier run opens no error box.
+			Type config = typeof(System.Windows.Forms.Form).Assembly.GetType("System.Windows.Forms.MWFConfig+MWFConfigInstance");
+			string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "LANDEFEN.Tests-" + Guid.NewGuid().ToString("N") + ".mwf_config");
+			foreach (string field in new[] { "default_file_name", "full_file_name" })
+				config?.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, file);
 		}
 	}
 }
