@@ -37,11 +37,16 @@ namespace LANDEFEN.Tests
 			Mouse(palette, "OnMouseMove", palette.PointToClient(new Point(screen.X - 1, screen.Y)), MouseButtons.Left);
 			Mouse(palette, "OnMouseMove", palette.PointToClient(screen), MouseButtons.Left);
 			Mouse(palette, "OnMouseUp", palette.PointToClient(screen), MouseButtons.Left);
-			// Windows move a moment later on X; the next press measures from where they are.
-			for (int i = 0; i < 5; i++)
+			// Windows move a moment later on X; the next press measures from where they are, so
+			// the window's place is awaited until it stays put.
+			Point last = Point.Empty;
+			for (int i = 0, still = 0; i < 100 && still < 5; i++)
 			{
 				System.Threading.Thread.Sleep(10);
 				Application.DoEvents();
+				Point now = palette.PointToScreen(Point.Empty);
+				still = now == last ? still + 1 : 0;
+				last = now;
 			}
 		}
 

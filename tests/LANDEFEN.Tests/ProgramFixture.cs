@@ -19,6 +19,9 @@ namespace LANDEFEN.Tests
 			Directory.CreateDirectory(settings);
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", settings);
 			Form = Program.Start();
+			// The window system cascades new windows, so where the main window opens depends on
+			// the windows earlier tests made; the tests that drag to its edges want it on screen.
+			Form.Location = System.Drawing.Point.Empty;
 			Application.DoEvents();
 		}
 	}
