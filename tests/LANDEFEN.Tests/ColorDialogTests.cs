@@ -163,6 +163,50 @@ namespace LANDEFEN.Tests
 			}
 		}
 	
+		static void Mouse(Control control, string handler, Point at)
+		{
+			typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0) });
+		}
+
+		[Fact]
+		public void TheEyedropperTakesTheScreensColourAndTheDialogComesBackWithIt()
+		{
+			using (ColorForm form = new ColorForm())
+			{
+				Point at = ((Control)App.ActiveViewport).PointToScreen(new Point(5, 5));
+				Color screen = Color.Empty;
+				DialogResult result = DialogResult.None;
+				WithDialogs(() => result = form.ShowForm(App.TopLevelForm),
+					delegate
+					{
+						SetRgb(form, 10, 20, 30);
+						ColorWheelPage wheel = Field<ColorWheelPage>(form, "mColorWheelPage");
+						typeof(ColorWheelPage).GetMethod("OnEyeDropperButtonClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(wheel, new object[] { null, null });
+					},
+					delegate
+					{
+						ScreenForm dropper = Open<ScreenForm>();
+						Mouse(dropper, "OnMouseMove", at);
+						using (Bitmap pixel = new Bitmap(1, 1))
+						{
+							using (Graphics g = Graphics.FromImage(pixel))
+								g.CopyFromScreen(at, Point.Empty, new Size(1, 1));
+							screen = pixel.GetPixel(0, 0);
+						}
+						Mouse(dropper, "OnMouseUp", at);
+					},
+					delegate
+					{
+						Assert.True(form.Visible);
+						Field<Button>(form, "mOKButton").PerformClick();
+					});
+				Assert.Equal(DialogResult.OK, result);
+				Assert.NotEqual(Color.FromArgb(10, 20, 30).ToArgb(), screen.ToArgb());
+				Assert.Equal(screen.ToArgb(), ColorForm.Document.CurrentColor.SystemColor.ToArgb());
+			}
+		}
+	
 		[Fact]
 		public void RgbSliderOpensThePickerAtItsColourAndKeepsItOnCancel()
 		{

@@ -118,7 +118,12 @@ namespace LANDEFEN.UI.UILib.ColorUILib
         protected override void OnLostFocus(EventArgs e)
         {
             base.OnLostFocus(e);
-            Close();
+            // Mono also reports lost focus after the form has closed, and again while it is
+            // disposed; only a form still shown is closed.
+            if (Visible)
+            {
+                Close();
+            }
         }
 
         /// <summary>
