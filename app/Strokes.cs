@@ -6,6 +6,7 @@ using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.Appearances;
 using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.Display;
+using LANDEFEN.UI.UILib;
 using LANDEFEN.UI.UILib.ToolBar;
 
 namespace LANDEFEN.Host
@@ -114,6 +115,19 @@ namespace LANDEFEN.Host
 				dialog.ShowDialog(App.TopLevelForm);
 			}
 			App.DisplayManager.RequestRedrawViews(ADisplayManager.RedrawModeType.Invalidate);
+		}
+
+		/// <summary>Opens the parameters of the current style's stroke in a form of their own.</summary>
+		[ActionDesc(ID = "Action.Styles.StrokeParameters", UIName = "Stroke Parameters...",
+			Description = "Shows the parameters of the current style's stroke", CategoryID = "Category.Actions.Styles")]
+		public static void StrokeParameters()
+		{
+			IAppearanceStyle style = ObjectCreationManager.Style;
+			List<IPipeline> strokes = style == null ? new List<IPipeline>() : new StrokeReplacer().GetStrokesFromStyle(style);
+			if (strokes.Count > 0)
+			{
+				new ProcNodeForm((SolidStroke)strokes[0], false).Show();
+			}
 		}
 	}
 }

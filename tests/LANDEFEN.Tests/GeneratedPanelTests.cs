@@ -109,6 +109,31 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void StrokeParametersFromTheEditMenuShowTheStrokesWidthAndSetIt()
+		{
+			StrokeReplacer.LoadLibrary(Core.ActiveUIContext.Document);
+			LANDEFEN.CoreApi.Appearances.IAppearanceStyle style = LANDEFEN.CoreApi.Appearances.StyleManager.MakeCollection(Core.ActiveUIContext.Document,
+				LANDEFEN.CoreApi.Appearances.AppearanceStyleCollectionIDs.StyleStrokes).GetStyleFromName("Bold Stroke", null);
+			LANDEFEN.CoreApi.Appearances.IAppearanceStyle current = ObjectCreationManager.Style;
+			ObjectCreationManager.Style = style;
+			try
+			{
+				ModalSteps.Menu(mProgram.Form.Menu, "Edit", "Stroke Parameters...").PerformClick();
+				ProcNodeForm form = System.Linq.Enumerable.Single(System.Linq.Enumerable.OfType<ProcNodeForm>(Application.OpenForms));
+				Assert.Equal("Bold Stroke", form.Text);
+				NumericSlider width = Find<NumericSlider>(form, c => true);
+				Assert.Equal(2m, width.Value);
+				width.Value = 3m;
+				Assert.Equal(3f, ((SolidStroke)style.Connections[0].Connection).Width);
+				form.Close();
+			}
+			finally
+			{
+				ObjectCreationManager.Style = current;
+			}
+		}
+
+		[Fact]
 		public void ThePropertiesPaletteShowsAndRenamesTheSelectedObjectUndoably()
 		{
 			RectangleEntity[] r = AddSelected("Box");

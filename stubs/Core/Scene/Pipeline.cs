@@ -324,10 +324,10 @@ namespace LANDEFEN.CoreApi
 			get { return mDesc.IsUIRewirable; }
 		}
 
-		/// <summary>Converts the value for display, or null for values without units.</summary>
+		/// <summary>Converts the value for display; values without units get the dimensionless converter.</summary>
 		public AUnitsConverter UnitsConverter
 		{
-			get { return mDesc.Units; }
+			get { return mDesc.Units ?? Core.UnitsManager.DefaultDimensionlessConverter; }
 		}
 
 		/// <summary>The output wired to this input, or null.</summary>
