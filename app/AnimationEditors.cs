@@ -114,11 +114,6 @@ namespace LANDEFEN.Host
 	/// <summary>The track editor's handler of animated inputs: a row of key marks.</summary>
 	public class SocketTrackUIHandler : ATrackControlUIHandler
 	{
-		public static void ClassInit(Type thisType)
-		{
-			UIManager.RegisterUIHandler(thisType);
-		}
-
 		public override string Category
 		{
 			get { return "Category.UIHandler.TrackControl"; }
@@ -198,11 +193,6 @@ namespace LANDEFEN.Host
 	/// <summary>The curve editor's handler of animated float inputs: the value over time and its keys.</summary>
 	public class SocketCurveUIHandler : ACurveControlUIHandler
 	{
-		public static void ClassInit(Type thisType)
-		{
-			UIManager.RegisterUIHandler(thisType);
-		}
-
 		public override string Category
 		{
 			get { return "Category.UIHandler.CurveControl"; }

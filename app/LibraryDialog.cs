@@ -35,11 +35,6 @@ namespace LANDEFEN.Host
 			get { return "Add the library's styles to the drawing"; }
 		}
 
-		public string FileName
-		{
-			get { return SelectedFilename; }
-		}
-
 		public override OpenLibraryDialogResult ShowDialog(IWin32Window owner)
 		{
 			switch (ShowDialogInternal(owner))
@@ -77,11 +72,11 @@ namespace LANDEFEN.Host
 				switch (dialog.ShowDialog(App.TopLevelForm))
 				{
 					case OpenLibraryDialogResult.AddObjects:
-						FileIO.MergeFile(dialog.FileName);
+						FileIO.MergeFile(dialog.SelectedFilename);
 						break;
 					case OpenLibraryDialogResult.AddLibrary:
 						Core.UndoManager.Begin();
-						Core.Scene.Document.LoadStyleElements(dialog.FileName);
+						Core.Scene.Document.LoadStyleElements(dialog.SelectedFilename);
 						Core.UndoManager.Accept("Open Library");
 						break;
 				}

@@ -196,38 +196,6 @@ namespace LANDEFEN.Host
 		}
 	}
 
-	/// <summary>Check boxes for yes/no sockets, bound by the pipeline helpers.</summary>
-	public class BoolSocketWidgetGenerator : AWidgetGenerator
-	{
-		public override Type HandlerFor { get { return typeof(BoolInSocketDesc); } }
-
-		public override IWidget CreateWidget(object target, IWidgetDescriptor descriptor)
-		{
-			V12CheckBox box = new V12CheckBox();
-			ValueWidget w = new ValueWidget(target, descriptor, ((InSocket)target).Name, box);
-			PipelineUIHelpers.BindToCheckBox((InSocket)target, box);
-			w.Watch(delegate(EventHandler h) { box.CheckedChanged += h; });
-			return w;
-		}
-	}
-
-	/// <summary>Lists for sockets that take one of a set of values, bound by the pipeline helpers.</summary>
-	public class OptionListSocketWidgetGenerator : AWidgetGenerator
-	{
-		public override Type HandlerFor { get { return typeof(OptionListInSocketDesc); } }
-
-		public override IWidget CreateWidget(object target, IWidgetDescriptor descriptor)
-		{
-			OptionListInSocketDesc desc = (OptionListInSocketDesc)descriptor;
-			ComboBox box = new ComboBox();
-			box.DropDownStyle = ComboBoxStyle.DropDownList;
-			ValueWidget w = new ValueWidget(target, descriptor, ((InSocket)target).Name, box);
-			PipelineUIHelpers.BindToComboBox((InSocket)target, box, desc.Labels, desc.Values);
-			w.Watch(delegate(EventHandler h) { box.SelectedIndexChanged += h; });
-			return w;
-		}
-	}
-
 	/// <summary>Text boxes for an entity property of the selection (read-only ones are shown greyed).</summary>
 	public class ElementPropertyWidgetGenerator : AWidgetGenerator
 	{

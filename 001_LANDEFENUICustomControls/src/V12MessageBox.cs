@@ -606,10 +606,6 @@ namespace LANDEFEN.UI.CustomControls
             // record this clicked button index in the button list
             Button clickButton = (Button)sender;
 
-            // Set before the result: Mono raises the closing events (OnClosed) from the
-            // DialogResult setter of a modal form, and OnClosed must see the button's choice.
-            mButtonCloseMessageBox = true;
-
             // The label text is checked before AcceptButton and CancelButton. A custom button
             // whose text equals StringTable.Yes therefore returns Yes even when it is also the
             // okButton. Only labels that match none of these strings fall through to the Accept

@@ -243,8 +243,6 @@ namespace LANDEFEN.UI.UILib
             cont.ClearFlag(AutoLayoutControlFlags.AnchorRight);
             cont.ClearFlag(AutoLayoutControlFlags.AnchorTop);
             cont.ClearFlag(AutoLayoutControlFlags.AnchorBottom);
-            cont.ClearFlag(AutoLayoutControlFlags.AnchorLeft);
-            cont.ClearFlag(AutoLayoutControlFlags.AnchorTop);
         }
 
         /// <summary>

@@ -20,35 +20,17 @@ namespace LANDEFEN.Host.Tools
 	/// with the "from centre" option, around the point where the drag started) on the layer the
 	/// object creation manager chooses, as one undoable step.
 	/// </summary>
-	public class RectangleTool : ATool
+	public class RectangleTool : HostTool
 	{
 		public static readonly RectangleToolClassDesc msCD = new RectangleToolClassDesc();
 		private static readonly RectangleTool msTool = new RectangleTool();
 
 		private readonly RectangleMode mMode = new RectangleMode();
-		private V12Icon mIcon;
 		private RectangleOptions mOptions;
-
-		public override ClassDesc ClassDesc
-		{
-			get { return msCD; }
-		}
 
 		public override ACommandMode CommandMode
 		{
 			get { return mMode; }
-		}
-
-		public override V12Icon SmallIcon
-		{
-			get
-			{
-				if (mIcon == null)
-				{
-					mIcon = new V12Icon(ToolIcons.File, ToolIcons.RectangleIndex, ToolIcons.Size, ToolIcons.Size);
-				}
-				return mIcon;
-			}
 		}
 
 		public override int UIPriority
@@ -88,11 +70,11 @@ namespace LANDEFEN.Host.Tools
 		}
 
 		/// <summary>The viewport mode of the Rectangle tool.</summary>
-		private class RectangleMode : CommandMode
+		private class RectangleMode : CreationMode
 		{
-			private readonly DragRectangle mDrag = new DragRectangle();
-			/// <summary>Rectangles drawn so far; numbers their names so the node picker tells them apart.</summary>
-			private int mCount;
+			public RectangleMode() : base(msCD)
+			{
+			}
 
 			/// <summary>When set, the drag starts at the rectangle's centre.</summary>
 			public bool FromCenter
@@ -101,45 +83,9 @@ namespace LANDEFEN.Host.Tools
 				set { mDrag.FromCenter = value; }
 			}
 
-			public override bool Transparent
-			{
-				get { return false; }
-			}
-
-			public override ClassDesc ClassDesc
-			{
-				get { return msCD; }
-			}
-
-			public override CommandModeCategory Category
-			{
-				get { return CommandModeCategory.Edit; }
-			}
-
 			public override Cursor StandardCursor
 			{
 				get { return Cursors.Cross; }
-			}
-
-			public override void EnterMode()
-			{
-				ObjectCreationManager.StartObjectCreation();
-				base.EnterMode();
-			}
-
-			public override void ExitMode()
-			{
-				ObjectCreationManager.EndObjectCreation();
-				base.ExitMode();
-			}
-
-			public override bool HitTest(AView3D viewport, MouseEventArgs mea, bool mouseWheel, ref float hitDist)
-			{
-				if (mDrag.Dragging && (mea.Button & MouseButtons.Left) != 0)
-				{
-					mDrag.Drag(mea.Location);
-				}
-				return true;
 			}
 
 			public override void OnMouseDown(AView3D viewport, MouseEventArgs mea)
@@ -166,32 +112,15 @@ namespace LANDEFEN.Host.Tools
 				Point3 min = viewport.MapScreenToPage(r.Left, r.Bottom);
 				Point3 max = viewport.MapScreenToPage(r.Right, r.Top);
 
-				Core.UndoManager.Begin();
-				Layer layer = ObjectCreationManager.GetObjectCreationLayer();
+				Layer layer = BeginCreation();
 				RectangleEntity rectangle = new RectangleEntity(PageToFigure(layer, min), PageToFigure(layer, max));
-				rectangle.Name = msCD.Name + " " + (++mCount);
-				layer.AddItem(rectangle);
+				Add(layer, rectangle);
 				IAppearanceStyle style = ObjectCreationManager.Style;
 				if (style != null)
 				{
 					rectangle.SetStyle(style);
 				}
-				Core.UndoManager.Accept("Create " + msCD.Name);
-				App.DisplayManager.RequestRedrawViews(ADisplayManager.RedrawModeType.Invalidate);
-			}
-
-			/// <summary>A page point in the space of the figure holding the layer.</summary>
-			private static Point3 PageToFigure(Layer layer, Point3 page)
-			{
-				Figure figure = Document.FindFigure(layer);
-				if (figure == null)
-				{
-					return page;
-				}
-				ViewTransform view = figure.ViewTransform;
-				return new Point3((page.X - view.Position.X) * view.ViewportScale,
-					(page.Y - view.Position.Y) * view.ViewportScale,
-					(page.Z - view.Position.Z) * view.ViewportScale);
+				EndCreation();
 			}
 		}
 

@@ -25,34 +25,16 @@ namespace LANDEFEN.Host.Tools
 	/// dragged ones, instead of replacing the selection. Alt+click on overlapping objects lets the
 	/// user choose among them in the node picker.
 	/// </summary>
-	public class SelectTool : ATool
+	public class SelectTool : HostTool
 	{
 		public static readonly SelectToolClassDesc msCD = new SelectToolClassDesc();
 		private static readonly SelectTool msTool = new SelectTool();
 
 		private readonly SelectMode mMode = new SelectMode();
-		private V12Icon mIcon;
-
-		public override ClassDesc ClassDesc
-		{
-			get { return msCD; }
-		}
 
 		public override ACommandMode CommandMode
 		{
 			get { return mMode; }
-		}
-
-		public override V12Icon SmallIcon
-		{
-			get
-			{
-				if (mIcon == null)
-				{
-					mIcon = new V12Icon(ToolIcons.File, ToolIcons.SelectIndex, ToolIcons.Size, ToolIcons.Size);
-				}
-				return mIcon;
-			}
 		}
 
 		public override int UIPriority
@@ -86,40 +68,18 @@ namespace LANDEFEN.Host.Tools
 		}
 
 		/// <summary>The viewport mode of the Select tool.</summary>
-		private class SelectMode : CommandMode
+		private class SelectMode : HostToolMode
 		{
 			/// <summary>Half the size of the pick box around a click, in pixels.</summary>
 			private const int kAperture = 4;
 
-			private readonly DragRectangle mDrag = new DragRectangle();
-
-			public override bool Transparent
+			public SelectMode() : base(msCD)
 			{
-				get { return false; }
-			}
-
-			public override ClassDesc ClassDesc
-			{
-				get { return msCD; }
-			}
-
-			public override CommandModeCategory Category
-			{
-				get { return CommandModeCategory.Edit; }
 			}
 
 			public override Cursor StandardCursor
 			{
 				get { return Cursors.Default; }
-			}
-
-			public override bool HitTest(AView3D viewport, MouseEventArgs mea, bool mouseWheel, ref float hitDist)
-			{
-				if (mDrag.Dragging && (mea.Button & MouseButtons.Left) != 0)
-				{
-					mDrag.Drag(mea.Location);
-				}
-				return true;
 			}
 
 			public override void OnMouseDown(AView3D viewport, MouseEventArgs mea)

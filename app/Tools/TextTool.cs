@@ -21,35 +21,17 @@ namespace LANDEFEN.Host.Tools
 	/// current text settings of the text palette, on the layer the object creation manager
 	/// chooses, as one undoable step.
 	/// </summary>
-	public class TextTool : ATool
+	public class TextTool : HostTool
 	{
 		public static readonly TextToolClassDesc msCD = new TextToolClassDesc();
 		private static readonly TextTool msTool = new TextTool();
 
 		private readonly TextMode mMode = new TextMode();
-		private V12Icon mIcon;
 		private TextOptions mOptions;
-
-		public override ClassDesc ClassDesc
-		{
-			get { return msCD; }
-		}
 
 		public override ACommandMode CommandMode
 		{
 			get { return mMode; }
-		}
-
-		public override V12Icon SmallIcon
-		{
-			get
-			{
-				if (mIcon == null)
-				{
-					mIcon = new V12Icon(ToolIcons.File, ToolIcons.TextIndex, ToolIcons.Size, ToolIcons.Size);
-				}
-				return mIcon;
-			}
 		}
 
 		public override int UIPriority
@@ -89,10 +71,13 @@ namespace LANDEFEN.Host.Tools
 		}
 
 		/// <summary>The viewport mode of the Text tool.</summary>
-		private class TextMode : CommandMode
+		private class TextMode : CreationMode
 		{
 			private string mText = "Text";
-			private int mCount;
+
+			public TextMode() : base(msCD)
+			{
+			}
 
 			/// <summary>The text a click places; a line per paragraph.</summary>
 			public string Text
@@ -101,36 +86,9 @@ namespace LANDEFEN.Host.Tools
 				set { mText = value; }
 			}
 
-			public override bool Transparent
-			{
-				get { return false; }
-			}
-
-			public override ClassDesc ClassDesc
-			{
-				get { return msCD; }
-			}
-
-			public override CommandModeCategory Category
-			{
-				get { return CommandModeCategory.Edit; }
-			}
-
 			public override Cursor StandardCursor
 			{
 				get { return Cursors.IBeam; }
-			}
-
-			public override void EnterMode()
-			{
-				ObjectCreationManager.StartObjectCreation();
-				base.EnterMode();
-			}
-
-			public override void ExitMode()
-			{
-				ObjectCreationManager.EndObjectCreation();
-				base.ExitMode();
 			}
 
 			public override void OnMouseDown(AView3D viewport, MouseEventArgs mea)
@@ -147,30 +105,13 @@ namespace LANDEFEN.Host.Tools
 				{
 					return;
 				}
-				Core.UndoManager.Begin();
-				Layer layer = ObjectCreationManager.GetObjectCreationLayer();
+				Layer layer = BeginCreation();
 				V12Font font = V12Font.Copy(TextPropertiesHandler.CurrentFont);
 				TextEntity text = new TextEntity(new TextObject(mText, font, TextPropertiesHandler.CurrentColor, TextPropertiesHandler.CurrentJustifyType));
-				text.Name = msCD.Name + " " + (++mCount);
-				layer.AddItem(text);
+				Add(layer, text);
 				text.SetFontSize(TextPropertiesHandler.CurrentFontSize);
 				text.SetJustificationPoint(PageToFigure(layer, viewport.MapScreenToPage(mea.X, mea.Y)));
-				Core.UndoManager.Accept("Create " + msCD.Name);
-				App.DisplayManager.RequestRedrawViews(ADisplayManager.RedrawModeType.Invalidate);
-			}
-
-			/// <summary>A page point in the space of the figure holding the layer.</summary>
-			private static Point3 PageToFigure(Layer layer, Point3 page)
-			{
-				Figure figure = Document.FindFigure(layer);
-				if (figure == null)
-				{
-					return page;
-				}
-				ViewTransform view = figure.ViewTransform;
-				return new Point3((page.X - view.Position.X) * view.ViewportScale,
-					(page.Y - view.Position.Y) * view.ViewportScale,
-					(page.Z - view.Position.Z) * view.ViewportScale);
+				EndCreation();
 			}
 		}
 

@@ -22,11 +22,7 @@ namespace LANDEFEN.Tests
 
 		static MenuItem PaletteMenuItem(string text)
 		{
-			foreach (MenuItem top in App.TopLevelForm.Menu.MenuItems)
-				foreach (MenuItem item in top.MenuItems)
-					if (top.Text.Replace("&", "") == "Palettes" && item.Text.Split('\t')[0].Replace("&", "").Trim() == text)
-						return item;
-			return null;
+			return ModalSteps.Menu(App.TopLevelForm.Menu, "Palettes", text);
 		}
 
 		/// <summary>Presses the palette's title bar, moves the mouse to the screen point and lets go.</summary>
