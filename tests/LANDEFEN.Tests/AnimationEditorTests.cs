@@ -16,18 +16,12 @@ namespace LANDEFEN.Tests
 		{
 		}
 
-		static void Mouse(Control control, string handler, MouseButtons button, int x, int y)
-		{
-			typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(control, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
-		}
-
 		/// <summary>Presses on a point of the editor, drags by (dx, dy) and lets go.</summary>
 		static void Drag(Control2D editor, int x, int y, int dx, int dy)
 		{
-			Mouse(editor, "OnMouseDown", MouseButtons.Left, x, y);
-			Mouse(editor, "OnMouseMove", MouseButtons.Left, x + dx, y + dy);
-			Mouse(editor, "OnMouseUp", MouseButtons.Left, x + dx, y + dy);
+			UserInput.Mouse(editor, "Down", MouseButtons.Left, x, y);
+			UserInput.Mouse(editor, "Move", MouseButtons.Left, x + dx, y + dy);
+			UserInput.Mouse(editor, "Up", MouseButtons.Left, x + dx, y + dy);
 		}
 
 		/// <summary>Opens the Animation palette and keys the first value at the frames given.</summary>

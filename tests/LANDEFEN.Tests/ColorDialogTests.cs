@@ -163,12 +163,6 @@ namespace LANDEFEN.Tests
 			}
 		}
 	
-		static void Mouse(Control control, string handler, Point at)
-		{
-			typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0) });
-		}
-
 		[Fact]
 		public void TheEyedropperTakesTheScreensColourAndTheDialogComesBackWithIt()
 		{
@@ -187,14 +181,14 @@ namespace LANDEFEN.Tests
 					delegate
 					{
 						ScreenForm dropper = Open<ScreenForm>();
-						Mouse(dropper, "OnMouseMove", at);
+						UserInput.Mouse(dropper, "Move", MouseButtons.Left, at.X, at.Y);
 						using (Bitmap pixel = new Bitmap(1, 1))
 						{
 							using (Graphics g = Graphics.FromImage(pixel))
 								g.CopyFromScreen(at, Point.Empty, new Size(1, 1));
 							screen = pixel.GetPixel(0, 0);
 						}
-						Mouse(dropper, "OnMouseUp", at);
+						UserInput.Mouse(dropper, "Up", MouseButtons.Left, at.X, at.Y);
 					},
 					delegate
 					{

@@ -65,12 +65,6 @@ namespace LANDEFEN.Tests
 			return Find<PushButton>(root, b => b.Text == text);
 		}
 
-		static void Mouse(Control control, string handler, int x, int y)
-		{
-			typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
-		}
-
 		/// <summary>A press and release at a point of the editor's overlay, in desktop coordinates.</summary>
 		static void Press(int x, int y)
 		{
@@ -80,10 +74,10 @@ namespace LANDEFEN.Tests
 			// The pointer is put there too, so that the moves the window system reports agree.
 			Cursor.Position = overlay.PointToScreen(new System.Drawing.Point(x, y));
 			Application.DoEvents();
-			Mouse(overlay, "OnMouseMove", x, y);
+			UserInput.Mouse(overlay, "Move", MouseButtons.Left, x, y);
 			Application.DoEvents();
-			Mouse(overlay, "OnMouseDown", x, y);
-			Mouse(overlay, "OnMouseUp", x, y);
+			UserInput.Mouse(overlay, "Down", MouseButtons.Left, x, y);
+			UserInput.Mouse(overlay, "Up", MouseButtons.Left, x, y);
 		}
 
 		/// <summary>Once the next dialog of this kind opens, a timer hands it to answer.</summary>
@@ -253,18 +247,18 @@ namespace LANDEFEN.Tests
 			Assert.IsAssignableFrom<LANDEFEN.Components.Viewport.ViewPanelAPI.AViewport>(frame.View);
 
 			ViewListButton views = frame.ViewToolbar.ViewListButton;
-			Mouse(views, "OnMouseDown", 5, 5);
+			UserInput.Mouse(views, "Down", MouseButtons.Left, 5, 5);
 			ListBox list = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<ListBox>()).Single();
 			int tools = list.Items.Cast<object>().ToList().FindIndex(item => item.ToString() == "Tools");
-			Mouse(list, "OnMouseDown", 5, list.GetItemRectangle(tools).Top + 2);
+			UserInput.Mouse(list, "Down", MouseButtons.Left, 5, list.GetItemRectangle(tools).Top + 2);
 			Assert.True(list.IsDisposed);
 			Assert.Equal("Tools", frame.ClassDesc.Name);
 			Control view = frame.View;
 
 			// Dragging the frame's toolbar down takes the view out into a window of its own.
-			Mouse(frame.ViewToolbar, "OnMouseDown", 300, 5);
-			Mouse(frame.ViewToolbar, "OnMouseMove", 300, 50);
-			Mouse(frame.ViewToolbar, "OnMouseUp", 300, 50);
+			UserInput.Mouse(frame.ViewToolbar, "Down", MouseButtons.Left, 300, 5);
+			UserInput.Mouse(frame.ViewToolbar, "Move", MouseButtons.Left, 300, 50);
+			UserInput.Mouse(frame.ViewToolbar, "Up", MouseButtons.Left, 300, 50);
 			CustomControlForm floater = Application.OpenForms.OfType<CustomControlForm>().Single();
 			Assert.Same(view, floater.ViewFrame.View);
 			Assert.Empty(secondary.Controls);

@@ -28,11 +28,13 @@ namespace LANDEFEN.Tests
 		/// <summary>Presses the palette's title bar, moves the mouse to the screen point and lets go.</summary>
 		internal static void DragTitleBar(Control palette, Point screen)
 		{
-			Mouse(palette, "OnMouseDown", new Point(20, 8), MouseButtons.Left);
+			UserInput.Mouse(palette, "Down", MouseButtons.Left, 20, 8);
 			Cursor.Position = screen;
-			Mouse(palette, "OnMouseMove", palette.PointToClient(new Point(screen.X - 1, screen.Y)), MouseButtons.Left);
-			Mouse(palette, "OnMouseMove", palette.PointToClient(screen), MouseButtons.Left);
-			Mouse(palette, "OnMouseUp", palette.PointToClient(screen), MouseButtons.Left);
+			Point near = palette.PointToClient(new Point(screen.X - 1, screen.Y));
+			UserInput.Mouse(palette, "Move", MouseButtons.Left, near.X, near.Y);
+			Point at = palette.PointToClient(screen);
+			UserInput.Mouse(palette, "Move", MouseButtons.Left, at.X, at.Y);
+			UserInput.Mouse(palette, "Up", MouseButtons.Left, at.X, at.Y);
 			// Windows move a moment later on X; the next press measures from where they are, so
 			// the window's place is awaited until it stays put.
 			Point last = Point.Empty;
@@ -44,12 +46,6 @@ namespace LANDEFEN.Tests
 				still = now == last ? still + 1 : 0;
 				last = now;
 			}
-		}
-
-		static void Mouse(Control c, string method, Point p, MouseButtons button)
-		{
-			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(c, new object[] { new MouseEventArgs(button, 1, p.X, p.Y, 0) });
 		}
 
 		static Control RightPane()

@@ -21,19 +21,13 @@ namespace LANDEFEN.Tests
 		{
 		}
 
-		internal static void Mouse(Control control, string handler, int x, int y)
-		{
-			MethodInfo m = typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance);
-			m.Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
-		}
-
 		/// <summary>A left drag (or click) in the active viewport with the active tool.</summary>
 		internal static void Drag(int x1, int y1, int x2, int y2)
 		{
 			Control window = App.ActiveViewport.Controls[0];
-			Mouse(window, "OnMouseDown", x1, y1);
-			Mouse(window, "OnMouseMove", x2, y2);
-			Mouse(window, "OnMouseUp", x2, y2);
+			UserInput.Mouse(window, "Down", MouseButtons.Left, x1, y1);
+			UserInput.Mouse(window, "Move", MouseButtons.Left, x2, y2);
+			UserInput.Mouse(window, "Up", MouseButtons.Left, x2, y2);
 		}
 
 		/// <summary>Draws rectangles with the Rectangle tool (one undo step each), then takes the Select tool again.</summary>
@@ -151,8 +145,8 @@ namespace LANDEFEN.Tests
 			DrawRectangles(100, 100, 150, 140);
 			Run("Action.Objects.PickKeyMode");
 			Control window = App.ActiveViewport.Controls[0];
-			Mouse(window, "OnMouseDown", 300, 300);
-			Mouse(window, "OnMouseUp", 120, 120);
+			UserInput.Mouse(window, "Down", MouseButtons.Left, 300, 300);
+			UserInput.Mouse(window, "Up", MouseButtons.Left, 120, 120);
 			Assert.IsNotType<PickKeyMode>(App.CommandModeManager.BaseMode);
 			Assert.Null(((ALayoutCommandDesc)LANDEFEN.Host.AlignLeftCommand.msCD).GetCommand().AlignmentKey);
 			Undo(1);

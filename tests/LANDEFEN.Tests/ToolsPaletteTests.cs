@@ -52,7 +52,7 @@ namespace LANDEFEN.Tests
 		{
 			Control palette = App.GetPalette(ToolsPalette.ActionID);
 			ToolsPanel tools = Find<ToolsPanel>(palette);
-			SelectionTests.Mouse(tools, "OnMouseClick", 40, 14);
+			UserInput.Mouse(tools, "Click", MouseButtons.Left, 40, 14);
 			Assert.Same(RectangleTool.msCD.GetTool(), ATool.ActiveTool);
 			FlyoutPanelBinder binder = (FlyoutPanelBinder)Field(tools, "mBinder");
 			binder.ShowFlyout(tools.QueryTool(new MouseEventArgs(MouseButtons.None, 0, 40, 14, 0)), true);
