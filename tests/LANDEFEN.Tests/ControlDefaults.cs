@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using LANDEFEN.UI.CustomControls;
@@ -58,6 +59,12 @@ namespace LANDEFEN.Tests
 			Mouse(control, "Move", button, (from.X + to.X) / 2, (from.Y + to.Y) / 2);
 			Mouse(control, "Move", button, to.X, to.Y);
 			Mouse(control, "Up", button, to.X, to.Y);
+		}
+
+		/// <summary>The first control under the parent of the type (and the match, when given).</summary>
+		public static T Find<T>(Control parent, Func<T, bool> match = null) where T : Control
+		{
+			return ModalSteps.All(parent).OfType<T>().FirstOrDefault(c => match == null || match(c));
 		}
 
 		/// <summary>The control of the given name (or, with a title, the one whose Title property

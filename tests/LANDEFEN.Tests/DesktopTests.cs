@@ -41,28 +41,9 @@ namespace LANDEFEN.Tests
 			get { return mProgram.Form.Controls.OfType<SplittableView>().Single(); }
 		}
 
-		static T Find<T>(Control root, Func<T, bool> match) where T : Control
-		{
-			T found = root as T;
-			if (found != null && match(found))
-				return found;
-			foreach (Control child in root.Controls)
-			{
-				found = Find(child, match);
-				if (found != null)
-					return found;
-			}
-			return null;
-		}
-
-		static T Find<T>(Control root) where T : Control
-		{
-			return Find<T>(root, c => true);
-		}
-
 		static PushButton Button(Control root, string text)
 		{
-			return Find<PushButton>(root, b => b.Text == text);
+			return UserInput.Find<PushButton>(root, b => b.Text == text);
 		}
 
 		/// <summary>A press and release at a point of the editor's overlay, in desktop coordinates.</summary>
@@ -99,7 +80,7 @@ namespace LANDEFEN.Tests
 		/// <summary>Clicks the button of the next message box.</summary>
 		static void Answer(string button)
 		{
-			WhenOpen(f => f as V12MessageBox, box => Find<Button>(box, b => b.Text == button).PerformClick());
+			WhenOpen(f => f as V12MessageBox, box => UserInput.Find<Button>(box, b => b.Text == button).PerformClick());
 		}
 
 		/// <summary>Types the path into the next file dialog (Mono's own) and clicks its Save or Open.</summary>
@@ -128,7 +109,7 @@ namespace LANDEFEN.Tests
 		public void CustomizeUiSplitsSavesResetsAndDesktopsSwitch()
 		{
 			Menu("View", "Desktops", "Secondary").PerformClick();
-			Assert.NotNull(Find<SecondaryView>(Desktop));
+			Assert.NotNull(UserInput.Find<SecondaryView>(Desktop));
 			Assert.True(Menu("View", "Desktops", "Secondary").Checked);
 			Assert.False(Menu("View", "Desktops", "Viewport").Checked);
 
@@ -138,7 +119,7 @@ namespace LANDEFEN.Tests
 			ViewFrame frame = Desktop.Controls.OfType<ViewFrame>().Single();
 			Answer("Yes");
 			Press(frame.Left + frame.Width * 3 / 4, frame.Top + frame.Height / 4);
-			Assert.NotNull(Find<Control>(Desktop, c => c.GetType().Name == "EmptyControl"));
+			Assert.NotNull(UserInput.Find<Control>(Desktop, c => c.GetType().Name == "EmptyControl"));
 
 			string file = TempFile("Split.cui");
 			AnswerFile(file);
@@ -146,11 +127,11 @@ namespace LANDEFEN.Tests
 			Assert.Contains("Action.CustomControls.EmptyControl", File.ReadAllText(file));
 
 			Button(editor, "Reset").PerformClick();
-			Assert.Null(Find<Control>(Desktop, c => c.GetType().Name == "EmptyControl"));
+			Assert.Null(UserInput.Find<Control>(Desktop, c => c.GetType().Name == "EmptyControl"));
 			editor.Close();
 			Assert.Null(CUIForm.Form);
 			Menu("View", "Desktops", "Viewport").PerformClick();
-			Assert.Null(Find<SecondaryView>(Desktop));
+			Assert.Null(UserInput.Find<SecondaryView>(Desktop));
 			Directory.Delete(Path.GetDirectoryName(file), true);
 		}
 
@@ -176,7 +157,7 @@ namespace LANDEFEN.Tests
 			Assert.Same(frame, Desktop.Controls[Desktop.RubberIndex]);
 
 			Button(editor, "Reset").PerformClick();
-			Assert.NotNull(Find<V12StatusBar>(Desktop));
+			Assert.NotNull(UserInput.Find<V12StatusBar>(Desktop));
 			editor.Close();
 		}
 
@@ -215,14 +196,14 @@ namespace LANDEFEN.Tests
 				AnswerFile(Path.Combine(Path.GetDirectoryName(standard.Replace('\\', '/')), "Secondary.cui"));
 				Button(editor, "Set Start-up").PerformClick();
 				Assert.Equal("Secondary.cui", Core.DefaultsManager.GetDefault("Desktop", typeof(DesktopManager), "Startup"));
-				Assert.NotNull(Find<V12Label>(editor, l => l.Text == "Start-up: Secondary.cui"));
+				Assert.NotNull(UserInput.Find<V12Label>(editor, l => l.Text == "Start-up: Secondary.cui"));
 
 				string file = TempFile("Fresh.cui");
 				AnswerFile(file);
 				Button(editor, "New Desktop").PerformClick();
 				Assert.Equal(file, DesktopManager.CurDesktop);
 				Assert.Equal("Fresh", Menu("View", "Desktops", "Fresh").Text);
-				Assert.NotNull(Find<Control>(Desktop, c => c.GetType().Name == "EmptyControl"));
+				Assert.NotNull(UserInput.Find<Control>(Desktop, c => c.GetType().Name == "EmptyControl"));
 				Menu("View", "Desktops", "Viewport").PerformClick();
 				Core.ActionManager.Remove("Action.Desktops.Fresh");
 				ActionGroupManager.GroupFromCategoryID("Category.Actions.UserInterface.Desktops").Remove("Action.Desktops.Fresh");
@@ -328,7 +309,7 @@ namespace LANDEFEN.Tests
 
 		static ActionItemButton ToolbarButton(Control desktop, string action)
 		{
-			return Find<ActionItemButton>(desktop, b => b.ActionName == action);
+			return UserInput.Find<ActionItemButton>(desktop, b => b.ActionName == action);
 		}
 
 		[Fact]

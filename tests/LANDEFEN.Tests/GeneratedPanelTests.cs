@@ -22,20 +22,6 @@ namespace LANDEFEN.Tests
 			mProgram = program;
 		}
 
-		static T Find<T>(Control parent, System.Predicate<T> match) where T : Control
-		{
-			foreach (Control c in parent.Controls)
-			{
-				T found = c as T;
-				if (found != null && match(found))
-					return found;
-				found = Find(c, match);
-				if (found != null)
-					return found;
-			}
-			return null;
-		}
-
 		/// <summary>Runs the menu action; in the preferences form it opens, unticks the box of the property and presses the button.</summary>
 		static void EditInForm(string actionID, string property, string button)
 		{
@@ -48,9 +34,9 @@ namespace LANDEFEN.Tests
 					if (f is PropertiesForm && f.Visible)
 					{
 						editor.Stop();
-						ValueWidget w = Find<ValueWidget>(f, v => ((PropertyAttribute)v.Descriptor).Name == property);
+						ValueWidget w = UserInput.Find<ValueWidget>(f, v => ((PropertyAttribute)v.Descriptor).Name == property);
 						((CheckBox)w.Editor).Checked = !((CheckBox)w.Editor).Checked;
-						Find<PushButton>(f, b => b.Text == button).PerformClick();
+						UserInput.Find<PushButton>(f, b => b.Text == button).PerformClick();
 					}
 				}
 			};
@@ -98,7 +84,7 @@ namespace LANDEFEN.Tests
 		/// <summary>Types into the Name box of the open Properties palette and leaves it.</summary>
 		static TextBox NameBox()
 		{
-			ValueWidget w = Find<ValueWidget>(App.GetPalette(PropertiesPalette.ActionID), v => v.Descriptor is NameProperty);
+			ValueWidget w = UserInput.Find<ValueWidget>(App.GetPalette(PropertiesPalette.ActionID), v => v.Descriptor is NameProperty);
 			return (TextBox)w.Editor;
 		}
 
@@ -121,7 +107,7 @@ namespace LANDEFEN.Tests
 				ModalSteps.Menu(mProgram.Form.Menu, "Edit", "Stroke Parameters...").PerformClick();
 				ProcNodeForm form = System.Linq.Enumerable.Single(System.Linq.Enumerable.OfType<ProcNodeForm>(Application.OpenForms));
 				Assert.Equal("Bold Stroke", form.Text);
-				NumericSlider width = Find<NumericSlider>(form, c => true);
+				NumericSlider width = UserInput.Find<NumericSlider>(form);
 				Assert.Equal(2m, width.Value);
 				width.Value = 3m;
 				Assert.Equal(3f, ((SolidStroke)style.Connections[0].Connection).Width);
@@ -139,7 +125,7 @@ namespace LANDEFEN.Tests
 			RectangleEntity[] r = AddSelected("Box");
 			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
 			Assert.Equal("Box", NameBox().Text);
-			Assert.Equal(Core.Scene.Document.ActiveLayer.Name, Find<ValueWidget>(App.GetPalette(PropertiesPalette.ActionID), v => v.Descriptor is LayerProperty).Editor.Text);
+			Assert.Equal(Core.Scene.Document.ActiveLayer.Name, UserInput.Find<ValueWidget>(App.GetPalette(PropertiesPalette.ActionID), v => v.Descriptor is LayerProperty).Editor.Text);
 			Type(NameBox(), "Crate");
 			Assert.Equal("Crate", r[0].Name);
 			Core.UndoManager.Undo();

@@ -25,17 +25,6 @@ namespace LANDEFEN.Tests
 		{
 		}
 
-		static T Find<T>(Control parent) where T : Control
-		{
-			foreach (Control c in parent.Controls)
-			{
-				T found = c as T ?? Find<T>(c);
-				if (found != null)
-					return found;
-			}
-			return null;
-		}
-
 		static object Field(object o, string name)
 		{
 			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -51,7 +40,7 @@ namespace LANDEFEN.Tests
 		public void ToolsPanelActivatesAToolShowsItsOptionsAndTheListsRestyleAndMoveTheSelection()
 		{
 			Control palette = App.GetPalette(ToolsPalette.ActionID);
-			ToolsPanel tools = Find<ToolsPanel>(palette);
+			ToolsPanel tools = UserInput.Find<ToolsPanel>(palette);
 			UserInput.Mouse(tools, "Click", MouseButtons.Left, 40, 14);
 			Assert.Same(RectangleTool.msCD.GetTool(), ATool.ActiveTool);
 			FlyoutPanelBinder binder = (FlyoutPanelBinder)Field(tools, "mBinder");
@@ -73,12 +62,12 @@ namespace LANDEFEN.Tests
 			SelectionTests.Run("Action.Viewport.SelectAll");
 			AEntityNode rectangle = (AEntityNode)first.Nodes[0];
 
-			CommonComboBox styles = (CommonComboBox)Field(Find<StyleDropDownPanel>(palette), "mComboBox");
+			CommonComboBox styles = (CommonComboBox)Field(UserInput.Find<StyleDropDownPanel>(palette), "mComboBox");
 			styles.SelectedIndex = styles.Items.Cast<object>().ToList().FindIndex(i => i.ToString() == "Thick");
 			Call(styles, "OnSelectionChangeCommitted", EventArgs.Empty);
 			Assert.Same(thick, rectangle.InternalStyle);
 
-			TreeListBoxComboBox layers = (TreeListBoxComboBox)Field(Find<LayerDropDownPanel>(palette), "mComboBox");
+			TreeListBoxComboBox layers = (TreeListBoxComboBox)Field(UserInput.Find<LayerDropDownPanel>(palette), "mComboBox");
 			Call(layers, "OnDropDown");
 			layers.ListBox.SelectedIndex = layers.Items.Cast<object>().ToList().FindIndex(i => i.ToString() == "Second");
 			Call(layers, "Commit");
@@ -99,7 +88,7 @@ namespace LANDEFEN.Tests
 			Layer second = Core.ActiveUIContext.ObjectCreator.CreateLayer(first.Style);
 			second.Name = "Second";
 			first.Container.AddItem(second);
-			TreeListBoxComboBox layers = (TreeListBoxComboBox)Field(Find<LayerDropDownPanel>(palette), "mComboBox");
+			TreeListBoxComboBox layers = (TreeListBoxComboBox)Field(UserInput.Find<LayerDropDownPanel>(palette), "mComboBox");
 			Call(layers, "OnDropDown");
 			layers.ListBox.SelectedIndex = layers.Items.Cast<object>().ToList().FindIndex(i => i.ToString() == "Second");
 			Call(layers, "Commit");
@@ -110,7 +99,7 @@ namespace LANDEFEN.Tests
 			SelectionTests.DrawRectangles(100, 100, 150, 140);
 			AEntityNode rectangle = (AEntityNode)first.Nodes[0];
 			rectangle.SetStyle(thick);
-			CommonComboBox styles = (CommonComboBox)Field(Find<StyleDropDownPanel>(palette), "mComboBox");
+			CommonComboBox styles = (CommonComboBox)Field(UserInput.Find<StyleDropDownPanel>(palette), "mComboBox");
 			styles.SelectedIndex = 0;
 			Call(styles, "OnSelectionChangeCommitted", EventArgs.Empty);
 			Assert.Same(thick, rectangle.InternalStyle);
@@ -126,7 +115,7 @@ namespace LANDEFEN.Tests
 		[Fact]
 		public void ToolsPanelServiceHidesTheOptionsFlyout()
 		{
-			ToolsPanel tools = Find<ToolsPanel>(App.GetPalette(ToolsPalette.ActionID));
+			ToolsPanel tools = UserInput.Find<ToolsPanel>(App.GetPalette(ToolsPalette.ActionID));
 			FlyoutPanelBinder binder = (FlyoutPanelBinder)Field(tools, "mBinder");
 			binder.ShowFlyout(tools.QueryTool(new MouseEventArgs(MouseButtons.None, 0, 40, 14, 0)), false);
 			Form flyout = (Form)Field(tools, "mFlyoutPanel");
