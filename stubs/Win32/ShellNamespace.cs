@@ -71,20 +71,23 @@ namespace LANDEFEN.Win32Host
 			return items;
 		}
 
+		/// <summary>The bytes of a list of the items: the items, then the closing empty one.</summary>
+		public static byte[] Bytes(IList<byte[]> items)
+		{
+			List<byte> bytes = new List<byte>();
+			foreach (byte[] item in items)
+				bytes.AddRange(item);
+			bytes.Add(0);
+			bytes.Add(0);
+			return bytes.ToArray();
+		}
+
 		/// <summary>A new list (task memory, as the shell allocates them) of the items.</summary>
 		public static IntPtr Write(IList<byte[]> items)
 		{
-			int size = 2;
-			foreach (byte[] item in items)
-				size += item.Length;
-			IntPtr pidl = Marshal.AllocCoTaskMem(size);
-			int offset = 0;
-			foreach (byte[] item in items)
-			{
-				Marshal.Copy(item, 0, pidl + offset, item.Length);
-				offset += item.Length;
-			}
-			Marshal.WriteInt16(pidl, offset, 0);
+			byte[] bytes = Bytes(items);
+			IntPtr pidl = Marshal.AllocCoTaskMem(bytes.Length);
+			Marshal.Copy(bytes, 0, pidl, bytes.Length);
 			return pidl;
 		}
 

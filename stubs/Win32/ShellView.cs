@@ -19,7 +19,6 @@ namespace LANDEFEN.Win32Host
 		const int S_OK = 0, S_FALSE = 1;
 		const int SVGIO_BACKGROUND = 0, SVGIO_SELECTION = 1, SVGIO_ALLVIEW = 2;
 		const int SVSI_SELECT = 0x1, SVSI_EDIT = 0x3, SVSI_DESELECTOTHERS = 0x4, SVSI_ENSUREVISIBLE = 0x8, SVSI_FOCUSED = 0x10;
-		const uint SFGAO_FOLDER = ShellNamespace.SFGAO_FOLDER;
 
 		readonly ShellFolder mFolder;
 		Win32.IShellBrowser mBrowser;
@@ -27,7 +26,6 @@ namespace LANDEFEN.Win32Host
 		Win32.FolderSettings mSettings;
 		ViewWindow mWindow;
 		ListView mList;
-		int mNewFolders;
 
 		public ShellView(ShellFolder folder)
 		{
@@ -303,7 +301,6 @@ namespace LANDEFEN.Win32Host
 			for (int i = 2; Directory.Exists(Path.Combine(path, name)) || File.Exists(Path.Combine(path, name)); i++)
 				name = string.Format("New Folder ({0})", i);
 			Directory.CreateDirectory(Path.Combine(path, name));
-			mNewFolders++;
 			Fill();
 			ListViewItem item = mList.Items[name];
 			if (item != null)
@@ -711,9 +708,9 @@ namespace LANDEFEN.Win32Host
 			if (!Offers(ref format))
 				throw new COMException("No such format", DV_E_FORMATETC);
 			List<byte[]> lists = new List<byte[]>();
-			lists.Add(Bytes(mFolder));
+			lists.Add(ShellNamespace.Bytes(mFolder));
 			foreach (byte[] item in mItems)
-				lists.Add(Bytes(new byte[][] { item }));
+				lists.Add(ShellNamespace.Bytes(new byte[][] { item }));
 			int header = 4 * (lists.Count + 1), size = header;
 			foreach (byte[] list in lists)
 				size += list.Length;
@@ -728,16 +725,6 @@ namespace LANDEFEN.Win32Host
 			}
 			medium.tymed = ComTypes.TYMED.TYMED_HGLOBAL;
 			medium.unionmember = cida;
-		}
-
-		static byte[] Bytes(IList<byte[]> items)
-		{
-			List<byte> bytes = new List<byte>();
-			foreach (byte[] item in items)
-				bytes.AddRange(item);
-			bytes.Add(0);
-			bytes.Add(0);
-			return bytes.ToArray();
 		}
 
 		public void GetDataHere(ref ComTypes.FORMATETC format, ref ComTypes.STGMEDIUM medium)

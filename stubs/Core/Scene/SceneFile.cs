@@ -284,21 +284,11 @@ namespace LANDEFEN.CoreApi.SceneGraph
 				using (Graphics g = Graphics.FromImage(bitmap))
 				{
 					g.Clear(doc.CanvasColor.SystemColor);
-					float sx = width / page.Width;
-					float sy = height / page.Height;
-					SceneNodes.ForEachEntity(doc, delegate(AEntityNode entity)
-					{
-						Figure figure = Document.FindFigure(entity);
-						if (figure == null)
-							return;
-						Box3 box = (entity.GetBoundingBox() * entity.Transform) * figure.ViewTransform.FigureToPage;
-						if (box.IsEmpty)
-							return;
-						// Page space has its origin at the page centre and y going up.
-						float x = (box.Min.X + page.Width / 2) * sx;
-						float y = (page.Height / 2 - box.Max.Y) * sy;
-						g.DrawRectangle(Pens.Black, x, y, Math.Max(1f, box.Width.X * sx), Math.Max(1f, box.Width.Y * sy));
-					});
+					LANDEFEN.BitmapApi.BitmapRenderer.EntityBoxVisitor visitor = new LANDEFEN.BitmapApi.BitmapRenderer.EntityBoxVisitor();
+					ForwardTraverser.Traverse(doc, visitor);
+					// Page space has its origin at the page centre and y going up.
+					Box3 pageBox = new Box3(new Point3(-page.Width / 2, -page.Height / 2, 0), new Point3(page.Width / 2, page.Height / 2, 0));
+					LANDEFEN.BitmapApi.BitmapRenderer.DrawBoxes(g, visitor.Boxes, pageBox, new RectangleF(0, 0, width, height), false);
 					g.DrawRectangle(Pens.Gray, 0, 0, width - 1, height - 1);
 				}
 				using (MemoryStream stream = new MemoryStream())

@@ -98,7 +98,7 @@ namespace LANDEFEN.BitmapApi
 		}
 
 		/// <summary>Outlines the boxes, with the area of frame (page units, Y up) scaled to fit target.</summary>
-		private static void DrawBoxes(Graphics g, List<Box3> boxes, Box3 frame, RectangleF target, bool antialias)
+		internal static void DrawBoxes(Graphics g, List<Box3> boxes, Box3 frame, RectangleF target, bool antialias)
 		{
 			Vector3 extent = frame.Width;
 			float scale = Math.Min(target.Width / Math.Max(extent.X, 1e-6f), target.Height / Math.Max(extent.Y, 1e-6f));
@@ -121,7 +121,7 @@ namespace LANDEFEN.BitmapApi
 		}
 
 		/// <summary>Collects each entity's box in page space; a block reference counts as one entity.</summary>
-		private class EntityBoxVisitor : SceneGraphVisitor
+		internal class EntityBoxVisitor : SceneGraphVisitor
 		{
 			private Matrix4 mFigureToPage = new Matrix4();
 			public readonly List<Box3> Boxes = new List<Box3>();
