@@ -146,14 +146,16 @@ namespace LANDEFEN.Host
 		{
 			object value = null;
 			IsVaries = false;
+			bool first = true;
 			foreach (AEntityNode node in nodeList)
 			{
 				object v = Read(node);
-				if (value != null && !Equals(value, v))
+				if (!first && !Equals(value, v))
 				{
 					IsVaries = true;
 				}
 				value = v;
+				first = false;
 			}
 			return value;
 		}

@@ -33,10 +33,10 @@ namespace LANDEFEN.UI.CustomControls
         public const int ILD_ADDOVERLAYS = 0x0000;
 
         /// <summary>Shell item attributes, as plain values for masking.</summary>
-        public const uint SFGAO_LINK = 0x00010000;
-        public const uint SFGAO_HIDDEN = 0x00080000;
-        public const uint SFGAO_FILESYSANCESTOR = 0x10000000;
-        public const uint SFGAO_FILESYSTEM = 0x40000000;
+        public const uint SFGAO_LINK = (uint)SFGAOF.SFGAO_LINK;
+        public const uint SFGAO_HIDDEN = (uint)SFGAOF.SFGAO_HIDDEN;
+        public const uint SFGAO_FILESYSANCESTOR = (uint)SFGAOF.SFGAO_FILESYSANCESTOR;
+        public const uint SFGAO_FILESYSTEM = (uint)SFGAOF.SFGAO_FILESYSTEM;
 
         /// <summary>Predefined registry key HKEY_CURRENT_USER.</summary>
         public static readonly IntPtr HKEY_CURRENT_USER = new IntPtr(unchecked((int)0x80000001));
@@ -142,7 +142,6 @@ namespace LANDEFEN.UI.CustomControls
         {
             STGM_READ = 0x00000000,
             STGM_WRITE = 0x00000001,
-            STGM_READWRITE = 0x00000002,
         }
 
         /// <summary>Special folders (CSIDL_*). MYDOCUMENTS is PERSONAL in the current SDK;
@@ -170,11 +169,8 @@ namespace LANDEFEN.UI.CustomControls
         [Flags]
         public enum GILOutput : uint
         {
-            SIMULATEDOC = 0x0001,
-            PERINSTANCE = 0x0002,
             PERCLASS = 0x0004,
             NOTFILENAME = 0x0008,
-            DONTCACHE = 0x0010,
         }
 
         /// <summary>Flags of SHGetFileInfo (SHGFI_*).</summary>
