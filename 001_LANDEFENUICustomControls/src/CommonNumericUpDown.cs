@@ -6,7 +6,7 @@ namespace LANDEFEN.UI.CustomControls
 {
     /// <summary>
     /// Numeric up-down box on CommonUpDownBase: a decimal value kept between Minimum and Maximum,
-    /// stepped by Increment and shown with DecimalPlaces (or in hexadecimal). While Indeterminate
+    /// stepped by Increment and shown with DecimalPlaces. While Indeterminate
     /// the box shows no number.
     /// </summary>
     public class CommonNumericUpDown : CommonUpDownBase, ISupportInitialize
@@ -18,7 +18,6 @@ namespace LANDEFEN.UI.CustomControls
         private decimal mMaximum = 100m;
         private decimal mIncrement = 1m;
         private int mDecimalPlaces;
-        private bool mHexadecimal;
         private bool mIndeterminate;
         private bool mInitializing;
 
@@ -94,14 +93,12 @@ namespace LANDEFEN.UI.CustomControls
             }
         }
 
+        /// <summary>
+        /// The box shows decimal numbers only.
+        /// </summary>
         public bool Hexadecimal
         {
-            get { return mHexadecimal; }
-            set
-            {
-                mHexadecimal = value;
-                UpdateEditText();
-            }
+            get { return false; }
         }
 
         public bool Indeterminate
@@ -164,9 +161,7 @@ namespace LANDEFEN.UI.CustomControls
             {
                 if (!string.IsNullOrEmpty(Text))
                 {
-                    decimal val = mHexadecimal
-                        ? Convert.ToInt64(Text, 16)
-                        : decimal.Parse(Text, CultureInfo.CurrentCulture);
+                    decimal val = decimal.Parse(Text, CultureInfo.CurrentCulture);
                     UserEdit = false;
                     Value = val;
                 }
@@ -185,10 +180,6 @@ namespace LANDEFEN.UI.CustomControls
 
         protected virtual string GetNumberText(decimal num)
         {
-            if (mHexadecimal)
-            {
-                return ((long)num).ToString("X", CultureInfo.InvariantCulture);
-            }
             return NumberToStringHelper.GetStringFromNumber(num, mDecimalPlaces);
         }
 

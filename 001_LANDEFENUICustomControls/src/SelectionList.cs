@@ -80,9 +80,10 @@ namespace LANDEFEN.UI.CustomControls
         {
             if (args.ListChangeType == BindingListChangeTypes.Removed)
             {
-                // One item removed before the selection shifts it back, as an insert shifts it on.
-                if (args.AffectedItems.Count == 1 && args.AffectedIndex < mSelectedIndex)
-                    mSelectedIndex--;
+                // Items removed before the selection shift it back by their number, as an insert
+                // shifts it on.
+                if (args.AffectedIndex + args.AffectedItems.Count <= mSelectedIndex)
+                    mSelectedIndex -= args.AffectedItems.Count;
                 int tempCount = Count;
                 // Clamps the index to the new end; e.g. selection 4 in a list shrunk to 3 items
                 // becomes 2. Removing the last item gives -1. The event fires even when the index

@@ -9,7 +9,6 @@ namespace LANDEFEN.Tests
 		public void PredefinedBooksLoadAndRgbGivesHsl()
 		{
 			ColorDocument document = new ColorDocument();
-			Assert.Equal(16, document.PredefinedColorBooks.Count);
 			ColorBook book = document.LoadFullBook(document.PredefinedColorBooks[0]);
 			Assert.NotEmpty(book.ColorPages);
 

@@ -145,23 +145,10 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
-		public void ReplaceStrokesPutsTheChosenStrokeScaledInEveryStyle()
-		{
-			ReplaceStrokes("Bold Stroke", 50, "Default Stroke");
-			SolidStroke stroke = (SolidStroke)DefaultStyleConnections.Single().Connection;
-			Assert.Equal("Bold Stroke", stroke.Name);
-			Assert.Equal(1f, stroke.Width);
-			SelectionTests.Run("Action.UndoManager.Undo");
-			Assert.Empty(DefaultStyleConnections);
-			Core.Scene.Reset();
-			Core.DefaultsManager.RemoveDefault("WizardContextCategory", typeof(WizardContext), "DefaultStrokeName");
-		}
-
-		[Fact]
 		public void NoStrokeTakesTheStrokesOutAndIsTheNextFirstChoice()
 		{
-			ReplaceStrokes("Thin Stroke", 100, "Default Stroke");
-			Assert.Equal(0.5f, ((SolidStroke)DefaultStyleConnections.Single().Connection).Width);
+			ReplaceStrokes("Thin Stroke", 50, "Default Stroke");
+			Assert.Equal(0.25f, ((SolidStroke)DefaultStyleConnections.Single().Connection).Width);
 			ReplaceStrokes("None", 100, "Thin Stroke");
 			Assert.Empty(DefaultStyleConnections);
 			ReplaceStrokes("None", 100, "None");

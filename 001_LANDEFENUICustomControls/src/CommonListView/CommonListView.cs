@@ -3348,7 +3348,7 @@ namespace LANDEFEN.UI.CustomControls.CommonListView {
         {
             mToolTip.Active=true;
             // Renaming proceeds only when the edit was confirmed. BackEdit reopens the box with
-            // its text selected; NameChanged applies the handler's NewName, which it may have
+            // its text selected; Continue applies the handler's NewName, which it may have
             // changed.
             if(!e.IsCanceled && LastSelectedIndex!=-1)
             {

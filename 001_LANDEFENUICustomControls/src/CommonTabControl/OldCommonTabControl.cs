@@ -358,7 +358,8 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
 					tabIndex = 0;
 				mPagesCollection.Insert(tabIndex, page);
 
-				mSelectedIndex = tabIndex; OnSelectedIndexChanged();
+				mSelectedIndex = tabIndex;
+				OnSelectedIndexChanged();
 			
 
 		}
@@ -378,7 +379,8 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
 				tabIndex++;
 				mPagesCollection.Insert(tabIndex, page);
 
-				mSelectedIndex = tabIndex; OnSelectedIndexChanged();
+				mSelectedIndex = tabIndex;
+				OnSelectedIndexChanged();
 			
 		}
 		void VirtualMoveRightMenuItemPopup(object sender, EventArgs e)

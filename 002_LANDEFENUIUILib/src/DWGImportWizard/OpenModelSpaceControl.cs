@@ -255,9 +255,9 @@ namespace LANDEFEN.UI.UILib.DWGImportWizard
 			}
 
 			mPortraitButton.Image = msPortrait;
-			V12ToolTip.AttachTipToControl(mPortraitButton, UILib.OpenImportDialog.StringTable.PortraitToolTip);
+			V12ToolTip.AttachTipToControl(mPortraitButton, UILib.StringTable.GetString("PortraitString"));
 			mLandscapeButton.Image = msLandscape;
-			V12ToolTip.AttachTipToControl(mLandscapeButton, UILib.OpenImportDialog.StringTable.LandscapeToolTip);
+			V12ToolTip.AttachTipToControl(mLandscapeButton, UILib.StringTable.GetString("LandscapeString"));
 		}
 
 		private void FillCanvasSizeComboBox()

@@ -923,7 +923,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
         {
             // The browser is passed as a raw interface pointer taken from the managed object.
             IntPtr browserPtr = Marshal.GetComInterfaceForObject(shellBrowser, typeof(IShellBrowser));
-            RECT rect = new RECT { left = bounds.Left, top = bounds.Top, right = bounds.Right, bottom = bounds.Bottom };
+            RECT rect = RECT.FromRectangle(bounds);
             IntPtr hwnd = new IntPtr();
             // A missing earlier view is passed as null, which the view treats as having no view to
             // take over from.
