@@ -91,7 +91,7 @@ namespace LANDEFEN.Host
 				new PaletteStateInfo(new System.Drawing.Point(300, 150), 240, 160));
 			palettes.RegisterPalette(typeof(TextPalette).FullName, TextPalette.ActionID, "Text", "Text",
 				"The font, size, colour and justification of the selected text or of new text",
-				new PaletteStateInfo(new System.Drawing.Point(760, 420), 220, 140));
+				new PaletteStateInfo(new System.Drawing.Point(760, 420), 220, 320));
 			palettes.RegisterPalette(typeof(StyleSearchPalette).FullName, StyleSearchPalette.ActionID, "Style Search", "Style Search",
 				"Searches of the document's styles and the styles they find",
 				new PaletteStateInfo(new System.Drawing.Point(740, 300), 220, 220));

@@ -2,6 +2,7 @@
 using System.Drawing;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
+using LANDEFEN.Components.DeviceManager;
 using LANDEFEN.Components.UI.CommandModes;
 using LANDEFEN.Components.Viewport.ViewPanelAPI;
 using LANDEFEN.CoreApi;
@@ -19,7 +20,8 @@ namespace LANDEFEN.Host.Tools
 	/// <summary>
 	/// Places text: a click in the viewport puts the text of the tool's options there, in the
 	/// current text settings of the text palette, on the layer the object creation manager
-	/// chooses, as one undoable step.
+	/// chooses, as one undoable step. A drag over a placed text edits it: the characters dragged
+	/// over are selected for the text palette to change, until the next click or another tool.
 	/// </summary>
 	public class TextTool : HostTool
 	{
@@ -74,6 +76,8 @@ namespace LANDEFEN.Host.Tools
 		private class TextMode : CreationMode
 		{
 			private string mText = "Text";
+			private TextEntity mPressed;
+			private TextEntity mEdited;
 
 			public TextMode() : base(msCD)
 			{
@@ -96,12 +100,25 @@ namespace LANDEFEN.Host.Tools
 				if (mea.Button == MouseButtons.Left)
 				{
 					ObjectCreationManager.ObjectCreateMouseDown();
+					mDrag.Start(viewport, mea.Location);
+					mPressed = TextAt(viewport, mea.Location);
 				}
 			}
 
 			public override void OnMouseUp(AView3D viewport, MouseEventArgs mea)
 			{
-				if (mea.Button != MouseButtons.Left || string.IsNullOrEmpty(mText))
+				if (mea.Button != MouseButtons.Left || !mDrag.Dragging)
+				{
+					return;
+				}
+				mDrag.Stop(mea.Location);
+				if (!mDrag.IsClick && mPressed != null)
+				{
+					Edit(mPressed, PositionAt(viewport, mPressed, mDrag.StartPoint), PositionAt(viewport, mPressed, mea.Location));
+					return;
+				}
+				EndEditing();
+				if (string.IsNullOrEmpty(mText))
 				{
 					return;
 				}
@@ -110,8 +127,81 @@ namespace LANDEFEN.Host.Tools
 				TextEntity text = new TextEntity(new TextObject(mText, font, TextPropertiesHandler.CurrentColor, TextPropertiesHandler.CurrentJustifyType));
 				Add(layer, text);
 				text.SetFontSize(TextPropertiesHandler.CurrentFontSize);
+				text.SetFontWidthRatio(TextPropertiesHandler.CurrentFontWidth);
+				text.SetTracking(TextPropertiesHandler.CurrentTracking);
+				text.SetLeading(TextPropertiesHandler.CurrentLeading);
+				text.SetLineWeight(TextPropertiesHandler.CurrentLineWeight);
 				text.SetJustificationPoint(PageToFigure(layer, viewport.MapScreenToPage(mea.X, mea.Y)));
 				EndCreation();
+			}
+
+			public override void ExitMode()
+			{
+				EndEditing();
+				base.ExitMode();
+			}
+
+			/// <summary>The frontmost text under a point of the view, or null.</summary>
+			private static TextEntity TextAt(AView3D viewport, Point p)
+			{
+				HitItems hits = viewport.HitTestSceneRegion(new HitRegion(HitRegion.HitType.PickBox, HitRegion.HitDirection.Any,
+					true, 0, new Point2(p.X, p.Y), new Box2(p.X, p.Y, p.X, p.Y)), true);
+				if (hits != null)
+				{
+					foreach (HitNode hit in hits.List)
+					{
+						if (hit.Node is TextEntity && !hit.Node.IsDeleted)
+						{
+							return (TextEntity)hit.Node;
+						}
+					}
+				}
+				return null;
+			}
+
+			/// <summary>The place between the text's characters nearest a point of the view.</summary>
+			private static TextPosition PositionAt(AView3D viewport, TextEntity text, Point p)
+			{
+				Matrix4 toText = new Matrix4();
+				toText.Set(text.Transform);
+				return text.PositionAt(PageToFigure(text.Layer, viewport.MapScreenToPage(p.X, p.Y)) * toText.Inverse());
+			}
+
+			/// <summary>Edits the text with the characters between the two places selected, and selects the text.</summary>
+			private void Edit(TextEntity text, TextPosition from, TextPosition to)
+			{
+				if (mEdited != text)
+				{
+					EndEditing();
+					mEdited = text;
+					text.Editing = true;
+					TextPropertiesHandler.EditText = text;
+				}
+				bool forward = from.ParagraphIndex < to.ParagraphIndex ||
+					(from.ParagraphIndex == to.ParagraphIndex && from.CharIndex <= to.CharIndex);
+				TextChannel channel = ((ATextObject)text.GetGeometry()).TextChannel;
+				channel.SelectStart = forward ? from : to;
+				channel.SelectEnd = forward ? to : from;
+				channel.EditPosition = to;
+				ISelectionSet selection = Core.ActiveUIContext.SelectionSet;
+				selection.ClearIfNeeded();
+				selection.AddEntity(text);
+				selection.SelectionChangesFinished();
+				App.DisplayManager.RequestRedrawViews(ADisplayManager.RedrawModeType.Invalidate);
+			}
+
+			/// <summary>Ends the editing of the edited text, if any.</summary>
+			private void EndEditing()
+			{
+				if (mEdited == null)
+				{
+					return;
+				}
+				mEdited.Editing = false;
+				mEdited = null;
+				TextPropertiesHandler.EditText = null;
+				Core.ActiveUIContext.SelectionSet.SelectionChangesFinished();
+				App.DisplayManager.RequestRedrawViews(ADisplayManager.RedrawModeType.Invalidate);
 			}
 		}
 

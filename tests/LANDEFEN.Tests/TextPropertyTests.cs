@@ -9,6 +9,7 @@ using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.GeomTypes.Text;
 using LANDEFEN.Host;
 using LANDEFEN.Host.Tools;
+using LANDEFEN.MathLib;
 using LANDEFEN.ToolAPI;
 using LANDEFEN.UI.UILib.TextPropertyControls;
 using Xunit;
@@ -135,6 +136,129 @@ namespace LANDEFEN.Tests
 			Assert.Equal(FontStyle.Regular, ((ATextObject)second.GetGeometry()).TextChannel[0][0].Font.WinStyle);
 			Assert.Equal(FontStyle.Regular, TextPropertiesHandler.CurrentFont.WinStyle);
 			SelectionTests.Undo(3);
+		}
+
+		static void Click(Control palette, string text)
+		{
+			UserInput.Raise(UserInput.Find<Control>(palette, c => c is ButtonBase && c.Text == text), "OnClick", EventArgs.Empty);
+		}
+
+		[Fact]
+		public void NewTextEndsAtTheClickWhenRightJustifiedAndIsCentredOnItWhenCentred()
+		{
+			SelectionTests.Run(TextPalette.ActionID);
+			ComboBox align = Find<ComboBox>(App.GetPalette(TextPalette.ActionID), typeof(ComboBox));
+			align.SelectedItem = TextAlign.TopRight;
+			TextEntity text = PlaceText();
+			float click = text.GetJustificationPoint().X;
+			Assert.Equal(click, text.GetBoundingBox().Max.X, 4);
+			Assert.True(text.GetBoundingBox().Min.X < click);
+
+			align.SelectedItem = TextAlign.MiddleCenter;
+			Box3 box = text.GetBoundingBox();
+			Assert.Equal(click, (box.Min.X + box.Max.X) / 2, 4);
+			Assert.Equal(TextAlign.TopCenter, align.SelectedItem);
+			SelectionTests.Undo(3);
+			Assert.Equal(JustificationType.Left, TextPropertiesHandler.CurrentJustifyType);
+			SelectionTests.Run(TextPalette.ActionID);
+		}
+
+		[Fact]
+		public void TextPaletteSetsStyleWidthLeadingTrackingLineWeightAndDirectionAndShowsThemBack()
+		{
+			SelectionTests.Run(TextPalette.ActionID);
+			Control palette = App.GetPalette(TextPalette.ActionID);
+			TextEntity first = PlaceText();
+			Click(palette, "B");
+			Click(palette, "Vertical");
+			WidthFactorComboBox width = UserInput.Find<WidthFactorComboBox>(palette);
+			width.SelectedIndex = IndexOf(width, "2");
+			NumberComboBox leading = UserInput.Find<NumberComboBox>(palette, c => c.GetType() == typeof(NumberComboBox));
+			leading.SelectedIndex = IndexOf(leading, "1.5");
+			TrackingComboBox tracking = UserInput.Find<TrackingComboBox>(palette);
+			tracking.SelectedIndex = IndexOf(tracking, "2.5");
+			LineWeightComboBox weight = UserInput.Find<LineWeightComboBox>(palette);
+			weight.SelectedIndex = IndexOf(weight, "3Pt");
+
+			TextChannel channel = ((ATextObject)first.GetGeometry()).TextChannel;
+			Assert.Equal(FontStyle.Bold, channel[0][1].Font.WinStyle);
+			Assert.True(channel.VerticalDirection);
+			Assert.Equal(2f, first.CurrentWidthFactor);
+			Assert.Equal(1.5f, channel[0].Leading);
+			Assert.Equal(2.5f, channel[0][2].Tracking);
+			Assert.Equal(3f, first.LineWeightInPoints);
+
+			TextEntity second = PlaceText();
+			TextChannel secondChannel = ((ATextObject)second.GetGeometry()).TextChannel;
+			Assert.Equal(FontStyle.Bold, secondChannel[0][0].Font.WinStyle);
+			Assert.Equal(2f, second.CurrentWidthFactor);
+			Assert.Equal(1.5f, secondChannel[0].Leading);
+			Assert.Equal(2.5f, secondChannel[0][3].Tracking);
+			Assert.Equal(3f, second.LineWeightInPoints);
+			Assert.False(UserInput.Find<CheckBox>(palette, c => c.Text == "Vertical").Checked);
+			Core.ActiveUIContext.SelectionSet.Clear();
+			Core.ActiveUIContext.SelectionSet.AddEntity(first);
+			Core.ActiveUIContext.SelectionSet.SelectionChangesFinished();
+			Assert.True(UserInput.Find<CheckBox>(palette, c => c.Text == "B").Checked);
+			Assert.True(UserInput.Find<CheckBox>(palette, c => c.Text == "Vertical").Checked);
+			Assert.Equal("2", width.Text);
+			Assert.Equal("3Pt", weight.Text);
+
+			SelectionTests.Undo(8);
+			Assert.Equal(1f, TextPropertiesHandler.CurrentFontWidth);
+			Assert.Equal(FontStyle.Regular, TextPropertiesHandler.CurrentFont.WinStyle);
+			SelectionTests.Run(TextPalette.ActionID);
+		}
+
+		[Fact]
+		public void DraggingOverAFractionWithTheTextToolLetsThePaletteStackIt()
+		{
+			SelectionTests.Run(TextPalette.ActionID);
+			Control palette = App.GetPalette(TextPalette.ActionID);
+			FontSizeComboBox size = Find<FontSizeComboBox>(palette);
+			size.SelectedIndex = IndexOf(size, "72Pt");
+			TextBox typed = UserInput.Find<TextBox>(TextTool.msCD.GetTool().OptionsUI);
+			typed.Text = "1/2";
+			TextEntity text = PlaceText();
+			typed.Text = "Text";
+			Box3 box = text.GetBoundingBox();
+			PointF from = App.ActiveViewport.MapPageToScreen(box.Min.X, (box.Min.Y + box.Max.Y) / 2);
+			PointF to = App.ActiveViewport.MapPageToScreen(box.Max.X, (box.Min.Y + box.Max.Y) / 2);
+			ATool.ActiveTool = TextTool.msCD.GetTool();
+			SelectionTests.Drag((int)from.X + 1, (int)from.Y, (int)to.X - 1, (int)from.Y);
+			Assert.True(text.Editing);
+
+			Click(palette, "Stack");
+			TextChannel channel = ((ATextObject)text.GetGeometry()).TextChannel;
+			Assert.Equal(1, channel[0].Count);
+			Assert.Equal(StackType.Fraction, channel[0][0].StackType);
+			ATool.ActiveTool = SelectTool.msCD.GetTool();
+			Assert.False(text.Editing);
+			SelectionTests.Undo(1);
+			Assert.Equal(3, channel[0].Count);
+			SelectionTests.Undo(2);
+			SelectionTests.Run(TextPalette.ActionID);
+		}
+
+		[Fact]
+		public void OutlineTurnsTheSelectedTextIntoTheOutlinesOfItsGlyphs()
+		{
+			SelectionTests.Run(TextPalette.ActionID);
+			TextEntity text = PlaceText();
+			Layer layer = text.Layer;
+			Box3 textBox = text.GetBoundingBox();
+			Click(App.GetPalette(TextPalette.ActionID), "Outline");
+
+			Assert.DoesNotContain(text, layer.Nodes);
+			PathEntity outline = layer.Nodes.OfType<PathEntity>().Single();
+			Assert.True(outline.Contours.Count >= 4);
+			Box3 box = outline.GetBoundingBox();
+			Assert.True(box.Min.X >= textBox.Min.X && box.Max.X <= textBox.Max.X && box.Max.Y <= textBox.Max.Y);
+			SelectionTests.Undo(1);
+			Assert.Contains(text, layer.Nodes);
+			Assert.DoesNotContain(outline, layer.Nodes);
+			SelectionTests.Undo(1);
+			SelectionTests.Run(TextPalette.ActionID);
 		}
 	}
 }

@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Text;
+using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using LANDEFEN.Components.UI.CommandModes;
 using LANDEFEN.CoreApi;
@@ -148,12 +148,18 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 				PointF min = MapPageToScreen(box.Min.X, box.Max.Y);
 				PointF max = MapPageToScreen(box.Max.X, box.Min.Y);
 				Color color = entity.Selected ? SystemColors.Highlight : Color.Black;
-				ATextObject text = entity is TextEntity ? ((TextEntity)entity).GetGeometry() as ATextObject : null;
-				if (text != null)
+				bool drawn = false;
+				if (entity is TextEntity && ((TextEntity)entity).GetGeometry() is ATextObject)
 				{
-					PaintText(g, text.TextChannel, min, (max.Y - min.Y) / text.TextChannel.Count);
+					PaintText(g, (TextEntity)entity, EntityToPage(entity));
+					drawn = true;
 				}
-				if (text == null || entity.Selected || entity.IsHighlighted)
+				else if (entity is PathEntity)
+				{
+					PaintPath(g, (PathEntity)entity, EntityToPage(entity), color);
+					drawn = true;
+				}
+				if (!drawn || entity.Selected || entity.IsHighlighted)
 				{
 					using (Pen pen = new Pen(color, entity.IsHighlighted ? 3f : 1f))
 					{
@@ -173,22 +179,94 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 			}
 		}
 
-		/// <summary>Draws each paragraph on a line of the height given, in its first character's font and colour.</summary>
-		private static void PaintText(Graphics g, GeomTypes.Text.TextChannel channel, PointF topLeft, float lineHeight)
+		/// <summary>The transform from the entity's own space to the page.</summary>
+		private static Matrix4 EntityToPage(AEntityNode entity)
 		{
-			for (int i = 0; i < channel.Count; i++)
+			Matrix4 m = new Matrix4();
+			m.Set(entity.Transform);
+			ViewTransform view = Core.ActiveUIContext.GetViewTransform(entity);
+			if (view != null)
 			{
-				GeomTypes.Text.Char first = channel[i][0];
-				StringBuilder line = new StringBuilder();
-				foreach (GeomTypes.Text.Char c in channel[i])
+				m.PostMultiply(view.FigureToPage);
+			}
+			return m;
+		}
+
+		/// <summary>The screen rectangle showing a box of the page.</summary>
+		private RectangleF ScreenRect(Box3 box)
+		{
+			PointF min = MapPageToScreen(box.Min.X, box.Max.Y);
+			PointF max = MapPageToScreen(box.Max.X, box.Min.Y);
+			return RectangleF.FromLTRB(min.X, min.Y, max.X, max.Y);
+		}
+
+		/// <summary>
+		/// Draws each character in its box, in its font, style (bold, italic, underline) and
+		/// colour, stretched to the box's width; while the text is edited its selected characters
+		/// are marked, or the caret is drawn when none is selected.
+		/// </summary>
+		private void PaintText(Graphics g, TextEntity text, Matrix4 toPage)
+		{
+			GeomTypes.Text.TextChannel channel = ((ATextObject)text.GetGeometry()).TextChannel;
+			if (text.Editing)
+			{
+				for (int i = 0; i < channel.Count; i++)
 				{
-					line.Append(c.Value);
+					for (int j = 0; j < channel[i].Count; j++)
+					{
+						if (TextEntity.Selected(channel, i, j))
+						{
+							g.FillRectangle(SystemBrushes.Highlight, ScreenRect(text.CharBox(i, j) * toPage));
+						}
+					}
 				}
-				Color color = first.Color == null || first.Color.ByLayer || first.Color.Color.IsEmpty ? Color.Black : first.Color.Color;
-				using (Font font = new Font(first.Font.Name, Math.Max(1f, lineHeight * 0.75f), first.Font.WinStyle, GraphicsUnit.Pixel))
-				using (Brush brush = new SolidBrush(color))
+				if (channel.SelectStart == channel.SelectEnd)
 				{
-					g.DrawString(line.ToString(), font, brush, topLeft.X, topLeft.Y + i * lineHeight);
+					RectangleF caret = ScreenRect(text.CharBox(channel.EditPosition.ParagraphIndex, channel.EditPosition.CharIndex) * toPage);
+					g.DrawLine(Pens.Black, caret.Left, caret.Top, caret.Left, caret.Bottom);
+				}
+			}
+			text.ForEachGlyphs(delegate(string glyphs, GeomTypes.Text.Char c, Box3 box, Box3 glyphBox)
+			{
+				RectangleF rect = ScreenRect(box * toPage);
+				RectangleF glyphRect = ScreenRect(glyphBox * toPage);
+				if (glyphRect.Height < 1f)
+				{
+					return;
+				}
+				Color color = c.Color == null || c.Color.ByLayer || c.Color.Color.IsEmpty ? Color.Black : c.Color.Color;
+				GraphicsState state = g.Save();
+				g.TranslateTransform(rect.X + rect.Width / 2, glyphRect.Y);
+				g.ScaleTransform(rect.Width * 2 / rect.Height, 1f);
+				using (Font font = new Font(c.Font.Name, glyphRect.Height * TextEntity.kEmPerLine, c.Font.WinStyle, GraphicsUnit.Pixel))
+				using (Brush brush = new SolidBrush(color))
+				using (StringFormat format = new StringFormat())
+				{
+					format.Alignment = StringAlignment.Center;
+					g.DrawString(glyphs, font, brush, 0f, 0f, format);
+				}
+				g.Restore(state);
+			});
+		}
+
+		/// <summary>Draws the contours of a path.</summary>
+		private void PaintPath(Graphics g, PathEntity path, Matrix4 toPage, Color color)
+		{
+			using (Pen pen = new Pen(color))
+			{
+				foreach (Point3[] contour in path.Contours)
+				{
+					if (contour.Length < 2)
+					{
+						continue;
+					}
+					PointF[] points = new PointF[contour.Length];
+					for (int i = 0; i < points.Length; i++)
+					{
+						Point3 p = contour[i] * toPage;
+						points[i] = MapPageToScreen(p.X, p.Y);
+					}
+					g.DrawPolygon(pen, points);
 				}
 			}
 		}
