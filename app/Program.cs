@@ -95,6 +95,9 @@ namespace LANDEFEN.Host
 			palettes.RegisterPalette(typeof(StyleSearchPalette).FullName, StyleSearchPalette.ActionID, "Style Search", "Style Search",
 				"Searches of the document's styles and the styles they find",
 				new PaletteStateInfo(new System.Drawing.Point(740, 300), 220, 220));
+			palettes.RegisterPalette(typeof(BlocksPalette).FullName, BlocksPalette.ActionID, "Blocks", "Blocks",
+				"The document's blocks and block searches; places the chosen block",
+				new PaletteStateInfo(new System.Drawing.Point(720, 120), 280, 240));
 			palettes.RegisterPalette(typeof(AnimationPalette).FullName, AnimationPalette.ActionID, "Animation", "Animation",
 				"The track and curve editors of the animated values",
 				new PaletteStateInfo(new System.Drawing.Point(200, 380), 420, 320));

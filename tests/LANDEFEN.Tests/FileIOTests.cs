@@ -67,6 +67,26 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void MergingABlockWhoseIDADifferentBlockHasAsksWhichToKeepAndTheMergedOneTakesItsPlace()
+		{
+			using (new KeptDocument())
+			{
+				Document doc = Core.Scene.Document;
+				string sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StartExperience", "Sample2.irf");
+				string merged = Path.Combine(mFolder, "merged.irf");
+				FileIO.LoadFile(sample);
+				doc.Blocks[0].Name = "Wide Door";
+				doc.SaveSceneFile(merged);
+				FileIO.LoadFile(sample);
+				Run(() => Menu(mProgram.Form.Menu, "File", "Merge").PerformClick(),
+					On<OpenFileDialog>(d => TypeFile(d, merged)),
+					On<Form>(d => All(d).OfType<Button>().First(b => b.Text == "Use the Merged").PerformClick()));
+				Assert.Equal(3, doc.Blocks.Count);
+				Assert.Equal("Wide Door", doc.ActiveLayer.Nodes.OfType<BlockRef>().First().BlockDefinition.Name);
+			}
+		}
+
+		[Fact]
 		public void ProgressShowsWhileTheTranslatorWorksAndClosesAtTheEndOrWhenTheBinderGoes()
 		{
 			AFileTranslator translator = FileTranslatorManager.GetFileTranslator("irf", FileTranslatorCapabilities.Open);

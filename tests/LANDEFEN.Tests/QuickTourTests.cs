@@ -1,11 +1,14 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
+using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.Host;
 using LANDEFEN.UI.CustomControls;
+using LANDEFEN.UI.CustomControls.CommonListView;
 using LANDEFEN.UI.UILib;
 using MC3DotNetWrapper;
 using Xunit;
@@ -69,6 +72,31 @@ namespace LANDEFEN.Tests
 			Assert.True(Core.ActionManager[QuickTour.ActionID].Checked);
 			Core.DefaultsManager.RemoveDefault("Application", typeof(V12QuickTourPanel));
 			FileIO.LoadFile(saved);
+		}
+
+		[Fact]
+		public void TheBlocksSampleOpensTheBlocksPaletteWithoutItsNavigationListWhosePagePlacesTheChosenBlockAndTakesAViewMode()
+		{
+			using (new KeptDocument())
+			{
+				Click("EVENT_SAMPLE2");
+				Application.DoEvents();
+				BlocksPalette palette = (BlocksPalette)App.GetPalette(BlocksPalette.ActionID);
+				Assert.False(UserInput.Find<ListBox>(palette).Visible);
+				CommonListView list = UserInput.Find<CommonListView>(palette);
+				Assert.Equal(new[] { "Door", "Window", "Table" }, list.Items.Select(i => i.ItemName));
+				list.Items[2].Selected = true;
+				UserInput.Find<CommonToolBarButton>(palette, b => b.Text == "Place").PerformClick();
+				Assert.Equal("Table", ((BlockRef)Core.Scene.Document.ActiveLayer.Nodes.Last()).BlockDefinition.Name);
+
+				list.ContextMenu.MenuItems.Cast<MenuItem>().First(m => m.Text == "Icon only mode").PerformClick();
+				Assert.Equal(1, list.ViewModes.SelectedIndex);
+				Assert.Equal(1, Core.DefaultsManager.GetDefault("ContentManagementPalettes", typeof(BlocksContentUI), "ViewModeDescIndex"));
+				Core.DefaultsManager.RemoveDefault("ContentManagementPalettes", typeof(BlocksContentUI), "ViewModeDescIndex");
+				Core.DefaultsManager.RemoveDefault("ContentManagementPalettes", typeof(BlocksContentUI), "IconSizeIndex");
+				Core.ActionManager[BlocksPalette.NavigationListActionID].Invoke(null, true);
+				Core.ActionManager[BlocksPalette.ActionID].Invoke();
+			}
 		}
 
 		/// <summary>

@@ -7,8 +7,12 @@ using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.Appearances;
 using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.Host;
+using LANDEFEN.UI.CustomControls;
+using LANDEFEN.UI.CustomControls.CommonListView;
+using LANDEFEN.UI.UILib;
 using LANDEFEN.UI.UILib.ContentManagement;
 using Xunit;
+using static LANDEFEN.Tests.ModalSteps;
 
 namespace LANDEFEN.Tests
 {
@@ -104,6 +108,40 @@ namespace LANDEFEN.Tests
 			File.Delete(file);
 			Assert.Equal(0, Manager.Count);
 			Assert.DoesNotContain("Thick", StyleManager.FindCollection(Core.ActiveUIContext.Document, AppearanceStyleCollectionIDs.DocumentStyles).Cast<IAppearanceStyle>().Select(s => s.Name));
+		}
+
+		[Fact]
+		public void TheBlocksPalettesSearchKeepsAFilterOfCombinedWordsWhosePageListsWhatItFindsAndNoWordMakesNone()
+		{
+			using (new KeptDocument())
+			{
+				FileIO.LoadFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StartExperience", "Sample2.irf"));
+				SelectionTests.Run(BlocksPalette.ActionID);
+				BlocksPalette palette = (BlocksPalette)App.GetPalette(BlocksPalette.ActionID);
+				foreach (string words in new[] { " ", "do wi" })
+				{
+					Run(() => UserInput.Find<CommonToolBarButton>(palette, b => b.Text == "Search...").PerformClick(), On<SmartForm>(dialog =>
+					{
+						UserInput.Find<TextBox>(dialog).Text = words;
+						Pick(UserInput.Find<ComboBox>(dialog), "Any");
+						ColorDialogTests.Field<CheckBox>(dialog, "mKeepInPaletteCheckBox").Checked = true;
+						ColorDialogTests.Field<Button>(dialog, "mOKButton").PerformClick();
+					}));
+				}
+				BlockSearchFilter filter = (BlockSearchFilter)SearchFilterManager.GetBlockSearchFilterManager(Core.ActiveUIContext.Document).Single();
+				Assert.Equal("Name contains do or wi", filter.Name);
+				Assert.Same(filter, ((BlocksContentUI)UserInput.Find<ListBox>(palette).SelectedItem).Filter);
+				Assert.Equal(new[] { "Window", "Door" }, UserInput.Find<CommonListView>(palette).Items.Select(i => i.ItemName));
+
+				string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".irf");
+				Core.Scene.Document.SaveSceneFile(file);
+				Core.Scene.Document.LoadSceneFile(file);
+				File.Delete(file);
+				filter = (BlockSearchFilter)SearchFilterManager.GetBlockSearchFilterManager(Core.ActiveUIContext.Document).Single();
+				Assert.Equal(new[] { "Window", "Door" }, filter.Data.Select(d => d.Name));
+				SelectionTests.Run(BlocksPalette.ActionID);
+				Core.DefaultsManager.RemoveDefault("KeepNewFilterInPalette", typeof(BlockSearchFilterDialog).GetNestedType("BlockSearchFilterDialogImp", System.Reflection.BindingFlags.NonPublic));
+			}
 		}
 
 		[Fact]

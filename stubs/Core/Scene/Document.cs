@@ -114,9 +114,18 @@ namespace LANDEFEN.CoreApi.SceneGraph
 	/// </summary>
 	public class Document : ANodeContainer
 	{
-		/// <summary>Decides what happens when a merged file brings a block whose name the document already uses.</summary>
+		/// <summary>Decides what happens when a merged file brings a block whose ID a different block of the document has.</summary>
 		public class BlockSubstutitionConflict
 		{
+			/// <summary>
+			/// True keeps the document's block (the merged references show it); false puts the
+			/// merged block in its place, so the document's references show the merged one too.
+			/// This one keeps the document's.
+			/// </summary>
+			public virtual bool KeepDocumentBlock(BlockDefinition documentBlock, BlockDefinition mergedBlock)
+			{
+				return true;
+			}
 		}
 
 		private class DataManagerImp : IDataManager
@@ -183,6 +192,9 @@ namespace LANDEFEN.CoreApi.SceneGraph
 		private int mLoading;
 
 		public event EventHandler CanvasLengthConverterChanged;
+
+		/// <summary>Raised when blocks come in by a merge or change (not while the document is cleared or read).</summary>
+		public event EventHandler<BlocksChangedEventArgs> BlocksChanged;
 
 		internal Document()
 		{
@@ -344,6 +356,18 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			get { return mProperties; }
 		}
 
+		/// <summary>The blocks defined in the document.</summary>
+		public IList<BlockDefinition> Blocks
+		{
+			get { return mBlocks.AsReadOnly(); }
+		}
+
+		internal void OnBlocksChanged(BlocksChangedEventArgs.ChangeType type, IList<BlockDefinition> blocks)
+		{
+			if (mLoading == 0 && blocks.Count > 0 && BlocksChanged != null)
+				BlocksChanged(this, new BlocksChangedEventArgs(type, blocks));
+		}
+
 		/// <summary>The layer new objects go on; the first layer when none was chosen (or it left the document).</summary>
 		public Layer ActiveLayer
 		{
@@ -490,7 +514,7 @@ namespace LANDEFEN.CoreApi.SceneGraph
 				{
 					try
 					{
-						SceneFile.Apply(this, SceneFile.Read(template), false);
+						SceneFile.Apply(this, SceneFile.Read(template), false, null);
 						mTemplateFileState = TemplateFileState.None;
 					}
 					catch (Exception)
@@ -520,7 +544,7 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			try
 			{
 				ClearContents();
-				SceneFile.Apply(this, data, false);
+				SceneFile.Apply(this, data, false, null);
 				mDataManager.CurrentFileName = fileName;
 			}
 			finally
@@ -533,11 +557,15 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			scene.DocumentReplaced(this, true);
 		}
 
-		/// <summary>Adds the figures, blocks and styles of the scene file; a block whose name is taken is replaced by the document's own.</summary>
+		/// <summary>
+		/// Adds the figures, blocks and styles of the scene file. A block whose ID the document
+		/// has is the document's block; when the two differ the conflict manager (if any) may
+		/// have the merged one take its place.
+		/// </summary>
 		public void MergeSceneFile(string fileName, BlockSubstutitionConflict conflictManager)
 		{
 			SceneFile data = SceneFile.Read(fileName);
-			SceneFile.Apply(this, data, true);
+			SceneFile.Apply(this, data, true, conflictManager);
 			MarkModified();
 		}
 
@@ -598,7 +626,7 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			copy.BeginLoad();
 			try
 			{
-				SceneFile.Apply(copy, data, false);
+				SceneFile.Apply(copy, data, false, null);
 			}
 			finally
 			{

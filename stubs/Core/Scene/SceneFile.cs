@@ -15,8 +15,9 @@ namespace LANDEFEN.CoreApi.SceneGraph
 {
 	/// <summary>
 	/// The contents of a scene file, written and read by the core serializer: the page, the
-	/// styles, the blocks, the node tree, the custom objects (each one serialized on its own, so
-	/// one that cannot be read does not spoil the file) and a PNG thumbnail.
+	/// styles, the blocks (named by their IDs wherever the file refers to one), the node tree,
+	/// the custom objects (each one serialized on its own, so one that cannot be read does not
+	/// spoil the file) and a PNG thumbnail.
 	/// </summary>
 	internal class SceneFile
 	{
@@ -61,6 +62,8 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			public float[] Bounds;
 			public bool IsImage;
 			public string Block;
+			public string ID;
+			public string Description;
 			public float ViewportScale = 1f;
 			public float[] Position;
 			public NodeData[] Children;
@@ -136,7 +139,7 @@ namespace LANDEFEN.CoreApi.SceneGraph
 				{
 					StyleData data = new StyleData();
 					data.Name = style.Name;
-					data.Block = style.StyleBlock == null ? null : style.StyleBlock.Name;
+					data.Block = BlockID(style.StyleBlock);
 					data.ByInsertLayer = style.IsByInsertLayerStyle;
 					data.IsDefault = collection.IsDefaultStyle(style);
 					styles.Add(data);
@@ -204,11 +207,11 @@ namespace LANDEFEN.CoreApi.SceneGraph
 				if (entity.InternalStyle != null)
 				{
 					data.Style = entity.InternalStyle.Name;
-					data.StyleBlock = entity.InternalStyle.StyleBlock == null ? null : entity.InternalStyle.StyleBlock.Name;
+					data.StyleBlock = BlockID(entity.InternalStyle.StyleBlock);
 				}
 				if (node is BlockRef)
 				{
-					data.Block = ((BlockRef)node).BlockDefinition == null ? null : ((BlockRef)node).BlockDefinition.Name;
+					data.Block = BlockID(((BlockRef)node).BlockDefinition);
 				}
 				else
 				{
@@ -234,8 +237,14 @@ namespace LANDEFEN.CoreApi.SceneGraph
 				if (layer.Style != null)
 				{
 					data.Style = layer.Style.Name;
-					data.StyleBlock = layer.Style.StyleBlock == null ? null : layer.Style.StyleBlock.Name;
+					data.StyleBlock = BlockID(layer.Style.StyleBlock);
 				}
+			}
+			BlockDefinition block = node as BlockDefinition;
+			if (block != null)
+			{
+				data.ID = BlockID(block);
+				data.Description = block.Description;
 			}
 			Figure figure = node as Figure;
 			if (figure != null)
@@ -248,6 +257,21 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			if (selectedOnly && data.Children.Length == 0 && !(node is Figure))
 				return null;
 			return data;
+		}
+
+		private static string BlockID(BlockDefinition block)
+		{
+			return block == null ? null : block.ID.ToString();
+		}
+
+		/// <summary>True when the file's block has the block's name, description and entities.</summary>
+		private static bool SameBlock(BlockDefinition block, NodeData data)
+		{
+			StringWriter ours = new StringWriter();
+			new Serializer().Serialize(ours, FromNode(block, false));
+			StringWriter theirs = new StringWriter();
+			new Serializer().Serialize(theirs, data);
+			return ours.ToString() == theirs.ToString();
 		}
 
 		private static float[] ToArray(Matrix3 m)
@@ -305,9 +329,11 @@ namespace LANDEFEN.CoreApi.SceneGraph
 
 		/// <summary>
 		/// Puts the file's contents into the document. A merge keeps the document's page and adds
-		/// the figures after its own; blocks and styles it already has (by name) are kept.
+		/// the figures after its own; styles it already has (by name) are kept, and so are blocks
+		/// it has (by ID), unless the block differs and the conflict manager has the file's take
+		/// its place.
 		/// </summary>
-		public static void Apply(Document doc, SceneFile file, bool merge)
+		public static void Apply(Document doc, SceneFile file, bool merge, Document.BlockSubstutitionConflict conflictManager)
 		{
 			if (!merge)
 			{
@@ -319,23 +345,22 @@ namespace LANDEFEN.CoreApi.SceneGraph
 				doc.Properties.Name = file.PropertiesName;
 			}
 
-			Dictionary<string, BlockDefinition> blocks = new Dictionary<string, BlockDefinition>();
-			foreach (BlockDefinition block in doc.mBlocks)
-			{
-				if (block.Name != null)
-					blocks[block.Name] = block;
-			}
+			Dictionary<string, BlockDefinition> blocks = BlocksByID(doc);
 			List<KeyValuePair<BlockDefinition, NodeData>> newBlocks = new List<KeyValuePair<BlockDefinition, NodeData>>();
+			List<KeyValuePair<BlockDefinition, NodeData>> conflicts = new List<KeyValuePair<BlockDefinition, NodeData>>();
 			foreach (NodeData data in file.Blocks ?? new NodeData[0])
 			{
-				if (data.Name != null && blocks.ContainsKey(data.Name))
+				BlockDefinition block;
+				if (data.ID != null && blocks.TryGetValue(data.ID, out block))
+				{
+					if (!SameBlock(block, data))
+						conflicts.Add(new KeyValuePair<BlockDefinition, NodeData>(block, data));
 					continue;
-				BlockDefinition block = new BlockDefinition();
+				}
+				block = NewBlock(data);
 				block.mDocument = doc;
-				block.Name = data.Name;
 				doc.mBlocks.Add(block);
-				if (data.Name != null)
-					blocks[data.Name] = block;
+				blocks[BlockID(block)] = block;
 				newBlocks.Add(new KeyValuePair<BlockDefinition, NodeData>(block, data));
 			}
 
@@ -345,7 +370,20 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			{
 				reader.AddChildren(pair.Key, pair.Value.Children);
 			}
+			List<BlockDefinition> substituted = new List<BlockDefinition>();
+			foreach (KeyValuePair<BlockDefinition, NodeData> pair in conflicts)
+			{
+				BlockDefinition merged = NewBlock(pair.Value);
+				reader.AddChildren(merged, pair.Value.Children);
+				if (conflictManager != null && !conflictManager.KeepDocumentBlock(pair.Key, merged))
+				{
+					pair.Key.Substitute(merged);
+					substituted.Add(pair.Key);
+				}
+			}
 			reader.AddChildren(doc, file.Nodes);
+			doc.OnBlocksChanged(BlocksChangedEventArgs.ChangeType.Added, newBlocks.ConvertAll(pair => pair.Key));
+			doc.OnBlocksChanged(BlocksChangedEventArgs.ChangeType.Changed, substituted);
 
 			if (!merge)
 			{
@@ -368,15 +406,32 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			}
 		}
 
-		/// <summary>Adds the file's styles the document lacks; returns every style of the file's names, by name.</summary>
-		public static Dictionary<string, IAppearanceStyle> ApplyStyles(Document doc, SceneFile file, bool keepExisting)
+		/// <summary>The file's block (not yet in a document), without its entities.</summary>
+		private static BlockDefinition NewBlock(NodeData data)
+		{
+			BlockDefinition block = new BlockDefinition();
+			block.Name = data.Name;
+			block.mDescription = data.Description;
+			if (data.ID != null)
+				block.mID = new Guid(data.ID);
+			return block;
+		}
+
+		/// <summary>The document's blocks by ID.</summary>
+		private static Dictionary<string, BlockDefinition> BlocksByID(Document doc)
 		{
 			Dictionary<string, BlockDefinition> blocks = new Dictionary<string, BlockDefinition>();
 			foreach (BlockDefinition block in doc.mBlocks)
 			{
-				if (block.Name != null)
-					blocks[block.Name] = block;
+				blocks[BlockID(block)] = block;
 			}
+			return blocks;
+		}
+
+		/// <summary>Adds the file's styles the document lacks; returns every style of the file's names, by name.</summary>
+		public static Dictionary<string, IAppearanceStyle> ApplyStyles(Document doc, SceneFile file, bool keepExisting)
+		{
+			Dictionary<string, BlockDefinition> blocks = BlocksByID(doc);
 			Dictionary<string, IAppearanceStyle> byKey = ApplyStyles(doc, file, keepExisting, blocks);
 			Dictionary<string, IAppearanceStyle> byName = new Dictionary<string, IAppearanceStyle>();
 			foreach (StyleData data in file.Styles ?? new StyleData[0])

@@ -454,17 +454,50 @@ namespace LANDEFEN.CoreApi.SceneGraph
 		}
 	}
 
+	/// <summary>Blocks came into a document (a merge) or changed (a rename, a substitution).</summary>
+	public class BlocksChangedEventArgs : EventArgs
+	{
+		public enum ChangeType
+		{
+			Added,
+			Changed,
+		}
+
+		private readonly ChangeType mType;
+		private readonly ReadOnlyCollection<BlockDefinition> mBlocks;
+
+		internal BlocksChangedEventArgs(ChangeType type, IList<BlockDefinition> blocks)
+		{
+			mType = type;
+			mBlocks = new ReadOnlyCollection<BlockDefinition>(blocks);
+		}
+
+		public ChangeType Type
+		{
+			get { return mType; }
+		}
+
+		public ReadOnlyCollection<BlockDefinition> Blocks
+		{
+			get { return mBlocks; }
+		}
+	}
+
 	/// <summary>What the block search filters look at.</summary>
 	public interface IBlockMetadata
 	{
 		/// <summary>True for blocks defined in the document, false for blocks from a library.</summary>
 		bool InternalBlock { get; }
+
+		string Name { get; }
 	}
 
 	/// <summary>A block: entities defined once and placed by block references.</summary>
 	public class BlockDefinition : ANodeContainer, IBlockMetadata
 	{
 		internal Document mDocument;
+		internal Guid mID = Guid.NewGuid();
+		internal string mDescription;
 
 		public event BlockMetadataChangedHandler MetadataChanged;
 
@@ -475,6 +508,40 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			{
 				MetadataChanged(this, new BlockMetadataChangedArgs(BlockMetadataChangedArgs.ChangeType.Name));
 			}
+			if (mDocument != null)
+			{
+				mDocument.OnBlocksChanged(BlocksChangedEventArgs.ChangeType.Changed, new BlockDefinition[] { this });
+			}
+		}
+
+		/// <summary>The ID the block keeps in every drawing it is saved to or merged into.</summary>
+		public Guid ID
+		{
+			get { return mID; }
+		}
+
+		/// <summary>What the block shows, in words; null when none was given.</summary>
+		public string Description
+		{
+			get { return mDescription; }
+		}
+
+		/// <summary>
+		/// Takes the name, description and entities of the other block (which is left empty); the
+		/// ID stays, so the references to this block show the other's entities from now on.
+		/// </summary>
+		internal void Substitute(BlockDefinition other)
+		{
+			foreach (INode node in mNodes.ToArray())
+			{
+				RemoveItem(node, true);
+			}
+			foreach (INode node in other.mNodes.ToArray())
+			{
+				AddItem(node);
+			}
+			mDescription = other.mDescription;
+			Name = other.Name;
 		}
 
 		/// <summary>True when an image is among the block's entities.</summary>
