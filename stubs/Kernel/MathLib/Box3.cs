@@ -39,7 +39,7 @@ namespace LANDEFEN.MathLib
 		}
 
 		/// <summary>Grows this box to hold the given point.</summary>
-		private void Add(Point3 p)
+		public void Add(Point3 p)
 		{
 			if (p.X < Min.X) Min.X = p.X;
 			if (p.Y < Min.Y) Min.Y = p.Y;
