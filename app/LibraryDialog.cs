@@ -19,6 +19,7 @@ namespace LANDEFEN.Host
 		public LibraryDialog()
 		{
 			Title = "Open Library";
+			HelpTopicID = "OpenLibraryDialog";
 			OpenLibraryButtonClicked += delegate(object sender, EventArgs e)
 			{
 				((Control)sender).FindForm().DialogResult = DialogResult.Yes;

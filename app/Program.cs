@@ -67,6 +67,7 @@ namespace LANDEFEN.Host
 			App.TopLevelForm = form;
 			App.DockPanel = form.DockPanel;
 			MessageFilter.InstallMessageFilter(form);
+			LANDEFEN.Win32Host.HelpKey.Install();
 
 			ActionGroupManager.LoadFile(ActionGroupManager.StandardActionGroupFile);
 			UIManager.RegisterMenuSite(MainMenuSite, "Main Menu", "Action.Menus.MainMenu");
@@ -98,6 +99,14 @@ namespace LANDEFEN.Host
 			palettes.RegisterPalette(typeof(AnimationPalette).FullName, AnimationPalette.ActionID, "Animation", "Animation",
 				"The track and curve editors of the animated values",
 				new PaletteStateInfo(new System.Drawing.Point(200, 380), 420, 320));
+			palettes.RegisterPalette(typeof(DocMapPalette).FullName, DocMapPalette.ActionID, "Figures and Layers", "Figures and Layers",
+				"The document's figures and their layers",
+				new PaletteStateInfo(true, false, false, DockState.WindowRight, 0, 1f, 1, 0.2f,
+					new System.Drawing.Point(40, 440), 260, 60, 260, 60));
+			palettes.RegisterPalette(typeof(StylesPalette).FullName, StylesPalette.ActionID, "Styles", "Styles",
+				"The document's styles",
+				new PaletteStateInfo(true, false, false, DockState.WindowRight, 0, 1f, 2, 0.2f,
+					new System.Drawing.Point(40, 520), 260, 60, 260, 60));
 			palettes.MakeActionItems();
 			Core.ActionManager["Action.Tool.StatusBar"].Checked = true;
 			form.BuildMainMenu();

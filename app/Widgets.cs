@@ -31,7 +31,9 @@ namespace LANDEFEN.Host
 			label.Text = text ?? name;
 			label.Dock = DockStyle.Left;
 			label.Width = 130;
-			editor.Dock = DockStyle.Fill;
+			// Across the row at its own height: a number slider keeps the height of its entry box,
+			// and filling the row would make the two resize each other without end under Mono.
+			editor.Dock = DockStyle.Top;
 			Controls.Add(editor);
 			Controls.Add(label);
 			Height = UIInfo.RowHeight(1);

@@ -52,6 +52,7 @@ namespace LANDEFEN.UI.CustomControls
 
         private void OnHelpButtonClick(object sender, EventArgs e)
 		{
+			OnHelpRequested(new HelpEventArgs(Cursor.Position));
 		}
 
         private void OnPrintDocument(object sender, PrintPageEventArgs e)

@@ -628,8 +628,8 @@ namespace LANDEFEN.CustomControlsExample
 		private Control BuildBitmapFormPage()
 		{
 			Panel page = NewPage("Bitmap form (BitmapForm)",
-				"Shows a picture in a small window with Print and Close buttons (Print sends it to the default printer; " +
-				"without one, the error is shown in a message box).");
+				"Shows a picture in a small window with Print, Help and Close buttons (Print sends it to the default printer; " +
+				"without one, the error is shown in a message box; Help asks the form's owner for help, logged here).");
 			FlowLayoutPanel row = AddRow(page, false);
 			row.Controls.Add(NewButton("Show bitmap form", delegate
 			{
@@ -637,6 +637,7 @@ namespace LANDEFEN.CustomControlsExample
 				using (BitmapForm form = new BitmapForm(picture))
 				{
 					form.Text = "Bitmap form";
+					form.HelpRequested += delegate { Log("Bitmap form: help requested"); };
 					form.ShowDialog(this);
 				}
 				Log("Bitmap form closed");

@@ -44,5 +44,20 @@ namespace LANDEFEN.Tests
 				Assert.NotEmpty(boxes[0]);
 			}
 		}
+
+		[Fact]
+		public void HelpButtonAsksForHelpAsF1Does()
+		{
+			using (ControlDefaults.Install(null))
+			using (Bitmap picture = new Bitmap(320, 200))
+			using (BitmapForm form = new BitmapForm(picture))
+			{
+				int asked = 0;
+				form.HelpRequested += delegate { asked++; };
+				form.Show();
+				UserInput.Find<Button>(form, "mHelpButton").PerformClick();
+				Assert.Equal(1, asked);
+			}
+		}
 	}
 }

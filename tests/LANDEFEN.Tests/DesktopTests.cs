@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -186,6 +187,37 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void ActionGroupsButtonOpensTheGroupsEditorWhichChangesAMenuAndSavesTheGroups()
+		{
+			Menu("View", "Customize UI").PerformClick();
+			CUIForm editor = CUIForm.Form;
+			ToolbarButton(editor, "Action.CustomControls.ActionGroupsUI.Floater").PerformClick();
+			CustomControlForm floater = Application.OpenForms.OfType<CustomControlForm>().Single();
+			ListBox groups = UserInput.Find<ListBox>(floater, "mGroupsList");
+			ListBox actions = UserInput.Find<ListBox>(floater, "mActionsList");
+			groups.SelectedIndex = groups.FindStringExact("Help");
+			actions.SelectedIndex = actions.FindStringExact("Clean Screen");
+			UserInput.Find<Button>(floater, "mAddButton").PerformClick();
+			Assert.Equal("Clean Screen", Menu("Help").MenuItems[1].Text.Split('\t')[0].Replace("&", "").Trim());
+
+			string file = ActionGroupManager.StandardActionGroupFile;
+			string kept = File.ReadAllText(file);
+			try
+			{
+				UserInput.Find<Button>(floater, "mSaveButton").PerformClick();
+				Assert.Contains("<String>Action.Palettes.CleanScreen</String>", File.ReadAllText(file));
+			}
+			finally
+			{
+				File.WriteAllText(file, kept);
+			}
+			UserInput.Find<Button>(floater, "mDeleteButton").PerformClick();
+			Assert.DoesNotContain("Clean Screen", Menu("Help").MenuItems.Cast<MenuItem>().Select(i => i.Text.Split('\t')[0].Replace("&", "").Trim()));
+			floater.Close();
+			editor.Close();
+		}
+
+		[Fact]
 		public void SetStartUpAndNewDesktopNameTheirFiles()
 		{
 			string standard = DesktopManager.StandardFile;
@@ -274,10 +306,71 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void DebugMenuReportsTheMemoryLoadAndOpensTheTestFormsAndPalettesMenuTheDockAdjuster()
+		{
+			StringWriter log = new StringWriter();
+			TraceListener listener = new TextWriterTraceListener(log);
+			Trace.Listeners.Add(listener);
+			Menu("View", "Debug", "Flush Caches").PerformClick();
+			Menu("View", "Debug", "Free Memory").PerformClick();
+			Trace.Listeners.Remove(listener);
+			Assert.Equal(2, log.ToString().Split('\n').Count(line => line.StartsWith("Current Memory Load: ")));
+
+			Menu("View", "Debug", "Test Properties").PerformClick();
+			Application.DoEvents();
+			PropertiesForm properties = Application.OpenForms.OfType<PropertiesForm>().Single();
+			Assert.NotNull(UserInput.Find<TextBox>(properties, t => t.Text == "Alex"));
+			properties.Close();
+			WhenOpen(f => f as PropertiesForm, f => f.DialogResult = DialogResult.Cancel);
+			Menu("View", "Debug", "Test Modal Properties").PerformClick();
+			Assert.Empty(Application.OpenForms.OfType<PropertiesForm>());
+
+			int distance = DockParameters.MagnetismDistance;
+			Menu("Palettes", "Dock parameter adjuster").PerformClick();
+			Form adjuster = Application.OpenForms.Cast<Form>().Single(f => f.Name == "DockParameterAdjuster");
+			UserInput.Find<NumericUpDown>(adjuster, "mDistNumericUpDown").Value = distance + 5;
+			Assert.Equal(distance + 5, DockParameters.MagnetismDistance);
+			UserInput.Find<NumericUpDown>(adjuster, "mDistNumericUpDown").Value = distance;
+			Menu("Palettes", "Dock parameter adjuster").PerformClick();
+			Assert.True(adjuster.IsDisposed);
+		}
+
+		[Fact]
+		public void ViewMenuRedrawsTheViewAndEditMenuRestoresASavedSelection()
+		{
+			Control window = App.ActiveViewport.Controls[0];
+			int paints = 0;
+			PaintEventHandler painted = delegate { paints++; };
+			window.Paint += painted;
+			Menu("View", "Force a redraw of the viewports").PerformClick();
+			Assert.True(paints > 0);
+			paints = 0;
+			Menu("View", "Request redraw of the viewports").PerformClick();
+			Assert.Equal(0, paints);
+			Application.DoEvents();
+			Assert.True(paints > 0);
+			window.Paint -= painted;
+
+			SelectionTests.DrawRectangles(20, 20, 60, 60);
+			LANDEFEN.CoreApi.SceneGraph.AEntityNode rectangle = Core.ActiveUIContext.ActiveLayer.Nodes.Cast<LANDEFEN.CoreApi.SceneGraph.AEntityNode>().Last();
+			LANDEFEN.Kernel.V12Interfaces.Handle handle = new LANDEFEN.Kernel.V12Interfaces.Handle();
+			LANDEFEN.Kernel.V12Interfaces.HandleSetter.SetHandle(ref handle, 987654321);
+			((LANDEFEN.Kernel.V12Interfaces.IHandleProvider)rectangle).Handle = handle;
+			string file = TempFile("Selection.txt");
+			File.WriteAllText(file, "987654321\n");
+			AnswerFile(file);
+			Menu("Edit", "Restore Selection Set").PerformClick();
+			Assert.Equal(new[] { rectangle }, Core.ActiveUIContext.SelectionSet.Cast<LANDEFEN.CoreApi.SceneGraph.AEntityNode>());
+			SelectionTests.Undo(1);
+			Directory.Delete(Path.GetDirectoryName(file), true);
+		}
+
+		[Fact]
 		public void FloaterActionShowsTheViewModelessOrModal()
 		{
 			AActionItem floater = Core.ActionManager["Action.CustomControls.Tools.Floater"];
-			CustomControlForm form = (CustomControlForm)floater.Invoke();
+			Menu("View", "Floating Views", "Tools").PerformClick();
+			CustomControlForm form = Application.OpenForms.OfType<CustomControlForm>().Single();
 			Assert.True(form.Visible);
 			Assert.Equal("Tools", form.Text);
 			Assert.IsType<LANDEFEN.Host.ToolsPalette>(form.ViewFrame.View);
@@ -448,7 +541,7 @@ namespace LANDEFEN.Tests
 			try
 			{
 				KeyboardManager.RemoveShortcut(KeyboardManager.GetShortcutFor(Keys.F3, keys), keys);
-				Core.ActionManager["Action.CUI.SaveStandardKeyboardFile"].Invoke();
+				Menu("File", "Save Keyboard Shortcuts").PerformClick();
 				KeyboardManager.LoadStandardKeyboardFile();
 				Assert.Null(KeyboardManager.GetShortcutFor(Keys.F3, keys));
 

@@ -149,5 +149,20 @@ namespace LANDEFEN.Tests
 			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
 			Assert.Null(App.GetPalette(PropertiesPalette.ActionID));
 		}
+
+		[Fact]
+		public void IsolatingASectionRollsUpThePaletteOfTheOther()
+		{
+			PaletteContentBase map = (PaletteContentBase)App.GetPalette(DocMapPalette.ActionID);
+			PaletteContentBase styles = (PaletteContentBase)App.GetPalette(StylesPalette.ActionID);
+			PaletteMenuItem("Isolate Styles Section").PerformClick();
+			Assert.True(map.RolledUp);
+			Assert.False(styles.RolledUp);
+			PaletteMenuItem("Isolate Layers Section").PerformClick();
+			Assert.True(styles.RolledUp);
+			PaletteMenuItem("Isolate Styles Section").PerformClick();
+			PaletteMenuItem("Isolate Layers Section").PerformClick();
+			Assert.False(map.RolledUp || styles.RolledUp);
+		}
 	}
 }

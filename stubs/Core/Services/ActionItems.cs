@@ -436,9 +436,10 @@ namespace LANDEFEN.CoreApi
 		public override string ID { get { return mDesc.ID; } }
 		public override string UIName { get { return Resolve(mDesc.UIName); } }
 
+		/// <summary>The menu name, else the UI name; an action with neither is named in a menu by its description.</summary>
 		public override string MenuItemName
 		{
-			get { return mDesc.MenuItemName != null ? Resolve(mDesc.MenuItemName) : UIName; }
+			get { return mDesc.MenuItemName != null ? Resolve(mDesc.MenuItemName) : (UIName ?? Description); }
 		}
 
 		public override string Description
