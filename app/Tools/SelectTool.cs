@@ -193,7 +193,6 @@ namespace LANDEFEN.Host.Tools
 					}
 				}
 				selection.SelectionChangesFinished();
-				App.DisplayManager.RequestRedrawViews(ADisplayManager.RedrawModeType.Invalidate);
 			}
 
 			/// <summary>An object as the node picker lists it: by its name, else by its kind.</summary>

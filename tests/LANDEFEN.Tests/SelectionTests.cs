@@ -211,7 +211,16 @@ namespace LANDEFEN.Tests
 			Layer layer = Core.ActiveUIContext.ActiveLayer;
 			AEntityNode first = (AEntityNode)layer.Nodes[0];
 			Core.ActiveUIContext.SelectionSet.AddEntity(first);
+			// The view draws the new selection at once.
+			Control window = App.ActiveViewport.Controls[0];
+			int paints = 0;
+			PaintEventHandler painted = delegate { paints++; };
+			window.Update();
+			window.Paint += painted;
 			Run("Action.Viewport.InvertSelection");
+			window.Update();
+			window.Paint -= painted;
+			Assert.Equal(1, paints);
 			Assert.Equal(new[] { layer.Nodes[1] }, Core.ActiveUIContext.SelectionSet.Cast<INode>());
 			Run("Action.Scene.DeleteNodesSelected");
 			Assert.Equal(1, layer.Nodes.Cast<AEntityNode>().Count(e => !e.IsDeleted));

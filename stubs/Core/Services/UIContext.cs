@@ -287,9 +287,11 @@ namespace LANDEFEN.CoreApi
 				Clear();
 		}
 
+		/// <summary>Ends a batch of changes: listeners update and the views draw the new selection.</summary>
 		public void SelectionChangesFinished()
 		{
 			Raise(null, SceneSelectionChangedMessage.Changed);
+			LANDEFEN.AppApi.App.DisplayManager.RequestRedrawViews(LANDEFEN.Display.ADisplayManager.RedrawModeType.Invalidate);
 		}
 
 		public void AssignStyle(IAppearanceStyle style)
