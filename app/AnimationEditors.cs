@@ -68,7 +68,7 @@ namespace LANDEFEN.Host
 			InSocket socket = (InSocket)element;
 			foreach (TimeValue t in socket.KeyTimes)
 			{
-				socket.GetKey(t).Selected = false;
+				socket.SelectKey(t, false);
 			}
 		}
 
@@ -106,7 +106,7 @@ namespace LANDEFEN.Host
 				return false;
 			}
 			InSocket socket = (InSocket)hit.Node;
-			socket.GetKey(socket.KeyTimes[hit.Index]).Selected = true;
+			socket.SelectKey(socket.KeyTimes[hit.Index], true);
 			return true;
 		}
 	}
@@ -276,7 +276,8 @@ namespace LANDEFEN.Host
 	/// Palette with the animation editors: the track editor (a row of keys per animated value) and
 	/// the curve editor (the values over time) for the opacity of each of the document's styles,
 	/// the current frame, and a button that keys every value at the current frame. Delete in an
-	/// editor deletes its selected keys.
+	/// editor deletes its selected keys. Both editors are drawn again whenever a value's keys or
+	/// their selection change.
 	/// </summary>
 	public class AnimationPalette : PaletteContentBase
 	{
@@ -287,6 +288,7 @@ namespace LANDEFEN.Host
 		private readonly CurveControl mCurves;
 		private readonly NumericUpDown mFrame;
 		private IAppearanceStyleCollection mStyles;
+		private DependencyNotifier mKeysNotifier;
 
 		/// <summary>Registers the colours the editors draw with.</summary>
 		public static void ClassInit(Type thisType)
@@ -394,10 +396,26 @@ namespace LANDEFEN.Host
 			}
 			mTracks.Tracks = tracks.ToArray();
 			mCurves.Tracks = mTracks.Tracks;
+			if (mKeysNotifier != null)
+			{
+				mKeysNotifier.Dispose();
+			}
+			List<InSocket> sockets = new List<InSocket>();
+			foreach (ElementInfo track in tracks)
+			{
+				sockets.Add(((ProcNodeInfoStack)track).Socket);
+			}
+			mKeysNotifier = DependencyNotifier.MakeNotifier(KeysChanged, sockets);
 			Redraw();
 		}
 
-		public void Redraw()
+		private NotificationResult KeysChanged(ref NotificationPackage np)
+		{
+			Redraw();
+			return NotificationResult.Continue;
+		}
+
+		private void Redraw()
 		{
 			mTracks.Redraw(false);
 			mCurves.Redraw(false);
@@ -414,7 +432,6 @@ namespace LANDEFEN.Host
 				socket.SetKey(now, socket.GetValue(now));
 			}
 			Core.UndoManager.Accept("Set Key");
-			Redraw();
 		}
 
 		private void EditorKeyDown(object sender, KeyEventArgs e)
@@ -424,7 +441,6 @@ namespace LANDEFEN.Host
 				Core.UndoManager.Begin();
 				((Control2D)sender).DeleteSelection();
 				Core.UndoManager.Accept("Delete Keys");
-				Redraw();
 			}
 		}
 
@@ -449,6 +465,7 @@ namespace LANDEFEN.Host
 			{
 				Core.UIContextManager.UIContextChangedEvent -= UIContextChanged;
 				mStyles.Changed -= StylesChanged;
+				mKeysNotifier.Dispose();
 			}
 			base.Dispose(disposing);
 		}

@@ -1,9 +1,11 @@
 using System;
+using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
 using LANDEFEN.Host;
+using LANDEFEN.UI.CustomControls;
 using LANDEFEN.UI.UILib;
 using Xunit;
 
@@ -36,6 +38,16 @@ namespace LANDEFEN.Tests
 				TextPropertyTests.Find<Button>(palette).PerformClick();
 			}
 			return palette;
+		}
+
+		/// <summary>The colour the editor draws at the point.</summary>
+		static int Drawn(Control2D editor, int x, int y)
+		{
+			using (Bitmap shot = new Bitmap(editor.Width, editor.Height))
+			{
+				editor.DrawToBitmap(shot, new Rectangle(Point.Empty, editor.Size));
+				return shot.GetPixel(x, y).ToArgb();
+			}
 		}
 
 		static void Close(InSocket opacity)
@@ -87,6 +99,25 @@ namespace LANDEFEN.Tests
 			Assert.Empty(opacity.KeyTimes);
 			SelectionTests.Run("Action.UndoManager.Undo");
 			Assert.Equal(2, opacity.KeyTimes.Count);
+			Close(opacity);
+		}
+	
+		[Fact]
+		public void BothEditorsDrawAKeyAsItIsSelectedAndMoved()
+		{
+			InSocket opacity;
+			AnimationPalette palette = Open(out opacity, 0, 30);
+			TrackControl tracks = TextPropertyTests.Find<TrackControl>(palette);
+			CurveControl curves = TextPropertyTests.Find<CurveControl>(palette);
+			int x = tracks.ViewParams.XToView(1.0), cx = curves.ViewParams.XToView(1.0), cy = curves.ViewParams.YToView(1.0);
+			Assert.Equal(UIColorManager.GetColor("TrackViewUnselectedKey").ToArgb(), Drawn(tracks, x, 10));
+			Assert.NotEqual(Color.Black.ToArgb(), Drawn(curves, cx, cy));
+
+			Drag(tracks, x, 10, 0, 0);
+			Assert.Equal(UIColorManager.GetColor("TrackViewSelectedKey").ToArgb(), Drawn(tracks, x, 10));
+			Assert.Equal(Color.Black.ToArgb(), Drawn(curves, cx, cy));
+			Drag(curves, cx, cy, 0, 50);
+			Assert.Equal(Color.Black.ToArgb(), Drawn(curves, cx, cy + 50));
 			Close(opacity);
 		}
 	}

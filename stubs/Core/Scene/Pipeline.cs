@@ -231,10 +231,11 @@ namespace LANDEFEN.CoreApi
 			set { mValue = value; }
 		}
 
+		/// <summary>Set through InSocket.SelectKey, which tells the socket's dependents.</summary>
 		public bool Selected
 		{
 			get { return mSelected; }
-			set { mSelected = value; }
+			internal set { mSelected = value; }
 		}
 	}
 
@@ -365,6 +366,16 @@ namespace LANDEFEN.CoreApi
 			key.Value = value;
 			SceneGraph.SceneUndo.Record(delegate { key.Value = old; Changed(); }, delegate { key.Value = value; Changed(); });
 			Changed();
+		}
+
+		/// <summary>Selects or deselects the key at t for the animation editors and tells the dependents.</summary>
+		public void SelectKey(TimeValue t, bool selected)
+		{
+			SocketKey key = GetKey(t);
+			if (key.Selected == selected)
+				return;
+			key.Selected = selected;
+			NotifyDependents(new NotificationPackage(NotificationPackage.ChangeMessage, this));
 		}
 
 		/// <summary>Takes the key at t out (recorded for undo).</summary>
