@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
@@ -62,6 +63,28 @@ namespace LANDEFEN.Tests
 			timer.Dispose();
 			if (failure != null)
 				throw new Exception("dialog step failed", failure);
+		}
+
+		[DllImport("libX11")]
+		static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out int count);
+
+		[DllImport("libX11")]
+		static extern int XFree(IntPtr data);
+
+		/// <summary>True when the upper form's window lies above the lower one's on the X server.</summary>
+		static bool Above(Form upper, Form lower)
+		{
+			Type x11 = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11");
+			Func<string, IntPtr> get = name => (IntPtr)x11.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			IntPtr root, parent, children;
+			int count;
+			XQueryTree(get("DisplayHandle"), get("RootWindow"), out root, out parent, out children, out count);
+			IntPtr[] stack = new IntPtr[count];
+			Marshal.Copy(children, stack, 0, count);
+			XFree(children);
+			Type hwnd = typeof(Control).Assembly.GetType("System.Windows.Forms.Hwnd");
+			Func<Form, int> place = f => Array.IndexOf(stack, Field<IntPtr>(hwnd.GetMethod("ObjectFromHandle").Invoke(null, new object[] { f.Handle }), "whole_window"));
+			return place(upper) > place(lower);
 		}
 
 		static T Open<T>() where T : Form
@@ -125,6 +148,47 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void ColoursTriedInTheDialogLeaveNoUndoStepsThatAddThemToTheTextColourList()
+		{
+			SelectionTests.Run(TextPalette.ActionID);
+			TextColorComboBox colors = TextPropertyTests.Find<TextColorComboBox>(App.GetPalette(TextPalette.ActionID));
+			TextEntity text = TextPropertyTests.PlaceText();
+			int count = colors.Count;
+			WithDialogs(() => TextPropertyTests.Commit(colors, colors.Items.Count - 1),
+				() => SetRgb(Open<ColorForm>(), 10, 200, 0),
+				() => SetRgb(Open<ColorForm>(), 0, 10, 200),
+				() => Field<Button>(Open<ColorForm>(), "mCancelButton").PerformClick());
+			// Back through the cancel to the text's creation: no preview colour comes back.
+			SelectionTests.Run("Action.UndoManager.Undo");
+			SelectionTests.Run("Action.UndoManager.Undo");
+			Assert.Equal(count, colors.Count);
+			Assert.Null(text.Layer);
+			SelectionTests.Run("Action.Scene.ClearSelectionUpdate");
+			SelectionTests.Run(TextPalette.ActionID);
+		}
+
+		[Fact]
+		public void TheColourBookListScrollsDownToItsLastCommand()
+		{
+			using (ColorForm form = new ColorForm())
+			{
+				form.Show();
+				Field<TabControl>(form, "mColorTabControl").SelectedIndex = 1;
+				ColorBookComboBox books = TextPropertyTests.Find<ColorBookComboBox>(form);
+				books.DroppedDown = true;
+				// Mono's drop-down list scrolled as far down as its scroll bar goes.
+				Control list = Field<Control>(books, "listbox_ctrl");
+				ScrollBar bar = Field<ScrollBar>(list, "vscrollbar_ctrl");
+				bar.Value = bar.Maximum - bar.LargeChange + 1;
+				int top = Field<int>(list, "top_item");
+				int rows = Enumerable.Range(top, books.Items.Count - top).Sum(i => books.GetItemHeight(i));
+				Assert.InRange(rows, 0, list.ClientSize.Height);
+				books.DroppedDown = false;
+				form.Close();
+			}
+		}
+
+		[Fact]
 		public void BookSwatchKeepsItsBookOnOkAndUserBooksAreCreatedRenamedAndDeleted()
 		{
 			using (ColorForm form = new ColorForm())
@@ -149,6 +213,7 @@ namespace LANDEFEN.Tests
 					Field<Button>(dialog, "mOKButton").PerformClick();
 				});
 				Assert.Equal("Mine", ColorForm.Document.UserDefinedColorBooks.Single().Name);
+				Assert.True(Above(form, App.TopLevelForm));
 				WithDialogs(() => books.SetSelectedIndex(command(1)), delegate
 				{
 					RenameUserDefinedColorBookDialog dialog = Open<RenameUserDefinedColorBookDialog>();
@@ -192,7 +257,7 @@ namespace LANDEFEN.Tests
 					},
 					delegate
 					{
-						Assert.True(form.Visible);
+						Assert.True(Above(form, App.TopLevelForm));
 						Field<Button>(form, "mOKButton").PerformClick();
 					});
 				Assert.Equal(DialogResult.OK, result);

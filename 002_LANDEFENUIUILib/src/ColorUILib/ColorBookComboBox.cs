@@ -76,6 +76,9 @@ namespace LANDEFEN.UI.UILib.ColorUILib
 			// Variable owner draw is needed so OnMeasureItem can give group-end rows the taller
 			// height.
 			this.DrawMode = DrawMode.OwnerDrawVariable;
+			// Mono pages the drop-down by ItemHeight, not by the measured heights; a pixel over an
+			// ordinary row keeps a last page holding a taller group-end row inside the list.
+			this.ItemHeight = kGeneralItemHeight + 1;
 			mHotLightRectangle = new Rectangle();
 
 			mTimer = new Timer();

@@ -597,7 +597,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
             CreateNewColorBookDialog dlg = new CreateNewColorBookDialog();
             //add color book item to the combo box inside clear items
             dlg.AddColorBookItem();
-            dlg.ShowDialog();
+            dlg.ShowDialog(this);
 
             if (dlg.IsOKButton)
             {
@@ -662,7 +662,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
                 mRenameUserDefinedColorBookDialog = new RenameUserDefinedColorBookDialog();
                 //the original name is the current color book name
                 mRenameUserDefinedColorBookDialog.SetOriginalName(mCurrentColorBook.Name);
-                mRenameUserDefinedColorBookDialog.ShowDialog();
+                mRenameUserDefinedColorBookDialog.ShowDialog(this);
 
                 //if user press OK button
                 if (mRenameUserDefinedColorBookDialog.IsOKButton)
@@ -720,7 +720,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
             // The combo index of the current book is taken before removal, because the items are
             // rebuilt afterwards.
             index = GetCurrentBookIndex(mCurrentColorBook);
-            mDeleteColorBookDialog.ShowDialog();
+            mDeleteColorBookDialog.ShowDialog(this);
 
             if (mDeleteColorBookDialog.IsOKButton && UserDefinedColorBooks.Count != 0)
             {
@@ -791,7 +791,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
                 dlg.Title = msImportDialogTitle;
                 dlg.Filter = LANDEFEN.UI.UILib.ColorUILib.StringTable.CBKFileFilter+" (*.cbk)|*.cbk";
                 dlg.ReadOnlyFileActions = ReadOnlyFileActions.ShowWarning;
-                if (dlg.ShowDialog() == DialogResult.OK)
+                if (dlg.ShowDialog(this) == DialogResult.OK)
                 {
                     string fileName = dlg.FileName;
                     try
@@ -845,7 +845,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
                                     RenameUserDefinedColorBookDialog renameDlg = new RenameUserDefinedColorBookDialog();
                                     //set the name temporarily
                                     renameDlg.SetOriginalName(colorBook.Name);
-                                    renameDlg.ShowDialog();
+                                    renameDlg.ShowDialog(this);
                                     if (!renameDlg.IsOKButton)
                                     {
                                         return;
@@ -943,7 +943,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
                 dlg.Title = msExportDialogTitle;
                 dlg.Filter = LANDEFEN.UI.UILib.ColorUILib.StringTable.CBKFileFilter+" (*.cbk)|*.cbk";
 
-                if (dlg.ShowDialog() == DialogResult.OK)
+                if (dlg.ShowDialog(this) == DialogResult.OK)
                 {
 
                     // The exported copy is always written in the one-entry-per-page layout,

@@ -264,6 +264,16 @@ namespace LANDEFEN.UI.UILib.ColorUILib
             }
         }
 
+        /// <summary>
+        /// Mono keeps no owned form above its owner, so a dialog shown again after its owner was
+        /// brought to front (after a screen pick) would open behind it.
+        /// </summary>
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            BringToFront();
+        }
+
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);

@@ -308,11 +308,17 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls
 				form.ColorChanged += new EventHandler(ColorFormColorChanged);
 				form.PreviewOptionChanged += new EventHandler(ColorFormPreviewOptionChanged);
 				Color currentColor = initial;
+				// The previews are taken back when the form closes, so they leave no undo steps
+				// that would bring a preview colour back into the list later.
+				LANDEFEN.CoreApi.Core.UndoManager.Begin();
 				DialogResult result = form.ShowForm();
 				// Unhooked once the form closes, so later edits to the shared form do not reach
 				// this box.
 				form.ColorChanged -= new EventHandler(ColorFormColorChanged);
 				form.PreviewOptionChanged -= new EventHandler(ColorFormPreviewOptionChanged);
+				mColorChangePreview = true;
+				LANDEFEN.CoreApi.Core.UndoManager.Cancel();
+				mColorChangePreview = false;
 
 				if (result == DialogResult.OK)
 				{
