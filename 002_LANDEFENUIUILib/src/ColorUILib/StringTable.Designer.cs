@@ -93,7 +93,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This will permanently delete the active color book from your device. Selecting Delete will remove all color books that have the same name as the one you are deleting..
+        ///   Looks up a localized string similar to Delete Color Book.
         /// </summary>
         internal static string DeleteColorBook {
             get {
@@ -111,7 +111,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Predefined color book with the same name already exists.
+        ///   Looks up a localized string similar to A color book with the same name already exists.
         /// </summary>
         internal static string DuplcatePredefinedBookWarning {
             get {
@@ -138,7 +138,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot use a name that is blank!.
+        ///   Looks up a localized string similar to None.
         /// </summary>
         internal static string EmptyColorBookName {
             get {

@@ -66,7 +66,7 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Text is blank. Please type the text to be saved in the field and  then try saving the text..
+        ///   Looks up a localized string similar to The color name is blank. Please type a name for the color..
         /// </summary>
         internal static string BlankTextColorNameWarning {
             get {
@@ -120,7 +120,7 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to New Style....
+        ///   Looks up a localized string similar to New Color....
         /// </summary>
         internal static string CreateTextColor {
             get {
@@ -147,7 +147,7 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Delete Style....
+        ///   Looks up a localized string similar to Delete Color.
         /// </summary>
         internal static string DeleteTextColor {
             get {
@@ -156,7 +156,7 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A text color style with name {0} already exists. Please set a unique style name..
+        ///   Looks up a localized string similar to A text color with name {0} already exists. Please set a unique color name..
         /// </summary>
         internal static string DuplicateColorNameWarning {
             get {
@@ -165,7 +165,7 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Edit Style....
+        ///   Looks up a localized string similar to Edit Color....
         /// </summary>
         internal static string EditTextColor {
             get {
@@ -198,7 +198,7 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Font Size value should be in the range 0.75 - 3.00..
+        ///   Looks up a localized string similar to Font Size value should be greater than 0..
         /// </summary>
         internal static string FontSizeOverFlowMsg {
             get {
@@ -288,7 +288,7 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Rename Style....
+        ///   Looks up a localized string similar to Rename Color....
         /// </summary>
         internal static string RenameTextColor {
             get {
