@@ -146,8 +146,9 @@ internal class RenameItemTextBox : TextBox
             int chars, lines;
             string str = Text;
             System.Drawing.StringFormat strfmt = new System.Drawing.StringFormat();
+            // Mono counts no lines in a layout height of 0, which .NET takes as no limit.
             grfx.MeasureString(str, Font,
-                new SizeF((float)(Width - Margin.Left), 0),
+                new SizeF((float)(Width - Margin.Left), float.MaxValue),
                 strfmt, out chars, out lines);
 
             Height = lines * Font.Height + Margin.Top + Margin.Bottom;

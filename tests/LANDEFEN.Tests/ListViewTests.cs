@@ -68,6 +68,7 @@ namespace LANDEFEN.Tests
 				TextBox box = list.Controls.OfType<TextBox>().Single();
 				Assert.True(box.Visible);
 				Assert.Equal("Windows", box.Text);
+				Assert.True(box.Height >= box.Font.Height);
 				// A name another item has is sent back for editing.
 				box.Text = "Text";
 				UserInput.Raise(box, "OnKeyPress", new KeyPressEventArgs('\r'));
