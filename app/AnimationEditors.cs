@@ -275,8 +275,8 @@ namespace LANDEFEN.Host
 	/// <summary>
 	/// Palette with the animation editors: the track editor (a row of keys per animated value) and
 	/// the curve editor (the values over time) for the opacity of each of the document's styles,
-	/// the current frame, and a button that keys every value at the current frame. Delete in an
-	/// editor deletes its selected keys.
+	/// the current frame, and a button that keys every value at the current frame. An editor takes
+	/// the focus when clicked, and Delete in it deletes its selected keys.
 	/// </summary>
 	public class AnimationPalette : PaletteContentBase
 	{
@@ -303,6 +303,8 @@ namespace LANDEFEN.Host
 			UIColorManager.RegisterColor("TrackViewSelectedKeyOutline", category, "Selected Key Outline", Color.FromArgb(120, 20, 20));
 			UIColorManager.RegisterColor("TrackViewUnselectedKey", category, "Key", Color.FromArgb(90, 90, 90));
 			UIColorManager.RegisterColor("TrackViewUnselectedKeyOutline", category, "Key Outline", Color.Black);
+			// Keys typed into an editor are the editor's, not shortcuts.
+			MessageFilter.RegisterFocusType(typeof(Control2D));
 		}
 
 		public AnimationPalette()
@@ -326,6 +328,7 @@ namespace LANDEFEN.Host
 			mTracks.ViewParams = new TimeWindowViewParams(mTracks);
 			mTracks.GetTrack += GetTrack;
 			mTracks.KeyDown += EditorKeyDown;
+			mTracks.MouseDown += delegate { mTracks.Focus(); };
 			AddControlLeftRightTop(Frame(mTracks), 100);
 			mCurves = new CurveControl();
 			TimeWindowViewParams curveView = new TimeWindowViewParams(mCurves);
@@ -334,6 +337,7 @@ namespace LANDEFEN.Host
 			curveView.Pan = new Point(curveView.Pan.X, -110);
 			mCurves.ViewParams = curveView;
 			mCurves.KeyDown += EditorKeyDown;
+			mCurves.MouseDown += delegate { mCurves.Focus(); };
 			AddControlLeftRightTop(Frame(mCurves), 140);
 			Core.UIContextManager.UIContextChangedEvent += UIContextChanged;
 			Link();

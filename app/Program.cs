@@ -75,9 +75,12 @@ namespace LANDEFEN.Host
 
 			form.Show();
 			Settings.FollowAutoLayerSettings();
-			DesktopManager.CurDesktop = DesktopManager.StandardFile;
-			// The scene's first document makes its UI context the active one.
+			// The scene's first document makes its UI context the active one; the desktop's
+			// controls find it there.
 			LANDEFEN.CoreApi.SceneGraph.Document document = Core.Scene.Document;
+			// The document's viewport; the desktop's view frame shows it.
+			App.ActiveViewport = new LANDEFEN.Components.Viewport.ViewPanelAPI.AViewport();
+			DesktopManager.CurDesktop = DesktopManager.StandardFile;
 
 			PaletteManager palettes = msPalettes = new PaletteManager();
 			App.PaletteFinder = palettes.GetPalette;
@@ -108,6 +111,8 @@ namespace LANDEFEN.Host
 			LANDEFEN.ToolAPI.ATool.ActiveTool = Tools.SelectTool.msCD.GetTool();
 			QuickTour.ShowAtStart();
 			App.ActiveViewport.ZoomPageSize();
+			// The drawing's view has the keyboard focus, so keys go to the drawing's shortcuts.
+			App.ActiveViewport.SceneVisualizer.Window.Focus();
 			return form;
 		}
 

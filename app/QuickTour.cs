@@ -41,6 +41,8 @@ namespace LANDEFEN.Host
 			{
 				msPanel = new V12QuickTourPanel();
 				msPanel.ShowControl = false;
+				// The desktop's editor knows each of its controls by its class desc.
+				CustomControlsManager.RegisterInstance(msPanel, new QuickTourClassDesc());
 				((LANDEFEN.UI.CustomControls.AutoLayoutPanel)desktop).AddControlLeftRightBottom(msPanel, kHeight);
 				// Laid out just before the view, which takes the room that is left.
 				foreach (Control c in desktop.Controls)
@@ -59,6 +61,31 @@ namespace LANDEFEN.Host
 			{
 				App.ActiveViewport.ZoomPageSize();
 			}
+		}
+	}
+
+	/// <summary>
+	/// Describes the quick tour panel to the desktop's editor: it keeps its height. The type declares
+	/// no class desc of its own, so no custom control is registered for it and the editor offers
+	/// none to add.
+	/// </summary>
+	class QuickTourClassDesc : ACustomControlClassDesc
+	{
+		public QuickTourClassDesc()
+		{
+			Name = "Quick Tour";
+			ActionID = QuickTour.ActionID;
+			FixedHeight = true;
+		}
+
+		public override Control GetCustomControl()
+		{
+			return new V12QuickTourPanel();
+		}
+
+		public override ClassDesc ClassDesc
+		{
+			get { return this; }
 		}
 	}
 }

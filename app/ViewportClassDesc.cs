@@ -27,8 +27,17 @@ namespace LANDEFEN.Host
 			CreateSecondaryViewAction = true;
 		}
 
+		/// <summary>
+		/// The document's viewport, which the program makes with the document, is shown by the
+		/// first frame that asks for a viewport; every other frame gets one of its own.
+		/// </summary>
 		public override Control GetCustomControl()
 		{
+			AViewport viewport = AViewport.ActiveViewport;
+			if (viewport != null && viewport.Parent == null && !viewport.IsDisposed)
+			{
+				return viewport;
+			}
 			return new AViewport();
 		}
 

@@ -111,6 +111,8 @@ namespace LANDEFEN.UI.CustomControls
             {
                 switch (k)
                 {
+                    // Ctrl+A too: Mono's text box selects all only once the key reaches it.
+                    case Keys.A:
                     case Keys.C:
                         return true;
 

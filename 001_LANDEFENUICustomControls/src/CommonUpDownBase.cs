@@ -113,8 +113,10 @@ namespace LANDEFEN.UI.CustomControls {
                 if ((k >= 0x60 && k <= 0x6F) || (k >= 0xBA && k <= 0xE2) || (k >= 0x30 && k <= 0x39)) {
                     return true;
                 }
+                // Ctrl+A too: Mono's text box selects all only once the key reaches it.
                 if (ctrl && 
-                    (curr == Keys.C || 
+                    (curr == Keys.A || 
+                     curr == Keys.C || 
                      curr == Keys.V || 
                      curr == Keys.X)) {
                     return true;

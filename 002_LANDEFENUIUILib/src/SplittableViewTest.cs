@@ -36,19 +36,19 @@ namespace LANDEFEN.UI.UILib
 			if (dlg.ShowDialog() == DialogResult.OK)
 			{
 				CUIForm.Form.SaveUI(dlg.FileName, sv);
+				UpdateActionItem(dlg.FileName);
 				// CurDesktop is set before ResetDesktop, which then builds the desktop again from
 				// the file that was just saved.
 				DesktopManager.CurDesktop = dlg.FileName;
-				UpdateActionItem();
 				DesktopManager.ResetDesktop();
 			}
 		}
 
-		private static void UpdateActionItem()
+		private static void UpdateActionItem(string desktop)
 		{
-			// Adds or replaces the menu command for the current desktop and refreshes the desktop
+			// Adds or replaces the menu command for the desktop and refreshes the desktop
 			// menu group.
-			DesktopActionItem dai = new DesktopActionItem(DesktopManager.CurDesktop);
+			DesktopActionItem dai = new DesktopActionItem(desktop);
 			Core.ActionManager[dai.ID] = dai;
 			ActionGroup ag = ActionGroupManager.GroupFromCategoryID("Category.Actions.UserInterface.Desktops");
 			// When the desktops group does not exist, the action is still registered but the menu

@@ -89,5 +89,18 @@ namespace LANDEFEN.Tests
 			Assert.Equal(2, opacity.KeyTimes.Count);
 			Close(opacity);
 		}
+
+		[Fact]
+		public void AClickedEditorTakesTheKeysSoDeleteIsNoShortcutOfTheDrawing()
+		{
+			InSocket opacity;
+			AnimationPalette palette = Open(out opacity, 0);
+			TrackControl tracks = TextPropertyTests.Find<TrackControl>(palette);
+			Drag(tracks, tracks.ViewParams.XToView(0.0), 10, 0, 0);
+			Assert.True(tracks.Focused);
+			Message down = Message.Create(tracks.Handle, 0x0100, (IntPtr)Keys.Delete, IntPtr.Zero);
+			Assert.False(new LANDEFEN.UI.CustomControls.MessageFilter().PreFilterMessage(ref down));
+			Close(opacity);
+		}
 	}
 }

@@ -1,7 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
@@ -203,6 +205,7 @@ namespace LANDEFEN.Tests
 				Button(editor, "New Desktop").PerformClick();
 				Assert.Equal(file, DesktopManager.CurDesktop);
 				Assert.Equal("Fresh", Menu("View", "Desktops", "Fresh").Text);
+				Assert.True(Menu("View", "Desktops", "Fresh").Checked);
 				Assert.NotNull(UserInput.Find<Control>(Desktop, c => c.GetType().Name == "EmptyControl"));
 				Menu("View", "Desktops", "Viewport").PerformClick();
 				Core.ActionManager.Remove("Action.Desktops.Fresh");
@@ -215,6 +218,99 @@ namespace LANDEFEN.Tests
 				DesktopManager.StandardFile = standard;
 				Core.DefaultsManager.RemoveDefault("Desktop", typeof(DesktopManager), "Startup");
 			}
+		}
+
+		/// <summary>
+		/// Run by a program of its own (see the next test): starts the program, with the desktop
+		/// named in the environment set as the start-up desktop, and tells whether it shows the Tools.
+		/// </summary>
+		public static void StartOnTheChosenDesktop()
+		{
+			Core.DefaultsManager.SetDefault("Desktop", typeof(DesktopManager), "Startup", Environment.GetEnvironmentVariable("LANDEFEN_STARTUP"));
+			SplittableView desktop = LANDEFEN.Host.Program.Start().Controls.OfType<SplittableView>().Single();
+			Console.WriteLine(UserInput.Find<LANDEFEN.Host.ToolsPalette>(desktop) != null ? "Tools shown" : "no Tools");
+			Console.Out.Flush();
+			Process.GetCurrentProcess().Kill();
+		}
+
+		[Fact]
+		public void TheProgramStartsOnAStartUpDesktopThatHoldsTheTools()
+		{
+			string bin = AppDomain.CurrentDomain.BaseDirectory;
+			string desktop = Path.Combine(bin, "User Interface", "Desktops", "StartUpTools.cui");
+			File.WriteAllText(desktop, File.ReadAllText(Path.Combine(Path.GetDirectoryName(desktop), "Viewport.cui"))
+				.Replace("Action.CustomControls.StatusBar", "Action.CustomControls.Tools"));
+			// The program starts once in a process, so the start runs in a program of its own.
+			AssemblyBuilder ab = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("StartUpTools"), AssemblyBuilderAccess.Save, bin);
+			TypeBuilder tb = ab.DefineDynamicModule("StartUpTools", "StartUpTools.exe").DefineType("Entry");
+			MethodBuilder main = tb.DefineMethod("Main", MethodAttributes.Static | MethodAttributes.Public, typeof(void), Type.EmptyTypes);
+			main.GetILGenerator().Emit(OpCodes.Call, typeof(DesktopTests).GetMethod("StartOnTheChosenDesktop"));
+			main.GetILGenerator().Emit(OpCodes.Ret);
+			tb.CreateType();
+			ab.SetEntryPoint(main);
+			ab.Save("StartUpTools.exe");
+			ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "StartUpTools.exe") + "\"");
+			start.UseShellExecute = false;
+			start.RedirectStandardOutput = true;
+			start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.GetDirectoryName(TempFile("Defaults"));
+			start.EnvironmentVariables["LANDEFEN_STARTUP"] = Path.GetFileName(desktop);
+			try
+			{
+				using (Process program = Process.Start(start))
+					Assert.Contains("Tools shown", program.StandardOutput.ReadToEnd());
+			}
+			finally
+			{
+				File.Delete(desktop);
+				File.Delete(Path.Combine(bin, "StartUpTools.exe"));
+			}
+		}
+
+		[Fact]
+		public void AdjustWorksOnADesktopThatHoldsTheQuickTour()
+		{
+			if (LANDEFEN.Host.QuickTour.Panel == null || LANDEFEN.Host.QuickTour.Panel.Parent != Desktop)
+				Core.ActionManager[LANDEFEN.Host.QuickTour.ActionID].Invoke();
+			Menu("View", "Customize UI").PerformClick();
+			CUIForm editor = CUIForm.Form;
+			Button(editor, "Adjust").PerformClick();
+			Assert.Contains(Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.Cast<Control>()), c => c.GetType().Name == "LayoutPanel");
+			Button(editor, "Reset").PerformClick();
+			editor.Close();
+		}
+
+		[Fact]
+		public void CtrlAInANumberBoxIsTheBoxsKeyNotTheDrawingsShortcut()
+		{
+			using (Form form = new Form())
+			{
+				CommonNumericUpDown number = new CommonNumericUpDown();
+				form.Controls.Add(number);
+				form.Show();
+				byte[] keys = (byte[])typeof(Control).Assembly.GetType("System.Windows.Forms.X11Keyboard").GetField("key_state_table", BindingFlags.NonPublic | BindingFlags.Instance)
+					.GetValue(typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("Keyboard", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+				keys[(int)Keys.ControlKey] = 0x80;
+				try
+				{
+					Message down = Message.Create(UserInput.Find<TextBox>(number).Handle, 0x0100, (IntPtr)Keys.A, IntPtr.Zero);
+					Assert.False(new MessageFilter().PreFilterMessage(ref down));
+				}
+				finally
+				{
+					keys[(int)Keys.ControlKey] = 0;
+				}
+			}
+		}
+
+		[Fact]
+		public void AKeyForAWindowAlreadyGoneIsNoError()
+		{
+			Form gone = new Form();
+			gone.Show();
+			IntPtr handle = gone.Handle;
+			gone.Close();
+			Message down = Message.Create(handle, 0x0100, (IntPtr)Keys.Q, IntPtr.Zero);
+			Assert.False(new MessageFilter().PreFilterMessage(ref down));
 		}
 
 		[Fact]

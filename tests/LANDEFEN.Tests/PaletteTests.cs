@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
@@ -148,6 +149,21 @@ namespace LANDEFEN.Tests
 			Assert.NotSame(App.TopLevelForm, properties.FindForm());
 			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
 			Assert.Null(App.GetPalette(PropertiesPalette.ActionID));
+		}
+
+		[Fact]
+		public void TabInTheDrawingsViewHidesAndShowsThePalettes()
+		{
+			Control view = App.ActiveViewport.SceneVisualizer.Window;
+			MessageFilter filter = new MessageFilter();
+			foreach (bool hidden in new[] { true, false })
+			{
+				Message down = Message.Create(view.Handle, 0x0100, (IntPtr)Keys.Tab, IntPtr.Zero);
+				Message up = Message.Create(view.Handle, 0x0101, (IntPtr)Keys.Tab, IntPtr.Zero);
+				filter.PreFilterMessage(ref down);
+				filter.PreFilterMessage(ref up);
+				Assert.Equal(hidden, App.DockPanel.Hidden);
+			}
 		}
 	}
 }

@@ -95,6 +95,8 @@ namespace LANDEFEN.UI.CustomControls.BaseRGBSlider
 			{
 				switch (key)
 				{
+					// Ctrl+A too: Mono's text box selects all only once the key reaches it.
+					case Keys.A:
 					case Keys.C:
 					case Keys.V:
 					case Keys.X:

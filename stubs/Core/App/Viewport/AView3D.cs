@@ -158,6 +158,15 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 					| ControlStyles.ResizeRedraw | ControlStyles.UserPaint, true);
 			}
 
+			/// <summary>
+			/// The core's view is a window of its own, outside the dialog-key handling of the
+			/// controls around it: keys such as Tab go on to the shortcuts.
+			/// </summary>
+			protected override bool ProcessDialogKey(Keys keyData)
+			{
+				return false;
+			}
+
 			protected override void OnMouseMove(MouseEventArgs e)
 			{
 				base.OnMouseMove(e);
