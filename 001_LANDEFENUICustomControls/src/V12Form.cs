@@ -60,6 +60,9 @@ namespace LANDEFEN.UI.CustomControls
                 // bring owner to front. hack to work around problem where owner
                 // gets sent back during close.
                 Owner.BringToFront();
+                // Windows keeps the owner's other owned windows above it; Mono does not.
+                foreach (Form owned in Owner.OwnedForms)
+                    owned.BringToFront();
             }
         }
 

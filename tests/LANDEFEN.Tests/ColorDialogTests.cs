@@ -72,7 +72,7 @@ namespace LANDEFEN.Tests
 		static extern int XFree(IntPtr data);
 
 		/// <summary>True when the upper form's window lies above the lower one's on the X server.</summary>
-		static bool Above(Form upper, Form lower)
+		internal static bool Above(Form upper, Form lower)
 		{
 			Type x11 = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11");
 			Func<string, IntPtr> get = name => (IntPtr)x11.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);

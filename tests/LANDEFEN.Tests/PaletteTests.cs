@@ -152,6 +152,17 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void AFloatingPaletteStaysAboveTheMainWindowWhenADialogCloses()
+		{
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+			Form palette = App.GetPalette(PropertiesPalette.ActionID).FindForm();
+			ModalSteps.Run(() => ModalSteps.Menu(App.TopLevelForm.Menu, "File", "Document Setup...").PerformClick(),
+				ModalSteps.On<UI.UILib.PageSetupDialog>(d => d.Close()));
+			Assert.True(ColorDialogTests.Above(palette, App.TopLevelForm));
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+		}
+
+		[Fact]
 		public void IsolatingASectionRollsUpThePaletteOfTheOther()
 		{
 			PaletteContentBase map = (PaletteContentBase)App.GetPalette(DocMapPalette.ActionID);
