@@ -223,6 +223,12 @@ namespace LANDEFEN.UI.CustomControls
 
 		private IntPtr GetTooltipHandle(ToolTip tooltip)
 		{
+			// Mono's ToolTip has no Handle property; its window is the control in tooltip_window.
+			FieldInfo window = typeof(ToolTip).GetField("tooltip_window", BindingFlags.NonPublic | BindingFlags.Instance);
+			if(window != null)
+			{
+				return ((Control) window.GetValue(tooltip)).Handle;
+			}
 			return (IntPtr) typeof(ToolTip).InvokeMember ("Handle", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetProperty, null, tooltip, null);
 		}
 	}

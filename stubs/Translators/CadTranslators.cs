@@ -1,5 +1,4 @@
 // Stand-in for the DWG, DWF and DXF translator plug-ins (outside pieces with no served package); not part of the product.
-using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
@@ -61,18 +60,19 @@ namespace LANDEFEN.PlugIns.FileTranslators
 				return null;
 			}
 			// A new document holding only the drawing.
-			Core.Scene.Reset();
-			document.DeleteObjects(new List<INode>(document.Nodes).ToArray());
-			if (!choice.PageSize.IsEmpty)
+			document.LoadContents(fileName, delegate
 			{
-				document.PageSize = choice.PageSize;
-				document.CanvasName = choice.CanvasName ?? CanvasDefaults.SearchName(choice.PageSize);
-			}
-			if (choice.DrawingUnit != null)
-			{
-				document.LengthConverter = choice.DrawingUnit;
-			}
-			Add(document, choice, showProgress);
+				if (!choice.PageSize.IsEmpty)
+				{
+					document.PageSize = choice.PageSize;
+					document.CanvasName = choice.CanvasName ?? CanvasDefaults.SearchName(choice.PageSize);
+				}
+				if (choice.DrawingUnit != null)
+				{
+					document.LengthConverter = choice.DrawingUnit;
+				}
+				Add(document, choice, fileName, showProgress);
+			});
 			return document;
 		}
 
@@ -83,11 +83,11 @@ namespace LANDEFEN.PlugIns.FileTranslators
 			{
 				return false;
 			}
-			Add(document, choice, showProgress);
+			Add(document, choice, fileName, showProgress);
 			return true;
 		}
 
-		private void Add(Document document, CadImportOptions choice, bool showProgress)
+		private void Add(Document document, CadImportOptions choice, string fileName, bool showProgress)
 		{
 			if (showProgress)
 			{
@@ -97,6 +97,7 @@ namespace LANDEFEN.PlugIns.FileTranslators
 			figure.Name = choice.Name;
 			Layer layer = new Layer(choice.DefaultStroke ?? StyleManager.GetDefaultStyle(document));
 			layer.Name = "0";
+			layer.CadInfo = fileName;
 			layer.Packed = choice.PackLayers;
 			figure.AddItem(layer);
 			document.AddItem(figure);

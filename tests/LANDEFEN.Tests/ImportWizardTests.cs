@@ -3,12 +3,16 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.SceneGraph;
+using LANDEFEN.Host;
 using LANDEFEN.UI.CustomControls;
 using LANDEFEN.UI.UILib.DWFImportWizard;
 using LANDEFEN.UI.UILib.DWGImportWizard;
 using LANDEFEN.UI.UILib.OpenImportDialog;
+using LANDEFEN.UI.UILib.PerformanceTunning;
+using LANDEFEN.UI.UILib.ToolBar;
 using Xunit;
 using static LANDEFEN.Tests.ModalSteps;
 using OpenFileDialog = LANDEFEN.UI.UILib.FileDialog.OpenFileDialog;
@@ -68,6 +72,22 @@ namespace LANDEFEN.Tests
 			Assert.Equal("Model", model.Name);
 			Assert.Equal("0", OnlyLayer(model).Name);
 			Assert.True(OnlyLayer(model).Packed);
+			LayerDropDownPanel layers = UserInput.Find<LayerDropDownPanel>(App.GetPalette(ToolsPalette.ActionID));
+			Assert.Equal("0", UserInput.Find<TreeListBoxComboBox>(layers).Text);
+		}
+
+		[Fact]
+		public void ChoosingViewportListsTheLayoutsViewportsAndBringsTheViewportIn()
+		{
+			Run(() => Menu(mProgram.Form.Menu, "File", "Import...").PerformClick(),
+				On<ImportFileDialog>(d => TypeFile(d, Path.Combine(mFolder, "site.dwg"))),
+				On<DWGImportWizard>(w =>
+				{
+					Get<RadioButton>(w, "mViewportRadioButton").Checked = true;
+					Assert.Equal("Viewport 1", Get<ComboBox>(w, "mViewportComboBox").Text);
+					Get<Button>(w, "mFinishButton").PerformClick();
+				}));
+			Assert.Equal("Viewport 1", ((Figure)Core.Scene.Document.Nodes.Last()).Name);
 		}
 			[Fact]
 		public void MappingOptionsRefuseAMissingFontAndTheWizardRemembersItsChoicesUntilRestored()
@@ -126,6 +146,30 @@ namespace LANDEFEN.Tests
 			Figure sheet = (Figure)Core.Scene.Document.Nodes.Last();
 			Assert.Equal("Sheet 1", sheet.Name);
 			Assert.False(OnlyLayer(sheet).Packed);
+
+			PerformanceTuningDialog.OpenPerformanceTuningDialog();
+			PerformanceTuningTests.Pack("Pack layers imported from CAD");
+			PerformanceTuningDialog.DialogInstance.Hide();
+			Assert.True(OnlyLayer(sheet).Packed);
+			Assert.False(Core.Scene.Document.Nodes.OfType<Figure>().First().Nodes.OfType<Layer>().First().Packed);
+		}
+
+		[Fact]
+		public void TheDwfMappingStepListsEachFontOnceAndItsSummaryShowsTheChoices()
+		{
+			Run(() => Menu(mProgram.Form.Menu, "File", "Import...").PerformClick(),
+				On<ImportFileDialog>(d => TypeFile(d, Path.Combine(mFolder, "sheet.dwf"))),
+				On<DWFImportWizard>(w =>
+				{
+					Get<Button>(w, "mNextButton").PerformClick();
+					ComboBox fonts = Get<ComboBox>(w, "mFontDropdown");
+					List<string> names = fonts.Items.Cast<object>().Select(fonts.GetItemText).ToList();
+					Assert.Equal(names.Distinct().Count(), names.Count);
+					Assert.Contains(All(w), c => c.Text == "Substitute font: " + w.Context.SubstitutionFont);
+					Assert.Contains(All(w), c => c.Text == "Style map: None");
+					Get<Button>(w, "mCancelButton").PerformClick();
+				}),
+				On<ImportFileDialog>(d => d.DialogResult = DialogResult.Cancel));
 		}
 
 		[Fact]

@@ -60,10 +60,11 @@ namespace LANDEFEN.Tests
 			get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StartExperience/Sample1.irf"); }
 		}
 
-		static void PackAllLayers()
+		/// <summary>Chooses the layers to pack in the page's list and presses Pack.</summary>
+		internal static void Pack(string layers)
 		{
 			ComboBox packs = (ComboBox)Page().Controls.Find("mPackAllComboBox", true)[0];
-			packs.SelectedIndex = 1;
+			packs.SelectedIndex = packs.Items.Cast<object>().Select(packs.GetItemText).ToList().IndexOf(layers);
 			typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(packs, new object[] { EventArgs.Empty });
 			((Button)Page().Controls.Find("mPackButton", true)[0]).PerformClick();
 			Application.DoEvents();
@@ -81,7 +82,7 @@ namespace LANDEFEN.Tests
 			Assert.Equal(1f, Page().PerformanceImprovement);
 			float before = PerformanceTuningDialog.DialogInstance.DocumentPerformanceImprovement;
 
-			PackAllLayers();
+			Pack("Pack all layers");
 			Assert.True(Core.Scene.Document.ActiveLayer.Packed);
 			Assert.Equal(new[] { 2, 1, 1 }, Settled(2, 1));
 			Assert.Equal(0f, Page().PerformanceImprovement);
@@ -90,6 +91,23 @@ namespace LANDEFEN.Tests
 			Core.UndoManager.Undo();
 			Assert.False(Core.Scene.Document.ActiveLayer.Packed);
 			Assert.Equal(new[] { 2, 1, 2 }, Settled(2, 2));
+			PerformanceTuningDialog.DialogInstance.Hide();
+			FileIO.LoadFile(saved);
+		}
+
+		[Fact]
+		public void CountsFollowObjectsDrawnWhileTheTunerIsOpenAndPackingThemGoesOn()
+		{
+			string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".irf");
+			Core.Scene.Document.SaveSceneFile(saved);
+			Open(Sample, 2);
+			PerformanceTuningDialog.OpenPerformanceTuningDialog();
+			SelectionTests.DrawRectangles(100, 100, 150, 140);
+			Assert.Equal(new[] { 3, 1, 3 }, Settled(0, 3));
+			Pack("Pack all layers");
+			Assert.Equal(new[] { 3, 1, 1 }, Settled(2, 1));
+			Core.UndoManager.Undo();
+			Assert.Equal(new[] { 3, 1, 3 }, Settled(2, 3));
 			PerformanceTuningDialog.DialogInstance.Hide();
 			FileIO.LoadFile(saved);
 		}
@@ -113,7 +131,7 @@ namespace LANDEFEN.Tests
 
 			Assert.Equal(new[] { 4, 3, 4 }, Counts());
 			PerformanceTuningDialog.OpenPerformanceTuningDialog();
-			PackAllLayers();
+			Pack("Pack all layers");
 			Assert.Equal(new[] { 4, 3, 3 }, Settled(2, 3));
 			Core.UndoManager.Undo();
 			PerformanceTuningDialog.DialogInstance.Hide();

@@ -90,9 +90,13 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls
 			{
 				using (InstalledFontCollection fonts = new InstalledFontCollection())
 				{
+					// A family can be reported once per face file (libgdiplus does); it is listed once.
 					foreach (FontFamily family in fonts.Families)
 					{
-						names.Add(family.Name);
+						if (!names.Contains(family.Name))
+						{
+							names.Add(family.Name);
+						}
 					}
 				}
 			}

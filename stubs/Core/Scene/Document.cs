@@ -445,6 +445,13 @@ namespace LANDEFEN.CoreApi.SceneGraph
 				ModifiedFlag = true;
 		}
 
+		/// <summary>Nodes were added or taken out (ignored while the document is being cleared or read).</summary>
+		internal void MarkContentsChanged()
+		{
+			if (mLoading == 0)
+				Core.Scene.DocumentContentsChanged(this);
+		}
+
 		#endregion
 
 		#region Reset, open, merge, save
@@ -513,6 +520,15 @@ namespace LANDEFEN.CoreApi.SceneGraph
 		public void LoadSceneFile(string fileName)
 		{
 			SceneFile data = SceneFile.Read(fileName);
+			LoadContents(fileName, delegate { SceneFile.Apply(this, data, false); });
+		}
+
+		/// <summary>
+		/// Replaces what the document held by what read puts in (a file's contents, read by its
+		/// translator); the listeners then hear that the file was opened.
+		/// </summary>
+		public void LoadContents(string fileName, Action read)
+		{
 			Scene scene = Core.Scene;
 			scene.RaiseSceneEvent(this, SceneEventArgs.EventType.FILE_CLOSING, null);
 			scene.RaiseSceneEvent(this, SceneEventArgs.EventType.ClearCommand, new object[] { fileName });
@@ -520,7 +536,7 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			try
 			{
 				ClearContents();
-				SceneFile.Apply(this, data, false);
+				read();
 				mDataManager.CurrentFileName = fileName;
 			}
 			finally

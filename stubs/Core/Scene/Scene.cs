@@ -123,6 +123,13 @@ namespace LANDEFEN.CoreApi
 				SceneEvent(document, new SceneEventArgs(type, args, false));
 		}
 
+		/// <summary>Objects were added to the document or taken out: the UI context tells its listeners the document changed.</summary>
+		internal void DocumentContentsChanged(Document document)
+		{
+			if (document == mDocument)
+				Core.UIContextManager.SetActiveUIContext(mContext, mDocument, UIContextChangedReason.DocumentChanged);
+		}
+
 		/// <summary>The document's contents were replaced (reset, or a file read): the UI context tells its listeners.</summary>
 		internal void DocumentReplaced(Document document, bool fileOpened)
 		{

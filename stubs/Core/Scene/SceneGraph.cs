@@ -121,7 +121,10 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			return null;
 		}
 
-		/// <summary>Tells the node's dependents, marks its document modified and has the views drawn again.</summary>
+		/// <summary>
+		/// Tells the node's dependents, marks its document modified (and, when nodes came or went,
+		/// changed) and has the views drawn again.
+		/// </summary>
 		public static void Changed(ADependencyNode node, NotificationPackage package)
 		{
 			node.NotifyDependents(package);
@@ -129,6 +132,8 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			if (doc != null)
 			{
 				doc.MarkModified();
+				if (package is ContainerNotification)
+					doc.MarkContentsChanged();
 				LANDEFEN.AppApi.App.DisplayManager.RequestRedrawViews(LANDEFEN.Display.ADisplayManager.RedrawModeType.Invalidate);
 			}
 		}
@@ -372,7 +377,7 @@ namespace LANDEFEN.CoreApi.SceneGraph
 	{
 		private IAppearanceStyle mStyle;
 		private bool mAutoLayer;
-		internal object mCadInfo;
+		private object mCadInfo;
 
 		public Layer()
 		{
@@ -413,10 +418,11 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			}
 		}
 
-		/// <summary>What a CAD import recorded about the layer it came from, or null.</summary>
+		/// <summary>What a CAD import recorded about the layer it came from (the drawing's file), or null.</summary>
 		public object CadInfo
 		{
 			get { return mCadInfo; }
+			set { mCadInfo = value; }
 		}
 
 		/// <summary>The name space layer names are kept unique in.</summary>
