@@ -42,8 +42,9 @@ namespace LANDEFEN.Tests
 				Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f != LANDEFEN.AppApi.App.TopLevelForm);
 				if (queue.Count == 0 || error != null || ++waited > 100)
 				{
-					// Out of steps (or stuck): a dialog still open is closed so the action returns.
-					if (top != null && top.Modal)
+					// Out of steps (or stuck): a dialog still open (modal, or in its own modal
+					// loop as the wizards are) is closed so the action returns.
+					if (top != null && (top.Modal || (top as IModalDialog)?.InModal == true))
 						top.DialogResult = DialogResult.Cancel;
 					return;
 				}

@@ -96,23 +96,6 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
-		public void CountsFollowObjectsDrawnWhileTheTunerIsOpenAndPackingThemGoesOn()
-		{
-			string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".irf");
-			Core.Scene.Document.SaveSceneFile(saved);
-			Open(Sample, 2);
-			PerformanceTuningDialog.OpenPerformanceTuningDialog();
-			SelectionTests.DrawRectangles(100, 100, 150, 140);
-			Assert.Equal(new[] { 3, 1, 3 }, Settled(0, 3));
-			Pack("Pack all layers");
-			Assert.Equal(new[] { 3, 1, 1 }, Settled(2, 1));
-			Core.UndoManager.Undo();
-			Assert.Equal(new[] { 3, 1, 3 }, Settled(2, 3));
-			PerformanceTuningDialog.DialogInstance.Hide();
-			FileIO.LoadFile(saved);
-		}
-
-		[Fact]
 		public void NeighboursThatDrawAtAnotherScaleAreSeparateObjectsWhenPacked()
 		{
 			string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".irf");
@@ -134,6 +117,23 @@ namespace LANDEFEN.Tests
 			Pack("Pack all layers");
 			Assert.Equal(new[] { 4, 3, 3 }, Settled(2, 3));
 			Core.UndoManager.Undo();
+			PerformanceTuningDialog.DialogInstance.Hide();
+			FileIO.LoadFile(saved);
+		}
+
+		[Fact]
+		public void CountsFollowObjectsDrawnWhileTheTunerIsOpenAndPackingThemGoesOn()
+		{
+			string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".irf");
+			Core.Scene.Document.SaveSceneFile(saved);
+			Open(Sample, 2);
+			PerformanceTuningDialog.OpenPerformanceTuningDialog();
+			SelectionTests.DrawRectangles(100, 100, 150, 140);
+			Assert.Equal(new[] { 3, 1, 3 }, Settled(0, 3));
+			Pack("Pack all layers");
+			Assert.Equal(new[] { 3, 1, 1 }, Settled(2, 1));
+			Core.UndoManager.Undo();
+			Assert.Equal(new[] { 3, 1, 3 }, Settled(2, 3));
 			PerformanceTuningDialog.DialogInstance.Hide();
 			FileIO.LoadFile(saved);
 		}

@@ -167,7 +167,23 @@ namespace LANDEFEN.CoreApi
 
 		#region Start-up and shut-down
 
-		public static event StartupEventHandler StartupEvent;
+		private static StartupEventHandler msStartupHandlers;
+
+		/// <summary>
+		/// Raised once the core has started; a handler added later (a palette or view made again
+		/// after start-up) is called at once.
+		/// </summary>
+		public static event StartupEventHandler StartupEvent
+		{
+			add
+			{
+				msStartupHandlers += value;
+				if (msStarted)
+					value(msInstance, EventArgs.Empty);
+			}
+			remove { msStartupHandlers -= value; }
+		}
+
 		public static event ShutdownEventHandler ShutdownEvent;
 
 		/// <summary>True once <see cref="Startup"/> has run.</summary>
@@ -180,8 +196,8 @@ namespace LANDEFEN.CoreApi
 		public static void Startup()
 		{
 			msStarted = true;
-			if (StartupEvent != null)
-				StartupEvent(msInstance, EventArgs.Empty);
+			if (msStartupHandlers != null)
+				msStartupHandlers(msInstance, EventArgs.Empty);
 		}
 
 		/// <summary>Raises the shut-down event.</summary>
