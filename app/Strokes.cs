@@ -117,17 +117,24 @@ namespace LANDEFEN.Host
 			App.DisplayManager.RequestRedrawViews(ADisplayManager.RedrawModeType.Invalidate);
 		}
 
-		/// <summary>Opens the parameters of the current style's stroke in a form of their own.</summary>
+		/// <summary>
+		/// Opens the parameters of the stroke in effect in a form of their own: the stroke of the
+		/// creation style, or of the active layer's style while new objects take the layer's; a
+		/// style without a stroke of its own draws with the library's default stroke.
+		/// </summary>
 		[ActionDesc(ID = "Action.Styles.StrokeParameters", UIName = "Stroke Parameters...",
 			Description = "Shows the parameters of the current style's stroke", CategoryID = "Category.Actions.Styles")]
 		public static void StrokeParameters()
 		{
-			IAppearanceStyle style = ObjectCreationManager.Style;
-			List<IPipeline> strokes = style == null ? new List<IPipeline>() : new StrokeReplacer().GetStrokesFromStyle(style);
-			if (strokes.Count > 0)
+			Document doc = Core.ActiveUIContext.Document;
+			IAppearanceStyle style = ObjectCreationManager.Style ?? Core.ActiveUIContext.ActiveLayer.Style;
+			List<IPipeline> strokes = new StrokeReplacer().GetStrokesFromStyle(style);
+			if (strokes.Count == 0)
 			{
-				new ProcNodeForm((SolidStroke)strokes[0], false).Show();
+				LoadLibrary(doc);
+				strokes = new StrokeReplacer().GetStrokesFromStyle(StyleManager.MakeCollection(doc, AppearanceStyleCollectionIDs.StyleStrokes).GetStyleFromName(msLibraryNames[0], null));
 			}
+			new ProcNodeForm((SolidStroke)strokes[0], false).Show();
 		}
 	}
 }
