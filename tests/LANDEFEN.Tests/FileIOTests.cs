@@ -119,6 +119,19 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void ImportStyleMapOfAFileThatIsNoDrawingShowsTheMessageAndAsksAgain()
+		{
+			string broken = Path.Combine(mFolder, "broken.irf");
+			File.WriteAllText(broken, "not a drawing");
+			List<string> messages = new List<string>();
+			Run(() => Menu(mProgram.Form.Menu, "File", "Import Style Map...").PerformClick(),
+				On<UI.UILib.FileDialog.ImportFileDialog>(d => TypeFile(d, broken)),
+				Answer("OK", messages),
+				On<UI.UILib.FileDialog.ImportFileDialog>(d => d.DialogResult = DialogResult.Cancel));
+			Assert.Equal(new[] { "The style map could not be imported from this file." }, messages);
+		}
+
+		[Fact]
 		public void SaveACopyAndSaveSelectionWriteFilesButKeepTheDocumentsName()
 		{
 			string plan = Path.Combine(mFolder, "plan.irf");

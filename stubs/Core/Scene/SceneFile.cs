@@ -73,7 +73,14 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			object data;
 			using (StreamReader reader = new StreamReader(fileName, Encoding.UTF8))
 			{
-				data = new Serializer().Deserialize(reader, typeof(SceneFile));
+				try
+				{
+					data = new Serializer().Deserialize(reader, typeof(SceneFile));
+				}
+				catch (XmlException e)
+				{
+					throw new IOException("'" + fileName + "' is not a scene file.", e);
+				}
 			}
 			SceneFile file = data as SceneFile;
 			if (file == null)
