@@ -103,7 +103,15 @@ namespace LANDEFEN.Host
 			else if (mEditor is NumericSlider)
 				((NumericSlider)mEditor).ValueChanged += handler;
 			else
+			{
 				mEditor.Leave += handler;
+				// Enter ends the typing as leaving the box does.
+				mEditor.KeyDown += delegate(object sender, KeyEventArgs e)
+				{
+					if (e.KeyCode == Keys.Enter)
+						handler(sender, e);
+				};
+			}
 		}
 	}
 

@@ -244,6 +244,9 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			SceneNodes.SetContainer(node, this);
 			SceneUndo.Record(delegate { RemoveItem(node, false); }, delegate { InsertItem(index, node); });
 			SceneNodes.Changed(this, new ContainerNotification(this, ContainerNotification.ChangeType.NodeAdded, node));
+			// The node's own dependents hear of its new container too (its layer may be another).
+			if (node is ADependencyNode)
+				((ADependencyNode)node).NotifyDependents(new NotificationPackage(NotificationPackage.ChangeMessage, node));
 			return index;
 		}
 
