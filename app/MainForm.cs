@@ -1,5 +1,6 @@
 // The host's main window; stands in for the host program; not part of the product.
 using System.Windows.Forms;
+using LANDEFEN.CoreApi;
 using LANDEFEN.UI.CustomControls;
 using LANDEFEN.UI.UILib;
 
@@ -25,6 +26,19 @@ namespace LANDEFEN.Host
 			Controls.Add(mDockPanel);
 			mDesktopArea.SizeChanged += delegate { PlaceDesktops(); };
 			mDesktopArea.LocationChanged += delegate { PlaceDesktops(); };
+			Core.Scene.SceneEvent += SceneEvent;
+		}
+
+		/// <summary>
+		/// A new document without a file name (one started from a template) is named as the UI
+		/// names new documents, with the number it took for it.
+		/// </summary>
+		private void SceneEvent(object source, SceneEventArgs e)
+		{
+			if (e.Type == SceneEventArgs.EventType.NewDocument && string.IsNullOrEmpty(Core.Scene.CurrentFileName))
+			{
+				Core.Scene.Document.DataManager.CurrentFileName = FileIO.UntitledDocumentName + "-" + (NewFileData.NameCount - 1);
+			}
 		}
 
 		public DockPanel DockPanel

@@ -97,7 +97,8 @@ namespace LANDEFEN.Tests
 					On<UI.UILib.FileDialog.OpenFileDialog>(d => TypeFile(d, template)));
 				Assert.Contains("The template could not be opened.", messages[0]);
 				Assert.Equal(0.42f, Core.Scene.Document.PageSize.Width, 3);
-				Assert.Null(Core.Scene.CurrentFileName);
+				Assert.Equal(FileIO.UntitledDocumentName + "-" + (NewFileData.NameCount - 1), Core.Scene.CurrentFileName);
+				Assert.StartsWith(Core.Scene.CurrentFileName + " - ", mProgram.Form.Text);
 				Assert.Equal(defaultTemplate, Document.DefaultTemplateFile);
 			}
 			File.Delete(template);

@@ -175,6 +175,12 @@ namespace LANDEFEN.CoreApi
 		public string Description { get { return mDescription; } set { mDescription = value; } }
 		public bool Public { get { return mPublic; } set { mPublic = value; } }
 
+		/// <summary>The name panels show for the set: its UI name, or its description when it has none.</summary>
+		public override string ToString()
+		{
+			return mUIName ?? mDescription ?? base.ToString();
+		}
+
 		public bool Live
 		{
 			get { return mLive; }
