@@ -216,8 +216,9 @@ namespace LANDEFEN.UI.UILib
 
       Form activeForm = Form.ActiveForm;
       // Moves are ignored while the active form is not the top-level form or owned by it, so
-      // another window or no active form never opens a flyout.
-      if( !IsOurForm( activeForm ) ) 
+      // another window never opens a flyout. Mono under X takes the active form from the window
+      // manager, so with none there is no active form at all.
+      if( activeForm != null && !IsOurForm( activeForm ) ) 
       {
         return;
       }

@@ -128,6 +128,33 @@ namespace LANDEFEN.Win32Host
 		[DllImport("libX11.so.6")]
 		static extern int XFree(IntPtr data);
 
+		[DllImport("libX11.so.6")]
+		static extern int XReparentWindow(IntPtr display, IntPtr window, IntPtr parent, int x, int y);
+
+		/// <summary>Mono moves a form's window under its hidden foster window when the form's owner
+		/// is taken away (Form.Owner = null), where it is never seen again; a top-level form about
+		/// to be shown is put back on the root window, as on Windows it stays on the desktop.</summary>
+		public static void UnparkTopLevel(Control c)
+		{
+			Form form = c as Form;
+			if (form == null || !form.TopLevel || !form.IsHandleCreated)
+				return;
+			object hwnd = msObjectFromHandle.Invoke(null, new object[] { form.Handle });
+			IntPtr window = (IntPtr)msHwnd.GetField("whole_window", kInstance).GetValue(hwnd);
+			lock (X11Field("XlibLock"))
+			{
+				IntPtr display = (IntPtr)X11Field("DisplayHandle");
+				IntPtr root, parent, children;
+				int count;
+				if (XQueryTree(display, window, out root, out parent, out children, out count) == 0)
+					return;
+				if (children != IntPtr.Zero)
+					XFree(children);
+				if (parent == (IntPtr)X11Field("FosterParent"))
+					XReparentWindow(display, window, root, form.Left, form.Top);
+			}
+		}
+
 		/// <summary>The Mono window handle of an X window, or zero.</summary>
 		static IntPtr HandleOfXWindow(IntPtr window)
 		{

@@ -25,12 +25,12 @@ namespace LANDEFEN.Tests
 		{
 		}
 
-		static object Field(object o, string name)
+		internal static object Field(object o, string name)
 		{
 			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 		}
 
-		static void Call(object o, string name, params object[] args)
+		internal static void Call(object o, string name, params object[] args)
 		{
 			o.GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Instance)
 				.First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(o, args);
@@ -110,6 +110,28 @@ namespace LANDEFEN.Tests
 			SelectionTests.Undo(2);
 			document.DeleteObject(second);
 			StyleManager.FindCollection(document, AppearanceStyleCollectionIDs.DocumentStyles).Remove(thick);
+		}
+
+		[Fact]
+		public void HoveringTheRectangleToolOpensItsOptionsFlyoutEachTime()
+		{
+			ToolsPanel tools = UserInput.Find<ToolsPanel>(App.GetPalette(ToolsPalette.ActionID));
+			ToolsPanel.ToolOptionsFlyoutPanel flyout = (ToolsPanel.ToolOptionsFlyoutPanel)Field(tools, "mFlyoutPanel");
+			for (int i = 0; i < 2; i++)
+			{
+				Cursor.Position = tools.PointToScreen(new System.Drawing.Point(40, 14 + i));
+				UserInput.Mouse(tools, "Move", MouseButtons.None, 40, 14 + i);
+				for (int wait = 0; wait < 50 && !flyout.Visible; wait++)
+				{
+					System.Threading.Thread.Sleep(20);
+					Application.DoEvents();
+				}
+				Application.DoEvents();
+				IntPtr shown = Win32.WindowFromPoint(new System.Drawing.Point(flyout.Left + 2, flyout.Top + 2));
+				Assert.Same(flyout, Control.FromHandle(shown).FindForm());
+				flyout.HideFlyout();
+				UserInput.Raise(tools, "OnMouseLeave", EventArgs.Empty);
+			}
 		}
 
 		[Fact]
