@@ -306,7 +306,11 @@ namespace LANDEFEN.CoreApi
 			Box3 box = new Box3();
 			foreach (AEntityNode entity in mEntities)
 			{
+				// World space is the page's: the figure's view transform places the entity there.
 				Box3 b = entity.GetBoundingBox() * entity.Transform;
+				ViewTransform view = Core.ActiveUIContext.GetViewTransform(entity);
+				if (view != null)
+					b = b * view.FigureToPage;
 				if (transform != null)
 					b = b * transform;
 				box.Add(b);
