@@ -1,6 +1,6 @@
 // Stand-in for the managed DirectX capability query (Microsoft.DirectX.Direct3D); not part of the
-// product. This machine has no Direct3D device: the default adapter is there, but asking it for
-// the caps of a hardware device fails as Managed DirectX does when the device type is missing.
+// product. The program's machines have a Direct3D device on the default adapter; here the stand-in
+// viewport's own drawing stands for it, and it reports the texture limit of Direct3D 9 hardware.
 namespace Microsoft.DirectX.Direct3D
 {
 	public enum DeviceType
@@ -42,23 +42,9 @@ namespace Microsoft.DirectX.Direct3D
 		public int MaxTextureHeight;
 	}
 
-	public class GraphicsException : System.Exception
-	{
-		public GraphicsException(string message) : base(message)
-		{
-		}
-	}
-
-	/// <summary>D3DERR_NOTAVAILABLE: the requested device type is not on this machine.</summary>
-	public class NotAvailableException : GraphicsException
-	{
-		public NotAvailableException(string message) : base(message)
-		{
-		}
-	}
-
 	public static class Manager
 	{
+		private const int kMaxTextureSize = 4096;
 		private static readonly AdapterListCollection msAdapters = new AdapterListCollection();
 
 		public static AdapterListCollection Adapters
@@ -68,7 +54,10 @@ namespace Microsoft.DirectX.Direct3D
 
 		public static Caps GetDeviceCaps(int adapter, DeviceType deviceType)
 		{
-			throw new NotAvailableException("No Direct3D " + deviceType + " device is available on adapter " + adapter + ".");
+			Caps caps = new Caps();
+			caps.MaxTextureWidth = kMaxTextureSize;
+			caps.MaxTextureHeight = kMaxTextureSize;
+			return caps;
 		}
 	}
 }
