@@ -131,6 +131,10 @@ namespace LANDEFEN.Host
 					UIManager.RegisterWidgetHandler(t);
 				else if (t.IsSubclassOf(typeof(AUIHandler)))
 					UIManager.RegisterUIHandler(t);
+				else if (t.IsSubclassOf(typeof(APipelineUIHandler)))
+					UIManager.RegisterPipelineUIHandler(t);
+				else if (t.IsSubclassOf(typeof(AAggregatorUIHandler)))
+					UIManager.RegisterAggregatorUIHandler(t);
 				else if (t.IsSubclassOf(typeof(UI.UILib.ElementPropertyManager.AElementProperty)))
 					UI.UILib.ElementPropertyManager.ElementPropertyManager.RegisterProperty(t);
 				else if (t.IsSubclassOf(typeof(LANDEFEN.ToolAPI.ATool)))

@@ -1,4 +1,5 @@
 // The host's settings dialogs; stands in for the host program; not part of the product.
+using System.Collections.Generic;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
@@ -58,6 +59,60 @@ namespace LANDEFEN.Host
 			EditPreferences("Preferences.AutoSave");
 		}
 
+		/// <summary>
+		/// The settings the aggregator UI handlers gather, a page each in the order of their
+		/// priorities; each page edits copies of its preferences, which OK commits and Cancel drops.
+		/// </summary>
+		[ActionDesc(ID = "Action.Prefs.Settings", UIName = "Settings", MenuItemName = "Se&ttings...", Description = "Settings of the program",
+			CategoryID = "Category.Actions.Scene")]
+		private static void ShowSettings()
+		{
+			List<AAggregatorUIHandler> handlers = new List<AAggregatorUIHandler>();
+			foreach (AAggregatorUIHandler handler in UIManager.AAggregatorUIHandlers)
+			{
+				handlers.Add(handler);
+			}
+			handlers.Sort(delegate(AAggregatorUIHandler a, AAggregatorUIHandler b) { return a.UIPriority.CompareTo(b.UIPriority); });
+			List<BaseAggregator> aggregators = new List<BaseAggregator>();
+			using (SmartForm form = new SmartForm())
+			{
+				TabControl pages = new TabControl();
+				pages.Dock = DockStyle.Fill;
+				foreach (AAggregatorUIHandler handler in handlers)
+				{
+					BaseAggregator aggregator = new BaseAggregator(handler.PreferencesIDs);
+					aggregator.ID = handler.ID;
+					aggregators.Add(aggregator);
+					Control ui = handler.GenerateUI(aggregator);
+					ui.Dock = DockStyle.Fill;
+					TabPage page = new TabPage(handler.UIName);
+					page.Controls.Add(ui);
+					pages.TabPages.Add(page);
+				}
+				PushButton ok = new PushButton();
+				ok.Text = "OK";
+				ok.Click += delegate { form.DialogResult = DialogResult.OK; };
+				PushButton cancel = new PushButton();
+				cancel.Text = "Cancel";
+				cancel.Click += delegate { form.DialogResult = DialogResult.Cancel; };
+				AutoLayoutPanel buttons = new AutoLayoutPanel(AutoLayoutPanelStyle.Column);
+				buttons.Append(new Control[] { new V12Label(), ok, cancel, new V12Label() }, new float[] { .25f, .25f, .25f, .25f });
+				buttons.Dock = DockStyle.Bottom;
+				buttons.Height = UIInfo.RowHeight(1) + 8;
+				form.Controls.Add(pages);
+				form.Controls.Add(buttons);
+				form.Text = "Settings";
+				form.ClientSize = new System.Drawing.Size(UIInfo.ParamPanelWidth, 400);
+				if (form.ShowDialog(App.TopLevelForm) == DialogResult.OK)
+				{
+					foreach (BaseAggregator aggregator in aggregators)
+					{
+						aggregator.Commit();
+					}
+				}
+			}
+		}
+
 		/// <summary>The fast display settings are a page of the performance tuning dialog.</summary>
 		[ActionDesc(ID = "Action.Programming.PerformanceTuning.OpenFastDisplayPage", UIName = "Fast Display Settings",
 			Description = "Fast display settings", CategoryID = "Category.Actions.Scene")]
@@ -84,6 +139,45 @@ namespace LANDEFEN.Host
 					}
 				}
 			}
+		}
+	}
+
+	/// <summary>What object creation and saving do by themselves: the auto layer and auto save settings, on one page.</summary>
+	public class AutomaticSettingsUIHandler : AAggregatorUIHandler
+	{
+		public override string ID
+		{
+			get { return "Aggregator.AutomaticSettings"; }
+		}
+
+		public override string[] PreferencesIDs
+		{
+			get { return new string[] { "Preferences.AutoLayerSettings", "Preferences.AutoSave" }; }
+		}
+
+		public override string HelpTopicID
+		{
+			get { return "AutomaticSettings"; }
+		}
+
+		public override string UIName
+		{
+			get { return "Auto Layer and Auto Save"; }
+		}
+
+		public override int UIPriority
+		{
+			get { return 0; }
+		}
+
+		/// <summary>The generated values of the aggregator's copy of each preferences set.</summary>
+		public override Control GenerateUI(BaseAggregator aggr)
+		{
+			AutoLayoutPanel panel = new AutoLayoutPanel(AutoLayoutPanelStyle.Column);
+			panel.Scrollable = true;
+			UIManager.GenerateUI(panel, aggr.GetPreferences("AutoLayerOn"));
+			UIManager.GenerateUI(panel, aggr.GetPreferences("IsAutoSave"));
+			return panel;
 		}
 	}
 

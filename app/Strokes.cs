@@ -6,20 +6,49 @@ using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.Appearances;
 using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.Display;
+using LANDEFEN.MathLib;
 using LANDEFEN.UI.UILib;
 using LANDEFEN.UI.UILib.ToolBar;
 
 namespace LANDEFEN.Host
 {
-	/// <summary>A stroke: a line of one width (in points) along the shapes a style draws.</summary>
+	/// <summary>
+	/// A stroke: a line of one width (in points) along the shapes a style draws, with its colour,
+	/// dashes, ends, texture and the object it may follow. The parameters its own panel shows (see
+	/// StrokeUIHandler) are left out of the generated ones.
+	/// </summary>
 	public class SolidStroke : AProcNode, IPipeline
 	{
 		public static readonly SolidStrokeClassDesc msCD = new SolidStrokeClassDesc();
 		private static readonly FloatInSocketDesc msWidth = new FloatInSocketDesc("Width", "Width", 1f, 0f, 1000f, 0f, 10f, 0.1f, 2, null);
+		private static readonly IntInSocketDesc msDashes = new IntInSocketDesc("Dashes", "Dashes", 0, 0, 100, 1);
+		private static readonly BoolInSocketDesc msScaleWithObject = new BoolInSocketDesc("ScaleWithObject", "Scale With Object", true);
+		private static readonly ColorInSocketDesc msColor = new ColorInSocketDesc("Color", "Colour", new FColor(0f, 0f, 0f, 1f));
+		private static readonly OptionListInSocketDesc msCap = new OptionListInSocketDesc("Cap", "Cap", 0,
+			new object[] { 0, 1, 2 }, new string[] { "Butt", "Round", "Square" });
+		private static readonly TextureInSocketDesc msTexture = new TextureInSocketDesc("Texture", "Texture", "Texture File");
+		private static readonly StringInSocketDesc msTextureFile = new StringInSocketDesc("TextureFile", "Texture File", "") { AutoUI = false };
+		private static readonly EntityInSocketDesc msFollow = new EntityInSocketDesc("Follow", "Follow Object");
+		private static readonly FloatInSocketDesc msOpacity = new FloatInSocketDesc("Opacity", "Opacity", 1f, 0f, 1f, 0f, 1f, 0.01f, 0, null) { AutoUI = false };
+		private static readonly FloatInSocketDesc msAlignment = new FloatInSocketDesc("Alignment", "Alignment", 0.5f, 0f, 1f, 0f, 1f, 0.005f, 0, null) { AutoUI = false };
+		private static readonly FloatInSocketDesc msDashLength = new FloatInSocketDesc("DashLength", "Dash Length", 0.005f, 0f, 1f, 0f, 0.05f, 0.001f, 3, null) { AutoUI = false };
+		private static readonly BoolInSocketDesc msKeepDashes = new BoolInSocketDesc("KeepDashes", "Keep Dashes", false) { AutoUI = false };
+		private static readonly FloatInSocketDesc msOffset = new FloatInSocketDesc("Offset", "Offset", 0f, -1f, 1f, -0.05f, 0.05f, 0.001f, 3, null) { AutoUI = false };
+		private static readonly FloatInSocketDesc msAngle = new FloatInSocketDesc("Angle", "Angle", 0f, (float)-Math.PI, (float)Math.PI, (float)-Math.PI, (float)Math.PI, 0.01f, 2, null) { AutoUI = false };
+		private static readonly OptionListInSocketDesc msJoin = new OptionListInSocketDesc("Join", "Join", 0,
+			new object[] { 0, 1, 2 }, new string[] { "Miter", "Round", "Bevel" }) { AutoUI = false };
+		private static readonly OptionListInSocketDesc msPattern = new OptionListInSocketDesc("Pattern", "Pattern", 0,
+			new object[] { 0, 1, 2 }, new string[] { "Solid", "Dashed", "Dotted" }) { AutoUI = false };
+		private static readonly ColorInSocketDesc msGapColor = new ColorInSocketDesc("GapColor", "Gap Colour", new FColor(1f, 1f, 1f, 1f)) { AutoUI = false };
+		private static readonly ColorInSocketDesc msCasingColor = new ColorInSocketDesc("CasingColor", "Casing Colour", new FColor(0f, 0f, 0f, 1f)) { AutoUI = false };
 
 		public SolidStroke(string name, float width)
 		{
-			AddInSocket(msWidth);
+			foreach (InSocketDesc desc in new InSocketDesc[] { msWidth, msDashes, msScaleWithObject, msColor, msCap, msTexture, msTextureFile, msFollow,
+				msOpacity, msAlignment, msDashLength, msKeepDashes, msOffset, msAngle, msJoin, msPattern, msGapColor, msCasingColor })
+			{
+				AddInSocket(desc);
+			}
 			Name = name;
 			InSockets[0].SetValue(Core.AnimationManager.ReferenceTime, width);
 		}
@@ -27,6 +56,17 @@ namespace LANDEFEN.Host
 		public float Width
 		{
 			get { return (float)InSockets[0].GetValue(Core.AnimationManager.ReferenceTime); }
+		}
+
+		/// <summary>A stroke of the same name and parameters, its width times the scale.</summary>
+		public SolidStroke Scaled(float scale)
+		{
+			SolidStroke copy = new SolidStroke(Name, Width * scale);
+			for (int i = 1; i < InSockets.Count; i++)
+			{
+				copy.InSockets[i].SetValue(Core.AnimationManager.ReferenceTime, InSockets[i].GetValue(Core.AnimationManager.ReferenceTime));
+			}
+			return copy;
 		}
 
 		public class SolidStrokeClassDesc : ProcNodeClassDesc
@@ -83,7 +123,7 @@ namespace LANDEFEN.Host
 				}
 				if (stroke != null)
 				{
-					connections.Add(new PipelineConnection(new SolidStroke(stroke.Name, stroke.Width * scale), false));
+					connections.Add(new PipelineConnection(stroke.Scaled(scale), false));
 				}
 				StyleManager.SetConnections(style, connections);
 			}

@@ -1,5 +1,13 @@
+using System;
 using System.Collections;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using LANDEFEN.BitmapApi;
+using LANDEFEN.CoreApi.Appearances;
 using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.SceneGraph;
@@ -107,7 +115,7 @@ namespace LANDEFEN.Tests
 				ModalSteps.Menu(mProgram.Form.Menu, "Edit", "Stroke Parameters...").PerformClick();
 				ProcNodeForm form = System.Linq.Enumerable.Single(System.Linq.Enumerable.OfType<ProcNodeForm>(Application.OpenForms));
 				Assert.Equal("Bold Stroke", form.Text);
-				NumericSlider width = UserInput.Find<NumericSlider>(form);
+				NumericSlider width = Editor<NumericSlider>(form, "Width");
 				Assert.Equal(2m, width.Value);
 				width.Value = 3m;
 				Assert.Equal(3f, ((SolidStroke)style.Connections[0].Connection).Width);
@@ -117,6 +125,124 @@ namespace LANDEFEN.Tests
 			{
 				ObjectCreationManager.Style = current;
 			}
+		}
+
+		/// <summary>The editor of the stroke parameter of that name in the parameter form.</summary>
+		static T Editor<T>(Control form, string name) where T : Control
+		{
+			return (T)UserInput.Find<ValueWidget>(form, w => w.Target is InSocket && ((InSocket)w.Target).Name == name).Editor;
+		}
+
+		static void Commit(ComboBox box, int index)
+		{
+			box.SelectedIndex = index;
+			typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty });
+		}
+
+		[Fact]
+		public void StrokeParametersShowAWidgetOfEachKindThatSetsItsParameterUndoably()
+		{
+			Document document = Core.ActiveUIContext.Document;
+			StrokeReplacer.LoadLibrary(document);
+			IAppearanceStyle style = StyleManager.MakeCollection(document, AppearanceStyleCollectionIDs.StyleStrokes).GetStyleFromName("Thin Stroke", null);
+			SolidStroke stroke = (SolidStroke)style.Connections[0].Connection;
+			RectangleEntity followed = AddSelected("Followed")[0];
+			Core.ActiveUIContext.SelectionSet.Clear();
+			// File dialogs of earlier tests may have left the working folder in one since deleted.
+			Environment.CurrentDirectory = Path.GetTempPath();
+			string texture = Path.Combine(Path.GetTempPath(), "stroke-texture-" + Guid.NewGuid().ToString("N") + ".png");
+			using (Bitmap image = new Bitmap(4, 4))
+				image.Save(texture, ImageFormat.Png);
+			FColor red = new FColor(Color.Red);
+			IAppearanceStyle current = ObjectCreationManager.Style;
+			ObjectCreationManager.Style = style;
+			try
+			{
+				ModalSteps.Menu(mProgram.Form.Menu, "Edit", "Stroke Parameters...").PerformClick();
+				ProcNodeForm form = Application.OpenForms.OfType<ProcNodeForm>().Single();
+				// Shown, as the user sees it before using it: the widgets have drawn their values.
+				for (int i = 0; i < 5; i++)
+					Application.DoEvents();
+				Func<string, object> value = name => stroke.InSockets[name].GetValue(Core.TimeManager.CurrentTime);
+				object[] before = stroke.InSockets.Select(s => s.GetValue(Core.TimeManager.CurrentTime)).ToArray();
+				var steps = new (string Name, Action Set, Func<object, bool> Took)[]
+				{
+					("Opacity", () => Editor<NumericSlider>(form, "Opacity").Value = 40m, v => Math.Abs((float)v - 0.4f) < 1e-5),
+					("Alignment", () => Editor<NumericSlider>(form, "Alignment").Value = -50m, v => Math.Abs((float)v - 0.25f) < 1e-5),
+					("Dash Length", () => Editor<ValueSlider>(form, "Dash Length").Value = 0.01m, v => Math.Abs((float)v - 0.01f) < 1e-5),
+					("Keep Dashes", () => Editor<LockPanel>(form, "Keep Dashes").Locked = true, v => (bool)v),
+					("Offset", delegate
+					{
+						UnitValueTextBox offset = Editor<UnitValueTextBox>(form, "Offset");
+						offset.Text = "2mm";
+						offset.Modified = true;
+						UserInput.Raise(offset, "OnLostFocus", EventArgs.Empty);
+					}, v => Math.Abs((float)v - 0.002f) < 1e-6),
+					("Angle", () => Editor<AngleSlider>(form, "Angle").AngleValue = 90f, v => Math.Abs((float)v - Math.PI / 2) < 1e-3),
+					("Join", () => UserInput.Find<RadioButton>(Editor<Control>(form, "Join"), b => b.Text == "Bevel").Checked = true, v => (int)v == 2),
+					("Pattern", () => Editor<CommonDropDownList>(form, "Pattern").Items.SelectedIndex = 1, v => (int)v == 1),
+					("Gap Colour", () => Editor<ColorSwatch>(form, "Gap Colour").Color = red, v => v == red),
+					("Casing Colour", () => Commit(Editor<ChooseColorComboBox>(form, "Casing Colour"), 1), v => ((FColor)v).SystemColor.ToArgb() == Color.White.ToArgb()),
+					("Width", () => Editor<NumericSlider>(form, "Width").Value = 3m, v => (float)v == 3f),
+					("Dashes", () => Editor<NumericSlider>(form, "Dashes").Value = 4m, v => (int)v == 4),
+					("Scale With Object", () => Editor<CheckBox>(form, "Scale With Object").Checked = false, v => !(bool)v),
+					("Colour", () => Editor<RGBSlider>(form, "Colour").Color = red, v => v == red),
+					("Cap", () => Commit(Editor<ComboBox>(form, "Cap"), 2), v => (int)v == 2),
+					("Texture", () => ModalSteps.Run(() => UserInput.Find<Button>(Editor<TextureButton>(form, "Texture")).PerformClick(),
+						ModalSteps.On<LANDEFEN.UI.UILib.FileDialog.OpenFileDialog>(d => ModalSteps.TypeFile(d, texture))),
+						v => v != null && ((BitmapFrame)v).Info.Name == texture),
+					("Follow Object", delegate
+					{
+						Control pick = Editor<Control>(form, "Follow Object");
+						ModalSteps.Run(() => ((PickHandler)pick.Tag).Choose(pick, EventArgs.Empty), ModalSteps.On<NodePicker>(picker =>
+						{
+							picker[Enumerable.Range(0, picker.Count).First(i => picker.GetItem(i) == followed)] = true;
+							ColorDialogTests.Field<PushButton>(picker, "buttonOK").PerformClick();
+						}));
+					}, v => v == followed),
+				};
+				foreach (var step in steps)
+				{
+					step.Set();
+					Assert.True(step.Took(value(step.Name)), step.Name);
+				}
+				for (int i = 0; i < steps.Length; i++)
+					Core.UndoManager.Undo();
+				Assert.Equal(before, stroke.InSockets.Select(s => s.GetValue(Core.TimeManager.CurrentTime)).ToArray());
+				Assert.Equal("None", Editor<Control>(form, "Follow Object").Text);
+				form.Close();
+			}
+			finally
+			{
+				ObjectCreationManager.Style = current;
+				File.Delete(texture);
+				Core.UndoManager.Undo();
+			}
+		}
+
+		[Fact]
+		public void TheSettingsCommandEditsTheAutoLayerAndAutoSaveSettingsTogetherCommittingOnlyOnOK()
+		{
+			Properties autoLayer = Core.PreferencesManager["Preferences.AutoLayerSettings"];
+			Properties autoSave = Core.PreferencesManager["Preferences.AutoSave"];
+			PropertyAttribute layerOn = autoLayer.GetProperty("AutoLayerOn"), saveOn = autoSave.GetProperty("IsAutoSave");
+			bool layer = (bool)layerOn.GetValue(TimeValue.Zero, autoLayer), save = (bool)saveOn.GetValue(TimeValue.Zero, autoSave);
+			foreach (string button in new[] { "Cancel", "OK" })
+			{
+				ModalSteps.Run(() => ModalSteps.Menu(mProgram.Form.Menu, "Edit", "Settings...").PerformClick(), ModalSteps.On<SmartForm>(f =>
+				{
+					foreach (string name in new[] { "AutoLayerOn", "IsAutoSave" })
+					{
+						CheckBox box = (CheckBox)UserInput.Find<ValueWidget>(f, w => ((PropertyAttribute)w.Descriptor).Name == name).Editor;
+						box.Checked = !box.Checked;
+					}
+					UserInput.Find<PushButton>(f, b => b.Text == button).PerformClick();
+				}));
+				Assert.Equal(button == "OK" ? !layer : layer, layerOn.GetValue(TimeValue.Zero, autoLayer));
+				Assert.Equal(button == "OK" ? !save : save, saveOn.GetValue(TimeValue.Zero, autoSave));
+			}
+			layerOn.SetValue(TimeValue.Zero, autoLayer, layer);
+			saveOn.SetValue(TimeValue.Zero, autoSave, save);
 		}
 
 		[Fact]

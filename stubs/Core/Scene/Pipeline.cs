@@ -183,6 +183,86 @@ namespace LANDEFEN.CoreApi
 		public float SliderMaxValue { get { return mSliderMax; } }
 	}
 
+	public class IntInSocketDesc : InSocketDesc, IIntWidgetDescriptor
+	{
+		private readonly int mMin, mMax, mIncrement;
+
+		public IntInSocketDesc(string id, string name, int defaultValue, int min, int max, int increment)
+			: base(id, name, defaultValue)
+		{
+			mMin = min;
+			mMax = max;
+			mIncrement = increment;
+		}
+
+		public int Increment { get { return mIncrement; } }
+		public int MinValue { get { return mMin; } }
+		public int MaxValue { get { return mMax; } }
+	}
+
+	public class BoolInSocketDesc : InSocketDesc, IBoolWidgetDescriptor
+	{
+		public BoolInSocketDesc(string id, string name, bool defaultValue)
+			: base(id, name, defaultValue)
+		{
+		}
+	}
+
+	public class ColorInSocketDesc : InSocketDesc, IColorWidgetDescriptor
+	{
+		public ColorInSocketDesc(string id, string name, FColor defaultValue)
+			: base(id, name, defaultValue)
+		{
+		}
+	}
+
+	public class OptionListInSocketDesc : InSocketDesc, IOptionListWidgetDescriptor
+	{
+		private readonly object[] mValues;
+		private readonly string[] mLabels;
+
+		public OptionListInSocketDesc(string id, string name, object defaultValue, object[] values, string[] labels)
+			: base(id, name, defaultValue)
+		{
+			mValues = values;
+			mLabels = labels;
+		}
+
+		public object[] Values { get { return mValues; } }
+		public string[] Labels { get { return mLabels; } }
+	}
+
+	public class StringInSocketDesc : InSocketDesc
+	{
+		public StringInSocketDesc(string id, string name, string defaultValue)
+			: base(id, name, defaultValue)
+		{
+		}
+	}
+
+	/// <summary>An image input (a bitmap frame, none at first); the named input holds the file it may be loaded from.</summary>
+	public class TextureInSocketDesc : InSocketDesc
+	{
+		private readonly string mFilenameSocketName;
+
+		public TextureInSocketDesc(string id, string name, string filenameSocketName)
+			: base(id, name, null)
+		{
+			mFilenameSocketName = filenameSocketName;
+		}
+
+		public string FilenameSocketName { get { return mFilenameSocketName; } }
+	}
+
+	/// <summary>An input that refers to an object of the scene (none at first).</summary>
+	public class EntityInSocketDesc : InSocketDesc
+	{
+		public EntityInSocketDesc(string id, string name)
+			: base(id, name, null)
+		{
+		}
+	}
+
 	/// <summary>Describes an output: which inputs it is computed from (null: all of them).</summary>
 	public class OutSocketDesc
 	{
