@@ -52,10 +52,11 @@ namespace LANDEFEN.Kernel.ManagedUtilities
 		[DllImport("user32.dll", CharSet = CharSet.Unicode)]
 		static extern int GetClassName(IntPtr hWnd, StringBuilder lpClassName, int nMaxCount);
 
+		/// <summary>The window's class name; empty for a window that is gone.</summary>
 		public static string GetWin32ClassName(IntPtr wnd)
 		{
 			StringBuilder sb = new StringBuilder(256);
-			return GetClassName(wnd, sb, sb.Capacity) > 0 ? sb.ToString() : null;
+			return GetClassName(wnd, sb, sb.Capacity) > 0 ? sb.ToString() : string.Empty;
 		}
 	}
 }
