@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using LANDEFEN.Components.Viewport.ViewPanelAPI;
 using LANDEFEN.CoreApi;
 using LANDEFEN.UI.UILib;
+using LANDEFEN.UI.UILib.PerformanceTunning;
 
 namespace LANDEFEN.Host
 {
@@ -27,9 +28,13 @@ namespace LANDEFEN.Host
 			CreateSecondaryViewAction = true;
 		}
 
+		/// <summary>A viewport, watched by a busy notice for its long redraws while it lives.</summary>
 		public override Control GetCustomControl()
 		{
-			return new AViewport();
+			AViewport viewport = new AViewport();
+			CanvasWorkingMonitor monitor = new CanvasWorkingMonitor(viewport);
+			viewport.Disposed += delegate { monitor.Dispose(); };
+			return viewport;
 		}
 
 		public override ClassDesc ClassDesc

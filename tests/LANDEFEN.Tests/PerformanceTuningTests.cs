@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
+using LANDEFEN.Components.Display.DisplayEvaluation;
 using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.Host.Tools;
@@ -92,6 +93,44 @@ namespace LANDEFEN.Tests
 			Assert.Equal(new[] { 2, 1, 2 }, Settled(2, 2));
 			PerformanceTuningDialog.DialogInstance.Hide();
 			FileIO.LoadFile(saved);
+		}
+
+		/// <summary>Redraws the view; true when its busy notice showed meanwhile (and went with the redraw's end).</summary>
+		static bool RedrawShowsTheNotice()
+		{
+			bool started = false, ended = false, shown = false;
+			EventHandler<EvaluationEventArgs> watch = delegate(object sender, EvaluationEventArgs e)
+			{
+				started |= e.Type == EvaluationEventArgs.EventType.EvaluationStart;
+				ended |= started && e.Type == EvaluationEventArgs.EventType.EvaluationEnd;
+			};
+			App.ActiveViewport.EvaluationEvent += watch;
+			App.DisplayManager.RequestRedrawViews(LANDEFEN.Display.ADisplayManager.RedrawModeType.Full);
+			while (!ended)
+			{
+				Application.DoEvents();
+				shown |= App.ActiveViewport.Controls.OfType<CanvasWorkingNotificationForm>().Any(f => f.Visible);
+			}
+			App.ActiveViewport.EvaluationEvent -= watch;
+			return shown && !App.ActiveViewport.Controls.OfType<CanvasWorkingNotificationForm>().Single().Visible;
+		}
+
+		[Fact]
+		public void ARedrawOfManyObjectsThatTakesLongShowsTheBusyNoticeUntilItEnds()
+		{
+			using (new KeptDocument())
+			{
+				Layer layer = Core.Scene.Document.ActiveLayer;
+				bool shown = false;
+				// Objects are added until a redraw takes long on this machine (over a second).
+				for (int round = 0; round < 2 && !shown; round++)
+				{
+					for (int i = 0; i < 500000; i++)
+						layer.AddItem(new RectangleEntity(new Point3(i % 500 * 0.0004f - 0.1f, i / 500 % 500 * 0.0004f - 0.1f, 0), new Point3(i % 500 * 0.0004f - 0.0998f, i / 500 % 500 * 0.0004f - 0.0998f, 0)));
+					shown = RedrawShowsTheNotice();
+				}
+				Assert.True(shown);
+			}
 		}
 
 		[Fact]

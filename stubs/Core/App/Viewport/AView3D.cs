@@ -1,6 +1,7 @@
 // Stand-in for the application core (LANDEFEN.Components.Viewport.ViewPanelAPI); not part of the product.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
@@ -16,17 +17,31 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 	/// A view onto the page. Page coordinates have their origin at the page centre with Y up;
 	/// the view shows the page point Center in the middle of its window, at ZoomFactor times
 	/// PixelsPerUnit pixels per page unit. The drawing happens in a child window (Controls[0],
-	/// the SceneVisualizer's Window); each paint is reported as an evaluation through
-	/// EvaluationEvent. The mouse goes to the base command mode of App.CommandModeManager.
+	/// the SceneVisualizer's Window). A redraw asked for (by invalidating the window) draws the
+	/// scene into a picture the window then shows, and is reported as an evaluation through
+	/// EvaluationEvent: its start, its progress and its end. A redraw that takes long (many
+	/// objects) goes on in steps with the program's messages handled between them, the window
+	/// showing the last whole picture until it ends; a redraw asked for meanwhile follows it.
+	/// The mouse goes to the base command mode of App.CommandModeManager.
 	/// </summary>
 	public class AView3D : UserControl
 	{
 		private static readonly List<AView3D> msViews = new List<AView3D>();
 
+		/// <summary>How long a redraw draws before it lets the program handle its messages.</summary>
+		private const int kStepMilliseconds = 25;
+
 		private readonly ViewWindow mWindow;
 		private readonly SceneVisualizer mSceneVisualizer;
 		private float mZoomFactor = 1f;
 		private PointF mCenter = PointF.Empty;
+		private Bitmap mPicture;
+		private Bitmap mNextPicture;
+		private Graphics mNextGraphics;
+		private IEnumerator<float> mRedraw;
+		private Timer mStepTimer;
+		private bool mRedrawAsked = true;
+		private bool mShowingPicture;
 
 		public event EventHandler ZoomFactorChanged;
 		public event EventHandler<EvaluationEventArgs> EvaluationEvent;
@@ -114,9 +129,10 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 			return App.DisplayManager.HitTestSceneRegion(mSceneVisualizer, 1, region, needFullList);
 		}
 
-		/// <summary>Draws the scene in client coordinates; progress (0..1) may be reported through ReportProgress.</summary>
-		protected virtual void PaintScene(Graphics g)
+		/// <summary>Draws the scene in client coordinates, piece by piece, giving the progress (0..1) after each piece.</summary>
+		protected virtual IEnumerable<float> PaintScene(Graphics g)
 		{
+			yield break;
 		}
 
 		/// <summary>Called when the mouse is pressed in the view, before the command mode gets it.</summary>
@@ -124,9 +140,71 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 		{
 		}
 
-		protected void ReportProgress(float progress)
+		/// <summary>Begins drawing the scene into the next picture.</summary>
+		private void StartRedraw()
 		{
-			RaiseEvaluation(EvaluationEventArgs.EventType.Progress, progress);
+			mRedrawAsked = false;
+			Size size = new Size(Math.Max(1, mWindow.ClientSize.Width), Math.Max(1, mWindow.ClientSize.Height));
+			if (mNextPicture == null || mNextPicture.Size != size)
+			{
+				if (mNextPicture != null)
+				{
+					mNextPicture.Dispose();
+				}
+				mNextPicture = new Bitmap(size.Width, size.Height);
+			}
+			mNextGraphics = Graphics.FromImage(mNextPicture);
+			RaiseEvaluation(EvaluationEventArgs.EventType.EvaluationStart, 0f);
+			mRedraw = PaintScene(mNextGraphics).GetEnumerator();
+			Step(false);
+		}
+
+		/// <summary>
+		/// Draws on until the redraw ends or has taken a step's time; then the rest follows on a
+		/// timer, after the messages and timers waiting. An ended redraw's picture is shown (when
+		/// not painting already).
+		/// </summary>
+		private void Step(bool show)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (mRedraw.MoveNext())
+			{
+				RaiseEvaluation(EvaluationEventArgs.EventType.Progress, mRedraw.Current);
+				if (watch.ElapsedMilliseconds >= kStepMilliseconds)
+				{
+					if (mStepTimer == null)
+					{
+						mStepTimer = new Timer();
+						mStepTimer.Interval = 1;
+						mStepTimer.Tick += delegate
+						{
+							mStepTimer.Stop();
+							Step(true);
+						};
+					}
+					mStepTimer.Start();
+					return;
+				}
+			}
+			EndRedraw();
+			Bitmap shown = mPicture;
+			mPicture = mNextPicture;
+			mNextPicture = shown;
+			if (show)
+			{
+				mShowingPicture = true;
+				mWindow.Invalidate();
+				mShowingPicture = false;
+			}
+		}
+
+		private void EndRedraw()
+		{
+			mRedraw.Dispose();
+			mRedraw = null;
+			mNextGraphics.Dispose();
+			mNextGraphics = null;
+			RaiseEvaluation(EvaluationEventArgs.EventType.EvaluationEnd, 1f);
 		}
 
 		private void RaiseEvaluation(EvaluationEventArgs.EventType type, float progress)
@@ -142,6 +220,22 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 			if (disposing)
 			{
 				msViews.Remove(this);
+				if (mStepTimer != null)
+				{
+					mStepTimer.Dispose();
+				}
+				if (mRedraw != null)
+				{
+					EndRedraw();
+				}
+				if (mPicture != null)
+				{
+					mPicture.Dispose();
+				}
+				if (mNextPicture != null)
+				{
+					mNextPicture.Dispose();
+				}
 			}
 			base.Dispose(disposing);
 		}
@@ -203,17 +297,27 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 				}
 			}
 
+			/// <summary>Asks for a redraw, unless the view only shows the picture it drew.</summary>
+			protected override void OnInvalidated(InvalidateEventArgs e)
+			{
+				base.OnInvalidated(e);
+				if (!mView.mShowingPicture)
+				{
+					mView.mRedrawAsked = true;
+				}
+			}
+
+			/// <summary>Starts the redraw asked for (when none is under way) and shows the last whole picture.</summary>
 			protected override void OnPaint(PaintEventArgs e)
 			{
 				base.OnPaint(e);
-				mView.RaiseEvaluation(EvaluationEventArgs.EventType.EvaluationStart, 0f);
-				try
+				if (mView.mRedrawAsked && mView.mRedraw == null)
 				{
-					mView.PaintScene(e.Graphics);
+					mView.StartRedraw();
 				}
-				finally
+				if (mView.mPicture != null)
 				{
-					mView.RaiseEvaluation(EvaluationEventArgs.EventType.EvaluationEnd, 1f);
+					e.Graphics.DrawImageUnscaled(mView.mPicture, 0, 0);
 				}
 			}
 		}

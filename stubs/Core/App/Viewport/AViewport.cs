@@ -121,13 +121,13 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 			SceneVisualizer.Window.Focus();
 		}
 
-		protected override void PaintScene(Graphics g)
+		protected override IEnumerable<float> PaintScene(Graphics g)
 		{
 			g.Clear(SystemColors.AppWorkspace);
 			Document document = ActiveDocument;
 			if (document == null)
 			{
-				return;
+				yield break;
 			}
 
 			SizeF page = document.PageSize;
@@ -166,7 +166,7 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 						g.DrawRectangle(pen, min.X, min.Y, Math.Max(1f, max.X - min.X), Math.Max(1f, max.Y - min.Y));
 					}
 				}
-				ReportProgress((i + 1) / (float)entities.Count);
+				yield return (i + 1) / (float)entities.Count;
 			}
 
 			foreach (AManipulator manipulator in mManipulators)
