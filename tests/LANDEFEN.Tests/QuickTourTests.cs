@@ -159,6 +159,21 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void TheHelpMenuAsksWhetherTheUserTakesPartAndTheStartFollowsTheStoredAnswer()
+		{
+			GiveTheDomainAnEntryAssembly();
+			CIPManager cip = (CIPManager)Core.CIPManager;
+			MenuItem item = ModalSteps.Menu(mProgram.Form.Menu, "Help", "Customer Involvement Program...");
+			ModalSteps.Run(() => item.PerformClick(), ModalSteps.Answer("No"));
+			cip.InitCIP(App.TopLevelForm.Handle);
+			Assert.False(cip.CIPActive);
+			ModalSteps.Run(() => item.PerformClick(), ModalSteps.Answer("Yes"));
+			cip.InitCIP(App.TopLevelForm.Handle);
+			Assert.True(cip.CIPActive);
+			cip.UninitCIP();
+		}
+
+		[Fact]
 		public void TelemetryStaysOffWhenTheDebugFlagOrTheEnvironmentSaysSoAndOnlyThen()
 		{
 			GiveTheDomainAnEntryAssembly();

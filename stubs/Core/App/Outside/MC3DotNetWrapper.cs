@@ -1,8 +1,11 @@
 // Stand-in for the native telemetry wrapper (MC3DotNetWrapper); not part of the product.
 // Nothing leaves the machine: the facade only records, in memory, whether it was started and
-// which waypoints were reached.
+// which waypoints were reached, and keeps the user's opt-in answer in the user's defaults.
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
+using LANDEFEN.CoreApi;
+using LANDEFEN.UI.CustomControls;
 
 namespace MC3DotNetWrapper
 {
@@ -101,25 +104,20 @@ namespace MC3DotNetWrapper
 	}
 
 	/// <summary>
-	/// The telemetry session: active from Initialize to Uninitialize. Waypoints reached while
-	/// active are kept in Waypoints; the opt-in dialog is only counted, never shown.
+	/// The telemetry session: from Initialize to Uninitialize, and only while the user takes part
+	/// (the answer of the opt-in dialog, read at Initialize; a user never asked takes part).
+	/// Waypoints reached while active are kept in Waypoints.
 	/// </summary>
 	public static class mgMLFacade
 	{
+		private static bool msInitialized;
 		private static bool msActive;
 		private static readonly List<mgMLWaypoint> msWaypoints = new List<mgMLWaypoint>();
-		private static int msOptInRequests;
 
 		/// <summary>The waypoints recorded during this session, starting with the start-up one.</summary>
 		public static IList<mgMLWaypoint> Waypoints
 		{
 			get { return msWaypoints; }
-		}
-
-		/// <summary>How often the opt-in dialog was asked for.</summary>
-		public static int OptInRequests
-		{
-			get { return msOptInRequests; }
 		}
 
 		public static bool IsMC3Active()
@@ -131,16 +129,15 @@ namespace MC3DotNetWrapper
 			int languageLCID, uint crashCount, long totalTime, long userTime, bool debug, string serialNumber)
 		{
 			msWaypoints.Clear();
-			msActive = true;
-			msWaypoints.Add(startWaypoint);
+			msInitialized = true;
+			msActive = TakesPart;
+			WaypointReached(startWaypoint);
 		}
 
 		public static void Uninitialize(mgMLWaypoint shutdownWaypoint)
 		{
-			if (msActive)
-			{
-				msWaypoints.Add(shutdownWaypoint);
-			}
+			WaypointReached(shutdownWaypoint);
+			msInitialized = false;
 			msActive = false;
 		}
 
@@ -152,9 +149,33 @@ namespace MC3DotNetWrapper
 			}
 		}
 
+		/// <summary>
+		/// On demand (not at start-up, which only reads the stored answer): asks whether the user
+		/// takes part, stores the answer and lets the running session follow it.
+		/// </summary>
 		public static void DisplayOptInDialog(IntPtr owner, bool atStartup)
 		{
-			msOptInRequests++;
+			if (atStartup)
+			{
+				return;
+			}
+			DialogResult answer = V12MessageBox.Show(
+				"Do you want to take part in the Customer Involvement Program?\n\n" +
+				"While you take part, the program records which commands you use\nand which kinds of files you open and save. " +
+				"Nothing leaves this computer.\n\n" + (TakesPart ? "You take part now." : "You do not take part now."),
+				"Customer Involvement Program", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
+			if (answer == DialogResult.Cancel)
+			{
+				return;
+			}
+			Core.DefaultsManager.SetDefault("CustomerInvolvement", typeof(mgMLFacade), answer == DialogResult.Yes);
+			msActive = msInitialized && TakesPart;
+		}
+
+		/// <summary>The stored answer of the opt-in dialog; true while the user was never asked.</summary>
+		private static bool TakesPart
+		{
+			get { return (bool)Core.DefaultsManager.GetDefault("CustomerInvolvement", typeof(mgMLFacade), (object)true); }
 		}
 	}
 }
