@@ -53,6 +53,7 @@ namespace LANDEFEN.Host
 			FileTranslatorManager.RegisterFileTranslator(new DWGTranslator());
 			FileTranslatorManager.RegisterFileTranslator(new DWFTranslator());
 			FileTranslatorManager.RegisterFileTranslator(new DXFTranslator());
+			FileTranslatorManager.RegisterFileTranslator(new BitmapTranslator());
 
 			LoadPlugIn(typeof(AAppForm).Assembly);
 			LoadPlugIn(typeof(Program).Assembly);

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.UI.CustomControls;
@@ -203,6 +204,18 @@ namespace LANDEFEN.Host
 		protected override void Write(AEntityNode node, object value)
 		{
 			node.Name = (string)value;
+		}
+
+		/// <summary>Names the entities unless the name typed is blank or holds a character names may not have; the user is told why and the name shown again.</summary>
+		public override void SetValue(object value, List<object> nodeList)
+		{
+			if (CharactersChecker.ValidateInvalidCharacters((string)value, App.TopLevelForm, "An object's name cannot be blank.",
+				"An object's name cannot contain any of these characters: > < \\ \" / : ; ? * | , = `") != CharacterTypes.Valid)
+			{
+				UpdateUI();
+				return;
+			}
+			base.SetValue(value, nodeList);
 		}
 
 		private class Desc : APropertyClassDesc

@@ -7,12 +7,13 @@ using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.Appearances;
 using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.Kernel.V12Interfaces;
+using LANDEFEN.UI.UILib;
 using LANDEFEN.UI.UILib.ContentManagement;
 using LANDEFEN.UI.UILib.ContentManagement.FilterPredicate;
 
 namespace LANDEFEN.Host
 {
-	/// <summary>Includes the styles whose name contains a text, ignoring case.</summary>
+	/// <summary>Includes the styles whose name contains a text, ignoring case; the text may hold the wildcards of the UI's name match (commas are plain characters).</summary>
 	public class StyleNamePredicate : AStyleFilterPredicate
 	{
 		private string mText;
@@ -30,7 +31,7 @@ namespace LANDEFEN.Host
 		protected override bool IncludeStyle(IStyleMetadata data)
 		{
 			IAppearanceStyle style = data as IAppearanceStyle;
-			return style != null && style.Name != null && style.Name.IndexOf(mText, StringComparison.OrdinalIgnoreCase) >= 0;
+			return style != null && NameMatcher.IsMatch(style.Name, "*" + mText + "*", true, true);
 		}
 
 		public override bool Equals(AStyleFilterPredicate data)

@@ -18,10 +18,12 @@ namespace LANDEFEN.PlugIns.FileTranslators
 	{
 		private readonly PreviewInfoCollection<ILayoutInfo> mLayouts = new PreviewInfoCollection<ILayoutInfo>();
 		private readonly PlotStyleType mPlotStyleType;
+		private readonly string mFileName;
 
-		private CadDrawing(PlotStyleType plotStyleType)
+		private CadDrawing(PlotStyleType plotStyleType, string fileName)
 		{
 			mPlotStyleType = plotStyleType;
+			mFileName = fileName;
 		}
 
 		/// <summary>Reads the file's layouts; an IOException when it is not a file of the kind.</summary>
@@ -41,11 +43,11 @@ namespace LANDEFEN.PlugIns.FileTranslators
 			AUnitsConverter inches = Core.UnitsManager.InchesConverter;
 			if (extension == ".dwf")
 			{
-				CadDrawing sheet = new CadDrawing(PlotStyleType.None);
+				CadDrawing sheet = new CadDrawing(PlotStyleType.None, fileName);
 				sheet.mLayouts.Add(new Layout("Sheet 1", new SizeF(11f, 8.5f), false, inches, true, null));
 				return sheet;
 			}
-			CadDrawing drawing = new CadDrawing(PlotStyleType.ColorDependent);
+			CadDrawing drawing = new CadDrawing(PlotStyleType.ColorDependent, fileName);
 			drawing.mLayouts.Add(new Layout("Model", SizeF.Empty, true, inches, false, null));
 			drawing.mLayouts.Add(new Layout("Layout1", new SizeF(11f, 8.5f), false, inches, false, new Viewport("Viewport 1")));
 			return drawing;
@@ -56,9 +58,10 @@ namespace LANDEFEN.PlugIns.FileTranslators
 			get { return mLayouts; }
 		}
 
+		/// <summary>An AutoCAD drawing (not a DWF sheet) is previewed by the DWG thumbnail.</summary>
 		public bool UseCustomPreviewBox
 		{
-			get { return false; }
+			get { return mPlotStyleType != PlotStyleType.None; }
 		}
 
 		public PlotStyleType PlotStyleType
@@ -84,7 +87,46 @@ namespace LANDEFEN.PlugIns.FileTranslators
 
 		public APreviewBox GetCustomPreviewBox()
 		{
-			return null;
+			return new DwgPreviewBox(mFileName);
+		}
+
+		/// <summary>
+		/// The picture the file keeps of itself: its paper layout (the first layout with a page) as
+		/// a sheet in the page's proportions with its viewports side by side half an inch in; with
+		/// no paper layout, an empty sheet.
+		/// </summary>
+		public Image Thumbnail()
+		{
+			const int kSize = 160;
+			ILayoutInfo paper = null;
+			foreach (ILayoutInfo layout in mLayouts)
+			{
+				if (paper == null && !layout.PageSize.IsEmpty)
+				{
+					paper = layout;
+				}
+			}
+			SizeF page = paper != null ? paper.PageSize : new SizeF(11f, 8.5f);
+			float scale = (kSize - 20) / Math.Max(page.Width, page.Height);
+			RectangleF sheet = new RectangleF((kSize - page.Width * scale) / 2, (kSize - page.Height * scale) / 2, page.Width * scale, page.Height * scale);
+			Bitmap picture = new Bitmap(kSize, kSize);
+			using (Graphics g = Graphics.FromImage(picture))
+			{
+				g.Clear(Color.White);
+				g.DrawRectangle(Pens.Black, sheet.X, sheet.Y, sheet.Width, sheet.Height);
+				if (paper != null && paper.Viewports != null)
+				{
+					float inset = 0.5f * scale;
+					float width = (sheet.Width - inset) / paper.Viewports.Count - inset;
+					for (int i = 0; i < paper.Viewports.Count; i++)
+					{
+						RectangleF frame = new RectangleF(sheet.X + inset + i * (width + inset), sheet.Y + inset, width, sheet.Height - 2 * inset);
+						g.DrawRectangle(Pens.Gray, frame.X, frame.Y, frame.Width, frame.Height);
+						g.DrawString(paper.Viewports[i].Name, SystemFonts.DefaultFont, Brushes.Gray, frame);
+					}
+				}
+			}
+			return picture;
 		}
 
 		private class Viewport : IViewportInfo

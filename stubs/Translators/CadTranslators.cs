@@ -50,6 +50,12 @@ namespace LANDEFEN.PlugIns.FileTranslators
 		/// <summary>The user's choices (from the dialog when interactive), or null when cancelled.</summary>
 		protected abstract CadImportOptions Ask(CadDrawing drawing, Document document, bool open, bool interactive);
 
+		/// <summary>The picture the drawing keeps of its layout.</summary>
+		public override Image GetPreview(string fileName)
+		{
+			return CadDrawing.Read(fileName).Thumbnail();
+		}
+
 		public override Document OpenFile(string fileName, object options, bool interactive, bool showProgress)
 		{
 			CadDrawing drawing = CadDrawing.Read(fileName);

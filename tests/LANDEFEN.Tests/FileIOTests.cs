@@ -189,6 +189,69 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void ExportWritesThePageAsAPictureOfTheExportingTranslatorsAndTheDrawingKeepsItsName()
+		{
+			using (new KeptDocument())
+			{
+				Core.Scene.Document.PageSize = new SizeF(0.2f, 0.1f);
+				string name = Core.Scene.CurrentFileName;
+				Run(() => Menu(mProgram.Form.Menu, "File", "Export...").PerformClick(),
+					On<UI.UILib.FileDialog.ExportFileDialog>(d =>
+					{
+						Assert.Equal("Bitmap images (*.png;*.bmp;*.jpg)|*.png;*.bmp;*.jpg", d.Filter);
+						TypeFile(d, Path.Combine(mFolder, "page"));
+					}));
+				using (Bitmap picture = new Bitmap(Path.Combine(mFolder, "page.png")))
+					Assert.Equal(new Size(1181, 591), picture.Size);
+				Assert.Equal(name, Core.Scene.CurrentFileName);
+			}
+		}
+
+		[Fact]
+		public void TheFileMenuListsTheRecentFilesAndOpensTheOneChosen()
+		{
+			string file = Path.Combine(mFolder, "recent.irf");
+			using (new KeptDocument())
+			{
+				Document doc = Core.Scene.Document;
+				doc.PageSize = new SizeF(0.42f, 0.297f);
+				doc.SaveSceneFile(file);
+				App.MRUFileList.AddFile(file);
+				doc.PageSize = new SizeF(0.2794f, 0.2159f);
+				doc.ModifiedFlag = true;
+				MenuItem recent = Menu(mProgram.Form.Menu, "File", "Recent Files");
+				typeof(MenuItem).GetMethod("OnPopup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(recent, new object[] { EventArgs.Empty });
+				Run(() => Menu(recent, "1 " + file).PerformClick(), Answer("No"));
+				Assert.Equal(0.42f, doc.PageSize.Width, 3);
+				Assert.Equal(file, Core.Scene.CurrentFileName);
+			}
+		}
+
+		[Fact]
+		public void AFileDialogWithNoPanelOfItsOwnNamesTheChosenFileAndItsAttributes()
+		{
+			File.WriteAllText(Path.Combine(mFolder, "notes.txt"), "notes");
+			using (UI.UILib.FileDialog.FileDialog dialog = new UI.UILib.FileDialog.FileDialog())
+			{
+				dialog.InitialDirectory = mFolder;
+				Run(() => dialog.ShowDialog(), On<UI.UILib.FileDialog.FileDialog>(d =>
+				{
+					UI.UILib.FileDialog.FileBrowser browser = Get<UI.UILib.FileDialog.FileBrowser>(d, "mBrowserListView");
+					int eaten = 0;
+					UI.UILib.FileDialog.ShellIDList item;
+					UI.CustomControls.Win32.SFGAOF attributes = 0;
+					browser.ParseDisplayName(IntPtr.Zero, IntPtr.Zero, "notes.txt", ref eaten, out item, ref attributes);
+					browser.SelectItem(item);
+					Application.DoEvents();
+					string info = All(d.InfoPanel).OfType<TextBox>().Single().Text;
+					Assert.StartsWith("Name: notes.txt", info);
+					Assert.Contains("SFGAO_FILESYSTEM", info);
+					d.DialogResult = DialogResult.Cancel;
+				}));
+			}
+		}
+
+		[Fact]
 		public void SavingOverAFileAsksFirstAndUnsavedChangesCanStopAnOpen()
 		{
 			string file = Path.Combine(mFolder, "kept.irf");

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
@@ -131,6 +132,22 @@ namespace LANDEFEN.Tests
 			Core.UndoManager.Undo();
 			Assert.Equal("Box", r[0].Name);
 			Assert.Equal("Box", NameBox().Text);
+
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+			Core.ActiveUIContext.SelectionSet.Clear();
+			Core.UndoManager.Undo();
+		}
+
+		[Fact]
+		public void ANameWithACharacterNamesMayNotHaveIsRefusedWithAMessage()
+		{
+			RectangleEntity[] r = AddSelected("Box");
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+			System.Collections.Generic.List<string> messages = new System.Collections.Generic.List<string>();
+			ModalSteps.Run(() => Type(NameBox(), "Box:2"), ModalSteps.Answer("OK", messages));
+			Assert.Equal("Box", r[0].Name);
+			Assert.Equal("Box", NameBox().Text);
+			Assert.StartsWith("An object's name cannot contain", messages.Single());
 
 			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
 			Core.ActiveUIContext.SelectionSet.Clear();

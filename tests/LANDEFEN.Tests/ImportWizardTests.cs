@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -126,6 +127,25 @@ namespace LANDEFEN.Tests
 			Figure sheet = (Figure)Core.Scene.Document.Nodes.Last();
 			Assert.Equal("Sheet 1", sheet.Name);
 			Assert.False(OnlyLayer(sheet).Packed);
+		}
+
+		[Fact]
+		public void TheImportDialogPreviewsTheDrawingsPaperLayoutThroughTheDwgThumbnail()
+		{
+			Run(() => Menu(mProgram.Form.Menu, "File", "Import...").PerformClick(),
+				On<ImportFileDialog>(d => TypeFile(d, Path.Combine(mFolder, "site.dxf"))),
+				On<OpenImportDialog>(d =>
+				{
+					LayoutPaletteTree layouts = All(d).OfType<LayoutPaletteTree>().Single();
+					layouts.SelectedItem = layouts.FindAllTreeItems().OfType<LayoutPaletteTreeItem>().First(i => i.Text == "Layout1");
+					using (Bitmap preview = (Bitmap)All(d).OfType<DwgPreviewBox>().Single().Preview)
+					{
+						// The 11 by 8.5 inch sheet is drawn 140 pixels wide in the 160 pixel picture.
+						Assert.Equal(Color.Black.ToArgb(), preview.GetPixel(80, 26).ToArgb());
+						Assert.Equal(Color.White.ToArgb(), preview.GetPixel(80, 20).ToArgb());
+					}
+					d.DialogResult = DialogResult.Cancel;
+				}));
 		}
 
 		[Fact]

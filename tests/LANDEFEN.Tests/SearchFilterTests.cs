@@ -87,6 +87,17 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void AStyleNameSearchTakesTheWildcardsOfTheNameMatch()
+		{
+			IAppearanceStyle thick = NewStyle("Thick");
+			StyleSearchFilter filter = new StyleSearchFilter(new StyleNamePredicate("th?ck"), "Wildcard");
+			Manager.Add(filter);
+			Assert.Equal(new[] { "Thick" }, Found(filter));
+			Manager.Remove(filter);
+			RemoveStyle(thick);
+		}
+
+		[Fact]
 		public void OnlyLastingFiltersAreSavedAndAReadDocumentRefillsThem()
 		{
 			IAppearanceStyle thick = NewStyle("Thick");

@@ -3133,12 +3133,18 @@ namespace LANDEFEN.UI.UILib.FileDialog
 
         class FileInfoUI : IDisposable
         {
+            ShellIDListInfoPanel mInfoPanel;
+
             public FileInfoUI(FileDialog dialog)
             {
+                // The dialog's own information panel until a derived dialog sets its own.
+                mInfoPanel = new ShellIDListInfoPanel();
+                dialog.InfoPanel = mInfoPanel;
             }
 
             public void Dispose()
             {
+                mInfoPanel.Dispose();
             }
         }
         #endregion classes

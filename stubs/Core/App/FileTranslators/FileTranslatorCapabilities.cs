@@ -11,6 +11,8 @@ namespace LANDEFEN.Components.FileTranslatorAPI
 		Import = 2,
 		Save = 4,
 		/// <summary>The same as Save.</summary>
-		SaveFile = Save
+		SaveFile = Save,
+		/// <summary>Writes the document to a file of another kind (File > Export); the document keeps its file.</summary>
+		Export = 8
 	}
 }

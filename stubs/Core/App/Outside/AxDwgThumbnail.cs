@@ -1,9 +1,11 @@
 // Stand-in for the ActiveX DWG thumbnail control (AxDWGTHUMBNAILLib.AxDwgThumbnail); not part of
-// the product. A plain control that keeps the values it is given and shows nothing: there is no
-// DWG reader on this machine, so Picture stays empty.
+// the product. A plain control that keeps the values it is given; its Picture is the one the
+// stand-in drawing reader draws of the file's layout, asked through the file's translator.
 using System.ComponentModel;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
+using LANDEFEN.Components.FileTranslatorAPI;
 
 namespace AxDWGTHUMBNAILLib
 {
@@ -24,10 +26,18 @@ namespace AxDWGTHUMBNAILLib
 			set { mDwgFileName = value; }
 		}
 
-		/// <summary>The drawing's preview; none without a DWG reader.</summary>
+		/// <summary>The drawing's preview, or null without a file or a translator that opens it.</summary>
 		public Image Picture
 		{
-			get { return null; }
+			get
+			{
+				if (string.IsNullOrEmpty(mDwgFileName))
+				{
+					return null;
+				}
+				AFileTranslator translator = FileTranslatorManager.GetFileTranslator(Path.GetExtension(mDwgFileName).TrimStart('.'), FileTranslatorCapabilities.Open);
+				return translator == null ? null : translator.GetPreview(mDwgFileName);
+			}
 		}
 
 		[Browsable(false)]
