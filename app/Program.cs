@@ -53,6 +53,7 @@ namespace LANDEFEN.Host
 			FileTranslatorManager.RegisterFileTranslator(new DWGTranslator());
 			FileTranslatorManager.RegisterFileTranslator(new DWFTranslator());
 			FileTranslatorManager.RegisterFileTranslator(new DXFTranslator());
+			FileTranslatorManager.RegisterFileTranslator(new BitmapTranslator());
 
 			LoadPlugIn(typeof(AAppForm).Assembly);
 			LoadPlugIn(typeof(Program).Assembly);
@@ -80,7 +81,7 @@ namespace LANDEFEN.Host
 			// controls find it there.
 			LANDEFEN.CoreApi.SceneGraph.Document document = Core.Scene.Document;
 			// The document's viewport; the desktop's view frame shows it.
-			App.ActiveViewport = new LANDEFEN.Components.Viewport.ViewPanelAPI.AViewport();
+			App.ActiveViewport = ViewportClassDesc.Watched(new LANDEFEN.Components.Viewport.ViewPanelAPI.AViewport());
 			DesktopManager.CurDesktop = DesktopManager.StandardFile;
 
 			PaletteManager palettes = msPalettes = new PaletteManager();

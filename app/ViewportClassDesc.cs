@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using LANDEFEN.Components.Viewport.ViewPanelAPI;
 using LANDEFEN.CoreApi;
 using LANDEFEN.UI.UILib;
+using LANDEFEN.UI.UILib.PerformanceTunning;
 
 namespace LANDEFEN.Host
 {
@@ -38,7 +39,15 @@ namespace LANDEFEN.Host
 			{
 				return viewport;
 			}
-			return new AViewport();
+			return Watched(new AViewport());
+		}
+
+		/// <summary>A viewport, watched by a busy notice for its long redraws while it lives.</summary>
+		public static AViewport Watched(AViewport viewport)
+		{
+			CanvasWorkingMonitor monitor = new CanvasWorkingMonitor(viewport);
+			viewport.Disposed += delegate { monitor.Dispose(); };
+			return viewport;
 		}
 
 		public override ClassDesc ClassDesc
