@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using LANDEFEN.UI.CustomControls.CommonTabControl;
 using Xunit;
@@ -67,6 +68,28 @@ namespace LANDEFEN.Tests
 			Assert.Equal("Styles", tabs.SelectedTab.Text);
 			tabs.TabPages.Clear();
 			Assert.Null(tabs.SelectedTab);
+		}
+
+		[Fact]
+		public void MenuMovesAndClosesTheRightClickedPage()
+		{
+			CommonTabControl tabs = new CommonTabControl();
+			foreach (string name in new[] { "Layers", "Styles", "Symbols" })
+				tabs.TabPages.Add(new CommonTabPage(name));
+			using (Form form = ShowIn(tabs))
+			{
+				Point styles = HeaderOf(tabs.HitTest, 1);
+				UserInput.Mouse(tabs.Controls[1], "Up", MouseButtons.Right, styles.X, styles.Y);
+				Assert.Equal(1, tabs.ClickedTabPageIndex);
+
+				tabs.MoveRightMenuItem.PerformClick();
+				Assert.Equal(new[] { "Layers", "Symbols", "Styles" }, tabs.TabPages.Select(p => p.Text));
+				// The clicked place stays 1, now the page "Symbols".
+				tabs.MoveLeftMenuItem.PerformClick();
+				Assert.Equal(new[] { "Symbols", "Layers", "Styles" }, tabs.TabPages.Select(p => p.Text));
+				tabs.CloseMenuItem.PerformClick();
+				Assert.Equal(new[] { "Symbols", "Styles" }, tabs.TabPages.Select(p => p.Text));
+			}
 		}
 
 		[Fact]

@@ -167,10 +167,13 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
 
         private void VirtualCloseMenuItemClick(object sender, EventArgs e)
         {
+            mTabList.RemoveAt(ClickedTabPageIndex);
         }
 
         private void VirtualMoveLeftMenuItemClick(object sender, EventArgs e)
         {
+            if (ClickedTabPageIndex > 0)
+                mTabList.Move(ClickedTabPageIndex, ClickedTabPageIndex - 1);
         }
 
         private void VirtualMoveLeftMenuItemPopup(object sender, EventArgs e)
@@ -179,6 +182,8 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
 
         private void VirtualMoveRightMenuItemClick(object sender, EventArgs e)
         {
+            if (ClickedTabPageIndex < mTabList.Count - 1)
+                mTabList.Move(ClickedTabPageIndex, ClickedTabPageIndex + 1);
         }
 
         private void VirtualMoveRightMenuItemPopup(object sender, EventArgs e)
