@@ -1,4 +1,4 @@
-// The CustomControls example: its main window, one button and page per control; not part of the product.
+// The CustomControls example: its main window, one button and page per control or group of simple controls; not part of the product.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -15,8 +15,8 @@ namespace LANDEFEN.CustomControlsExample
 {
 	/// <summary>
 	/// Buttons on the left pick a page on the right; each page shows one control of the library
-	/// (or opens its window) built through the control's public members. The line at the bottom
-	/// reports what the controls raise.
+	/// (or opens its window), or several simple ones, built through the controls' public members.
+	/// The line at the bottom reports what the controls raise.
 	/// </summary>
 	class ExampleForm : Form
 	{
@@ -63,6 +63,9 @@ namespace LANDEFEN.CustomControlsExample
 			AddPart("Message box", BuildMessageBoxPage);
 			AddPart("Wizard", BuildWizardPage);
 			AddPart("List view", BuildListViewPage);
+			AddPart("Boxes and buttons", BuildBoxesPage);
+			AddPart("Panels and menus", BuildPanelsPage);
+			AddPart("Palette", BuildPalettePage);
 		}
 
 		protected override void OnLoad(EventArgs e)
@@ -77,7 +80,7 @@ namespace LANDEFEN.CustomControlsExample
 		{
 			Button button = new Button();
 			button.Text = name;
-			button.Size = new Size(190, 34);
+			button.Size = new Size(190, 30);
 			button.TextAlign = ContentAlignment.MiddleLeft;
 			button.Click += delegate { ShowPart(button); };
 			mBuilders[button] = builder;
@@ -143,6 +146,30 @@ namespace LANDEFEN.CustomControlsExample
 			return row;
 		}
 
+		/// <summary>
+		/// Fills the rest of the page with a column of rows laid out by the library's auto layout,
+		/// and a scroll bar at its right that scrolls the column.
+		/// </summary>
+		private static WidgetPanel AddWidgets(Panel page)
+		{
+			AutoLayoutPanel body = new AutoLayoutPanel(AutoLayoutPanelStyle.Row);
+			body.Dock = DockStyle.Fill;
+			page.Controls.Add(body);
+			body.BringToFront();
+			AutoLayoutVScrollBar scroll = new AutoLayoutVScrollBar();
+			scroll.SmallChange = UIInfo.RowHeight(1);
+			body.AddControlRightTopBottom(scroll, 17);
+			WidgetPanel widgets = new WidgetPanel();
+			body.AddControlLeftRightTopBottom(widgets);
+			scroll.ValueChanged += delegate
+			{
+				widgets.ScrollOffset = -scroll.Value;
+				widgets.PerformLayout();
+			};
+			widgets.Layout += delegate { scroll.Maximum = Math.Max(0, widgets.TotalGridHeight - widgets.Height + scroll.LargeChange); };
+			return widgets;
+		}
+
 		private static Button NewButton(string text, EventHandler click)
 		{
 			Button button = new Button();
@@ -171,8 +198,10 @@ namespace LANDEFEN.CustomControlsExample
 		{
 			Panel page = NewPage("Node graph editor (SchematicControl)",
 				"Left button: the mode picked on the toolbar. Select: click a node, Ctrl+click adds or removes, drag on empty space for a rectangle. " +
-				"Move: drag a node (or the selection). Select wire: click a wire. Middle button drag pans, Shift + middle drag zooms.");
+				"Move: drag a node (or the selection). Select wire: click a wire. Middle button drag pans, Shift + middle drag zooms. " +
+				"The second row adds a node, wires two selected nodes (the first picked feeds the second) and deletes the selected nodes and wires.");
 			FlowLayoutPanel toolbar = AddRow(page, false);
+			FlowLayoutPanel editRow = AddRow(page, false);
 
 			mSchematic = new SchematicControl();
 			mSchematic.Dock = DockStyle.Fill;
@@ -193,6 +222,43 @@ namespace LANDEFEN.CustomControlsExample
 				mSchematic.ScrollToCenter(new Point(r.Left + r.Width / 2, r.Top + r.Height / 2));
 			}));
 			toolbar.Controls.Add(NewButton("Grid", delegate { mSchematic.ShowGrid = !mSchematic.ShowGrid; }));
+			int added = 0;
+			editRow.Controls.Add(NewButton("Add node", delegate
+			{
+				ExampleNode node = new ExampleNode("Node " + (++added), Color.LightGray,
+					mSchematic.TransformFromView(new Point(mSchematic.Width / 2, mSchematic.Height / 2)));
+				mSchematic.AddNode(node);
+				mSchematic.ClearSelection();
+				mSchematic.SelectNode(node);
+			}));
+			editRow.Controls.Add(NewButton("Wire selected", delegate
+			{
+				List<ASVNode> nodes = SelectedNodes();
+				if (nodes.Count != 2)
+				{
+					Log("Select two nodes to wire them (click one, Ctrl+click the other)");
+					return;
+				}
+				string name = nodes[0].Tag + "-" + nodes[1].Tag;
+				mSchematic.AddWire(new BezierWire(nodes[0], nodes[1], name));
+				Log("Wire " + name + " added");
+			}));
+			editRow.Controls.Add(NewButton("Delete selected", delegate
+			{
+				// A deleted node takes its wires with it, so the selected wires go first.
+				List<string> names = new List<string>();
+				foreach (ASVWire wire in SelectedWires())
+				{
+					mSchematic.DeleteWire(wire);
+					names.Add(wire.Name);
+				}
+				foreach (ASVNode node in SelectedNodes())
+				{
+					mSchematic.DeleteNode(node);
+					names.Add((string)node.Tag);
+				}
+				Log("Deleted: " + (names.Count == 0 ? "nothing is selected" : string.Join(", ", names.ToArray())));
+			}));
 
 			ExampleNode image = new ExampleNode("Image", Color.LightSkyBlue, new Point(0, -150));
 			ExampleNode noise = new ExampleNode("Noise", Color.Plum, new Point(220, -150));
@@ -226,11 +292,8 @@ namespace LANDEFEN.CustomControlsExample
 				else if (mSchematic.LeftCommandMode is SelectWireCMode)
 				{
 					List<string> wires = new List<string>();
-					foreach (ASVNode node in mSchematic.Nodes)
-						if (node.InputWires != null)
-							foreach (ASVWire wire in node.InputWires)
-								if (wire.Selected)
-									wires.Add(wire.Name);
+					foreach (ASVWire wire in SelectedWires())
+						wires.Add(wire.Name);
 					Log("Selected wires: " + (wires.Count == 0 ? "none" : string.Join(", ", wires.ToArray())));
 				}
 			};
@@ -241,6 +304,28 @@ namespace LANDEFEN.CustomControlsExample
 					mSchematic.JumpToCenter(new Point(110, 45));
 			};
 			return page;
+		}
+
+		private List<ASVNode> SelectedNodes()
+		{
+			List<ASVNode> nodes = new List<ASVNode>();
+			foreach (ASVNode node in mSchematic.SelectionSet)
+				nodes.Add(node);
+			return nodes;
+		}
+
+		/// <summary>
+		/// Each wire is listed once, among the input wires of its source node.
+		/// </summary>
+		private List<ASVWire> SelectedWires()
+		{
+			List<ASVWire> wires = new List<ASVWire>();
+			foreach (ASVNode node in mSchematic.Nodes)
+				if (node.InputWires != null)
+					foreach (ASVWire wire in node.InputWires)
+						if (wire.Selected)
+							wires.Add(wire);
+			return wires;
 		}
 
 		private void LogView()
@@ -290,28 +375,15 @@ namespace LANDEFEN.CustomControlsExample
 			{
 				Log("CommonTabControl: selected page " + e.Index + (tabs.SelectedTab != null ? " (" + tabs.SelectedTab.Text + ")" : ""));
 			};
-			// The control leaves its context menu to the caller, who acts on the right-clicked page.
-			ContextMenu menu = new ContextMenu();
-			menu.MenuItems.Add("Close", delegate
+			// Each control offers Close, Move left and Move right for the right-clicked page.
+			tabs.ContextMenu.MenuItems.AddRange(new MenuItem[] { tabs.CloseMenuItem, tabs.MoveLeftMenuItem, tabs.MoveRightMenuItem });
+			tabs.TabPages.BindingListChanged += delegate
 			{
-				int index = tabs.ClickedTabPageIndex;
-				string text = tabs.TabPages[index].Text;
-				tabs.TabPages.RemoveAt(index);
-				Log("CommonTabControl: closed " + text);
-			});
-			menu.MenuItems.Add("Move left", delegate
-			{
-				int index = tabs.ClickedTabPageIndex;
-				if (index > 0)
-					tabs.TabPages.Move(index, index - 1);
-			});
-			menu.MenuItems.Add("Move right", delegate
-			{
-				int index = tabs.ClickedTabPageIndex;
-				if (index < tabs.TabPages.Count - 1)
-					tabs.TabPages.Move(index, index + 1);
-			});
-			tabs.ContextMenu = menu;
+				List<string> order = new List<string>();
+				foreach (CommonTabPage tabPage in tabs.TabPages)
+					order.Add(tabPage.Text);
+				Log("CommonTabControl pages: " + string.Join(", ", order.ToArray()));
+			};
 			FlowLayoutPanel newRow = new FlowLayoutPanel();
 			newRow.Dock = DockStyle.Bottom;
 			newRow.Height = 34;
@@ -334,9 +406,7 @@ namespace LANDEFEN.CustomControlsExample
 			foreach (string name in new string[] { "General", "Display", "Files", "Units", "Advanced" })
 				oldTabs.TabPages.Add(NewTabPage(name));
 			oldTabs.IsAllowReorder = true;
-			oldTabs.ContextMenu.MenuItems.Add(oldTabs.CloseMenuItem);
-			oldTabs.ContextMenu.MenuItems.Add(oldTabs.MoveLeftMenuItem);
-			oldTabs.ContextMenu.MenuItems.Add(oldTabs.MoveRightMenuItem);
+			oldTabs.ContextMenu.MenuItems.AddRange(new MenuItem[] { oldTabs.CloseMenuItem, oldTabs.MoveLeftMenuItem, oldTabs.MoveRightMenuItem });
 			oldTabs.SelectedIndexChanged += delegate(object sender, ItemSelectedEventArgs e)
 			{
 				Log("OldCommonTabControl: selected page " + e.Index);
@@ -806,9 +876,10 @@ namespace LANDEFEN.CustomControlsExample
 
 		private Control BuildListViewPage()
 		{
-			Panel page = NewPage("List view (CommonListView)",
+			Panel page = NewPage("List view (CommonListView, ComboDropDownMenu)",
 				"Click an item to select it, Ctrl+click or drag on empty space to select more, arrow keys move the selection. " +
-				"F2 (or a second slow click) renames the selected item; a name that is already taken is refused.");
+				"F2 (or a second slow click) renames the selected item; a name that is already taken is refused. The menu picks the view " +
+				"(one-row views scroll sideways; the button view has a button on each row); its last entry is a command that switches the icon size.");
 			FlowLayoutPanel row = AddRow(page, false);
 			CommonListView list = new CommonListView();
 			list.Dock = DockStyle.Fill;
@@ -819,13 +890,20 @@ namespace LANDEFEN.CustomControlsExample
 			list.ViewModes.Add(new OneColumnIconTextModeDesc());
 			list.ViewModes.Add(new MultiColumnIconTextModeDesc());
 			list.ViewModes.Add(new IconOnlyModeDesc());
+			list.ViewModes.Add(new OneRowIconTextModeDesc());
+			list.ViewModes.Add(new IconOnlyOneRowDesc());
+			list.ViewModes.Add(new ExampleButtonModeDesc(delegate(object sender, ListViewButtonClickEventArgs e) { Log(e.ButtonInfo.ToolTipText); }));
+			// A press on an item's button is taken by the button: it neither selects nor renames the item.
+			list.SpecialRegionMouseDown += delegate { };
 			list.IconSizes.Add(new Size(32, 32));
+			list.IconSizes.Add(new Size(48, 48));
 			list.IconSizes.SelectedIndex = 0;
 			list.ViewModes.SelectedIndex = 0;
 			string[] names = { "Walls", "Doors", "Windows", "Furniture", "Dimensions", "Text", "Grid", "Plants", "Lights", "Pipes" };
 			Color[] colors = { Color.SteelBlue, Color.Peru, Color.SkyBlue, Color.OliveDrab, Color.Crimson, Color.DimGray, Color.Silver, Color.ForestGreen, Color.Gold, Color.Teal };
-			for (int i = 0; i < names.Length; i++)
-				list.Items.Add(new ExampleItem(list, names[i], colors[i]));
+			// Each name twice, for two floors: more items than one row holds.
+			for (int i = 0; i < 2 * names.Length; i++)
+				list.Items.Add(new ExampleItem(list, names[i % names.Length] + (i < names.Length ? "" : " 2"), colors[i % names.Length]));
 			list.SelectedIndexChanged += delegate
 			{
 				List<string> selected = new List<string>();
@@ -844,17 +922,218 @@ namespace LANDEFEN.CustomControlsExample
 					}
 				Log("Renamed \"" + e.OriginalName + "\" to \"" + e.NewName + "\"");
 			};
-			ComboBox mode = new ComboBox();
-			mode.DropDownStyle = ComboBoxStyle.DropDownList;
-			mode.Width = 200;
-			foreach (AViewModeDesc desc in list.ViewModes)
-				mode.Items.Add(desc.UIName);
+			// A menu in a combo box: choosing an entry runs it; the separator is skipped and the command
+			// entry runs without staying chosen.
+			ComboDropDownMenu mode = new ComboDropDownMenu();
+			mode.Width = 220;
+			mode.MaxDropDownItems = 10;
+			for (int i = 0; i < list.ViewModes.Count; i++)
+			{
+				int index = i;
+				ComboDropdownMenuItem item = new ComboDropdownMenuItem(list.ViewModes[i].UIName);
+				item.Click += delegate
+				{
+					list.ViewModes.SelectedIndex = index;
+					Log("View: " + list.ViewModes[index].UIName);
+				};
+				mode.CommonItems.Add(item);
+			}
+			mode.CommonItems.Add(new ComboDropDownMenuSeparatorItem());
+			ComboDropDownCommandMenuItem iconSize = new ComboDropDownCommandMenuItem("Switch the icon size");
+			iconSize.Click += delegate { list.IconSizes.SelectedIndex = 1 - list.IconSizes.SelectedIndex; };
+			mode.CommonItems.Add(iconSize);
 			mode.SelectedIndex = 0;
-			mode.SelectedIndexChanged += delegate { list.ViewModes.SelectedIndex = mode.SelectedIndex; };
 			row.Controls.Add(NewLabel("View:"));
 			row.Controls.Add(mode);
 			page.Controls.Add(list);
 			list.BringToFront();
+			return page;
+		}
+
+		#endregion
+
+		#region Boxes and buttons
+
+		private Control BuildBoxesPage()
+		{
+			Panel page = NewPage("Boxes and buttons (SearchTextBox, ResetTextBox, SliderButton, VariationButton, ...)",
+				"Type a search: the V12ComboBox lists the layers that start with it. The name box's button empties it. Drag across the " +
+				"slider button or type a number and Enter. The bolt turns variation on and off. V12RichTextBox text shows in the RTFTextEntry " +
+				"below; the buttons bold it or show it in a CustomMessageBox, the label shows the name in a V12ToolTipWindow. The " +
+				"AutoLayoutVScrollBar scrolls rows that do not fit.");
+			WidgetPanel widgets = AddWidgets(page);
+			string[] layers = { "Walls", "Doors", "Windows", "Furniture", "Dimensions", "Text", "Grid", "Plants" };
+
+			SearchTextBox search = new SearchTextBox();
+			search.BackgroundString = "Search layers";
+			V12ComboBox found = new V12ComboBox();
+			found.DropDownStyle = ComboBoxStyle.DropDownList;
+			search.SearchStringChanged += delegate
+			{
+				// A search string ends with "*": it asks for the names that start with the text.
+				string start = search.SearchString.TrimEnd('*');
+				found.Items.Clear();
+				foreach (string layer in layers)
+					if (layer.StartsWith(start, StringComparison.OrdinalIgnoreCase))
+						found.Items.Add(layer);
+				if (found.Items.Count > 0)
+					found.SelectedIndex = 0;
+				Log("Search \"" + search.SearchString + "\": " + found.Items.Count + " layers");
+			};
+			widgets.Append(new Control[] { NewLabel("Search:"), search, found }, new int[] { 90, 170, 170 });
+
+			ResetTextBox name = new ResetTextBox();
+			name.Text = "Layer 1";
+			name.TextChanged += delegate { Log("Name: \"" + name.Text + "\""); };
+			widgets.Append(new Control[] { NewLabel("Name:"), name }, new int[] { 90, 200 });
+
+			SliderButton slider = new SliderButton();
+			slider.Text = "Opacity %";
+			slider.Minimum = 0;
+			slider.Maximum = 100;
+			slider.Value = 50;
+			slider.ValueChanged += delegate { Log("Slider button: " + slider.Value); };
+			widgets.Append(slider, 290);
+
+			VariationButton variation = new VariationButton();
+			EventHandler logVariation = delegate { Log("Variation " + (variation.VariationState ? "on, " + variation.Value + " %" : "off")); };
+			variation.VariationStateChanged += logVariation;
+			variation.ValueChanged += logVariation;
+			widgets.Append(variation, 120);
+
+			V12RichTextBox rich = new V12RichTextBox();
+			SummaryPanel summary = new SummaryPanel();
+			RTFTextEntry entry = summary.AddRtfText();
+			rich.TextChanged += delegate { entry.RTFText = rich.Rtf; };
+			widgets.Append(rich, 430, 70);
+			widgets.Append(summary, 430, 30);
+
+			Button bold = NewButton("Bold", delegate
+			{
+				rich.SelectionFont = new Font(rich.Font, rich.SelectionFont.Bold ? FontStyle.Regular : FontStyle.Bold);
+			});
+			Button message = NewButton("Message box", delegate
+			{
+				using (CustomMessageBox box = new CustomMessageBox())
+				{
+					box.Caption = "CustomMessageBox";
+					box.Message = rich.Text;
+					box.ShowDialog(this);
+				}
+			});
+			// A new tip window each time, so that it opens above the main window.
+			Label hover = NewLabel("Rest the pointer here");
+			V12ToolTipWindow tip = null;
+			hover.MouseEnter += delegate
+			{
+				tip = new V12ToolTipWindow(hover);
+				tip.ToolTip = "Name: " + name.Text;
+				tip.ClientSize = tip.Content.PreferredSize + tip.Padding.Size;
+				tip.SetLocation(hover.PointToScreen(new Point(0, hover.Height)));
+				tip.ShowFlyout(hover);
+			};
+			hover.MouseLeave += delegate
+			{
+				tip.HideFlyout();
+				tip.Dispose();
+			};
+			widgets.Append(new Control[] { bold, message, hover }, new int[] { 90, 120, 170 });
+			return page;
+		}
+
+		#endregion
+
+		#region Panels and menus
+
+		private Control BuildPanelsPage()
+		{
+			Panel page = NewPage("Panels and menus (CommonGroupBox, MenuPanel, VisualMenuPanel, ResizablePanel, ...)",
+				"The CommonGroupBox's list picks the menu it shows (MenuPanel or VisualMenuPanel) and its button folds it up or opens it; " +
+				"click a menu entry to choose it. Drag the right or bottom edge (the blue band) of the ResizablePanel to resize it: the " +
+				"RoundRectPanel's border and the V12PictureBox follow.");
+			WidgetPanel widgets = AddWidgets(page);
+
+			MenuPanel menu = new MenuPanel();
+			menu.Name = "Menu panel";
+			foreach (string text in new string[] { "Copy", "Paste", "Delete" })
+			{
+				string entry = text;
+				menu.Items.Add(new MenuPanelItem(text, null, delegate { Log("Menu panel: " + entry); }, Keys.None));
+			}
+			// The visual menu panel takes in its items when it loads; the layout after that shares its height among them.
+			VisualMenuPanel visual = new VisualMenuPanel();
+			visual.Name = "Visual menu panel";
+			visual.Load += delegate { visual.PerformLayout(); };
+			foreach (string[] entry in new string[][] { new string[] { "New drawing", "Start from an empty page." },
+				new string[] { "Open drawing", "Open a drawing file." }, new string[] { "Recent drawing", "Open the last drawing again." } })
+			{
+				VisualMenuPanelItem item = new VisualMenuPanelItem();
+				item.MenuName = entry[0];
+				item.MenuDescription = entry[1];
+				item.ItemClick += delegate { Log("Visual menu panel: " + item.MenuName); };
+				visual.MenuItems.Add(item);
+			}
+			CommonGroupBox group = new CommonGroupBox();
+			group.Caption = "Menus";
+			group.AddPanel(menu);
+			group.AddPanel(visual);
+			group.SelectedIndexChanged += delegate
+			{
+				Log("Group box shows the " + (group.Controls.GetChildIndex(menu) < group.Controls.GetChildIndex(visual) ? menu.Name : visual.Name));
+			};
+			// In the layout panel the group box keeps the height the panel gives it, so a fold or unfold hands the panel its new height.
+			group.HeightChanging += delegate(object sender, CommonGroupBox.HeightChangingEventArgs e)
+			{
+				group.SizeHintHeight = e.TargetHeight;
+				Log("Group box: " + e.HeightChangingReason + " to height " + e.TargetHeight);
+			};
+			widgets.Append(group, 320, 170);
+
+			ResizablePanel resizable = new ResizablePanel();
+			resizable.BackColor = Color.LightSteelBlue;
+			resizable.Padding = new Padding(8);
+			resizable.BorderWidth = new BorderWidth(8);
+			resizable.ResizeCapabilities = ResizeCapabilities.Right | ResizeCapabilities.Bottom;
+			resizable.MinimumWidth = 80;
+			resizable.MinimumHeight = 60;
+			resizable.SizeChanged += delegate { Log("Resizable panel: " + resizable.Width + " x " + resizable.Height); };
+			RoundRectPanel frame = new RoundRectPanel(Pens.SteelBlue, 14);
+			frame.Dock = DockStyle.Fill;
+			frame.Padding = new Padding(5);
+			frame.BackColor = SystemColors.Control;
+			V12PictureBox picture = new V12PictureBox();
+			picture.Dock = DockStyle.Fill;
+			picture.SizeMode = PictureBoxSizeMode.Zoom;
+			picture.Image = MakePicture();
+			frame.Controls.Add(picture);
+			resizable.Controls.Add(frame);
+			widgets.Append(resizable, 420, 240);
+			return page;
+		}
+
+		#endregion
+
+		#region Palette
+
+		private Control BuildPalettePage()
+		{
+			Panel page = NewPage("Palette (DockPanel, DummyPaletteContent)",
+				"Opens the library's test palette floating over the window. Drag it by its title onto the left or right edge of the area " +
+				"below to dock it there; drag its edges to resize it (not below its minimum size).");
+			FlowLayoutPanel row = AddRow(page, false);
+			DockPanel dock = new DockPanel();
+			dock.Dock = DockStyle.Fill;
+			page.Controls.Add(dock);
+			dock.BringToFront();
+			row.Controls.Add(NewButton("Open test palette", delegate
+			{
+				// The test palette is internal to the library, so it is made by its type name.
+				Type testPalette = typeof(PaletteContentBase).Assembly.GetType("LANDEFEN.UI.CustomControls.DummyPaletteContent");
+				PaletteContentBase palette = (PaletteContentBase)Activator.CreateInstance(testPalette, true);
+				palette.StateInfo.Location = dock.PointToScreen(new Point(dock.Width / 2, 20));
+				dock.OpenPalette(palette);
+				Log("Test palette opened");
+			}));
 			return page;
 		}
 

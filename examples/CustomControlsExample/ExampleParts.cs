@@ -1,5 +1,6 @@
-// The CustomControls example: a wizard step and a list item of its pages; not part of the product.
+// The CustomControls example: a wizard step, a list item and a list view mode of its pages; not part of the product.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using LANDEFEN.UI.CustomControls;
@@ -41,17 +42,24 @@ namespace LANDEFEN.CustomControlsExample
 	}
 
 	/// <summary>
-	/// A list item shown with a square of its colour.
+	/// A list item shown with a square of its colour, and a button in the list's button view.
 	/// </summary>
-	class ExampleItem : AContentItem
+	class ExampleItem : AContentItem, IButtonItem
 	{
 		private Image mImage;
+		private List<ButtonInfo> mButtons = new List<ButtonInfo>();
 
 		public ExampleItem(CommonListView parent, string name, Color color)
 			: base(parent)
 		{
 			ItemName = name;
 			ToolTipText = name;
+			ButtonInfo button = new ButtonInfo();
+			button.ButtonText = "Use";
+			button.ButtonSize = new Size(60, 24);
+			button.ButtonFont = parent.Font;
+			button.ToolTipText = "Use " + name;
+			mButtons.Add(button);
 			mImage = new Bitmap(32, 32);
 			using (Graphics g = Graphics.FromImage(mImage))
 			using (Brush brush = new SolidBrush(color))
@@ -65,6 +73,46 @@ namespace LANDEFEN.CustomControlsExample
 		{
 			get { return mImage; }
 			set { mImage = value; }
+		}
+
+		public List<ButtonInfo> Buttons
+		{
+			get { return mButtons; }
+		}
+	}
+
+	/// <summary>
+	/// One row per item, with the item's button at the right end of the row.
+	/// </summary>
+	class ExampleButtonModeDesc : AViewModeDesc
+	{
+		private ListViewButtonClickEventHandler mButtonClicked;
+
+		public ExampleButtonModeDesc(ListViewButtonClickEventHandler buttonClicked)
+		{
+			mButtonClicked = buttonClicked;
+		}
+
+		public override string ID
+		{
+			get { return "Button rows"; }
+		}
+
+		public override string UIName
+		{
+			get { return "Rows with a button"; }
+		}
+
+		public override ACommonListViewUI GetCommListViewUI(CommonListView parent)
+		{
+			return new OneColumnUI(parent);
+		}
+
+		public override AItemViewUI GetItemViewUI(CommonListView parent)
+		{
+			TextBesideIconButtonItemUI itemUI = new TextBesideIconButtonItemUI(parent);
+			itemUI.ListViewItemButtonClicked += mButtonClicked;
+			return itemUI;
 		}
 	}
 }

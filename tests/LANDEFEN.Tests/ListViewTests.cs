@@ -17,6 +17,24 @@ namespace LANDEFEN.Tests
 			public override Image ItemImage { get { return mImage; } set { mImage = value; } }
 		}
 
+		class ButtonItem : Item, IButtonItem
+		{
+			public ButtonItem(CommonListView parent, string name) : base(parent, name)
+			{
+				Buttons.Add(new ButtonInfo { ButtonText = "Use", ButtonSize = new Size(50, 20), ButtonFont = parent.Font, ToolTipText = name });
+			}
+			public List<ButtonInfo> Buttons { get; } = new List<ButtonInfo>();
+		}
+
+		/// <summary>One row per item, with the item's button at its right end.</summary>
+		class ButtonRowsDesc : AViewModeDesc
+		{
+			public override string ID { get { return "Button rows"; } }
+			public override string UIName { get { return "Button rows"; } }
+			public override ACommonListViewUI GetCommListViewUI(CommonListView parent) { return new OneColumnUI(parent); }
+			public override AItemViewUI GetItemViewUI(CommonListView parent) { return new TextBesideIconButtonItemUI(parent); }
+		}
+
 		static CommonListView ShowList(Form form, params string[] names)
 		{
 			CommonListView list = new CommonListView { Dock = DockStyle.Fill, LabelEdit = true, MultiSelect = true };
@@ -79,6 +97,67 @@ namespace LANDEFEN.Tests
 				UserInput.Raise(box, "OnKeyPress", new KeyPressEventArgs('\r'));
 				Assert.False(box.Visible);
 				Assert.Equal("Glass", list.Items[2].ItemName);
+			}
+		}
+
+		[Fact]
+		public void OneRowModeKeepsTheItemsInARowThatScrollsSideways()
+		{
+			using (Form form = new Form())
+			{
+				CommonListView list = ShowList(form, Enumerable.Range(1, 12).Select(i => "Layer " + i).ToArray());
+				list.ViewModes.Add(new OneRowIconTextModeDesc());
+				list.ViewModes.SelectedIndex = 2;
+				Application.DoEvents();
+				Rectangle last = list.GetItemBound(list.Items[11]);
+				Assert.All(list.Items, i => Assert.Equal(last.Top, list.GetItemBound(i).Top));
+				Assert.True(last.Right > list.ClientSize.Width);
+				Assert.True(list.HScrollBar.Visible);
+
+				// End picks the last item and scrolls it into view.
+				Key(list, Keys.End);
+				Assert.Equal(new[] { "Layer 12" }, Selected(list));
+				Assert.InRange(list.GetItemBound(list.Items[11]).Right, 0, list.ClientSize.Width);
+			}
+		}
+
+		[Fact]
+		public void ButtonViewReportsAClickReleasedOnTheButtonOfThePressedItem()
+		{
+			using (Form form = new Form())
+			{
+				CommonListView list = new CommonListView { Dock = DockStyle.Fill };
+				list.ViewModes.Add(new ButtonRowsDesc());
+				list.IconSizes.Add(new Size(32, 32));
+				list.IconSizes.SelectedIndex = 0;
+				list.ViewModes.SelectedIndex = 0;
+				foreach (string name in new[] { "Walls", "Doors" })
+					list.Items.Add(new ButtonItem(list, name));
+				form.ClientSize = new Size(400, 300);
+				form.Controls.Add(list);
+				form.Show();
+				Application.DoEvents();
+				TextBesideIconButtonItemUI rows = (TextBesideIconButtonItemUI)list.ActiveViewMode.ItemViewUI;
+				List<string> clicked = new List<string>();
+				rows.ListViewItemButtonClicked += (s, e) => clicked.Add(e.ButtonInfo.ToolTipText);
+				Func<int, Point> buttonOf = i =>
+				{
+					Rectangle b = rows.GetItemButtonBound(list.GetItemBound(list.Items[i]), (IButtonItem)list.Items[i], 0);
+					return new Point(b.Left + b.Width / 2, b.Top + b.Height / 2);
+				};
+				Point text = list.GetItemBound(list.Items[1]).Location + new Size(60, 10);
+
+				Action<Point, Point> click = (down, up) =>
+				{
+					UserInput.Mouse(list, "Down", MouseButtons.Left, down.X, down.Y);
+					UserInput.Mouse(list, "Up", MouseButtons.Left, up.X, up.Y);
+				};
+				click(buttonOf(1), buttonOf(1));
+				// Released beside the button, or on the button of another item: no click.
+				click(buttonOf(1), text);
+				click(text, buttonOf(0));
+				click(buttonOf(0), buttonOf(0));
+				Assert.Equal(new[] { "Doors", "Walls" }, clicked);
 			}
 		}
 
