@@ -440,6 +440,9 @@ namespace LANDEFEN.UI.CustomControls
                 }
             }
 
+            // Windows shows an owned window above its owner; Mono maps it where it was stacked.
+            BringToFront();
+
             // Let content panel to prepare itself
             if (mContentPanel != null)
                 mContentPanel.ComputeSize();
@@ -765,6 +768,9 @@ namespace LANDEFEN.UI.CustomControls
                 // The owner is raised so focus returns to the main window instead of another
                 // application.
                 Owner.BringToFront();
+                // Windows keeps the owner's other owned windows above it; Mono does not.
+                foreach (Form owned in Owner.OwnedForms)
+                    owned.BringToFront();
             }
         }
 

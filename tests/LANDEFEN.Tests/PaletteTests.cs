@@ -163,6 +163,25 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void AFloatingPaletteStaysAboveTheMainWindowWhenAnotherDocksAndWhenShownAgainAfterADialog()
+		{
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+			Form palette = App.GetPalette(PropertiesPalette.ActionID).FindForm();
+			Control tools = App.GetPalette(ToolsPalette.ActionID).Parent;
+			DragTitleBar(tools, App.TopLevelForm.PointToScreen(new Point(60, 420)));
+			DragTitleBar(tools, RightPane().PointToScreen(new Point(0, 100)));
+			Assert.True(ColorDialogTests.Above(palette, App.TopLevelForm));
+
+			MenuItem cleanScreen = PaletteMenuItem("Clean Screen");
+			cleanScreen.PerformClick();
+			ModalSteps.Run(() => ModalSteps.Menu(App.TopLevelForm.Menu, "File", "Document Setup...").PerformClick(),
+				ModalSteps.On<UI.UILib.PageSetupDialog>(d => d.Close()));
+			cleanScreen.PerformClick();
+			Assert.True(ColorDialogTests.Above(palette, App.TopLevelForm));
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+		}
+
+		[Fact]
 		public void IsolatingASectionRollsUpThePaletteOfTheOther()
 		{
 			PaletteContentBase map = (PaletteContentBase)App.GetPalette(DocMapPalette.ActionID);
