@@ -1,4 +1,5 @@
 // The host's quick tour entry; stands in for the host program; not part of the product.
+using System.Linq;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
 using LANDEFEN.CoreApi;
@@ -23,6 +24,14 @@ namespace LANDEFEN.Host
 			get { return msPanel; }
 		}
 
+		/// <summary>A hidden tour panel.</summary>
+		internal static V12QuickTourPanel NewPanel()
+		{
+			V12QuickTourPanel panel = new V12QuickTourPanel();
+			panel.ShowControl = false;
+			return panel;
+		}
+
 		/// <summary>Opens the tour unless the user closed it in an earlier run.</summary>
 		public static void ShowAtStart()
 		{
@@ -39,10 +48,14 @@ namespace LANDEFEN.Host
 			Control desktop = App.TopLevelForm.GetChildAtPoint(new System.Drawing.Point(100, 100));
 			if (msPanel == null || msPanel.Parent != desktop)
 			{
-				msPanel = new V12QuickTourPanel();
-				msPanel.ShowControl = false;
+				// A desktop saved with the tour in it, or shown with it before, holds its own panel.
+				msPanel = desktop.Controls.OfType<V12QuickTourPanel>().FirstOrDefault();
+			}
+			if (msPanel == null)
+			{
+				msPanel = NewPanel();
 				// The desktop's editor knows each of its controls by its class desc.
-				CustomControlsManager.RegisterInstance(msPanel, new QuickTourClassDesc());
+				CustomControlsManager.RegisterInstance(msPanel, QuickTourClassDesc.msCD);
 				((LANDEFEN.UI.CustomControls.AutoLayoutPanel)desktop).AddControlLeftRightBottom(msPanel, kHeight);
 				// Laid out just before the view, which takes the room that is left.
 				foreach (Control c in desktop.Controls)
@@ -65,22 +78,25 @@ namespace LANDEFEN.Host
 	}
 
 	/// <summary>
-	/// Describes the quick tour panel to the desktop's editor: it keeps its height. The type declares
-	/// no class desc of its own, so no custom control is registered for it and the editor offers
-	/// none to add.
+	/// Describes the quick tour panel to the desktop's editor: it keeps its height, and a desktop
+	/// saved with the tour in it gets the tour's panel back when it is built again. It is not
+	/// dockable, so the editor offers none to add.
 	/// </summary>
 	class QuickTourClassDesc : ACustomControlClassDesc
 	{
+		public static readonly QuickTourClassDesc msCD = new QuickTourClassDesc();
+
 		public QuickTourClassDesc()
 		{
 			Name = "Quick Tour";
 			ActionID = QuickTour.ActionID;
 			FixedHeight = true;
+			Dockable = false;
 		}
 
 		public override Control GetCustomControl()
 		{
-			return new V12QuickTourPanel();
+			return QuickTour.NewPanel();
 		}
 
 		public override ClassDesc ClassDesc

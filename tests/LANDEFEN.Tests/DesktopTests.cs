@@ -311,6 +311,36 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void ADesktopSavedWithTheQuickTourIsBuiltAgainWithTheTour()
+		{
+			if (LANDEFEN.Host.QuickTour.Panel == null || LANDEFEN.Host.QuickTour.Panel.Parent != Desktop)
+				Core.ActionManager[LANDEFEN.Host.QuickTour.ActionID].Invoke();
+			string file = TempFile("Tour.cui");
+			Menu("View", "Customize UI").PerformClick();
+			CUIForm editor = CUIForm.Form;
+			AnswerFile(file);
+			Button(editor, "Save UI").PerformClick();
+			editor.Close();
+			DesktopManager.CurDesktop = file;
+			try
+			{
+				Assert.Null(UserInput.Find<V12Label>(Desktop, l => l.Text.Contains(LANDEFEN.Host.QuickTour.ActionID)));
+				Core.ActionManager[LANDEFEN.Host.QuickTour.ActionID].Invoke();
+				Assert.Same(Desktop, LANDEFEN.Host.QuickTour.Panel.Parent);
+				Assert.Single(Desktop.Controls.OfType<V12QuickTourPanel>());
+				Assert.True(LANDEFEN.Host.QuickTour.Panel.ShowControl);
+			}
+			finally
+			{
+				Menu("View", "Desktops", "Viewport").PerformClick();
+				Menu("View", "Customize UI").PerformClick();
+				Button(CUIForm.Form, "Reset").PerformClick();
+				CUIForm.Form.Close();
+				Directory.Delete(Path.GetDirectoryName(file), true);
+			}
+		}
+
+		[Fact]
 		public void CtrlAInANumberBoxIsTheBoxsKeyNotTheDrawingsShortcut()
 		{
 			using (Form form = new Form())
