@@ -40,15 +40,15 @@ namespace LANDEFEN.Tests
 			timer.Tick += delegate
 			{
 				Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f != LANDEFEN.AppApi.App.TopLevelForm);
-				if (queue.Count == 0 || error != null || ++waited > 100)
+				if (error != null || ++waited > (queue.Count == 0 ? 10 : 100))
 				{
-					// Out of steps (or stuck): a dialog still open (modal, or in its own modal
-					// loop as the wizards are) is closed so the action returns.
+					// Out of steps for a second (or stuck): a dialog still open (modal, or in its
+					// own modal loop as the wizards are) is closed so the action returns.
 					if (top != null && (top.Modal || (top as IModalDialog)?.InModal == true))
 						top.DialogResult = DialogResult.Cancel;
 					return;
 				}
-				if (top == null || !queue.Peek().Item1.IsInstanceOfType(top))
+				if (top == null || queue.Count == 0 || !queue.Peek().Item1.IsInstanceOfType(top))
 					return;
 				waited = 0;
 				Action<Form> step = queue.Dequeue().Item2;
