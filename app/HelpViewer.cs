@@ -95,7 +95,8 @@ namespace LANDEFEN.Host
 		public static void ShowHelpTopic(string topicId)
 		{
 			// A new window each time: one made before a modal dialog opened cannot be used while
-			// that dialog is open.
+			// that dialog is open. The old one is disposed: Mono ignores Close on a form that the
+			// dialog has disabled.
 			Form owner = Form.ActiveForm;
 			if (owner == null || owner == msViewer)
 			{
@@ -103,7 +104,7 @@ namespace LANDEFEN.Host
 			}
 			if (msViewer != null && !msViewer.IsDisposed)
 			{
-				msViewer.Close();
+				msViewer.Dispose();
 			}
 			msViewer = new HelpViewer();
 			msViewer.Owner = owner;

@@ -201,7 +201,8 @@ namespace LANDEFEN.PlugIns.FileTranslators
 		}
 	}
 
-	/// <summary>Drawing exchange files (*.dxf), through the single-form open-layout and import dialogs.</summary>
+	/// <summary>Drawing exchange files (*.dxf), through the single-form open-layout and import dialogs, titled as
+	/// the UI names them (the dialogs choose their help topic by the title).</summary>
 	public class DXFTranslator : CadTranslator
 	{
 		public override string Description
@@ -219,7 +220,7 @@ namespace LANDEFEN.PlugIns.FileTranslators
 			CadImportOptions choice = new CadImportOptions();
 			if (open)
 			{
-				using (OpenLayoutDialog dialog = new OpenLayoutDialog("Open DXF File", drawing, true, true, true, true))
+				using (OpenLayoutDialog dialog = new OpenLayoutDialog("Open Layout and Viewports", drawing, true, true, true, true))
 				{
 					if (interactive && dialog.ShowDialog(App.TopLevelForm) != DialogResult.OK)
 					{
@@ -236,7 +237,7 @@ namespace LANDEFEN.PlugIns.FileTranslators
 			}
 			else
 			{
-				using (OpenImportDialog dialog = new OpenImportDialog("Import DXF File", drawing, false, true, true))
+				using (OpenImportDialog dialog = new OpenImportDialog("Import Layout and Viewports", drawing, false, true, true))
 				{
 					if (interactive && dialog.ShowDialog(App.TopLevelForm) != DialogResult.OK)
 					{

@@ -20,11 +20,18 @@ namespace LANDEFEN.Win32Host
 				const int WM_KEYDOWN = 0x0100, VK_F1 = 0x70;
 				if (m.Msg != WM_KEYDOWN || (int)m.WParam.ToInt64() != VK_F1)
 					return false;
-				HelpEventArgs e = new HelpEventArgs(Control.MousePosition);
-				for (Control c = Control.FromChildHandle(m.HWnd); c != null && !e.Handled; c = c.Parent)
-					msOnHelpRequested.Invoke(c, new object[] { e });
+				Request(Control.FromChildHandle(m.HWnd));
 				return false;
 			}
+		}
+
+		/// <summary>Asks the control, and then its parents until one handles it, for help: what
+		/// WM_HELP does on Windows (Mono's own WM_HELP asks the control alone).</summary>
+		public static void Request(Control control)
+		{
+			HelpEventArgs e = new HelpEventArgs(Control.MousePosition);
+			for (Control c = control; c != null && !e.Handled; c = c.Parent)
+				msOnHelpRequested.Invoke(c, new object[] { e });
 		}
 
 		/// <summary>Makes F1 ask the focused control, and then its parents, for help (Windows does

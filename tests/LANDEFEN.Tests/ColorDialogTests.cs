@@ -227,6 +227,23 @@ namespace LANDEFEN.Tests
 				form.Close();
 			}
 		}
+
+		[Fact]
+		public void TheBookListsExportCommandWritesTheCurrentBookToTheFileChosen()
+		{
+			string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cbk");
+			using (ColorForm form = new ColorForm())
+			{
+				form.Show();
+				Field<TabControl>(form, "mColorTabControl").SelectedIndex = 1;
+				ColorBookComboBox books = TextPropertyTests.Find<ColorBookComboBox>(form);
+				WithDialogs(() => books.SetSelectedIndex(books.Items.IndexOf(books.Items.OfType<CommandItem>().Last())),
+					() => ModalSteps.TypeFile(Open<LANDEFEN.UI.UILib.FileDialog.SaveFileDialog>(), file));
+				form.Close();
+			}
+			Assert.True(new System.IO.FileInfo(file).Length > 0);
+			System.IO.File.Delete(file);
+		}
 	
 		[Fact]
 		public void TheEyedropperTakesTheScreensColourAndTheDialogComesBackWithIt()
