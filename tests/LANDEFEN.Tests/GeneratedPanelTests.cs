@@ -206,7 +206,9 @@ namespace LANDEFEN.Tests
 						Control pick = Editor<Control>(form, "Follow Object");
 						ModalSteps.Run(() => ((PickHandler)pick.Tag).Choose(pick, EventArgs.Empty), ModalSteps.On<NodePicker>(picker =>
 						{
-							picker[Enumerable.Range(0, picker.Count).First(i => picker.GetItem(i) == followed)] = true;
+							// The object is listed by its name.
+							ListBox list = UserInput.Find<ListBox>(picker);
+							picker[Enumerable.Range(0, picker.Count).First(i => list.GetItemText(list.Items[i]) == "Followed")] = true;
 							ColorDialogTests.Field<PushButton>(picker, "buttonOK").PerformClick();
 						}));
 					}, v => v == followed),

@@ -614,6 +614,12 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			}
 		}
 
+		/// <summary>The entity as lists of objects show it (the pick handler's node picker): by its name.</summary>
+		public override string ToString()
+		{
+			return mName ?? base.ToString();
+		}
+
 		/// <summary>A deleted entity's handle reads as not set (until an undo brings the entity back).</summary>
 		Handle IHandleProvider.Handle
 		{
