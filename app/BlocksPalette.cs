@@ -143,6 +143,11 @@ namespace LANDEFEN.Host
 		private void BlocksChanged(object sender, BlocksChangedEventArgs args)
 		{
 			mDrawingPage.Show(mDocument.Blocks);
+			// A changed block that a filter still finds stays in its results unchanged: its page shows it anew.
+			foreach (BlocksContentUI page in mFilterPages)
+			{
+				page.Show(page.Filter.Data);
+			}
 		}
 
 		private void FiltersChanged(object sender, BindingListChangedEventArgs<SearchFilter> args)

@@ -8,9 +8,12 @@ using LANDEFEN.AppApi;
 using LANDEFEN.Components.FileTranslatorAPI;
 using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.SceneGraph;
+using LANDEFEN.Host;
 using LANDEFEN.Host.Tools;
 using LANDEFEN.MathLib;
+using LANDEFEN.UI.CustomControls.CommonListView;
 using LANDEFEN.UI.UILib;
+using LANDEFEN.UI.UILib.ContentManagement;
 using Xunit;
 using static LANDEFEN.Tests.ModalSteps;
 using OpenFileDialog = LANDEFEN.UI.UILib.FileDialog.OpenFileDialog;
@@ -78,11 +81,17 @@ namespace LANDEFEN.Tests
 				doc.Blocks[0].Name = "Wide Door";
 				doc.SaveSceneFile(merged);
 				FileIO.LoadFile(sample);
+				// A filter's page that finds the block shows the block the merge kept.
+				SearchFilterManager.GetBlockSearchFilterManager(doc).Add(new BlockSearchFilter(new BlockNamePredicate("door"), "Doors"));
+				SelectionTests.Run(BlocksPalette.ActionID);
+				CommonListView found = (CommonListView)((BlocksContentUI)UserInput.Find<ListBox>(App.GetPalette(BlocksPalette.ActionID)).Items[1]).ContentUI;
 				Run(() => Menu(mProgram.Form.Menu, "File", "Merge").PerformClick(),
 					On<OpenFileDialog>(d => TypeFile(d, merged)),
 					On<Form>(d => All(d).OfType<Button>().First(b => b.Text == "Use the Merged").PerformClick()));
 				Assert.Equal(3, doc.Blocks.Count);
 				Assert.Equal("Wide Door", doc.ActiveLayer.Nodes.OfType<BlockRef>().First().BlockDefinition.Name);
+				Assert.Equal(new[] { "Wide Door" }, found.Items.Select(i => i.ItemName));
+				SelectionTests.Run(BlocksPalette.ActionID);
 			}
 		}
 
