@@ -44,6 +44,8 @@ namespace LANDEFEN.Host
 		/// </summary>
 		public static MainForm Start()
 		{
+			// The programs Windows has (charmap.exe) are found on the path whatever the working folder; their stand-ins are beside the program.
+			Environment.SetEnvironmentVariable("PATH", AppDomain.CurrentDomain.BaseDirectory + System.IO.Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
 			CustomControlDefaults.Manager = new DefaultsAdapter();
 			Core.CorePreferencesManager.DebugFlag["UseNewPalettes"] = true;
 			Core.CorePreferencesManager.DebugFlag["PerformanceTuning"] = true;

@@ -241,6 +241,21 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void CharMapStartsTheCharacterMapWhateverTheWorkingFolder()
+		{
+			SelectionTests.Run(TextPalette.ActionID);
+			string folder = Environment.CurrentDirectory;
+			// A file dialog leaves the working folder where it was used.
+			Environment.CurrentDirectory = System.IO.Path.GetTempPath();
+			ModalSteps.Run(() => Click(App.GetPalette(TextPalette.ActionID), "Char Map"));
+			Environment.CurrentDirectory = folder;
+			System.Diagnostics.Process map = (System.Diagnostics.Process)typeof(TextPropertiesHandler).GetField("msCharMapProcess", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			Assert.False(map == null || map.HasExited);
+			map.Kill();
+			SelectionTests.Run(TextPalette.ActionID);
+		}
+
+		[Fact]
 		public void OutlineTurnsTheSelectedTextIntoTheOutlinesOfItsGlyphs()
 		{
 			SelectionTests.Run(TextPalette.ActionID);
