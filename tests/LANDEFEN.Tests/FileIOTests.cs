@@ -67,6 +67,31 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void ATextSavedAndOpenedAgainKeepsItsWordsAndFormatting()
+		{
+			using (new KeptDocument())
+			{
+				TextEntity text = TextPropertyTests.PlaceText();
+				LANDEFEN.GeomTypes.Text.Paragraph words = ((ATextObject)text.GetGeometry()).TextChannel[0];
+				words.Insert(2, new LANDEFEN.GeomTypes.Text.Char(' ', words[0].Font, words[0].Color));
+				text.SetFontStyle(LANDEFEN.GeomTypes.Text.V12FontStyle.Bold, true);
+				text.SetFontSize(30f);
+				Run(() => Menu(mProgram.Form.Menu, "File", "Save As...").PerformClick(),
+					On<SaveFileDialog>(d => TypeFile(d, Path.Combine(mFolder, "words"))));
+				Run(() => Menu(mProgram.Form.Menu, "File", "Open...").PerformClick(),
+					On<OpenFileDialog>(d => TypeFile(d, Path.Combine(mFolder, "words.irf"))));
+
+				TextEntity read = Core.Scene.Document.Nodes.Cast<ANodeContainer>().SelectMany(f => f.Nodes.Cast<ANodeContainer>())
+					.SelectMany(l => l.Nodes.OfType<TextEntity>()).Last(t => t.Name == text.Name);
+				LANDEFEN.GeomTypes.Text.Paragraph readWords = ((ATextObject)read.GetGeometry()).TextChannel[0];
+				Assert.Equal("Te xt", string.Concat(readWords.Select(c => c.Value)));
+				Assert.Equal(FontStyle.Bold, readWords[0].Font.WinStyle);
+				Assert.Equal(30f, read.CurrentFontScalar);
+				Assert.Equal(text.GetJustificationPoint().X, read.GetJustificationPoint().X);
+			}
+		}
+
+		[Fact]
 		public void MergingABlockWhoseIDADifferentBlockHasAsksWhichToKeepAndTheMergedOneTakesItsPlace()
 		{
 			using (new KeptDocument())

@@ -67,6 +67,8 @@ namespace LANDEFEN.CoreApi.SceneGraph
 			public float ViewportScale = 1f;
 			public float[] Position;
 			public NodeData[] Children;
+			public object Text;
+			public float[] TextSettings;
 		}
 
 		#region Reading and writing files
@@ -219,6 +221,15 @@ namespace LANDEFEN.CoreApi.SceneGraph
 				if (node is BlockRef)
 				{
 					data.Block = BlockID(((BlockRef)node).BlockDefinition);
+				}
+				TextEntity text = node as TextEntity;
+				if (text != null)
+				{
+					// The text object (paragraphs and characters with their formatting) and the
+					// text's own size, width factor, line weight and justification point.
+					data.Text = text.GetGeometry();
+					Point3 point = text.GetJustificationPoint();
+					data.TextSettings = new float[] { text.CurrentFontScalar, text.CurrentWidthFactor, text.LineWeightInPoints, point.X, point.Y, point.Z };
 				}
 				else
 				{
@@ -570,7 +581,18 @@ namespace LANDEFEN.CoreApi.SceneGraph
 					return MakeEntity(new BlockRef(block), data);
 				}
 				case "Text":
-					return MakeEntity(new TextEntity(null), data);
+				{
+					TextEntity text = new TextEntity(data.Text as ATextObject);
+					float[] settings = data.TextSettings;
+					if (settings != null && settings.Length == 6)
+					{
+						text.SetFontSize(settings[0]);
+						text.SetFontWidthRatio(settings[1]);
+						text.SetLineWeight(settings[2]);
+						text.SetJustificationPoint(new Point3(settings[3], settings[4], settings[5]));
+					}
+					return MakeEntity(text, data);
+				}
 				case "Entity":
 					return MakeEntity(new Entity(), data);
 				}

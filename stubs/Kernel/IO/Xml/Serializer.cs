@@ -74,6 +74,9 @@ namespace LANDEFEN.Kernel.IO.Xml
 					e.SetAttribute("Type", t.FullName);
 				}
 				e.InnerText = TypeDescriptor.GetConverter(t).ConvertToInvariantString(value);
+				// Text of white space only (a space or line-break character) is kept when read.
+				if (e.InnerText.Length > 0 && e.InnerText.Trim().Length == 0)
+					e.SetAttribute("xml:space", "preserve");
 			}
 			else if (value is Array)
 			{
