@@ -161,6 +161,18 @@ namespace LANDEFEN.Tests
 			});
 		}
 
+		[Fact]
+		public void EscapeInTheToolsPanelClosesTheOpenMainMenu()
+		{
+			ToolsPanel tools = UserInput.Find<ToolsPanel>(App.GetPalette(ToolsPalette.ActionID));
+			object tracker = typeof(Menu).GetField("tracker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(App.TopLevelForm.Menu);
+			tracker.GetType().GetMethod("OnMouseDown").Invoke(tracker, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10, 5, 0) });
+			Assert.True((bool)Field(tracker, "active"));
+			Message escape = Message.Create(tools.Handle, 0x0100, (IntPtr)Keys.Escape, IntPtr.Zero);
+			new MessageFilter().PreFilterMessage(ref escape);
+			Assert.False((bool)Field(tracker, "active"));
+		}
+
 		static IList<PipelineConnection> DefaultStyleConnections
 		{
 			get { return StyleManager.GetDefaultStyle(Core.ActiveUIContext.Document).Connections; }

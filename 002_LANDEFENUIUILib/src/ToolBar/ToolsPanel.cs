@@ -328,7 +328,8 @@ namespace LANDEFEN.UI.UILib.ToolBar
 		{
 			// We do not process any command key in this control, in fact, we are not able to process any key sent to this control
 
-			return false;
+			// but passes them on to the form: Mono's main menu reads its keys (Escape, arrows, Enter) there.
+			return base.ProcessCmdKey(ref msg, keyData);
 		}
 
 		protected override bool IsInputKey(Keys keyData)
