@@ -765,6 +765,9 @@ namespace LANDEFEN.UI.CustomControls
                 // The owner is raised so focus returns to the main window instead of another
                 // application.
                 Owner.BringToFront();
+                // Windows keeps the owner's other owned windows above it; Mono does not.
+                foreach (Form owned in Owner.OwnedForms)
+                    owned.BringToFront();
             }
         }
 

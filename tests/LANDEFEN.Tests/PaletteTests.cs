@@ -163,6 +163,23 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void GroupingTwoFloatingPalettesLeavesTheOthersAboveTheMainWindow()
+		{
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+			Core.ActionManager[TextPalette.ActionID].Invoke();
+			Core.ActionManager[StyleSearchPalette.ActionID].Invoke();
+			Control properties = App.GetPalette(PropertiesPalette.ActionID).Parent;
+			Control text = App.GetPalette(TextPalette.ActionID).Parent;
+			Form other = App.GetPalette(StyleSearchPalette.ActionID).FindForm();
+			DragTitleBar(properties, text.PointToScreen(new Point(40, 10)));
+			Assert.Same(text.FindForm(), properties.FindForm());
+			Assert.True(ColorDialogTests.Above(other, App.TopLevelForm));
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+			Core.ActionManager[TextPalette.ActionID].Invoke();
+			Core.ActionManager[StyleSearchPalette.ActionID].Invoke();
+		}
+
+		[Fact]
 		public void IsolatingASectionRollsUpThePaletteOfTheOther()
 		{
 			PaletteContentBase map = (PaletteContentBase)App.GetPalette(DocMapPalette.ActionID);
