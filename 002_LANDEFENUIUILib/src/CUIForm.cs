@@ -299,6 +299,9 @@ namespace LANDEFEN.UI.UILib
 			mTransparentForm.Controls.Add( mLayoutPanel );
 
 			mTransparentForm.Show();
+			// Windows keeps this topmost editor above the new overlay; Mono with no window manager
+			// does not, and the editor's buttons were hidden under it.
+			BringToFront();
 			}
 
 		void CreateToolForm(Control owner)

@@ -138,6 +138,18 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void TheEditorStaysAboveTheOverlayOfItsMode()
+		{
+			Menu("View", "Customize UI").PerformClick();
+			CUIForm editor = CUIForm.Form;
+			Button(editor, "Split").PerformClick();
+			Form overlay = Application.OpenForms.Cast<Form>().Single(f => f.Controls.Cast<Control>().Any(c => c.GetType().Name == "LayoutPanel"));
+			Assert.True(ColorDialogTests.Above(editor, overlay));
+			Button(editor, "Split").PerformClick();
+			editor.Close();
+		}
+
+		[Fact]
 		public void SplitCancelRubberAndDeleteKeepTheLayoutsRules()
 		{
 			Menu("View", "Customize UI").PerformClick();
