@@ -117,6 +117,17 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void TheTunerOpenedAgainComesAboveTheMainWindow()
+		{
+			Core.ActionManager["Action.Scene.PerformanceTuning.OpenPerformanceTuningDialog"].Invoke();
+			PerformanceTuningDialog.DialogInstance.Close();
+			App.TopLevelForm.BringToFront();
+			Core.ActionManager["Action.Scene.PerformanceTuning.OpenPerformanceTuningDialog"].Invoke();
+			Assert.True(ColorDialogTests.Above(PerformanceTuningDialog.DialogInstance, App.TopLevelForm));
+			PerformanceTuningDialog.DialogInstance.Close();
+		}
+
+		[Fact]
 		public void ARedrawOfManyObjectsThatTakesLongShowsTheBusyNoticeUntilItEnds()
 		{
 			using (new KeptDocument())

@@ -104,6 +104,9 @@ namespace LANDEFEN.UI.UILib.PerformanceTunning
             {
                 dialog.Show(App.TopLevelForm);
             }
+            // Shown again, a hidden window keeps its old place in Mono's stacking, which can be
+            // under the main window; Windows keeps an owned window above its owner.
+            dialog.BringToFront();
         }
 
         #endregion
