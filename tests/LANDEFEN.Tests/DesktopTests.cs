@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Reflection.Emit;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
+using LANDEFEN.Components.Viewport.ViewPanelAPI;
 using LANDEFEN.CoreApi;
 using LANDEFEN.UI.CustomControls;
 using LANDEFEN.UI.UILib;
@@ -354,6 +355,33 @@ namespace LANDEFEN.Tests
 			gone.Close();
 			Message down = Message.Create(handle, 0x0100, (IntPtr)Keys.Q, IntPtr.Zero);
 			Assert.False(new MessageFilter().PreFilterMessage(ref down));
+		}
+
+		[Fact]
+		public void TheActiveViewportIsOneThatIsShownAfterDesktopSwitchesAndAClosedSecondaryView()
+		{
+			AViewport main = App.ActiveViewport;
+			Menu("View", "Desktops", "Secondary").PerformClick();
+			AViewport desktops = App.ActiveViewport;
+			Assert.NotSame(main, desktops);
+			Assert.Same(App.TopLevelForm, desktops.FindForm());
+
+			Menu("View", "All Views", "Viewport").PerformClick();
+			ViewFrame frame = ((SecondaryView)App.SecondaryView).Controls.OfType<ViewFrame>().Single();
+			Control side = ((AViewport)frame.View).SceneVisualizer.Window;
+			UserInput.Mouse(side, "Down", MouseButtons.Left, 5, 5);
+			UserInput.Mouse(side, "Up", MouseButtons.Left, 5, 5);
+			Assert.Same(frame.View, App.ActiveViewport);
+			Button(frame, "X").PerformClick();
+			using (new KeptDocument())
+			{
+				Core.Scene.Document.ModifiedFlag = false;
+				ModalSteps.Run(() => Menu("File", "New...").PerformClick(),
+					ModalSteps.On<NewFileDialog>(d => ModalSteps.Get<Button>(d, "mOKButton").PerformClick()));
+				Assert.Same(desktops, App.ActiveViewport);
+			}
+			Menu("View", "Desktops", "Viewport").PerformClick();
+			Assert.Same(main, App.ActiveViewport);
 		}
 
 		[Fact]

@@ -18,13 +18,15 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 	/// highlighted ones thicker). One page unit is shown at its real size on the screen at a zoom
 	/// factor of 1. The viewport last clicked (or the first one made) is the active one.
 	/// Manipulators added to it are drawn over the scene: their gizmo lines and markers, placed
-	/// on the page.
+	/// on the page. A viewport that is gone or no longer shown (its desktop switched or reset,
+	/// its secondary view closed) gives way to one that is shown, the main window's first.
 	/// </summary>
 	public class AViewport : AView3D
 	{
 		private const float kPageMargin = 0.9f;
 
 		private static AViewport msActiveViewport;
+		private static readonly List<AViewport> msViewports = new List<AViewport>();
 
 		private float mPixelsPerUnit;
 		private readonly List<AManipulator> mManipulators = new List<AManipulator>();
@@ -35,13 +37,35 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 			{
 				msActiveViewport = this;
 			}
+			msViewports.Add(this);
 		}
 
 		/// <summary>The viewport that has the user's attention, or null.</summary>
 		public static AViewport ActiveViewport
 		{
-			get { return msActiveViewport; }
+			get
+			{
+				if (msActiveViewport == null || !msActiveViewport.Shown)
+				{
+					AViewport shown = msViewports.Find(v => v.Shown && v.FindForm() == LANDEFEN.AppApi.App.TopLevelForm) ?? msViewports.Find(v => v.Shown);
+					if (shown != null)
+					{
+						msActiveViewport = shown;
+					}
+				}
+				return msActiveViewport;
+			}
 			set { msActiveViewport = value; }
+		}
+
+		/// <summary>True while the viewport is seen in a shown window.</summary>
+		private bool Shown
+		{
+			get
+			{
+				Form form = FindForm();
+				return !IsDisposed && Visible && form != null && form.Visible;
+			}
 		}
 
 		/// <summary>Screen pixels per page unit at a zoom of 1: the unit's length in inches times the screen resolution.</summary>
@@ -112,6 +136,7 @@ namespace LANDEFEN.Components.Viewport.ViewPanelAPI
 			{
 				msActiveViewport = null;
 			}
+			msViewports.Remove(this);
 			base.Dispose(disposing);
 		}
 
