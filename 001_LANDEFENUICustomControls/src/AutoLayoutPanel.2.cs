@@ -24,9 +24,11 @@ namespace LANDEFEN.UI.CustomControls {
 
         /// <summary>
         /// Wrapped containers are skipped here; children are walked from the end so disposing one
-        /// does not shift the indices still to visit.
+        /// does not shift the indices still to visit. The finalizer (disposing false) leaves the
+        /// children alone: they are objects of their own and of the UI thread.
         /// </summary>
         protected override void Dispose(bool disposing) {
+            if (disposing)
             for (int i = Controls.Count - 1; i >= 0; i--) {
                 if (!(Controls[i] is AutoLayoutControlContainer)) {
                     Controls[i].Dispose();

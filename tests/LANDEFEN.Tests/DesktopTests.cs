@@ -151,6 +151,21 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void TheDesktopThatResetLeavesBehindIsFinalizedWithoutDisposingItsControls()
+		{
+			SplittableView old = Desktop;
+			Menu("View", "Customize UI").PerformClick();
+			CUIForm editor = CUIForm.Form;
+			Button(editor, "Reset").PerformClick();
+			editor.Close();
+			Assert.NotSame(old, Desktop);
+			Control child = old.Controls[0];
+			typeof(AutoLayoutPanel).GetMethod("Dispose", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(bool) }, null)
+				.Invoke(old, new object[] { false });
+			Assert.False(child.IsDisposed);
+		}
+
+		[Fact]
 		public void SplitCancelRubberAndDeleteKeepTheLayoutsRules()
 		{
 			Menu("View", "Customize UI").PerformClick();
