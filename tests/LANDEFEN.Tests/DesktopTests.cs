@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Reflection.Emit;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
+using LANDEFEN.Components.Viewport.ViewPanelAPI;
 using LANDEFEN.CoreApi;
 using LANDEFEN.UI.CustomControls;
 using LANDEFEN.UI.UILib;
@@ -135,6 +136,33 @@ namespace LANDEFEN.Tests
 			Menu("View", "Desktops", "Viewport").PerformClick();
 			Assert.Null(UserInput.Find<SecondaryView>(Desktop));
 			Directory.Delete(Path.GetDirectoryName(file), true);
+		}
+
+		[Fact]
+		public void TheEditorStaysAboveTheOverlayOfItsMode()
+		{
+			Menu("View", "Customize UI").PerformClick();
+			CUIForm editor = CUIForm.Form;
+			Button(editor, "Split").PerformClick();
+			Form overlay = Application.OpenForms.Cast<Form>().Single(f => f.Controls.Cast<Control>().Any(c => c.GetType().Name == "LayoutPanel"));
+			Assert.True(ColorDialogTests.Above(editor, overlay));
+			Button(editor, "Split").PerformClick();
+			editor.Close();
+		}
+
+		[Fact]
+		public void TheDesktopThatResetLeavesBehindIsFinalizedWithoutDisposingItsControls()
+		{
+			SplittableView old = Desktop;
+			Menu("View", "Customize UI").PerformClick();
+			CUIForm editor = CUIForm.Form;
+			Button(editor, "Reset").PerformClick();
+			editor.Close();
+			Assert.NotSame(old, Desktop);
+			Control child = old.Controls[0];
+			typeof(AutoLayoutPanel).GetMethod("Dispose", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(bool) }, null)
+				.Invoke(old, new object[] { false });
+			Assert.False(child.IsDisposed);
 		}
 
 		[Fact]
@@ -372,6 +400,33 @@ namespace LANDEFEN.Tests
 			gone.Close();
 			Message down = Message.Create(handle, 0x0100, (IntPtr)Keys.Q, IntPtr.Zero);
 			Assert.False(new MessageFilter().PreFilterMessage(ref down));
+		}
+
+		[Fact]
+		public void TheActiveViewportIsOneThatIsShownAfterDesktopSwitchesAndAClosedSecondaryView()
+		{
+			AViewport main = App.ActiveViewport;
+			Menu("View", "Desktops", "Secondary").PerformClick();
+			AViewport desktops = App.ActiveViewport;
+			Assert.NotSame(main, desktops);
+			Assert.Same(App.TopLevelForm, desktops.FindForm());
+
+			Menu("View", "All Views", "Viewport").PerformClick();
+			ViewFrame frame = ((SecondaryView)App.SecondaryView).Controls.OfType<ViewFrame>().Single();
+			Control side = ((AViewport)frame.View).SceneVisualizer.Window;
+			UserInput.Mouse(side, "Down", MouseButtons.Left, 5, 5);
+			UserInput.Mouse(side, "Up", MouseButtons.Left, 5, 5);
+			Assert.Same(frame.View, App.ActiveViewport);
+			Button(frame, "X").PerformClick();
+			using (new KeptDocument())
+			{
+				Core.Scene.Document.ModifiedFlag = false;
+				ModalSteps.Run(() => Menu("File", "New...").PerformClick(),
+					ModalSteps.On<NewFileDialog>(d => ModalSteps.Get<Button>(d, "mOKButton").PerformClick()));
+				Assert.Same(desktops, App.ActiveViewport);
+			}
+			Menu("View", "Desktops", "Viewport").PerformClick();
+			Assert.Same(main, App.ActiveViewport);
 		}
 
 		[Fact]
