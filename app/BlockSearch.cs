@@ -6,12 +6,13 @@ using System.Windows.Forms;
 using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.Kernel.V12Interfaces;
+using LANDEFEN.UI.UILib;
 using LANDEFEN.UI.UILib.ContentManagement;
 using LANDEFEN.UI.UILib.ContentManagement.FilterPredicate;
 
 namespace LANDEFEN.Host
 {
-	/// <summary>Includes the blocks whose name contains a text, ignoring case.</summary>
+	/// <summary>Includes the blocks whose name contains a text, ignoring case; the text may hold the wildcards of the UI's name match (commas are plain characters).</summary>
 	public class BlockNamePredicate : ABlockFilterPredicate
 	{
 		private string mText;
@@ -28,7 +29,7 @@ namespace LANDEFEN.Host
 
 		protected override bool IncludeBlock(IBlockMetadata data)
 		{
-			return data.Name != null && data.Name.IndexOf(mText, StringComparison.OrdinalIgnoreCase) >= 0;
+			return data.Name != null && NameMatcher.IsMatch(data.Name, "*" + mText + "*", true, true);
 		}
 
 		public override bool Equals(ABlockFilterPredicate data)
