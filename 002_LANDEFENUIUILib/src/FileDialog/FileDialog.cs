@@ -1815,6 +1815,12 @@ namespace LANDEFEN.UI.UILib.FileDialog
             ICurrentWorkingDirectory mCurrentWorkingDirectory;
             FileDialog mDialog;
             AFileNameFilter mFilenameFilter;
+
+            [ComImport, Guid("00BB2763-6A77-11D0-A535-00C04FD7D062")]
+            class AutoComplete { }
+
+            [ComImport, Guid("03C036F1-A186-11D0-824A-00AA005B4383")]
+            class ACListISF { }
             #endregion fields
 
             #region properties
@@ -1870,11 +1876,10 @@ namespace LANDEFEN.UI.UILib.FileDialog
 
                     // Auto-complete is created through COM by class id. Any failure leaves both
                     // fields null, and every later use checks for null, so the box then works
-                    // without suggestions.
-                    Type autoCompleteListType = Type.GetTypeFromCLSID(new Guid("03C036F1-A186-11D0-824A-00AA005B4383"));
-                    Type autoCompleteType = Type.GetTypeFromCLSID(new Guid("00BB2763-6A77-11D0-A535-00C04FD7D062"));
-                    mAutoComplete2 = (IAutoComplete2)Activator.CreateInstance(autoCompleteType);
-                    object autoCompleteListObject = Activator.CreateInstance(autoCompleteListType);
+                    // without suggestions. The classes are made with new: Mono ends the program
+                    // when a COM class made through Activator.CreateInstance cannot be created.
+                    mAutoComplete2 = (IAutoComplete2)new AutoComplete();
+                    object autoCompleteListObject = new ACListISF();
                     mCurrentWorkingDirectory = autoCompleteListObject as ICurrentWorkingDirectory;
                     IACList2 autoCompleteList = autoCompleteListObject as IACList2;
                     if (autoCompleteList != null)
