@@ -52,14 +52,23 @@ namespace LANDEFEN.Tests
 				doc.PageSize = new SizeF(0.42f, 0.297f);
 				string file = Path.Combine(mFolder, "site.irf");
 				Run(() => Menu(mProgram.Form.Menu, "File", "Save As...").PerformClick(),
-					On<SaveFileDialog>(d => TypeFile(d, Path.Combine(mFolder, "site"))));
+					On<SaveFileDialog>(d =>
+					{
+						Assert.Equal(new[] { "Save", "Current Folder:" }, new[] { Get<Button>(d, "mOkButton").Text, Get<Label>(d, "mCurrentFolderLabel").Text });
+						Assert.True(Get<Control>(d, "mInfoContainer").Right <= Get<TableLayoutPanel>(d, "tableLayoutPanel1").Width);
+						TypeFile(d, Path.Combine(mFolder, "site"));
+					}));
 				Assert.Equal(file, Core.Scene.CurrentFileName);
 				Assert.False(doc.IsModified);
 
 				doc.PageSize = new SizeF(0.2794f, 0.2159f);
 				Run(() => Menu(mProgram.Form.Menu, "File", "Open...").PerformClick(),
 					Answer("No"),
-					On<OpenFileDialog>(d => TypeFile(d, file)));
+					On<OpenFileDialog>(d =>
+					{
+						Assert.Equal(new[] { "Open", "Look in:" }, new[] { Get<Button>(d, "mOkButton").Text, Get<Label>(d, "mCurrentFolderLabel").Text });
+						TypeFile(d, file);
+					}));
 				Assert.Equal(0.42f, doc.PageSize.Width, 3);
 				Assert.Equal(file, Core.Scene.CurrentFileName);
 				Assert.False(doc.IsModified);

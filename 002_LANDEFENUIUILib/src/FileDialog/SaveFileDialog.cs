@@ -72,6 +72,8 @@ namespace LANDEFEN.UI.UILib.FileDialog
             :base()
         {
             ValidateFileExtension = false;
+            this.mOkButton.Text = StringTable.SaveFileDialogOKButtonText;
+            this.mCurrentFolderLabel.Text = StringTable.SaveFileDialogCurrentFolderText;
 
             mInfoPanel = new FileInfoPanel();
             InfoPanel = mInfoPanel;
@@ -533,13 +535,11 @@ namespace LANDEFEN.UI.UILib.FileDialog
     public class ExportFileDialog : SaveFileDialog
     {
         /// <summary>
-        /// The OK button and folder label are relabelled after base construction, so the export
-        /// dialog shares all of the save validation.
+        /// The export dialog shares all of the save dialog, its Save button and folder label
+        /// included.
         /// </summary>
         public ExportFileDialog() : base()
         {
-            this.mOkButton.Text = StringTable.SaveFileDialogOKButtonText;
-            this.mCurrentFolderLabel.Text = StringTable.SaveFileDialogCurrentFolderText;
         }
     }
 }
