@@ -142,6 +142,9 @@ namespace LANDEFEN.Tests
 					shown = RedrawShowsTheNotice();
 				}
 				Assert.True(shown);
+				Label notice = ModalSteps.Get<Label>(App.ActiveViewport.Controls.OfType<CanvasWorkingNotificationForm>().Single(), "mContentLabel");
+				System.Drawing.Size needed = TextRenderer.MeasureText(notice.Text, notice.Font, new System.Drawing.Size(notice.Width, 0), TextFormatFlags.WordBreak);
+				Assert.True(needed.Width <= notice.Width && needed.Height <= notice.Height, notice.Text);
 			}
 		}
 
