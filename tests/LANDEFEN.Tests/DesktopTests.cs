@@ -403,6 +403,25 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void EscapeClosesTheMenuClickedOpenAfterADialogClosed()
+		{
+			ModalSteps.Run(() => Menu("File", "Document Setup...").PerformClick(),
+				ModalSteps.On<LANDEFEN.UI.UILib.PageSetupDialog>(d => d.DialogResult = DialogResult.Cancel));
+			// A click on File in the menu bar, then Escape to the window with the focus, as the X server sends them.
+			SelectionTests.Post(mProgram.Form, 0x00A1, 10, -SystemInformation.MenuHeight / 2, 1);
+			Application.DoEvents();
+			object tracker = typeof(Menu).GetField("tracker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mProgram.Form.Menu);
+			FieldInfo active = tracker.GetType().GetField("active", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.True((bool)active.GetValue(tracker));
+			Type xplat = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI");
+			MethodInfo post = xplat.GetMethods(BindingFlags.NonPublic | BindingFlags.Static).First(m => m.Name == "PostMessage" && m.GetParameters().Length == 4);
+			object focus = xplat.GetMethod("GetFocus", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+			post.Invoke(null, new object[] { focus, Enum.ToObject(post.GetParameters()[1].ParameterType, 0x0100), (IntPtr)Keys.Escape, IntPtr.Zero });
+			Application.DoEvents();
+			Assert.False((bool)active.GetValue(tracker));
+		}
+
+		[Fact]
 		public void TheActiveViewportIsOneThatIsShownAfterDesktopSwitchesAndAClosedSecondaryView()
 		{
 			AViewport main = App.ActiveViewport;
