@@ -258,6 +258,8 @@ namespace LANDEFEN.UI.CustomControls
 						// mClosed is set before Close so that later DrawerControl assignments skip
 						// animation on the closed palette.
 						this.Palette.mClosed = true;
+						// Mono ignores Close on a disabled form; Windows closes it.
+						form.Enabled = true;
 						form.Close();
 					}
 
@@ -2547,6 +2549,9 @@ namespace LANDEFEN.UI.CustomControls
 		protected override void OnPaintBackground(PaintEventArgs pevent)
 		{
 			Graphics g = pevent.Graphics;
+			// Mono does not clip a child window to its form's region as Windows does, so the parts
+			// outside the palette's shape are cleared rather than left black.
+			g.Clear(this.BackColor);
 
 			// paint header and footer
 			g.FillRectangle(this.HeaderBrush, 0, 0, this.mPaletteWidth + 2, this.mHeaderHeight);

@@ -1005,13 +1005,16 @@ namespace LANDEFEN.CustomControlsExample
 			V12RichTextBox rich = new V12RichTextBox();
 			SummaryPanel summary = new SummaryPanel();
 			RTFTextEntry entry = summary.AddRtfText();
-			rich.TextChanged += delegate { entry.RTFText = rich.Rtf; };
+			EventHandler copy = delegate { entry.RTFText = rich.Rtf; };
+			rich.TextChanged += copy;
 			widgets.Append(rich, 430, 70);
 			widgets.Append(summary, 430, 30);
 
 			Button bold = NewButton("Bold", delegate
 			{
 				rich.SelectionFont = new Font(rich.Font, rich.SelectionFont.Bold ? FontStyle.Regular : FontStyle.Bold);
+				// A change of format raises no TextChanged, so the entry takes the text here.
+				copy(rich, EventArgs.Empty);
 			});
 			Button message = NewButton("Message box", delegate
 			{
@@ -1097,7 +1100,17 @@ namespace LANDEFEN.CustomControlsExample
 			resizable.ResizeCapabilities = ResizeCapabilities.Right | ResizeCapabilities.Bottom;
 			resizable.MinimumWidth = 80;
 			resizable.MinimumHeight = 60;
-			resizable.SizeChanged += delegate { Log("Resizable panel: " + resizable.Width + " x " + resizable.Height); };
+			IAutoLayoutControl holder = null;
+			// The layout panel holds the panel in a box of the size it was given, so the box takes each new size.
+			resizable.SizeChanged += delegate
+			{
+				if (holder != null && holder.SizeHint != resizable.Size)
+				{
+					holder.SizeHint = resizable.Size;
+					widgets.PerformLayout();
+				}
+				Log("Resizable panel: " + resizable.Width + " x " + resizable.Height);
+			};
 			RoundRectPanel frame = new RoundRectPanel(Pens.SteelBlue, 14);
 			frame.Dock = DockStyle.Fill;
 			frame.Padding = new Padding(5);
@@ -1108,7 +1121,7 @@ namespace LANDEFEN.CustomControlsExample
 			picture.Image = MakePicture();
 			frame.Controls.Add(picture);
 			resizable.Controls.Add(frame);
-			widgets.Append(resizable, 420, 240);
+			holder = widgets.Append(resizable, 420, 240);
 			return page;
 		}
 
@@ -1116,11 +1129,15 @@ namespace LANDEFEN.CustomControlsExample
 
 		#region Palette
 
+		private PaletteForm mOldPalette;
+
 		private Control BuildPalettePage()
 		{
-			Panel page = NewPage("Palette (DockPanel, DummyPaletteContent)",
+			Panel page = NewPage("Palettes (DockPanel, DummyPaletteContent; PaletteForm, Palette)",
 				"Opens the library's test palette floating over the window. Drag it by its title onto the left or right edge of the area " +
-				"below to dock it there; drag its edges to resize it (not below its minimum size).");
+				"below to dock it there; drag its edges to resize it (not below its minimum size). The two buttons at the right end of the older " +
+				"palette's header roll it up (as a double click does) and close it; the tab at its right opens and closes its drawer; Maximize " +
+				"grows it to the bottom of the screen and back.");
 			FlowLayoutPanel row = AddRow(page, false);
 			DockPanel dock = new DockPanel();
 			dock.Dock = DockStyle.Fill;
@@ -1135,7 +1152,64 @@ namespace LANDEFEN.CustomControlsExample
 				dock.OpenPalette(palette);
 				Log("Test palette opened");
 			}));
+			row.Controls.Add(NewButton("Open older palette", delegate
+			{
+				if (mOldPalette == null)
+				{
+					mOldPalette = NewOldPalette(dock.PointToScreen(new Point(20, 20)));
+					mOldPalette.Owner = this;
+					mOldPalette.Palette.OpenPalette();
+					Log("Older palette opened");
+				}
+				mOldPalette.Activate();
+			}));
+			row.Controls.Add(NewButton("Maximize older palette", delegate
+			{
+				if (mOldPalette == null)
+					return;
+				// As the program's Maximize action: the content grows down to the bottom of the screen's work area, or back.
+				Palette palette = mOldPalette.Palette;
+				if (palette.Maximized)
+					palette.RestoreContentHeight();
+				else
+					palette.Maximize((palette.InCompactState ? palette.CompactContentHeight : palette.ContentHeight) +
+						Screen.FromControl(mOldPalette).WorkingArea.Bottom - mOldPalette.Bottom);
+				Log("Older palette " + (palette.Maximized ? "maximized: " : "restored: ") + mOldPalette.Width + " x " + mOldPalette.Height);
+			}));
 			return page;
+		}
+
+		/// <summary>
+		/// The older floating palette: a list of layers as its content and a drawer of layer options.
+		/// </summary>
+		private PaletteForm NewOldPalette(Point location)
+		{
+			PaletteForm form = new PaletteForm();
+			form.StartPosition = FormStartPosition.Manual;
+			form.Location = location;
+			form.Palette.Text = "Layers (older palette)";
+			ListBox layers = new ListBox();
+			layers.Size = new Size(220, 130);
+			layers.Items.AddRange(new object[] { "Walls", "Doors", "Windows", "Furniture", "Dimensions", "Text" });
+			layers.SelectedIndexChanged += delegate { Log("Older palette: layer " + layers.SelectedItem); };
+			form.Contents = layers;
+			Panel drawer = new Panel();
+			drawer.Size = new Size(130, 100);
+			CheckBox visible = new CheckBox();
+			visible.Text = "Visible";
+			visible.Checked = true;
+			visible.Location = new Point(8, 8);
+			CheckBox locked = new CheckBox();
+			locked.Text = "Locked";
+			locked.Location = new Point(8, 36);
+			drawer.Controls.Add(visible);
+			drawer.Controls.Add(locked);
+			form.Palette.DrawerDockedToContents = true;
+			form.Palette.DrawerControl = drawer;
+			form.Palette.CompactStateChanged += delegate { Log("Older palette " + (form.Palette.RolledUp ? "rolled up" : "rolled down")); };
+			form.Palette.DrawerClosedChanged += delegate { Log("Older palette drawer " + (form.Palette.DrawerClosed ? "closed" : "opened")); };
+			form.Closed += delegate { mOldPalette = null; Log("Older palette closed"); };
+			return form;
 		}
 
 		#endregion

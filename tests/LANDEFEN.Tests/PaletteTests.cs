@@ -211,4 +211,64 @@ namespace LANDEFEN.Tests
 			}
 		}
 	}
+
+	/// <summary>The older palette (PaletteForm), as the CustomControls example opens it: a content and a drawer docked to it.</summary>
+	public class OlderPaletteTests
+	{
+		static void Click(Control palette, int x, int y)
+		{
+			UserInput.Mouse(palette, "Down", MouseButtons.Left, x, y);
+			UserInput.Mouse(palette, "Up", MouseButtons.Left, x, y);
+		}
+
+		[Fact]
+		public void HeaderButtonsRollUpAndCloseTheTabOpensAndClosesTheDrawerAndMaximizeGrowsIt()
+		{
+			using (ControlDefaults.Install(null))
+			{
+				PaletteForm form = new PaletteForm { StartPosition = FormStartPosition.Manual, Location = new Point(100, 100) };
+				form.Contents = new ListBox { Size = new Size(220, 130) };
+				Panel drawer = new Panel { Size = new Size(130, 100) };
+				Palette palette = form.Palette;
+				palette.DrawerDockedToContents = true;
+				palette.DrawerControl = drawer;
+				palette.OpenPalette();
+				Application.DoEvents();
+				// 220 content + border, and half of the drawer tab; header 16 + 130 + footer 8 + border.
+				Assert.Equal(new Size(229, 156), form.Size);
+				// Beside the header, outside the palette's shape, nothing is left unpainted.
+				using (Bitmap picture = new Bitmap(form.Width, form.Height))
+				{
+					palette.DrawToBitmap(picture, new Rectangle(Point.Empty, palette.Size));
+					Assert.Equal(palette.BackColor.ToArgb(), picture.GetPixel(226, 4).ToArgb());
+				}
+
+				// The roll-up button left of the close button at the header's right end.
+				Click(palette, 195, 8);
+				Assert.True(palette.RolledUp);
+				Assert.Equal(26, form.Height);
+				Click(palette, 195, 8);
+				Assert.False(palette.RolledUp);
+				Assert.Equal(156, form.Height);
+
+				// The tab at the right edge opens the drawer beside the content, and from its new place closes it.
+				Click(palette, 225, 80);
+				Assert.False(palette.DrawerClosed);
+				Assert.Same(palette, drawer.Parent);
+				Assert.Equal(361, form.Width);
+				Click(palette, 358, 80);
+				Assert.True(palette.DrawerClosed);
+				Assert.Null(drawer.Parent);
+				Assert.Equal(229, form.Width);
+
+				palette.Maximize(400);
+				Assert.Equal(426, form.Height);
+				palette.RestoreContentHeight();
+				Assert.Equal(156, form.Height);
+
+				Click(palette, 210, 8);
+				Assert.True(form.IsDisposed);
+			}
+		}
+	}
 }
