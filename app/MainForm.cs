@@ -68,6 +68,20 @@ namespace LANDEFEN.Host
 			}
 		}
 
+		/// <summary>
+		/// Windows activates the window whose menu bar is clicked, giving the focus back to its
+		/// active control, so the open menu reads the keys; Mono with no window manager does not
+		/// (the focus stayed in a floating palette or, after a dialog, in no window).
+		/// </summary>
+		protected override void WndProc(ref Message m)
+		{
+			if (m.Msg == 0x00A1 && !ContainsFocus) // WM_NCLBUTTONDOWN
+			{
+				Focus();
+			}
+			base.WndProc(ref m);
+		}
+
 		protected override void OnControlAdded(ControlEventArgs e)
 		{
 			base.OnControlAdded(e);

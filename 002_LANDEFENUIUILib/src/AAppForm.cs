@@ -13,7 +13,6 @@ namespace LANDEFEN.UI.UILib
 	public class AAppForm : SmartForm
 	{
         private const int WM_NCACTIVATE = 0x0086;
-        private const int WM_NCLBUTTONDOWN = 0x00A1;
 
         /// <summary>
         /// Number of outstanding freeze requests; redraw stays off while this is above zero.
@@ -74,12 +73,6 @@ namespace LANDEFEN.UI.UILib
                     m.WParam = new IntPtr((int)Win32.MA_ACTIVATE);
                 }
             }
-
-            // Windows activates the window whose menu bar is clicked, giving the focus back to its
-            // active control, so the open menu reads the keys; Mono with no window manager does not
-            // (the focus stayed in a floating palette or, after a dialog, in no window).
-            if (msg == WM_NCLBUTTONDOWN && !ContainsFocus)
-                Focus();
 
             base.WndProc(ref m);
         }
