@@ -60,6 +60,13 @@ namespace LANDEFEN.Tests
 					}));
 				Assert.Equal(file, Core.Scene.CurrentFileName);
 				Assert.False(doc.IsModified);
+				// Opened again, the dialog proposes the saved name selected, so typing replaces it.
+				Run(() => Menu(mProgram.Form.Menu, "File", "Save As...").PerformClick(),
+					On<SaveFileDialog>(d =>
+					{
+						Assert.Equal("site", Get<ComboBox>(d, "mFilenameComboBox").SelectedText);
+						d.DialogResult = DialogResult.Cancel;
+					}));
 
 				doc.PageSize = new SizeF(0.2794f, 0.2159f);
 				Run(() => Menu(mProgram.Form.Menu, "File", "Open...").PerformClick(),

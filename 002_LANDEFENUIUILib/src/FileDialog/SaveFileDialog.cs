@@ -92,6 +92,9 @@ namespace LANDEFEN.UI.UILib.FileDialog
 
             if (!string.IsNullOrEmpty(FilenamesText))
                 FilenamesText = Path.GetFileNameWithoutExtension(FilenamesText);
+            // Mono gives the name box the focus already in base.OnLoad, where Windows selects its
+            // text only when the shown dialog focuses it; the shortened name is selected again.
+            mFilenameComboBox.SelectAll();
         }
 
         protected override void Dispose(bool disposing)
