@@ -125,6 +125,7 @@ namespace LANDEFEN.UI.UILib
                 // Groups that were registered before the load are not unregistered here, so their
                 // action items stay in the maps.
                 RegisterGroups();
+                CreateCategoryGroups(fileName);
 
 				return true;
 			}

@@ -281,19 +281,22 @@ namespace LANDEFEN.Tests
 
 		/// <summary>
 		/// Run by a program of its own (see the next test): starts the program, with the desktop
-		/// named in the environment set as the start-up desktop, and tells whether it shows the Tools.
+		/// named in the environment set as the start-up desktop, and tells whether it shows the Tools
+		/// and which desktop View > Desktops checks.
 		/// </summary>
 		public static void StartOnTheChosenDesktop()
 		{
 			Core.DefaultsManager.SetDefault("Desktop", typeof(DesktopManager), "Startup", Environment.GetEnvironmentVariable("LANDEFEN_STARTUP"));
-			SplittableView desktop = LANDEFEN.Host.Program.Start().Controls.OfType<SplittableView>().Single();
+			LANDEFEN.Host.MainForm form = LANDEFEN.Host.Program.Start();
+			SplittableView desktop = form.Controls.OfType<SplittableView>().Single();
 			Console.WriteLine(UserInput.Find<LANDEFEN.Host.ToolsPalette>(desktop) != null ? "Tools shown" : "no Tools");
+			Console.WriteLine("Checked: " + string.Join(",", ModalSteps.Menu(form.Menu, "View", "Desktops").MenuItems.Cast<MenuItem>().Where(i => i.Checked).Select(i => i.Text)));
 			Console.Out.Flush();
 			Process.GetCurrentProcess().Kill();
 		}
 
 		[Fact]
-		public void TheProgramStartsOnAStartUpDesktopThatHoldsTheTools()
+		public void TheProgramStartsOnAStartUpDesktopThatHoldsTheToolsAndIsCheckedInTheDesktopsMenu()
 		{
 			string bin = AppDomain.CurrentDomain.BaseDirectory;
 			string desktop = Path.Combine(bin, "User Interface", "Desktops", "StartUpTools.cui");
@@ -313,13 +316,20 @@ namespace LANDEFEN.Tests
 			start.RedirectStandardOutput = true;
 			start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.GetDirectoryName(TempFile("Defaults"));
 			start.EnvironmentVariables["LANDEFEN_STARTUP"] = Path.GetFileName(desktop);
+			string groups = File.ReadAllText(ActionGroupManager.StandardActionGroupFile);
 			try
 			{
 				using (Process program = Process.Start(start))
-					Assert.Contains("Tools shown", program.StandardOutput.ReadToEnd());
+				{
+					string output = program.StandardOutput.ReadToEnd();
+					Assert.Contains("Tools shown", output);
+					Assert.Contains("Checked: StartUpTools" + Environment.NewLine, output);
+				}
+				Assert.Contains("<String>Action.Desktops.StartUpTools</String>", File.ReadAllText(ActionGroupManager.StandardActionGroupFile));
 			}
 			finally
 			{
+				File.WriteAllText(ActionGroupManager.StandardActionGroupFile, groups);
 				File.Delete(desktop);
 				File.Delete(Path.Combine(bin, "StartUpTools.exe"));
 			}

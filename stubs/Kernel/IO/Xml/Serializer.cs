@@ -38,11 +38,16 @@ namespace LANDEFEN.Kernel.IO.Xml
 			}
 		}
 
-		/// <summary>Reads the object written in the stream; the type recorded in the file wins over type.</summary>
+		/// <summary>
+		/// Reads the object written in the stream; the type recorded in the file wins over type.
+		/// The reader is closed once read, so its file can be written at once (as LoadFile of the
+		/// action groups saves the groups it loaded).
+		/// </summary>
 		public object Deserialize(TextReader reader, Type type)
 		{
 			XmlDocument doc = new XmlDocument();
 			doc.Load(reader);
+			reader.Close();
 			return Read(doc.DocumentElement, type);
 		}
 
