@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using LANDEFEN.AppApi;
@@ -194,6 +195,14 @@ namespace LANDEFEN.Tests
 			PaletteMenuItem("Isolate Styles Section").PerformClick();
 			PaletteMenuItem("Isolate Layers Section").PerformClick();
 			Assert.False(map.RolledUp || styles.RolledUp);
+		}
+
+		[Fact]
+		public void ThePalettesMenuHoldsNoneOfTheActivatedPaletteCommandsThatTheDockedPalettesLack()
+		{
+			string[] texts = ModalSteps.Menu(App.TopLevelForm.Menu, "Palettes").MenuItems.Cast<MenuItem>().Select(i => i.Text.Split('\t')[0].Replace("&", "")).ToArray();
+			Assert.Contains("Isolate Layers Section", texts);
+			Assert.DoesNotContain(texts, t => t.Contains("Activated Palette"));
 		}
 
 		[Fact]
