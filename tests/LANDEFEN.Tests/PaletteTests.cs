@@ -202,7 +202,7 @@ namespace LANDEFEN.Tests
 		{
 			string[] texts = ModalSteps.Menu(App.TopLevelForm.Menu, "Palettes").MenuItems.Cast<MenuItem>().Select(i => i.Text.Split('\t')[0].Replace("&", "")).ToArray();
 			Assert.Contains("Isolate Layers Section", texts);
-			Assert.DoesNotContain(texts, t => t.Contains("Activated Palette"));
+			Assert.DoesNotContain(texts, t => t.Contains("Activated Palette") || t == "Expand/Collapse All Palettes" || t == "Open Default Palettes");
 		}
 
 		[Fact]
