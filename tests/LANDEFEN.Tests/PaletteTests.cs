@@ -198,7 +198,7 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
-		public void ThePalettesMenuHoldsNoneOfTheActivatedPaletteCommandsThatTheDockedPalettesLack()
+		public void ThePalettesMenuHoldsNoneOfThePaletteCommandsThatDoNothingForTheDockedPalettes()
 		{
 			string[] texts = ModalSteps.Menu(App.TopLevelForm.Menu, "Palettes").MenuItems.Cast<MenuItem>().Select(i => i.Text.Split('\t')[0].Replace("&", "")).ToArray();
 			Assert.Contains("Isolate Layers Section", texts);
