@@ -252,6 +252,31 @@ namespace LANDEFEN.UI.CustomControls
             mDummyComboBox.Font = this.Font;
             this.Height = mDummyComboBox.PreferredHeight;
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                ButtonDown -= ButtonTextBoxButtonDown;
+                if (mDropDownContent != null)
+                {
+                    mDropDownContent.SizeChanged -= DropDownContentSizeChanged;
+                }
+                if (mDropDown != null)
+                {
+                    mDropDown.Opening -= CustomDropDownOpening;
+                    mDropDown.Closed -= CustomDropDownClosed;
+                    mDropDown.Dispose();
+                    mDropDown = null;
+                }
+                if (mDummyComboBox != null)
+                {
+                    mDummyComboBox.Dispose();
+                    mDummyComboBox = null;
+                }
+            }
+            base.Dispose(disposing);
+        }
         #endregion Override
 
         #region Implement DropDown
