@@ -496,9 +496,8 @@ namespace LANDEFEN.UI.CustomControls
             System.EventHandler handler = (System.EventHandler)Events[msAngleValueChangedEvent];
             if (handler != null)
             {
-                // Handlers receive a fresh object as sender, not this control. Handlers that cast
-                // sender to AngleSlider will fail.
-                handler(new object(), e);
+                // Handlers receive this control as sender.
+                handler(this, e);
             }
             // During a drag only AngleValueChanged fires. The committed event is held back and
             // raised once by OnFinishDragTick.
@@ -778,7 +777,7 @@ namespace LANDEFEN.UI.CustomControls
         {
             // Every pixel measure is scaled by the same factor. At 144 DPI the factor is 1.5, so
             // the 30 px dial becomes 45 and the 47 px text box becomes 71 (70.5 rounded).
-            // mMinimumWidth is not rescaled here.
+            // The control width and mMinimumWidth are then recomputed from the scaled parts.
             mLabelWidth = (int)System.Math.Round(mLabelWidth * factor);
             mTextBoxWidth = (int)System.Math.Round(mTextBoxWidth * factor);
             mCirclePanelHeight = (int)System.Math.Round(mCirclePanelHeight * factor);
@@ -787,6 +786,7 @@ namespace LANDEFEN.UI.CustomControls
             mDegreeLabelMarginLeft = (int)System.Math.Round(mDegreeLabelMarginLeft * factor);
             mDegreeLabelWidth = (int)System.Math.Round(mDegreeLabelWidth * factor);
 
+            ChangeWidth();
             DoLayout();
         }
         #endregion
