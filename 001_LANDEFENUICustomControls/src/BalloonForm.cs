@@ -28,7 +28,7 @@ namespace LANDEFEN.UI.CustomControls
 				// disposed nor laid out again.
 				if (mContent != value)
 				{
-					UpdateContent(value);
+					UpdateContent(value ?? new NullContent());
 					UpdateLayout();
 				}
 			}
