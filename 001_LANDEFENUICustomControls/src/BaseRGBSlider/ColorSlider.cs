@@ -172,6 +172,7 @@ namespace LANDEFEN.UI.CustomControls.BaseRGBSlider
 				CreateTrianglePath();
 				this.Invalidate();
 			}
+			base.OnResize (e);
 		}
 
 		/// <summary>
