@@ -149,6 +149,8 @@ namespace LANDEFEN.UI.CustomControls
                     {
                         mAngleSlider.OnStartDragTick(new System.EventArgs());
 
+                        mMouseDownAngle = mAngleSlider.AngleValue;
+                        mPreviousPoint = mPointOnCircle;
                         mMouseDownInCircleFlag = true;
                         CalculateMouseEvent(e);
 
