@@ -174,14 +174,19 @@ namespace LANDEFEN.UI.CustomControls
             set
             {
                 // Setting this directly jumps to the new state without animating and without
-                // raising RollUpChanged. Setting false does not restore the expanded height; it
-                // changes only on the next resize or click.
+                // raising RollUpChanged. Setting false restores the expanded height of the
+                // current content panel.
                 mIsRollUp = value;
                 mRollUpButton.RolledUp = mIsRollUp;
 
                 if (mIsRollUp)
                 {
                     Height = kRollUpButtonHeight + UIInfo.RollupMargin * 2;
+                }
+                else if (mContentPanel != null)
+                {
+                    SizeHintHeight = mContentPanelHeight + kRollUpButtonHeight + UIInfo.RollupMargin * 2;
+                    Height = mContentPanelHeight + kRollUpButtonHeight + UIInfo.RollupMargin * 2;
                 }
             }
         }
