@@ -4,8 +4,8 @@ using System.Collections.Generic;
 
 namespace LANDEFEN.UI.CustomControls {
     /// <summary>
-    /// Typed list of header columns that raises ColumnsChanged after every change made through its
-    /// own members.
+    /// Typed list of header columns that raises ColumnsChanged after every change, including the
+    /// inherited Clear and RemoveAt.
     /// </summary>
     public class ColumnCollection : CollectionBase {
 		public event EventHandler ColumnsChanged;
@@ -31,7 +31,6 @@ namespace LANDEFEN.UI.CustomControls {
 
         public virtual void Remove(Column value) {
             List.Remove(value);
-            OnColumnsChanged();
         }
 
         /// <summary>
@@ -48,6 +47,16 @@ namespace LANDEFEN.UI.CustomControls {
 
         public int IndexOf(Column column) {
             return List.IndexOf(column);
+        }
+
+        protected override void OnClearComplete() {
+            base.OnClearComplete();
+            OnColumnsChanged();
+        }
+
+        protected override void OnRemoveComplete(int index, object value) {
+            base.OnRemoveComplete(index, value);
+            OnColumnsChanged();
         }
 
         private void OnColumnsChanged() {
