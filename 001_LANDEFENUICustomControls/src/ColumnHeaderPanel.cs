@@ -55,7 +55,19 @@ namespace LANDEFEN.UI.CustomControls
         public ColumnCollection Columns
         {
             get { return mColumns; }
-            set { mColumns = value; }
+            set
+            {
+                if (mColumns != null)
+                {
+                    mColumns.ColumnsChanged -= new EventHandler(OnColumnCollectionColumnsChanged);
+                }
+                mColumns = value;
+                if (mColumns != null)
+                {
+                    mColumns.ColumnsChanged += new EventHandler(OnColumnCollectionColumnsChanged);
+                }
+                ColumnsCountChanged();
+            }
         }
 
         public int MinColumnWidth
@@ -142,6 +154,13 @@ namespace LANDEFEN.UI.CustomControls
                 RefreshRectList();
 
                 OnColumnsWidthChange();
+            }
+            else
+            {
+                this.Controls.Clear();
+                mSplitRectList.Clear();
+                mColumnRectList.Clear();
+                mDragIndex = -1;
             }
         }
 
@@ -342,8 +361,11 @@ namespace LANDEFEN.UI.CustomControls
                     if(mSortByIndex != -1)
                     {
                         //更改图标
-                        Columns[mSortByIndex].Sort = false;
-                        Columns[mSortByIndex].Invalidate();
+                        for (int i = 0; i < Columns.Count; i++)
+                        {
+                            Columns[i].Sort = false;
+                            Columns[i].Invalidate();
+                        }
                     }
 
                     mSortByIndex = index;//当前选中的是第几个Column
