@@ -1171,6 +1171,10 @@ namespace LANDEFEN.UI.CustomControls
                 mListItems.SelectedIndexChanged -= new EventHandler(ListItemsSelectedIndexChangedHandler);
                 mListItems.ListChanged -= new EventHandler(ListItemsListChangedHandler);
                 mList.AcceptedIndexChanged -= new EventHandler(AcceptedIndexChangedHandler);
+
+                // The popup form is top-level and not a child of this control, so it is disposed
+                // here along with the list control it holds.
+                mDropDownListForm.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -1456,7 +1460,7 @@ namespace LANDEFEN.UI.CustomControls
                 SelectedIndex -= 1;
             }
             
-            if (position == mSelectedIndex)
+            else if (position == mSelectedIndex)
             {
                 SelectedIndex = -1;
             }
@@ -1486,7 +1490,7 @@ namespace LANDEFEN.UI.CustomControls
                 SelectedIndex -= 1;
             }
            
-            if (index == mSelectedIndex)
+            else if (index == mSelectedIndex)
             {
                 SelectedIndex = -1;
             }
