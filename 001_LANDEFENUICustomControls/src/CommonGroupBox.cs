@@ -210,11 +210,16 @@ namespace LANDEFEN.UI.CustomControls
 		/// <param name="value">The control that would add into commonGroupBox.</param>
 		public void AddPanel(Control value)
 		{
-			// Unnamed panels get a generated name from the current item count, two digits wide, so
-			// the combo box entry and the Controls key match.
+			// Unnamed panels get a generated name counting up from the current item count and skipping
+			// names already in use, two digits wide, so the combo box entry and the Controls key match.
 			if (value.Name == String.Empty)
 			{
-				value.Name = StringTable.PanelString + mCommonComboBox.Items.Count.ToString("D2");
+				int index = mCommonComboBox.Items.Count;
+				while (Controls.ContainsKey(StringTable.PanelString + index.ToString("D2")))
+				{
+					++index;
+				}
+				value.Name = StringTable.PanelString + index.ToString("D2");
 			}
 			// Adding a panel that is already a child does not add a second combo box entry; it
 			// only refreshes the layout.
