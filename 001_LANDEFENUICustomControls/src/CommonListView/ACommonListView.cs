@@ -585,8 +585,8 @@ namespace LANDEFEN.UI.CustomControls.CommonListView
             int index = mParent.Items.IndexOf(item);
 
             int hScrollBarValue = mParent.HScrollBar.Visible ? mParent.HScrollBar.Value : 0;
-            int itemLeft = (mParent.ItemMarginY + mParent.ItemSize.Height) * index - hScrollBarValue;
-            int itemRight = (mParent.ItemMarginY + mParent.ItemSize.Height) * (index + 1) - hScrollBarValue + mParent.ItemMarginX;
+            int itemLeft = (mParent.ItemMarginX + mParent.ItemSize.Width) * index - hScrollBarValue;
+            int itemRight = (mParent.ItemMarginX + mParent.ItemSize.Width) * (index + 1) - hScrollBarValue + mParent.ItemMarginX;
 
             if (itemLeft < 0)
             {
@@ -699,8 +699,8 @@ namespace LANDEFEN.UI.CustomControls.CommonListView
             List<ICommonListViewItem> itemList = new List<ICommonListViewItem>();
             // SelectStartDefine is a fraction of the item size: the rubber band has to reach that
             // far into an item before it counts as selected.
-            int itemBound = mParent.ItemMarginY + (int)(mParent.ItemSize.Width * mParent.SelectStartDefine);
-            int itemBound2 = mParent.ItemMarginY + (int)(mParent.ItemSize.Width * (1 - mParent.SelectStartDefine));
+            int itemBound = mParent.ItemMarginY + (int)(mParent.ItemSize.Height * mParent.SelectStartDefine);
+            int itemBound2 = mParent.ItemMarginY + (int)(mParent.ItemSize.Height * (1 - mParent.SelectStartDefine));
             int left = -1;
             int right = -1;
             if (rect.Top < itemBound2 && rect.Bottom > itemBound)
