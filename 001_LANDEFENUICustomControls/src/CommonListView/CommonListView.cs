@@ -1299,8 +1299,9 @@ namespace LANDEFEN.UI.CustomControls.CommonListView {
                 mMultiSelectTimer.Stop();
                 BeginUpdate();
                 // A rubber band that never moved is a click on blank space and clears the
-                // selection. A moved band has already applied its selection during the moves.
-                if(mMouseStartLocation == mMouseEndLocation)
+                // selection when DeselectedItemByClickingOnBlank allows it. A moved band has
+                // already applied its selection during the moves.
+                if(mMouseStartLocation == mMouseEndLocation && mDeselectedItemByClickingOnBlank)
                 {
                     ClearAllSelection();
                 }
