@@ -111,13 +111,13 @@ namespace LANDEFEN.UI.CustomControls.CommonListView
             {
                 return -1;
             }
-            // Example: right 500, margin 10, pitch 90 gives 490/90 = 5. Reaching mOneRow is pulled
-            // back by one, to column 4 here.
+            // Example: right 500, margin 10, pitch 90 gives 490/90 = 5. Reaching mOneRow or beyond
+            // is pulled back to the last column, column 4 here.
             int result = (int)decimal.Truncate((decimal)((right - this.mParent.ItemMarginX) / (this.mParent.ItemSize.Width + this.mParent.ItemMarginX)));
 
             if (result >= this.mOneRow)
             {
-                return result - 1;
+                return this.mOneRow - 1;
             }
             return result;
         }
@@ -493,6 +493,7 @@ namespace LANDEFEN.UI.CustomControls.CommonListView
             if (this.HitTest(p).Item != null)
             {
                 insertionMark.InsertIndex = -1;
+                return;
             }
             int marginX = this.mParent.ItemMarginX;
             int marginY = this.mParent.ItemMarginY;
