@@ -52,13 +52,13 @@ namespace LANDEFEN.UI.CustomControls.CommonListView
                 int maxSetp = mParent.VScrollBar.MaxStep;
                 // One page is the scroll bar's MaxStep converted to a count of whole rows.
                 int step = maxSetp / (mParent.ItemMarginY + mParent.ItemSize.Height);
-                nextIndex = (nextIndex - step < 0) ? 0 : nextIndex - step;
+                nextIndex = (nextIndex - step * mColumnCount < 0) ? 0 : nextIndex - step * mColumnCount;
             }
             if (key == Keys.PageDown && mParent.VScrollBar != null)
             {
                 int maxSetp = mParent.VScrollBar.MaxStep;
                 int step = maxSetp / (mParent.ItemMarginY + mParent.ItemSize.Height);
-                nextIndex = (nextIndex + step >= mParent.Items.Count) ? mParent.Items.Count - 1 : nextIndex + step;
+                nextIndex = (nextIndex + step * mColumnCount >= mParent.Items.Count) ? mParent.Items.Count - 1 : nextIndex + step * mColumnCount;
             }
             if (key == Keys.Home)
                 return 0;
@@ -134,10 +134,10 @@ namespace LANDEFEN.UI.CustomControls.CommonListView
         {
             if (right < mParent.ItemMarginX)
                 return -1;
-            // A right edge past the last column is pulled back one column.
+            // A right edge past the last column is pulled back to the last column.
             int column = (int)decimal.Truncate((decimal)((right - mParent.ItemMarginX) / (mItemWidth + mParent.ItemMarginX)));
             if (column >= mColumnCount)
-                return column - 1;
+                return mColumnCount - 1;
             return column;
         }
 
