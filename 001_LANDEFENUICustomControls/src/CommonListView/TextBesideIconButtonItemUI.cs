@@ -361,9 +361,9 @@ namespace LANDEFEN.UI.CustomControls.CommonListView
 		public override void MouseButtonDown(MouseEventArgs args, ICommonListViewItem clickedItem)
 		{
 			Point point = args.Location;
-			// This is recorded even when the press misses the button. MouseButtonUp still requires
+			// This is recorded only when the press lands on the button. MouseButtonUp still requires
 			// a hit test before it fires.
-			mMouseDownItemButton = ((IButtonItem)clickedItem).Buttons[0];
+			mMouseDownItemButton = HitTestItemButton(point,clickedItem) ? ((IButtonItem)clickedItem).Buttons[0] : null;
 			if(HitTestItemButton(point,clickedItem))
 			{
 				foreach(IButtonItem listItem in mParent.Items)
