@@ -146,5 +146,28 @@ namespace LANDEFEN.Tests
 				Assert.Equal(new[] { "Files", "Display" }, new[] { tabs.TabPages[0].Text, tabs.TabPages[1].Text });
 			}
 		}
+
+		[Fact]
+		public void APageAddedToTheShownEmptyControlIsSelectedAndDrawn()
+		{
+			CommonTabControl tabs = new CommonTabControl();
+			using (Form form = ShowIn(tabs))
+			{
+				List<System.Exception> errors = new List<System.Exception>();
+				System.Threading.ThreadExceptionEventHandler failed = (s, e) => errors.Add(e.Exception);
+				Application.ThreadException += failed;
+				try
+				{
+					tabs.TabPages.Add(new CommonTabPage("Layers"));
+					Application.DoEvents();
+				}
+				finally
+				{
+					Application.ThreadException -= failed;
+				}
+				Assert.Empty(errors);
+				Assert.Equal("Layers", tabs.SelectedTab.Text);
+			}
+		}
 	}
 }

@@ -922,6 +922,7 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
                 int canViewWidth = Width - kPadingRight;
                 if (mTabList != null && mTabList.Count > 0)
                 {
+                    ChangePageHeaderWidth();
                     if (canViewWidth > mPageHeaderWidth)
                     {
                         mVisiblePageNumber = canViewWidth / mPageHeaderWidth;
@@ -1159,7 +1160,7 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
                 int index = HitTest(e.Location);
                 // A tooltip is only scheduled over a page header while no button is held, because
                 // negative hit codes are not page indexes.
-                if (index >= 0 && e.Button == MouseButtons.None)
+                if (index >= 0 && index < mTabList.Count && e.Button == MouseButtons.None)
                 {
                     StartToolTipTimer(mTabList[index].ToolTipContent, PointToScreen(new Point(e.X, e.Y)));
                 }
