@@ -169,5 +169,31 @@ namespace LANDEFEN.Tests
 				Assert.Equal("Layers", tabs.SelectedTab.Text);
 			}
 		}
+
+		[Fact]
+		public void OldControlDragReleasedOffTheHeaderRowOnlySelectsThePage()
+		{
+			OldCommonTabControl tabs = new OldCommonTabControl();
+			foreach (string name in new[] { "General", "Display", "Files" })
+				tabs.TabPages.Add(new CommonTabPage(name));
+			tabs.IsAllowReorder = true;
+			using (Form form = ShowIn(tabs))
+			{
+				List<string> moves = new List<string>();
+				tabs.TabPageReordered += (from, to) => moves.Add(from + ">" + to);
+				CommonTabHeader header = (CommonTabHeader)tabs.Controls[1];
+				Point display = HeaderOf(pt => header.HitTest(pt.X, pt.Y), 1);
+
+				// Along the row, which starts the drag, then down over the page.
+				UserInput.Mouse(header, "Down", MouseButtons.Left, display.X, display.Y);
+				UserInput.Mouse(header, "Move", MouseButtons.Left, display.X + 30, display.Y);
+				UserInput.Mouse(header, "Move", MouseButtons.Left, display.X + 30, 150);
+				UserInput.Mouse(header, "Up", MouseButtons.Left, display.X + 30, 150);
+				Assert.Empty(moves);
+				Assert.Equal("Display", tabs.TabPages[1].Text);
+				Assert.Equal(1, tabs.SelectedIndex);
+				Assert.True(tabs.TabPages[1].Visible);
+			}
+		}
 	}
 }

@@ -814,7 +814,7 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
                     Point currentPosition = new Point( e.X, e.Y );
                     int endDropIndex = GetDragOverPageIndex( mMousePosition, currentPosition, mSelectedIndex );
                     // Releasing outside any valid target cancels the drag: the state is reset and
-                    // Drop is not raised.
+                    // Drop is not raised. The pressed page is selected, as after a click.
                     if ( endDropIndex < 0 )
                     {
                         mDragBox = Rectangle.Empty;
@@ -822,6 +822,12 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
                         mMousePosition = Point.Empty;
                         mThumbnailForm.Hide();
                         mInsertionMark.Hide();
+                        if ( ItemSelected != null )
+                        {
+                            ItemSelectedEventArgs sse = new ItemSelectedEventArgs();
+                            sse.Index = mSelectedIndex;
+                            ItemSelected( this, sse );
+                        }
                         
                         base.OnMouseUp( e );
                         return;
@@ -843,7 +849,10 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
             mDragBox = Rectangle.Empty;
             mDragBegin = false;
             mMousePosition = Point.Empty;
-            mThumbnailForm.Hide();
+            if ( mThumbnailForm != null )
+            {
+                mThumbnailForm.Hide();
+            }
             mInsertionMark.Hide();
 
             base.OnMouseUp( e );
@@ -869,9 +878,9 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
                     }
                 }
 
-                // Once the last page has been passed without a hit, any position further right
-                // counts as dropping after the last page.
-                if ( i == mTabPageCollection.Count - 1 )
+                // Once the last page has been passed without a hit, any position further right on
+                // the tab row counts as dropping after the last page.
+                if ( i == mTabPageCollection.Count - 1 && currentPosition.Y >= pageRectangle.Top && currentPosition.Y < pageRectangle.Bottom )
                 {
                     return mTabPageCollection.Count;
                 }
