@@ -71,7 +71,8 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
 			foreach (CommonTabPage page in tabPages)
 				page.Size = mOwner.ClientSize;
 			mOwner.Controls.AddRange(tabPages);
-			mOwner.Controls.SetChildIndex(tabPages[0], index);
+			for (int i = 0; i < tabPages.Length; i++)
+				mOwner.Controls.SetChildIndex(tabPages[i], index + i);
 			UpdateCommonTabHeader();
 		}
 
