@@ -195,5 +195,27 @@ namespace LANDEFEN.Tests
 				Assert.True(tabs.TabPages[1].Visible);
 			}
 		}
+
+		[Fact]
+		public void OldControlMenuClosesAPageLeftOfTheSelectedOne()
+		{
+			OldCommonTabControl tabs = new OldCommonTabControl();
+			foreach (string name in new[] { "General", "Display", "Files", "Units" })
+				tabs.TabPages.Add(new CommonTabPage(name));
+			using (Form form = ShowIn(tabs))
+			{
+				CommonTabHeader header = (CommonTabHeader)tabs.Controls[1];
+				Point display = HeaderOf(pt => header.HitTest(pt.X, pt.Y), 1);
+				UserInput.Mouse(header, "Down", MouseButtons.Left, display.X, display.Y);
+				UserInput.Mouse(header, "Up", MouseButtons.Left, display.X, display.Y);
+				tabs.SelectedIndex = 2;
+
+				tabs.CloseMenuItem.PerformClick();
+				Assert.Equal(new[] { "General", "Files", "Units" }, new[] { tabs.TabPages[0].Text, tabs.TabPages[1].Text, tabs.TabPages[2].Text });
+				Assert.Equal("Files", tabs.SelectedTab.Text);
+				Assert.True(tabs.TabPages[1].Visible);
+				Assert.False(tabs.TabPages[2].Visible);
+			}
+		}
 	}
 }

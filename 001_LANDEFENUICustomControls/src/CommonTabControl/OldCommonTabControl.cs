@@ -125,9 +125,9 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
 			get { return mSelectedIndex;}
 			set 
 			{ 
-				// An index out of range resets to 0 without raising the event. Count itself passes
+				// An index out of range resets to 0 without raising the event. Count itself fails
 				// this check.
-				if(value < 0 || value > TabPages.Count) 
+				if(value < 0 || value >= TabPages.Count) 
 				{ 
 					mSelectedIndex = 0; 
 					return;
@@ -337,6 +337,8 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
 					SelectedIndex = (mSelectedIndex > 0 )? mSelectedIndex  : 0;
 				}
 
+				if(tabIndex < mSelectedIndex)
+					mSelectedIndex--;
 				TabPages.RemoveAt(tabIndex);
 				// Raised explicitly after removal, because the index may be unchanged while the
 				// page at that index is different.
