@@ -93,7 +93,7 @@ namespace LANDEFEN.UI.CustomControls {
     /// info buttons
     /// </summary>
     internal static bool ShowInfoButtonDefault {
-      get { return msDefMan.ShowInfoButtonDefault; }
+      get { return (msDefMan != null && msDefMan.ShowInfoButtonDefault); }
     }
 
     /// <summary>
