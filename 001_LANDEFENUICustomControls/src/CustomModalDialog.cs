@@ -260,7 +260,7 @@ namespace LANDEFEN.UI.CustomControls
                 if (m.Msg == 0x0112)
                 {
                     int i = m.WParam.ToInt32();
-                    if (i == 0xF030)
+                    if ((i & 0xFFF0) == 0xF030)
                     {
                         mDialog.ResumeShowDialog();
                     }
