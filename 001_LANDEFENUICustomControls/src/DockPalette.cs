@@ -163,7 +163,7 @@ namespace LANDEFEN.UI.CustomControls
                 // dereferenced in the next lines whether or not it is null.
                 if (Palette != null)
                 {
-                    Palette.mPaletteLocation = Palette.PointToScreen(Palette.Location);
+                    Palette.mPaletteLocation = Palette.PointToScreen(Point.Empty);
                 }
 
                 // Computes the step from the current height, not from the previous frame's target,
@@ -1983,7 +1983,7 @@ namespace LANDEFEN.UI.CustomControls
                 mSuspendUpdates = false;
                 ComputeSize();
                 BorderChangingEventArgs args = new BorderChangingEventArgs(BorderChangingType.ContentSizeChanged,
-                                        this.RectangleToScreen(this.Bounds), ResizeDirection.None);
+                                        this.RectangleToScreen(this.ClientRectangle), ResizeDirection.None);
                 OnDragging(args);
             }
         }
@@ -2406,6 +2406,7 @@ namespace LANDEFEN.UI.CustomControls
             Rectangle titleBarRect = GetTitleBarRect();
             UpdateTitleBarContentSize(true);
             Invalidate(titleBarRect);
+            base.OnTextChanged(e);
         }
 
         private Rectangle GetWorkingArea()
