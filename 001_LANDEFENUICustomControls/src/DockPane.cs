@@ -1234,7 +1234,7 @@ namespace LANDEFEN.UI.CustomControls
         public System.Drawing.Rectangle DockableBounds
         {
             // The rectangle is converted from the pane's own client space to screen space.
-            get { return this.RectangleToScreen(Bounds); }
+            get { return this.RectangleToScreen(ClientRectangle); }
         }
 
         public bool DockInDraggingFinished
