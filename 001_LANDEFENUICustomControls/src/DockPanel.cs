@@ -1022,7 +1022,7 @@ namespace LANDEFEN.UI.CustomControls
             DockPalette palette = mContainerExtender.DockPaletteFactory.CreateDockPalette(paletteContent);
             // Get docked frame which is not created at client side
 
-            DockedFrame frame = GetDockedFrame(info.DockState, info.GroupID);
+            DockedFrame frame = GetDockedFrame(DockState.Undocked, info.GroupID);
 
             // if no docked frame is found, create a docked frame and a float palette form
             FloatPaletteForm form = null;
