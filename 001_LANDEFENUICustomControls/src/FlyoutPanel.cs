@@ -313,8 +313,12 @@ namespace LANDEFEN.UI.CustomControls {
 		}
 		/// <summary>OnMaximumSizeChanged override.</summary>
 		protected override void OnMaximumSizeChanged(EventArgs e) {
-			MaximumWidth = MaximumSize.Width;
-			MaximumHeight = MaximumSize.Height;
+			if (MaximumSize.Width > 0) {
+				MaximumWidth = MaximumSize.Width;
+			}
+			if (MaximumSize.Height > 0) {
+				MaximumHeight = MaximumSize.Height;
+			}
 			base.OnMaximumSizeChanged(e);
 		}
 
@@ -392,9 +396,13 @@ namespace LANDEFEN.UI.CustomControls {
 				path.AddLine(bounds.Right, bounds.Top, bounds.Right, bounds.Bottom - radius);
 				// The path rounds only the two bottom corners; for a bottom footer it is turned
 				// 180 degrees so the rounded corners face the top, away from the footer.
-				path.AddArc(new Rectangle(bounds.Right - 2 * radius, bounds.Bottom - 2 * radius, 2 * radius, 2 * radius), 0, 90);
+				if (radius > 0) {
+					path.AddArc(new Rectangle(bounds.Right - 2 * radius, bounds.Bottom - 2 * radius, 2 * radius, 2 * radius), 0, 90);
+				}
 				path.AddLine(bounds.Right - radius, bounds.Bottom, bounds.Left + radius, bounds.Bottom);
-				path.AddArc(new Rectangle(bounds.Left - 1, bounds.Bottom - 2 * radius, 2 * radius, 2 * radius), 90, 90);
+				if (radius > 0) {
+					path.AddArc(new Rectangle(bounds.Left - 1, bounds.Bottom - 2 * radius, 2 * radius, 2 * radius), 90, 90);
+				}
 				path.AddLine(bounds.Left, bounds.Bottom - radius, bounds.Left, bounds.Top);
 
 				if (footerInBottom) {
@@ -434,8 +442,12 @@ namespace LANDEFEN.UI.CustomControls {
 				// An inset pen keeps the one-pixel border inside the bounds so the window region
 				// does not clip it.
 				pen.Alignment = PenAlignment.Inset;
-				e.Graphics.DrawPath(pen,
-					GraphicsHelper.CreateRoundRectangle(new Rectangle(0, 0, Width - 1, Height - 1), CornerRadius));
+				if (CornerRadius > 0) {
+					e.Graphics.DrawPath(pen,
+						GraphicsHelper.CreateRoundRectangle(new Rectangle(0, 0, Width - 1, Height - 1), CornerRadius));
+				} else {
+					e.Graphics.DrawRectangle(pen, 0, 0, Width - 1, Height - 1);
+				}
 			}
 			using (Pen pen = new Pen(kBorderColorInner, 1)) {
 				// A second lighter rectangle one pixel inside gives the border a two-line look; it

@@ -41,5 +41,28 @@ namespace LANDEFEN.Tests
 				}
 			}
 		}
+
+		[Fact]
+		public void AFlyoutWithSharpCornersShowsItsContent()
+		{
+			if (CustomControlDefaults.Manager == null)
+				CustomControlDefaults.Manager = new ControlDefaults();
+			using (Form main = new Form())
+			{
+				Button owner = new Button();
+				main.Controls.Add(owner);
+				main.Show();
+				using (FlyoutPanel flyout = new FlyoutPanel(owner) { CornerRadius = 0 })
+				{
+					flyout.Content = new Label { Text = "flyout" };
+					flyout.Size = new Size(120, 80);
+					flyout.ShowFlyout(owner);
+					Application.DoEvents();
+					using (Bitmap picture = new Bitmap(flyout.Width, flyout.Height))
+						flyout.DrawToBitmap(picture, new Rectangle(Point.Empty, flyout.Size));
+					Assert.Equal(new Size(120, 80), flyout.Size);
+				}
+			}
+		}
 	}
 }
