@@ -279,11 +279,20 @@ namespace LANDEFEN.UI.CustomControls {
 
 			// Dismiss!
 			HideFlyout();
-			// Closing is always cancelled and turned into a hide, so the instance survives and can
+			// A user close is cancelled and turned into a hide, so the instance survives and can
 			// be shown again.
 			e.Cancel = true;
 
 			base.OnClosing(e);
+		}
+		/// <summary>OnFormClosing override.</summary>
+		protected override void OnFormClosing(FormClosingEventArgs e) {
+			// Only a user close is kept as a hide; owner close, application exit and shutdown
+			// let the form close.
+			if (e.CloseReason != CloseReason.UserClosing) {
+				e.Cancel = false;
+			}
+			base.OnFormClosing(e);
 		}
 
 		#region Owner-flyout-panel tie/untie stuff...
