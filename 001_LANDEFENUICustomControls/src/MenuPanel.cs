@@ -231,6 +231,7 @@ namespace LANDEFEN.UI.CustomControls
                 // A thumbnail at the target size feeds the greyed drawing.
                 Image image = item.Image.GetThumbnailImage(imageRect.Width, imageRect.Height, null, IntPtr.Zero);
                 ControlPaint.DrawImageDisabled(e.Graphics, image, imageRect.X, imageRect.Y, this.BackColor);
+                image.Dispose();
             }
         }
 
@@ -429,7 +430,7 @@ namespace LANDEFEN.UI.CustomControls
             {
                 // Alt plus a key clicks every item whose shortcut, without Alt, matches that key.
                 // The key still goes on to the base handler.
-                if ((item.ShortcutKeys & ~Keys.Alt) == keyData && ModifierKeys == Keys.Alt)
+                if ((item.ShortcutKeys & ~Keys.Alt) == (keyData & ~Keys.Alt) && ModifierKeys == Keys.Alt)
                 {
                     item.PerformClick();
                 }
