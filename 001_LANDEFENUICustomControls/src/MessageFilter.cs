@@ -298,8 +298,11 @@ namespace LANDEFEN.UI.CustomControls
             {   // alway need to store virt key value
                 // The counter and pressed list are updated before the Control check so a later
                 // key-up or flush still balances them.
-                mKeyDown++;
-                mPressedKeys.Add(virtKey);
+                if (!mPressedKeys.Contains(virtKey))
+                {
+                    mKeyDown++;
+                    mPressedKeys.Add(virtKey);
+                }
                 // With Control shortcuts disabled the Ctrl key is tracked as pressed but never
                 // dispatched on its own.
                 if (virtKey == Win32Constants.VK_CONTROL && mDisableControlShortcut)
