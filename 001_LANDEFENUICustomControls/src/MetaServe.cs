@@ -29,15 +29,13 @@ namespace LANDEFEN.UI.CustomControls
             try
             {
                 // A relative path, so the file is found from the process's current directory.
-                mFile = File.Open(mHelpFileLoc, FileMode.Open);
+                mFile = File.Open(mHelpFileLoc, FileMode.Open, FileAccess.Read);
                 mXmlDoc = new XmlDocument();
                 // With no resolver, external DTDs and entities referenced by the help file are not
                 // fetched.
                 mXmlDoc.XmlResolver = null;
                 mXmlDoc.Load(mFile);
-                // The writer wraps the same stream so that closing it in CloseFile also closes the
-                // file handle.
-                mXmlWriter = new XmlTextWriter(new StreamWriter(mFile));
+                // The stream stays open until CloseFile closes the file handle.
                 return true;
             }
             catch (FileNotFoundException)
@@ -54,9 +52,9 @@ namespace LANDEFEN.UI.CustomControls
         {
             try
             {
-                // Throws NullReferenceException when InitFile failed before the writer was
-                // created; that case reports false.
-                mXmlWriter.Close();
+                // Throws NullReferenceException when no file has been opened; that case reports
+                // false.
+                mFile.Close();
                 return true;
             }
             catch (NullReferenceException)
