@@ -439,7 +439,8 @@ namespace LANDEFEN.UI.CustomControls
                 // The press point and starting bounds are stored in screen coordinates, so later
                 // moves are measured against a fixed origin even while the control itself resizes.
                 mBasePoint = target.PointToScreen(e.Location);
-                mBaseBounds = target.RectangleToScreen(target.Bounds);
+                mBaseBounds = (target.Parent != null) ?
+                    target.Parent.RectangleToScreen(target.Bounds) : target.Bounds;
 
                 mPreviousBounds = mBaseBounds;
                 // A press inside the control but outside every border band yields None, so later
@@ -480,7 +481,8 @@ namespace LANDEFEN.UI.CustomControls
                     ResizingEventArgs args = new ResizingEventArgs(newRect, mResizeState);
                     OnResizing(args);
                     if (mUpdateInDragging)
-                        target.Size = newRect.Size;
+                        target.Bounds = (target.Parent != null) ?
+                            target.Parent.RectangleToClient(newRect) : newRect;
                 }
             }
             else if (e.Button == MouseButtons.None)
@@ -622,7 +624,8 @@ namespace LANDEFEN.UI.CustomControls
             ThrowHelper.CheckArgumentNull(control, "target control");
             // With no pointer movement the control's current bounds are returned unchanged.
             if (delta.IsEmpty)
-                return control.RectangleToScreen(control.Bounds);
+                return (control.Parent != null) ?
+                    control.Parent.RectangleToScreen(control.Bounds) : control.Bounds;
 
             // 当鼠标开始调整大小时移动方向
             Size cdir = new Size(0, 0);
