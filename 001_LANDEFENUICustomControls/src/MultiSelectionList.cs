@@ -182,9 +182,9 @@ namespace LANDEFEN.UI.CustomControls
 
         private void AdjustForInserted(BindingListChangedEventArgs<T> args)
         {
-            // The shift is only needed if the insert point is at or before the last entry of the
-            // selection.
-            if (args.AffectedIndex <= mSelectedIndices[mSelectedIndices.Count - 1])
+            // The shift is only needed if some entry of the selection is at or after the insert
+            // point.
+            if (FindIndexBetween(args.AffectedIndex, mList.Count - 1).Count > 0)
             {
                 mAllowFireEvent = false;
                 // Selected positions from the insert point onward move up by one. Inserting at 2
@@ -399,12 +399,11 @@ namespace LANDEFEN.UI.CustomControls
             public void CopyTo(T[] array, int arrayIndex)
             {
                 ThrowHelper.CheckArgumentNull(array, "array");
-                ThrowHelper.CheckArgumentOutOfRangeT(mSelectedIndices, arrayIndex, "arrayIndex");
+                ThrowHelper.CheckArgumentOutOfRangeT(array, arrayIndex, "arrayIndex");
 
-                // The arrayIndex argument is used as the starting position in the selection, and
-                // writing always begins at array[0].
-                int i = arrayIndex;
-                int j = 0;
+                // Every selected item is copied, and writing begins at array[arrayIndex].
+                int i = 0;
+                int j = arrayIndex;
                 while (i < mSelectedIndices.Count)
                     array[j++] = mData[mSelectedIndices[i++]];
 
