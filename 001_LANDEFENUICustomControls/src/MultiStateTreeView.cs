@@ -169,6 +169,7 @@ namespace LANDEFEN.UI.CustomControls
 					}
 				}
 			}
+			base.OnMouseClick(e);
 		}
 		#endregion
 		// ------------------------------------------------------------------
