@@ -889,8 +889,8 @@ namespace LANDEFEN.UI.CustomControls
 
         /// <summary>
         /// Wraps the cursor to the opposite side when it comes within 4 px of a virtual-screen
-        /// edge, so a drag can go on without limit. The edges are worked out from the width and
-        /// height alone, from 0.
+        /// edge, so a drag can go on without limit. The edges are taken from the virtual screen
+        /// bounds, including its origin.
         /// </summary>
         private void ReviseMousePosition()
         {
@@ -899,27 +899,27 @@ namespace LANDEFEN.UI.CustomControls
             int screenWidth;
             int screenHeight;
             Rectangle rect = SystemInformation.VirtualScreen;
-            screenWidth = rect.Width;
-            if (Cursor.Position.X < edgeGap)
+            screenWidth = rect.Right;
+            if (Cursor.Position.X < rect.Left + edgeGap)
             {
                 Cursor.Position = new Point(screenWidth - edgeGap*2, Cursor.Position.Y);
                 mIsReachingEdge = true;
             }
             else if (Cursor.Position.X > screenWidth - edgeGap)
             {
-                Cursor.Position = new Point(edgeGap, Cursor.Position.Y);
+                Cursor.Position = new Point(rect.Left + edgeGap, Cursor.Position.Y);
                 mIsReachingEdge = true;
             }
 
-            screenHeight = SystemInformation.VirtualScreen.Height;
-            if (Cursor.Position.Y < edgeGap)
+            screenHeight = rect.Bottom;
+            if (Cursor.Position.Y < rect.Top + edgeGap)
             {
                 Cursor.Position = new Point(Cursor.Position.X, screenHeight - edgeGap*2);
                 mIsReachingEdge = true;
             }
             else if (Cursor.Position.Y > screenHeight - edgeGap*2)
             {
-                Cursor.Position = new Point(Cursor.Position.X, edgeGap);
+                Cursor.Position = new Point(Cursor.Position.X, rect.Top + edgeGap);
                 mIsReachingEdge = true;
             }
         }
