@@ -1779,7 +1779,7 @@ namespace LANDEFEN.UI.CustomControls
 
 		#region File Private Properties
 		private Control mPalettePanel;
-		private double mOrigOpacity;
+		private double mOrigOpacity = 1;
 		private bool mIsFading;
 		private LinearGradientBrush mHeaderBrush;
 		private LinearGradientBrush mFooterBrush;
@@ -4007,7 +4007,7 @@ namespace LANDEFEN.UI.CustomControls
 					if (opacitySet)
 					{
 						// The fade-in goes to the opacity saved by the last fade-out. If the
-						// palette was never faded out it is 0, so the fade ends fully transparent.
+						// palette was never faded out it is 1, so the fade ends fully opaque.
 						this.AnimationExecutor.AppendTask(0, new PaletteFadeAnimation(this, this.mOrigOpacity));
 						this.AnimationExecutor.BeginAnimation();
 					}
@@ -4229,7 +4229,7 @@ namespace LANDEFEN.UI.CustomControls
 
         private bool mMaximized;
         private bool mPreviousCompactState;
-        private int mPreviousContentHeight;
+        private int mPreviousContentHeight = -1;
 
         /// <summary>
         /// Maximize the palette.
