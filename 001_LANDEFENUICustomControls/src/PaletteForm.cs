@@ -471,14 +471,14 @@ namespace LANDEFEN.UI.CustomControls
             {
                 if (c.Visible || forceExtraControlRegion)
                 {
-                    Region eRegion = c.Region;
+                    Region eRegion = c.Region == null ? null : c.Region.Clone();
                     if (eRegion != null)
                     {
                         eRegion.Translate(c.Location.X, c.Location.Y);
+                        // This intersect clips only this control's region to its own bounds.
+                        eRegion.Intersect(new Rectangle(c.Location, c.Size));
                         ExtraControlRegion.Union(eRegion);
-                        // This intersect clips everything gathered so far, including earlier
-                        // controls, to this control's bounds.
-                        ExtraControlRegion.Intersect(new Rectangle(c.Location, c.Size));
+                        eRegion.Dispose();
                     }
                     else
                     {
