@@ -505,7 +505,7 @@ namespace LANDEFEN.UI.CustomControls
                 if (IsScrollBarVisibleAndOnRight)
                     return ClientRectangle.Right - mScrollBar.Width;
 
-                return Right;
+                return ClientRectangle.Right;
             }
         }
 
@@ -1325,8 +1325,8 @@ namespace LANDEFEN.UI.CustomControls
             {
                 // Steps down 5 pixels at a time until the whole subtree shows. It stops when the
                 // opened item's top would scroll above the view, so the parent row stays visible.
-                // It runs only while the value is strictly between the range ends.
-                while (ScrollBar.Value > ScrollBar.Minimum && ScrollBar.Value < mScrollBar.Maximum - Height)
+                // It runs only while the value is below the farthest reachable value.
+                while (ScrollBar.Value >= ScrollBar.Minimum && ScrollBar.Value < mScrollBar.Maximum - Height)
                 {
                     if (topItem.Rect.Top + ScrollOffset < kScrollIncrement)
                         break;
@@ -2039,7 +2039,7 @@ namespace LANDEFEN.UI.CustomControls
                     return hitRec;
                 }
 
-                if (p.Y + ScrollOffset < 0)
+                if (p.Y - ScrollOffset < 0)
                 {
                     hitRec = new DragAndDropHitRecord(PaletteTree.HitType.AboveTree, null, null);
                     return hitRec;
@@ -2072,7 +2072,7 @@ namespace LANDEFEN.UI.CustomControls
 
             // Near the top edge with the view scrolled by less than 10 pixels, the point reads as
             // above the tree, not as on the first item.
-            if (p.Y <= kDragAndDropEpsilon && ScrollOffset < kDragAndDropEpsilon)
+            if (p.Y <= kDragAndDropEpsilon && -ScrollOffset < kDragAndDropEpsilon)
             {
                 hitRec = new DragAndDropHitRecord(PaletteTree.HitType.AboveTree, null, null);
                 return hitRec;
@@ -2080,7 +2080,7 @@ namespace LANDEFEN.UI.CustomControls
 
             // Within 10 pixels of the end of the tree's full height, the point reads as just below
             // it, keeping the last item as the top anchor.
-            if (TreeHeight - (p.Y + ScrollOffset) <= kDragAndDropEpsilon)
+            if (TreeHeight - (p.Y - ScrollOffset) <= kDragAndDropEpsilon)
             {
                 hitRec = new DragAndDropHitRecord(PaletteTree.HitType.JustBelowTree, topItem, null);
                 return hitRec;
