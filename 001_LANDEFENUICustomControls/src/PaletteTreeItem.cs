@@ -254,7 +254,7 @@ namespace LANDEFEN.UI.CustomControls {
 					// minus the remaining animation offset.
 					int endClip = startClip + Tree.mOpenItem.ChildrenHeight - Tree.mCurAnimOffset;
 					if (yOffset + mHeight > endClip) {
-						height = endClip - Tree.ScrollOffset;
+						height = endClip - yOffset;
 						if (height < 0) {
 							height = 0;
 						}
@@ -658,7 +658,12 @@ namespace LANDEFEN.UI.CustomControls {
 			}
 			set {
 				Tree.InvalidateSelection();
+				if (mChildren[i] != value) {
+					mChildren[i].Dispose();
+				}
 				mChildren[i] = value;
+				value.Level = Level + 1;
+				value.mParent = this;
 				Invalidate(true);
 			}
 		}
