@@ -37,6 +37,7 @@ namespace LANDEFEN.UI.CustomControls
                     // Re-clamping goes through the CurrentValue setter, which only repaints if the
                     // clamped value differs from the stored one.
                     CurrentValue = ClampValue(mCurrentValue);
+                    mMeterLabel.Invalidate();
                 }
             }
         }
