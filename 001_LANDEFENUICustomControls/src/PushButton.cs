@@ -480,6 +480,15 @@ namespace LANDEFEN.UI.CustomControls
         /// <param name="args">Event arguments.</param>
         protected override void OnClick(System.EventArgs args)
         {
+            // A button with a dialog result passes it to its form before the Click listeners run,
+            // so they can still change it.
+            if (mDialogResult != DialogResult.None)
+            {
+                Form form = FindForm();
+                if (form != null)
+                    form.DialogResult = mDialogResult;
+            }
+
             // The Click listeners run before the toggle, so they see the state from before the
             // click.
             base.OnClick(args);

@@ -237,5 +237,18 @@ namespace LANDEFEN.Tests
 				Assert.Equal(new Size(260, 60), panel.Size);
 			}
 		}
+
+		[Fact]
+		public void APushButtonWithADialogResultClosesItsDialogWithIt()
+		{
+			using (Form dialog = new Form())
+			{
+				dialog.Controls.Add(new PushButton { Text = "OK", DialogResult = DialogResult.OK });
+				DialogResult result = DialogResult.None;
+				ModalSteps.Run(() => result = dialog.ShowDialog(),
+					ModalSteps.On<Form>(f => UserInput.Find<PushButton>(f).PerformClick()));
+				Assert.Equal(DialogResult.OK, result);
+			}
+		}
 	}
 }
