@@ -82,6 +82,7 @@ namespace LANDEFEN.UI.CustomControls
     public RichToolTip(System.ComponentModel.IContainer container)
       : this()
     {
+      container.Add(this);
     }
 
     #region IExtenderProvider Members
@@ -263,11 +264,11 @@ namespace LANDEFEN.UI.CustomControls
         e.Graphics.FillRegion(bgBrush, region);
         Win32.FrameRegion(e.Graphics, region, mBorderColor, kLineWeight, kLineWeight);
         // Clips the tip window itself to the rounded shape so the square corners are not shown.
-        RichToolTip.SetWindowRgn(this.TipHandle, hRegion, 1);
+        RichToolTip.SetWindowRgn(this.TipHandle, Win32.CreateRoundRectRgn(e.Bounds.X, e.Bounds.Y, e.Bounds.X + e.Bounds.Width, e.Bounds.Y + e.Bounds.Height, kRadius, kRadius), 1);
         info.Draw(e);
         bgBrush.Dispose();
         region.Dispose();
-        // The handle passed to SetWindowRgn is deleted afterward.
+        // The handle used to build the Region is deleted afterward; the window owns its own region.
         Win32.DeleteObject(hRegion); 
       }
     }
