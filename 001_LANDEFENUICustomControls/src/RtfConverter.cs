@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace LANDEFEN.UI.CustomControls {
@@ -21,6 +22,9 @@ namespace LANDEFEN.UI.CustomControls {
     static readonly int TWIPS_PER_INCH = 1440;
 
     private const int MM_ANISOTROPIC = 8;
+
+    [DllImport("gdi32.dll")]
+    private static extern bool DeleteEnhMetaFile(IntPtr hemf);
 
 
     /// <summary>
@@ -223,6 +227,7 @@ namespace LANDEFEN.UI.CustomControls {
                                buffer,
                                MM_ANISOTROPIC,
                                0);
+        DeleteEnhMetaFile(imageMetaFileHandle);
 
         //pass the buffer element to RTF object
         for (int i = 0;i < buffer.Length;i++) {

@@ -763,6 +763,15 @@ namespace LANDEFEN.Win32Host
 			return new IntPtr(wmf.Length);
 		}
 
+		/// <summary>The enhanced metafile handle Metafile.GetHenhmetafile gives here is the
+		/// GpMetafile itself, which the Metafile keeps and frees when it is disposed: nothing is
+		/// freed here.</summary>
+		[Export]
+		static IntPtr DeleteEnhMetaFile(Args a)
+		{
+			return Result(a[0] != IntPtr.Zero);
+		}
+
 		static byte[] WindowsMetafile(Metafile metafile, int mappingMode)
 		{
 			Rectangle bounds = metafile.GetMetafileHeader().Bounds;
