@@ -190,7 +190,7 @@ namespace LANDEFEN.UI.CustomControls.SchematicControl {
                 mTag = value;
                 // Assigning the first tag does not notify the host. Only replacing an existing tag
                 // calls TagChanged, which needs SchematicControl to be set.
-                if (oldTag != null) {
+                if (oldTag != null && SchematicControl != null) {
                     SchematicControl.TagChanged (this, oldTag);
                 }
             }
