@@ -183,7 +183,7 @@ namespace LANDEFEN.UI.CustomControls.SchematicControl
 
 					// Unit vector from the tip back along the curve; the base sits arrowheadLength
 					// behind the tip.
-					FPoint2 dir = diff * (1/length);
+					FPoint2 dir = diff * (-1/length);
 
 					// normals to the bearing
 					FPoint2 normRight = new FPoint2(-arrowheadWidth * dir.y, arrowheadWidth * dir.x); 
