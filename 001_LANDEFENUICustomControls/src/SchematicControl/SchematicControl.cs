@@ -536,13 +536,13 @@ namespace LANDEFEN.UI.CustomControls.SchematicControl
 			InvalidateNode(node,false);
 		}
 		/// <summary>
-		/// Selecting also raises the node in the draw order. Nothing here checks for duplicates, so
-		/// selecting a node twice adds it to the selection set twice.
+		/// Selecting also raises the node in the draw order. A node already in the selection set
+		/// is not added to it again.
 		/// </summary>
 		private void SelectNodeImp(ASVNode node)
 		{
 			node.SetFlag(SVNodeFlags.Selected);
-			mSelectionSet.Add(node);
+			if (!mSelectionSet.Contains(node)) mSelectionSet.Add(node);
 			mNodeList.BringToFront(node);
 		}
 		/// <summary>
