@@ -45,6 +45,13 @@ namespace LANDEFEN.UI.CustomControls.SchematicControl {
         mScrollTimer.Stop();
         mScrollTimer = null;
         mSv.TimerScroll = null;
+        if (mScrollPercent < 0) {
+          if (mZoom) {
+            mSv.Zoom = mStartZoom;
+          }
+          mSv.Pan = mStartPan;
+          return true;
+        }
         if (mZoom) {
           mSv.Zoom = mEndZoom;
         }
