@@ -142,6 +142,10 @@ namespace LANDEFEN.UI.CustomControls
 
             DisposingItalicFont();
             mItalicFont = new Font(this.Font, FontStyle.Italic);
+            if (mSearchboxState == SearchBoxState.SearchNothing)
+            {
+                mTextBox.Font = mItalicFont;
+            }
         }
 
         /// <summary>
@@ -243,15 +247,15 @@ namespace LANDEFEN.UI.CustomControls
             mTextBox.SelectionLength = 0;
 
             mTextBox.ForeColor = Color.Black;
-            // Needs a non-null Parent. Typed text uses the parent's font instead of the italic
+            // Typed text uses the parent's font (its own without a parent) instead of the italic
             // one.
-            mTextBox.Font = this.Parent.Font;
+            mTextBox.Font = this.Parent != null ? this.Parent.Font : this.Font;
         }
 
         private void SetTextBoxToSearchSomething()
         {
             mTextBox.ForeColor = Color.Black;
-            mTextBox.Font = this.Parent.Font;
+            mTextBox.Font = this.Parent != null ? this.Parent.Font : this.Font;
         }
 
         private void ShowSearchIcon()

@@ -250,5 +250,15 @@ namespace LANDEFEN.Tests
 				Assert.Equal(DialogResult.OK, result);
 			}
 		}
+
+		[Fact]
+		public void SearchBoxTakesASearchBeforeItIsPlacedOnAForm()
+		{
+			using (SearchTextBox search = new SearchTextBox { BackgroundString = "Search layers" })
+			{
+				search.SearchString = "doors*";
+				Assert.Equal("doors*", search.SearchString);
+			}
+		}
 	}
 }
