@@ -127,6 +127,16 @@ namespace LANDEFEN.UI.CustomControls
                     OnSelectedIndexChanged();
                     return;
                 }
+                else if (args.From < mSelectedIndex && mSelectedIndex < args.To)
+                {
+                    mSelectedIndex--;
+                    OnSelectedIndexChanged();
+                }
+                else if (args.To < mSelectedIndex && mSelectedIndex < args.From)
+                {
+                    mSelectedIndex++;
+                    OnSelectedIndexChanged();
+                }
             }
 
             if (args.ListChangeType == BindingListChangeTypes.Swaped)
