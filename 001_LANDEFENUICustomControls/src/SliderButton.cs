@@ -16,7 +16,7 @@ namespace LANDEFEN.UI.CustomControls
         /// </summary>
         private float mTextPercentage=0.65F;
         decimal mValue = 0.0M;
-        private decimal mMinimum = 10000.0M;
+        private decimal mMinimum = -10000.0M;
         private decimal mMaximum = 10000.0M;
         private decimal mSliderMinimum;
         private decimal mSliderMaximum;
@@ -603,6 +603,9 @@ namespace LANDEFEN.UI.CustomControls
 				OnKeyboardPostChanged(new EventArgs());
 			}
 			catch(System.FormatException )
+			{
+			}
+			catch(System.OverflowException )
 			{
 			}
 		}

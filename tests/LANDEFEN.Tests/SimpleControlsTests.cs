@@ -260,5 +260,19 @@ namespace LANDEFEN.Tests
 				Assert.Equal("doors*", search.SearchString);
 			}
 		}
+
+		[Fact]
+		public void SliderButtonKeepsItsValueWhenANumberTooLongIsTyped()
+		{
+			SliderButton slider = new SliderButton { Size = new Size(200, 24), Minimum = 0, Maximum = 100 };
+			slider.Value = 50;
+			using (Form form = ShowIn(slider))
+			{
+				TextBox box = slider.Controls.OfType<TextBox>().Single();
+				box.Text = "1" + new string('0', 30);
+				Key(box, Keys.Return);
+				Assert.Equal(50m, slider.Value);
+			}
+		}
 	}
 }
