@@ -247,11 +247,14 @@ namespace LANDEFEN.UI.CustomControls
         protected override void OnMouseCaptureChanged(EventArgs e)
         {
             base.OnMouseCaptureChanged(e);
-            // Losing capture mid-drag ends the drag without shifting the limits, but any deltas
-            // already sent are not undone.
+            // Losing capture mid-drag ends the drag and shifts the limits by the deltas already
+            // sent, which are not undone.
             if (!Capture && mIsDragging)
             {
                 mIsDragging = false;
+                mMaxiPreviousOffset = mMaxiPreviousOffset + mOffsetToBase;
+                mMaxiNextOffset = mMaxiNextOffset - mOffsetToBase;
+                mOffsetToBase = 0;
                 OnEndMove(EventArgs.Empty);
             }
         }
