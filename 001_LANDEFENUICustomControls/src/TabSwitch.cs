@@ -122,9 +122,10 @@ namespace LANDEFEN.UI.CustomControls
 
 	void ITabEntryCollection.Remove (TabEntry tab)  
 	{ 
-		// mSelectedIndex is not adjusted here, so afterwards it may point at a different tab or
-		// past the end.
+		// mSelectedIndex is only pulled back when it falls past the end, so afterwards it may
+		// point at a different tab.
 		mTabs.Remove (tab); 
+		if (mSelectedIndex >= mTabs.Count && mTabs.Count > 0) { mSelectedIndex = mTabs.Count - 1; }
 		Invalidate (); 
   	}  
   	  
