@@ -234,12 +234,13 @@ namespace LANDEFEN.UI.CustomControls
             if (null == str) return null;
             string[] splited = str.Split(',');            
             TipInfo info = new TipInfo();
-            // Fewer than two parts leaves both texts null; a third part, the details text, is
-            // ignored.
+            // Fewer than two parts leaves both texts null; a third part, if present, is the
+            // details text.
             if (splited.Length >= 2)
             {
                 info.Title = splited[0];
                 info.TooltipText = splited[1];                
+                if (splited.Length >= 3) info.DetailsText = splited[2];
             }
             
             // Empty texts are stored as null, which keeps ShouldSerialize false for an empty
