@@ -99,6 +99,8 @@ namespace LANDEFEN.UI.CustomControls
           // Re-clamps the current value; the Value setter raises ValueChanged only if clamping
           // actually changed it.
           this.Value = this.Constrain(this.mValue);
+          this.InitializeSpinner();
+          this.Invalidate();
         }
       }
     }
@@ -116,6 +118,8 @@ namespace LANDEFEN.UI.CustomControls
             this.mMaxValue = this.mMinValue;
           }
           this.Value = this.Constrain(this.mValue);
+          this.InitializeSpinner();
+          this.Invalidate();
         }
       }
     }
@@ -287,7 +291,7 @@ namespace LANDEFEN.UI.CustomControls
     {
       
       // Geometry, region and gradient brush all depend on the client size, so all are rebuilt on
-      // every resize.
+      // every resize (the brush only when the client area is not empty).
       base.OnSizeChanged(e);
       this.InitializeFormRegion();
 
@@ -297,10 +301,13 @@ namespace LANDEFEN.UI.CustomControls
       this.Region = new Region(this.mBorderPath);
       
       // The previous gradient brush is replaced without being disposed here.
-      this.mBackGroundBrush = new LinearGradientBrush(this.ClientRectangle,
-                                                      Color.FromArgb(254, 254, 254),
-                                                      Color.FromArgb(220, 220, 220),
-                                                      90f);
+      if (this.ClientRectangle.Width > 0 && this.ClientRectangle.Height > 0)
+      {
+        this.mBackGroundBrush = new LinearGradientBrush(this.ClientRectangle,
+                                                        Color.FromArgb(254, 254, 254),
+                                                        Color.FromArgb(220, 220, 220),
+                                                        90f);
+      }
 
       this.Invalidate();
     }
