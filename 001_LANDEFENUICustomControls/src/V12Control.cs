@@ -25,7 +25,7 @@ namespace LANDEFEN.UI.CustomControls
         /// <summary>
         /// If the back color is set to the same color as the parent, it is replaced with the
         /// theme's ControlBackground color. The control is then never drawn in its parent's color.
-        /// This override does not call the base method.
+        /// The base method is called once for the color that is finally kept.
         /// </summary>
         protected override void OnBackColorChanged(EventArgs e)
         {
@@ -34,8 +34,13 @@ namespace LANDEFEN.UI.CustomControls
                 if(this.BackColor == this.Parent.BackColor)
                 {
                     this.BackColor = UIColorManager.GetColor("ControlBackground");
+                    if(this.BackColor != this.Parent.BackColor)
+                    {
+                        return;
+                    }
                 }
             }
+            base.OnBackColorChanged(e);
         }
 
         public V12Control()
