@@ -32,7 +32,7 @@ namespace LANDEFEN.UI.CustomControls
             if (!DesignMode)
             {
                 // assign the icon from the application to forms
-                if (CustomControlDefaults.Manager.TopLevelForm != null)
+                if (CustomControlDefaults.Manager != null && CustomControlDefaults.Manager.TopLevelForm != null)
                 {
                     // The icon is taken from the manager's top-level form, and only when one
                     // exists; otherwise the resource icon stays.
