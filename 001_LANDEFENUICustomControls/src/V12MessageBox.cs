@@ -236,10 +236,11 @@ namespace LANDEFEN.UI.CustomControls
                     Owner = ownerForm;
                 }
                 
-                // The handler stays attached for the lifetime of the owner. It keeps Owner in step
+                // The handler stays attached until this dialog closes. It keeps Owner in step
                 // with the owner form, attaching it only while that form is enabled and detaching
                 // it while the form is disabled or disposed.
                 ownerForm.EnabledChanged += this.OwnerFormEnabledChanged;
+                FormClosed += delegate { ownerForm.EnabledChanged -= this.OwnerFormEnabledChanged; };
             }
 
             // Icon and font are copied only when a live top-level form exists. Otherwise the form
@@ -310,7 +311,7 @@ namespace LANDEFEN.UI.CustomControls
                 // 10 pixels for the space between the icon and text
                 int topMargin = 10;
 
-                if (ShowIcon)
+                if (mShowIcon)
                 {
                     // With the default 400 wrap width and an icon, the label is 368 pixels wide
                     // and starts at x = 57. The starting height of 1 is only a seed.
@@ -1925,8 +1926,9 @@ namespace LANDEFEN.UI.CustomControls
             System.Drawing.Rectangle r = new System.Drawing.Rectangle(0, 0, 0, 0);
             mb.Region = new Region(r);
 
-            // The result is returned without disposing the dialog.
+            // The dialog is disposed once its result has been read.
             DialogResult result = mb.ShowDialog();
+            mb.Dispose();
             return result;
         }
         #endregion
