@@ -221,6 +221,20 @@ namespace LANDEFEN.UI.CustomControls
 			CreateNewTip();
 		}
 
+		private void Release()
+		{
+			Control owner = mOwner as Control;
+			if (owner != null)
+			{
+				owner.Disposed -= new EventHandler(OwnerControlDisposed);
+				owner.HandleDestroyed -= new EventHandler(OwnerControlHandleDestroyed);
+			}
+			if (mTip != null)
+				mTip.Dispose();
+			mTip = null;
+			mOwner = null;
+		}
+
 		public static void AttachTipToControl(Control c, string msg)
 		{
 			TipInfo t = GetInfo(c);
@@ -309,6 +323,7 @@ namespace LANDEFEN.UI.CustomControls
 				{
 					mTip.Hide();
 					mTip.Active = false;
+					mTip.Release();
 					mTip = null;
 				}
 				mTipY = p.Y;
@@ -328,6 +343,7 @@ namespace LANDEFEN.UI.CustomControls
 				{
 					mTip.Hide();
 					mTip.Active = false;
+					mTip.Release();
 					mTip = null;
 				}
 			}
@@ -342,6 +358,7 @@ namespace LANDEFEN.UI.CustomControls
 				{
 					mTip.Hide();
 					mTip.Active = false;
+					mTip.Release();
 					mTip = null;
 				}
 			
