@@ -100,5 +100,25 @@ namespace LANDEFEN.Tests
 			path.GoPrevious();
 			Assert.Throws<WizardModelErrorException>(() => path.GoNext());
 		}
+
+		[Fact]
+		public void AWizardShownAgainStartsAtItsFirstStep()
+		{
+			// The wizard form resets its model on every show.
+			SimplePathModel simple = new SimplePathModel();
+			ConditionalSimplePath conditional = new ConditionalSimplePath();
+			foreach (string name in new[] { "Name", "Kind", "Done" })
+			{
+				simple.Steps.Add(new Step(name));
+				conditional.Steps.Add(new Step(name));
+			}
+			foreach (IWizardModel model in new IWizardModel[] { simple, conditional })
+			{
+				model.Reset();
+				model.GoNext();
+				model.Reset();
+				Assert.Equal("Name", model.CurrentStep.StepName);
+			}
+		}
 	}
 }

@@ -122,6 +122,8 @@ public class ConditionalSimplePath : Component, IWizardModel, IConditionalStepIn
 	public void Reset() {
 		// Conditions are evaluated before Init, so only visible steps are initialized.
 		// mInitialized is set last, so this first build raises no "Steps" change.
+		// Emptying the list first drops the current step, so GoNext starts again from the first.
+		mSimplePathModel.Steps.Clear();
 		CheckCondition();
 		foreach (IWizardStep step in mSimplePathModel) {
 			step.Init(this);
