@@ -592,6 +592,7 @@ namespace LANDEFEN.UI.CustomControls.Wizard
 			// this item.
 			mContentControl.SizeChanged -= ContentControlSizeChanged;
 			mContentControl.MouseClick -= ContentControlMouseClick;
+			mContentControl = null;
 		}
 
 		void ContentControlSizeChanged(object sender, EventArgs e)
