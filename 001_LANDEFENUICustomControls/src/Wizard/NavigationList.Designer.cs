@@ -59,7 +59,7 @@ namespace LANDEFEN.UI.CustomControls.Wizard {
     /// <summary>
     /// All items are opened ignores individual item settings
     /// </summary>
-    [DefaultValue(true)]
+    [DefaultValue(false)]
     public bool AllOpened {
       get { return mAllOpened; }
       set {
