@@ -102,6 +102,15 @@ namespace LANDEFEN.UI.CustomControls.Wizard
 				step.Init(this);
 			}
 
+			foreach (IWizardStep step in mSteps)
+			{
+				if (!step.BypassMeOnGoNext)
+				{
+					CurrentStep = step;
+					return;
+				}
+			}
+
 			GoNext();
 		}
 
