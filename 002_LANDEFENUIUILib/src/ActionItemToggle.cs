@@ -36,10 +36,13 @@ namespace LANDEFEN.UI.UILib {
 		}
 
 		/// <summary>
-		/// This assumes the action resolved. Toggles whose name was not found have a null
-		/// mActionItem.
+		/// Toggles whose name was not found have a null mActionItem and report the
+		/// missing action name instead.
 		/// </summary>
 		public override string GetTip() {
+			if (mActionItem == null) {
+				return "Action not found: " + mActionName;
+			}
 			return mActionItem.Description;
 		}		
 		
