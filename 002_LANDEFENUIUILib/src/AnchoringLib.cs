@@ -40,7 +40,7 @@ namespace LANDEFEN.UI.UILib
 		BottomToBottom = 0x8,
 		LeftToRight = 0x10,
 		LeftToLeft = 0x20,
-		RightToLeft = 0x30,
+		RightToLeft = 0x80,
 		RightToRight = 0x40,
 	}
 
