@@ -252,6 +252,7 @@ namespace LANDEFEN.UI.UILib
                 // is gone.
                 if (!Items.Contains(item))
                 {// the content item has been removed in item dragging handler. No following actions.
+                    ResumeSelectedIndexChanged();
                     return;
                 }
             }
