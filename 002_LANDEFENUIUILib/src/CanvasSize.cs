@@ -270,10 +270,10 @@ namespace LANDEFEN.UI.UILib
 			foreach (CanvasSize size in msAvailableCanvasSizes)
 			{
 				if ((unitType == size.UnitType)
-					&& (Math.Abs(size.Width - pageSize.Width) < EPS
+					&& ((Math.Abs(size.Width - pageSize.Width) < EPS
 					&& Math.Abs(size.Height - pageSize.Height) < EPS)
 					|| (Math.Abs(size.Width - pageSize.Height) < EPS
-					&& Math.Abs(size.Height - pageSize.Width) < EPS)
+					&& Math.Abs(size.Height - pageSize.Width) < EPS))
 					)
 				{
 					mname = size.Name;
