@@ -166,6 +166,11 @@ namespace LANDEFEN.UI.UILib.ColorUILib
 			// row.
 			point.Y += (this.Cursor.Size.Height - 10);
 
+			if(this.SelectedItem == null)
+			{
+				return;
+			}
+
 			mToolTip.Active = true;
 			// The tip text is the selected (highlighted) row's text, and it hides after 4000 ms.
 			mToolTip.Show(((AComboBoxListItem)this.SelectedItem).Text, this, point, 4000);
