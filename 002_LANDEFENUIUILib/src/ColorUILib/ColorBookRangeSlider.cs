@@ -113,6 +113,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
             set
             {
                 mCurrentColorBook = value;
+                UpdateCrossBand();
             }
         }
         #endregion
@@ -168,6 +169,26 @@ namespace LANDEFEN.UI.UILib.ColorUILib
                 mRectanglePickerY = ClientRectangle.Height - kImageHeight - kOutsidePickerHeight - 1;
             }
             Invalidate();
+        }
+
+        /// <summary>
+        /// Recomputes the band size from the client height and the page count.
+        /// </summary>
+        private void UpdateCrossBand()
+        {
+            if (mCurrentColorBook == null)
+            {
+                return;
+            }
+            mEachCrossBand = (RectangleF)ClientRectangle;
+            mEachCrossBand.Height = (mEachCrossBand.Height - 2 * kImageHeight) / mCurrentColorBook.ColorPages.Count;
+            Invalidate();
+        }
+
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            UpdateCrossBand();
         }
         #endregion
 
@@ -264,7 +285,10 @@ namespace LANDEFEN.UI.UILib.ColorUILib
             {
                 if (e.Y >= kImageHeight && e.Y < ClientRectangle.Height - kImageHeight)
                 {
-                    CurrentColorPageIndex = mCurrentColorPageIndex;
+                    if (mCurrentColorBook.ColorPages.Count != 0)
+                    {
+                        CurrentColorPageIndex = mCurrentColorPageIndex;
+                    }
                 }
 
                 else if (e.Y <= kImageHeight)
