@@ -309,5 +309,59 @@ namespace LANDEFEN.Tests
 				host.Close();
 			}
 		}
+
+		[Fact]
+		public void ABookMadeFromAUserBookKeepsItsOwnEntries()
+		{
+			ColorBook mine = new ColorBook("Mine", true);
+			mine.AddColorPagesItem(new LANDEFEN.MathLib.FColor(Color.Red));
+			mine[0].AddColorEntriesItem("Red", new LANDEFEN.MathLib.FColor(Color.Red));
+			ColorForm.Document.UserDefinedColorBooks.Add(mine);
+			using (ColorForm form = new ColorForm())
+			{
+				form.Show();
+				Field<TabControl>(form, "mColorTabControl").SelectedIndex = 1;
+				ColorBookComboBox books = TextPropertyTests.Find<ColorBookComboBox>(form);
+				WithDialogs(() => books.SetSelectedIndex(books.Items.IndexOf(books.Items.OfType<CommandItem>().First())), delegate
+				{
+					CreateNewColorBookDialog dialog = Open<CreateNewColorBookDialog>();
+					Field<ComboBox>(dialog, "mColorBookSourceComboBox").SelectedItem = mine;
+					Field<TextBox>(dialog, "mColorBookNameTextBox").Text = "Copy";
+					Field<Button>(dialog, "mOKButton").PerformClick();
+				});
+				ColorBook copy = ColorForm.Document.UserDefinedColorBooks.Single(b => b.Name == "Copy");
+				copy.DeleteColorPage(copy[0]);
+				ColorForm.Document.UserDefinedColorBooks.Remove(copy);
+				ColorForm.Document.UserDefinedColorBooks.Remove(mine);
+				form.Close();
+			}
+			Assert.Equal("Red", mine[0][0].Name);
+		}
+
+		[Fact]
+		public void TheTrashButtonDeletesTheChosenEntryOfALongUserBook()
+		{
+			ColorBook mine = new ColorBook("Long", true);
+			for (int i = 0; i < 10; i++)
+			{
+				mine.AddColorPagesItem(new LANDEFEN.MathLib.FColor(Color.FromArgb(i * 20, 0, 0)));
+				mine[i].AddColorEntriesItem("Entry " + i, new LANDEFEN.MathLib.FColor(Color.FromArgb(i * 20, 0, 0)));
+			}
+			ColorForm.Document.UserDefinedColorBooks.Add(mine);
+			using (ColorForm form = new ColorForm())
+			{
+				form.Show();
+				Field<TabControl>(form, "mColorTabControl").SelectedIndex = 1;
+				ColorBookComboBox books = TextPropertyTests.Find<ColorBookComboBox>(form);
+				books.SetSelectedIndex(books.Items.IndexOf(books.Items.OfType<ColorBookItem>().Single(b => b.SelectColorBook == mine)));
+				TextPropertyTests.Find<ColorBookRangeSlider>(form).CurrentColorPageIndex = 1;
+				TextPropertyTests.Find<ColorBookSwatchesList>(form).CurrentColorEntryIndex = 0;
+				UserInput.Raise(UserInput.Find<Control>(form, "mTrashButton"), "OnClick", EventArgs.Empty);
+				ColorForm.Document.UserDefinedColorBooks.Remove(mine);
+				form.Close();
+			}
+			Assert.DoesNotContain("Entry 1", mine.ColorPages.Select(p => p[0].Name));
+			Assert.Equal(9, mine.ColorPages.Count);
+		}
 	}
 }

@@ -623,9 +623,8 @@ namespace LANDEFEN.UI.UILib.ColorUILib
                     }
                     else
                     {
-                        // A user defined template shares its page list with the new book rather
-                        // than copying it.
-                        colorBook.ColorPages = dlg.CurrentSelection.ColorPages;
+                        // A user defined template's pages are copied into the new book.
+                        colorBook.ColorPages = (dlg.CurrentSelection.Clone() as ColorBook).ColorPages;
                     }
 
                 }
@@ -1474,7 +1473,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
             }
             else
             {
-                if (mColorBookRangeSlider.CurrentColorPageIndex + mColorBookSwatchesList.NumOfPerPage >= mCurrentColorBook.ColorPages.Count - 1)
+                if (mColorBookRangeSlider.CurrentColorPageIndex + mColorBookSwatchesList.NumOfPerPage >= mCurrentColorBook.ColorPages.Count)
                 {
                     entryIndex = mCurrentColorBook.ColorPages.Count - mColorBookSwatchesList.NumOfPerPage + mColorBookSwatchesList.CurrentColorEntryIndex;
                 }
