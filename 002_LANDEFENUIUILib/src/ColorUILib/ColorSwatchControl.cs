@@ -63,7 +63,20 @@ namespace LANDEFEN.UI.UILib.ColorUILib
             {
                 DisposeOriginalBrush();
                 mDocument.ColorChanged -= new ColorDocument.ColorChangedEventHandler(CurrentColorChangedHandler);
+                if (mToolTip != null)
+                {
+                    mToolTip.Dispose();
+                }
+                if (mTimer != null)
+                {
+                    mTimer.Stop();
+                }
+                if (components != null)
+                {
+                    components.Dispose();
+                }
             }
+            base.Dispose(disposing);
         }
 
         private void DisposeOriginalBrush()
