@@ -229,6 +229,8 @@ namespace LANDEFEN.UI.UILib.ColorUILib
                 //Initialize the whole parameters.
                 InitializeParameters();
             }
+
+            base.OnSizeChanged(e);
         }
 
         #endregion
