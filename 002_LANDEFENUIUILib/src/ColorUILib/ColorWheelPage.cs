@@ -212,6 +212,13 @@ namespace LANDEFEN.UI.UILib.ColorUILib
 				{
 					this.mToolTip.Dispose();
 				}
+
+				if (this.mTimer != null)
+				{
+					this.mTimer.Stop();
+					this.mTimer.Dispose();
+					this.mTimer = null;
+				}
 			}
 			base.Dispose( disposing );
 		}
