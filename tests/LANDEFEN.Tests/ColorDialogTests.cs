@@ -363,5 +363,26 @@ namespace LANDEFEN.Tests
 			Assert.DoesNotContain("Entry 1", mine.ColorPages.Select(p => p[0].Name));
 			Assert.Equal(9, mine.ColorPages.Count);
 		}
+
+		[Fact]
+		public void KeysTypedWhileTheEyedropperIsOpenStillReachTheirWindow()
+		{
+			using (ColorForm form = new ColorForm())
+			{
+				Keys typed = Keys.None;
+				WithDialogs(() => form.ShowForm(App.TopLevelForm),
+					() => typeof(ColorWheelPage).GetMethod("OnEyeDropperButtonClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Field<ColorWheelPage>(form, "mColorWheelPage"), new object[] { null, null }),
+					delegate
+					{
+						ScreenForm dropper = Open<ScreenForm>();
+						dropper.KeyDown += (sender, e) => typed = e.KeyCode;
+						SelectionTests.Post(dropper, 0x0100, 5, 5, (int)Keys.A);
+						Application.DoEvents();
+						UserInput.Mouse(dropper, "Up", MouseButtons.Right, 5, 5);
+					},
+					() => Field<Button>(form, "mCancelButton").PerformClick());
+				Assert.Equal(Keys.A, typed);
+			}
+		}
 	}
 }

@@ -13,6 +13,9 @@ namespace LANDEFEN.UI.UILib.ColorUILib
 	{
         private const int WH_KEYBOARD_LL = 13;
 		private const int VK_ESCAPE      = 0x1b;
+
+		[DllImport("user32.dll")]
+		private static extern int CallNextHookEx(int idHook, int nCode, int wParam, IntPtr lParam);
 		/// <summary>
 		/// The handle is static, so only one hook exists in the process. Start on any instance does
 		/// nothing while any hook is installed, and Stop on any instance removes it.
@@ -74,9 +77,8 @@ namespace LANDEFEN.UI.UILib.ColorUILib
 					mEscPressed(this, new EventArgs());
 			}
 			
-			// A nonzero return from a low-level keyboard hook stops the key from going on to the
-			// rest of the hook chain and the target window.
-			return 1;
+			// The key is passed on to the rest of the hook chain and the target window.
+			return CallNextHookEx(msKeyboardHook, code, wParam, lParam);
 		}
 
 		public void Dispose()
