@@ -64,7 +64,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
         protected override void OnMouseMove(MouseEventArgs e)
         {
 
-            UpdatePicker(e.Location);
+            UpdatePicker(PointToScreen(e.Location));
 
             base.OnMouseMove(e);
         }
@@ -178,7 +178,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
 
             FormBorderStyle = FormBorderStyle.None;
             StartPosition = FormStartPosition.Manual;
-            Location = Point.Empty;
+            Location = SystemInformation.VirtualScreen.Location;
 
             TopMost = true;
             ShowInTaskbar = false;
@@ -186,7 +186,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
             // The virtual screen spans all monitors, so the form covers every display.
             ClientSize = SystemInformation.VirtualScreen.Size;
 
-            SetBounds(0, 0, ClientSize.Width, ClientSize.Height, BoundsSpecified.All);
+            SetBounds(SystemInformation.VirtualScreen.X, SystemInformation.VirtualScreen.Y, ClientSize.Width, ClientSize.Height, BoundsSpecified.All);
         }
 
         void InitializePickerForm()
