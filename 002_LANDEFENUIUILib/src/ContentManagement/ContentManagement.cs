@@ -359,6 +359,8 @@ namespace LANDEFEN.UI.UILib.ContentManagement
           // An internal style goes right after the last internal one. The external index has to
           // move up too, since that run shifts by one.
           AddToIndex(mLastInternalStyleIndex + 1, data);
+          if (mLastExternalStyleIndex > mLastInternalStyleIndex)
+            ++mLastExternalStyleIndex;
           ++mLastInternalStyleIndex;
         }
         else
@@ -383,6 +385,8 @@ namespace LANDEFEN.UI.UILib.ContentManagement
       if (internalStyleList.Count > 0)
       {
         AddRangeToIndex(mLastInternalStyleIndex + 1, internalStyleList);
+        if (mLastExternalStyleIndex > mLastInternalStyleIndex)
+          mLastExternalStyleIndex += internalStyleList.Count;
         mLastInternalStyleIndex += internalStyleList.Count;
       }
       if (externalStyleList.Count > 0)
@@ -440,11 +444,11 @@ namespace LANDEFEN.UI.UILib.ContentManagement
 
     private void AddRangeToIndex(int insertIndex, System.Collections.Generic.IEnumerable<IStyleMetadata> enumerable)
     {
-      // A target past the end is clamped to Count - 1. If it equals Count - 1, the items are
-      // appended rather than put before the last element. For example, with Count 3 and target 5,
+      // A target past the end is clamped to Count. If it equals Count, the items are
+      // appended. For example, with Count 3 and target 5,
       // they are appended.
-      insertIndex = Math.Min(insertIndex, Count - 1);
-      if (insertIndex == Count - 1)
+      insertIndex = Math.Min(insertIndex, Count);
+      if (insertIndex == Count)
         base.AddRange(enumerable);
       else
         InsertRange(insertIndex, enumerable);
@@ -562,8 +566,8 @@ namespace LANDEFEN.UI.UILib.ContentManagement
 
     private void AddRangeToIndex(int insertIndex, System.Collections.Generic.IEnumerable<IBlockMetadata> enumerable)
     {
-      insertIndex = Math.Min(insertIndex, Count - 1);
-      if (insertIndex == Count - 1)
+      insertIndex = Math.Min(insertIndex, Count);
+      if (insertIndex == Count)
         base.AddRange(enumerable);
       else
         InsertRange(insertIndex, enumerable);
