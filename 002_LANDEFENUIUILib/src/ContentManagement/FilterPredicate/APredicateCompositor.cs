@@ -128,7 +128,7 @@ namespace LANDEFEN.UI.UILib.ContentManagement.FilterPredicate
         }
 
         /// <summary>
-        /// True when every item of thisList equals some item of otherList. Each item of otherList
+        /// True when every item of each list equals some item of the other. Each item of otherList
         /// removes all equal items from the copy, so counts are ignored: [a, a] against [a] gives
         /// true.
         /// </summary>
@@ -151,12 +151,10 @@ namespace LANDEFEN.UI.UILib.ContentManagement.FilterPredicate
                     }
                 }
 
-                // Stops early when an item of otherList matches nothing left in the copy; the
-                // result then rests only on whether the copy is already empty.
-                if( ic == list.Count )
+                // An item of otherList that matches nothing in thisList makes the lists differ.
+                if( ic == list.Count && !thisList.Exists(delegate(AFilterPredicate p) { return p.Equals(otherList[i]); }) )
                 {
-                    // We didn't remove anything no point in continuing.
-                    break;
+                    return false;
                 }
             }
 
