@@ -140,10 +140,15 @@ namespace LANDEFEN.UI.UILib
 				return t;
 			}
 
-			// The index returned is one past the next key, so subtracting 2 gives the key just
-			// before t. For example, keys 1, 2 and 3 with t at 2 give a next index of 3 (the key
-			// at 3), and 3 - 2 = 1 gives the key at 2. A negative result wraps to the last key.
-			int idx = gkte.GetNextKeyIndex(new LANDEFEN.CoreApi.TimeValue(t)) - 2;
+			// The index returned is that of the next key, so subtracting 1 gives the key at or
+			// before t; when that key sits exactly at t, the one before it is taken instead.
+			// For example, keys 1, 2 and 3 with t at 2.5 give a next index of 2 (the key at 3),
+			// and 2 - 1 = 1 gives the key at 2. A negative result wraps to the last key.
+			int idx = gkte.GetNextKeyIndex(new LANDEFEN.CoreApi.TimeValue(t)) - 1;
+			if (idx >= 0 && ((LANDEFEN.CoreApi.TimeValue)gkte.KeyTimes.GetKey(idx)).Seconds >= t)
+			{
+				idx--;
+			}
 			if (idx < 0)
 			{
 				idx = gkte.KeyTimes.Count - 1;
