@@ -377,7 +377,8 @@ namespace LANDEFEN.UI.UILib
                     Core.UndoManager.Begin();
                 }
             }
-            else if (MouseButtons.Middle == e.Button)
+            else if (MouseButtons.Middle == e.Button
+                && mActive != ActiveMode.Move && mActive != ActiveMode.DragSelect)
             {
                 mActive = ActiveMode.Pan;
                 mPanMode.OnMouseDown(sender, e);
