@@ -722,7 +722,7 @@ namespace LANDEFEN.UI.UILib
             if (mControl == mView)
                 return p;
 
-            Point p0 = mControl.Parent.PointToScreen(p);
+            Point p0 = mControl.PointToScreen(p);
             return mView.PointToClient(p0);
         }
 
