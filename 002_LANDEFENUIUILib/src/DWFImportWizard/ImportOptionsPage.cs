@@ -239,9 +239,8 @@ namespace LANDEFEN.UI.UILib.DWFImportWizard
         /// </summary>
         private bool IsSingleSheet()
         {
-            // Exactly one layout counts as single-sheet. Zero layouts takes the multi-sheet path,
-            // and FillAndSelectLayout returns early in that case.
-            return mContext.MultiLayoutDoc.Layouts.Count == 1;
+            // One layout or none counts as single-sheet, so no sheet choice is offered.
+            return mContext.MultiLayoutDoc.Layouts.Count <= 1;
         }
 
         private void HideSheetDropdown()
