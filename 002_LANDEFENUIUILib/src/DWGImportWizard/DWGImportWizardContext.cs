@@ -498,11 +498,6 @@ namespace LANDEFEN.UI.UILib.DWGImportWizard
         #region Reset()
         public override void Reset()
         {
-           // Nothing has changed since the last reset, so every stored value is already at its
-           // default.
-           if (!Dirty)
-               return;
-
             base.Reset();
             RemoveObject(SelectedViewportProperty);
             RemoveObject(SelectedCanvasInfoProperty);
