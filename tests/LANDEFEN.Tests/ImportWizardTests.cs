@@ -216,5 +216,22 @@ namespace LANDEFEN.Tests
 				On<ImportFileDialog>(d => d.DialogResult = DialogResult.Cancel));
 			Assert.Equal("The file could not be imported.", messages.Single());
 		}
+
+		[Fact]
+		public void ModelSpaceOffersTheDocumentsOwnPageSizeWhenNoPresetHasIt()
+		{
+			Core.Scene.Document.CanvasName = string.Empty;
+			Core.Scene.Document.PageSize = new SizeF(0.5f, 0.25f);
+			Core.Scene.Document.ModifiedFlag = false;
+			Run(() => Menu(mProgram.Form.Menu, "File", "Open...").PerformClick(),
+				On<OpenFileDialog>(d => TypeFile(d, Path.Combine(mFolder, "site.dwg"))),
+				On<DWGImportWizard>(w =>
+				{
+					Get<RadioButton>(w, "mModelRadioButton").Checked = true;
+					Get<Button>(w, "mFinishButton").PerformClick();
+				}));
+			Assert.Equal(0.5f, Core.Scene.Document.PageSize.Width, 3);
+			Assert.Equal(0.25f, Core.Scene.Document.PageSize.Height, 3);
+		}
 	}
 }

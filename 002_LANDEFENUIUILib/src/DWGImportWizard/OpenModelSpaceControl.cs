@@ -131,7 +131,7 @@ namespace LANDEFEN.UI.UILib.DWGImportWizard
 			{
 				// Fallback is 11 x 8.5 when the layout has no page size and nothing is selected.
 				SizeF lSize = new SizeF(11, 8.5f);
-				if (mModelSpace.PageSize != SizeF.Empty)
+				if (mModelSpace != null && mModelSpace.PageSize != SizeF.Empty)
 				{
 					lSize = mModelSpace.PageSize;
 				}
@@ -159,7 +159,7 @@ namespace LANDEFEN.UI.UILib.DWGImportWizard
 			get
 			{
 				PageSizeUnits lUnit = PageSizeUnits.Inches;
-				if (mModelSpace.PageSize != SizeF.Empty)
+				if (mModelSpace != null && mModelSpace.PageSize != SizeF.Empty)
 				{
 					lUnit = mModelSpace.PageSizeUnit;
 				}
@@ -185,7 +185,7 @@ namespace LANDEFEN.UI.UILib.DWGImportWizard
 			{
 				// Null when the layout supplies its own page size, when nothing is selected, or
 				// when "Custom" is selected. The name describes a preset only.
-				if (mModelSpace.PageSize.IsEmpty && mCanvasSizeComboBox.SelectedIndex >= 0 &&
+				if ((mModelSpace == null || mModelSpace.PageSize.IsEmpty) && mCanvasSizeComboBox.SelectedIndex >= 0 &&
 					mCanvasSizeComboBox.SelectedIndex < mCanvasSizeComboBox.Items.Count - 1)
 				{
 					return Canvas.CanvasList[mCanvasSizeComboBox.SelectedIndex].CanvasName;
@@ -270,7 +270,7 @@ namespace LANDEFEN.UI.UILib.DWGImportWizard
 			PageSizeUnits lUnit;
 			// Meters are listed in millimeters. Any unit other than millimeters or meters falls
 			// back to inches.
-			switch (mModelSpace.PageSizeUnit)
+			switch (mModelSpace != null ? mModelSpace.PageSizeUnit : PageSizeUnits.Inches)
 			{
 				case PageSizeUnits.Millimeters:
 				case PageSizeUnits.Meter:
@@ -322,9 +322,6 @@ namespace LANDEFEN.UI.UILib.DWGImportWizard
 				i = FindCanvasSize(Core.Scene.Document.CanvasName);
 			}
 
-			// update canvas combobox
-			UpdateCanvasSize();
-
 			// if not found, create one
 			if (i < 0)
 			{
@@ -346,8 +343,12 @@ namespace LANDEFEN.UI.UILib.DWGImportWizard
 					lUnit);
 			}
 
+			// update canvas combobox
+			UpdateCanvasSize();
+
 			// Set to Selected index
 			mCanvasSizeComboBox.SelectedIndex = i;
+			mSelectedCanvasSizeIndex = i;
 		}
 
 		private void WireEvent()
@@ -552,10 +553,10 @@ namespace LANDEFEN.UI.UILib.DWGImportWizard
 		private void SetCustomCanvas()
 		{
 			// get original settings
-			SizeF lLayoutSize = (mModelSpace.PageSize != SizeF.Empty)
+			SizeF lLayoutSize = (mModelSpace != null && mModelSpace.PageSize != SizeF.Empty)
 				? LayoutSize : new SizeF(Canvas.CanvasList[mSelectedCanvasSizeIndex].CanvasWidth,
 				Canvas.CanvasList[mSelectedCanvasSizeIndex].CanvasHeight);
-			PageSizeUnits lOrigUnit = (mModelSpace.PageSize != SizeF.Empty)
+			PageSizeUnits lOrigUnit = (mModelSpace != null && mModelSpace.PageSize != SizeF.Empty)
 				? mModelSpace.PageSizeUnit : Canvas.CanvasList[mSelectedCanvasSizeIndex].CanvasUnit;
 
 			// custom dialog
