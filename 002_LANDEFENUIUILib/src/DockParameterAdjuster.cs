@@ -38,12 +38,16 @@ namespace LANDEFEN.UI.UILib
         }
 
         /// <summary>
-        /// Setting Value throws if a parameter lies outside the control's range, 0 to 100 by
-        /// default. Each assignment also raises ValueChanged, which writes the same value back.
+        /// Setting Value throws if a parameter lies outside the control's range, 0 to
+        /// int.MaxValue. Each assignment also raises ValueChanged, which writes the same value back.
         /// </summary>
         public DockParameterAdjuster()
         {
             InitializeComponent();
+            this.mWidthNumericUpDown.Maximum = int.MaxValue;
+            this.mHeightNumericUpDown.Maximum = int.MaxValue;
+            this.mSpaceNumericUpDown.Maximum = int.MaxValue;
+            this.mDistNumericUpDown.Maximum = int.MaxValue;
             this.mWidthNumericUpDown.Value = DockParameters.DockAreaWidth;
             this.mHeightNumericUpDown.Value = DockParameters.DockAreaHeight;
             this.mSpaceNumericUpDown.Value = DockParameters.DockAreaVerticalSpace;
