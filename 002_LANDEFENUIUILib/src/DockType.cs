@@ -103,7 +103,7 @@ namespace LANDEFEN.UI.UILib
                     }
                     else if ((direction & ResizeDirection.Top) != 0)
                     {
-                        targetRect.Height =  targetRect.Bottom - oldRect.Top;
+                        targetRect.Height =  targetRect.Bottom - toRect.Top;
                         targetRect.Y = toRect.Y;
                         dockType |= DockType.TopToTop;
                     }
