@@ -405,5 +405,26 @@ namespace LANDEFEN.Tests
 			Core.ActiveUIContext.SelectionSet.Clear();
 			Core.UndoManager.Undo();
 		}
+
+		[Fact]
+		public void ASizeTypedInThePropertiesPaletteAlsoScalesAQuarterTurnedObject()
+		{
+			AUnitsConverter units = Core.ActiveUIContext.Document.LengthConverter;
+			RectangleEntity[] r = AddSelected("Turned");
+			Matrix3 turn = new Matrix3();
+			turn[0, 0] = 0; turn[0, 1] = 1; turn[1, 0] = -1; turn[1, 1] = 0;
+			r[0].ChangeTransform(turn, true);
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+			TextBox width = System.Linq.Enumerable.First(System.Linq.Enumerable.OfType<TextBox>(
+				ModalSteps.All(UserInput.Find<ValueWidget>(App.GetPalette(PropertiesPalette.ActionID), v => v.Descriptor is SizeProperty))));
+			width.Text = "3";
+			UserInput.Raise(width, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+			Assert.Equal(units.ConvertFrom(3), (r[0].GetBoundingBox() * r[0].Transform).Width.X, 4);
+			Core.UndoManager.Undo();
+
+			Core.ActionManager[PropertiesPalette.ActionID].Invoke();
+			Core.ActiveUIContext.SelectionSet.Clear();
+			Core.UndoManager.Undo();
+		}
 	}
 }

@@ -136,7 +136,7 @@ namespace LANDEFEN.UI.UILib.ElementPropertyManager
                         m.Translation += figureCenter.AsVector3;
                         // A transform that would collapse any axis to about zero is skipped, so
                         // the node stays unchanged and is not reported.
-                        if (Math.Abs(m[0, 0]) > 0.00000000001 && Math.Abs(m[1, 1]) > 0.00000000001 && Math.Abs(m[2, 2]) > 0.00000000001)
+                        if (HasNoCollapsedAxis(m))
                         {
                             node.ChangeTransform(m, true);
                             if (node.RefreshState == RefreshStates.NotRefreshed)
@@ -192,7 +192,7 @@ namespace LANDEFEN.UI.UILib.ElementPropertyManager
                 // Scaling happens about the origin of the transform; restoring the justification
                 // point afterwards puts the text's anchor back where it was.
                 tm.PostScale(scale);
-                if (Math.Abs(tm[0, 0]) > 0.00000000001 && Math.Abs(tm[1, 1]) > 0.00000000001 && Math.Abs(tm[2, 2]) > 0.00000000001)
+                if (HasNoCollapsedAxis(tm))
                 {
                     entity.ChangeTransform(tm, true);
                     entity.SetJustificationPoint(p);
@@ -202,6 +202,24 @@ namespace LANDEFEN.UI.UILib.ElementPropertyManager
                 }
             }
             return changed;
+        }
+
+        // True when every row and every column of the linear part has an entry that is not
+        // about zero, so no axis is collapsed whatever the rotation.
+        private static bool HasNoCollapsedAxis(Matrix3 m)
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                bool rowSet = false, colSet = false;
+                for (int j = 0; j < 3; j++)
+                {
+                    rowSet |= Math.Abs(m[i, j]) > 0.00000000001;
+                    colSet |= Math.Abs(m[j, i]) > 0.00000000001;
+                }
+                if (!rowSet || !colSet)
+                    return false;
+            }
+            return true;
         }
 
         /// <summary>
