@@ -56,7 +56,7 @@ namespace LANDEFEN.UI.UILib
 
 		private void DisposedHander(object sender, EventArgs args)
 		{
-			base.UIInstanceRemoved(this);
+			base.UIInstanceRemoved(sender);
 		}
 
 		public override void Enable(Object item, bool bEnable)
@@ -118,7 +118,7 @@ namespace LANDEFEN.UI.UILib
 
 		private void DisposedHander(object sender, EventArgs args)
 		{
-			base.UIInstanceRemoved(this);
+			base.UIInstanceRemoved(sender);
 		}
 
 		public override void Enable(Object item, bool bEnable)
@@ -159,7 +159,7 @@ namespace LANDEFEN.UI.UILib
 
 		private void DisposedHander(object sender, EventArgs args)
 		{
-			base.UIInstanceRemoved(this);
+			base.UIInstanceRemoved(sender);
 		}
 
 		public override void Enable(Object item, bool bEnable)
@@ -233,7 +233,7 @@ namespace LANDEFEN.UI.UILib
 
 		private void DisposedHander(object sender, EventArgs args)
 		{
-			base.UIInstanceRemoved(this);
+			base.UIInstanceRemoved(sender);
 		}
 
 		public override void Enable(Object item, bool bEnable)
