@@ -63,13 +63,18 @@ namespace LANDEFEN.UI.UILib.FileDialog
                 // when do go back from here, the history management is NOT required anymore
                 // So set a flag here to ignore subsequent history push (due to go back)
                 mIsGoBack = true;
-                // The entry is popped before GoBack runs, so the change event fires while the flag
-                // is still set. If entry.GoBack throws, the flag stays true and later AddHistory
-                // calls are dropped.
-                AHistoryEntry entry = Pop();
-                entry.GoBack();
-                // Reset the flag when go back is done
-                mIsGoBack = false;
+                try
+                {
+                    // The entry is popped before GoBack runs, so the change event fires while the flag
+                    // is still set. The flag is reset even if entry.GoBack throws.
+                    AHistoryEntry entry = Pop();
+                    entry.GoBack();
+                }
+                finally
+                {
+                    // Reset the flag when go back is done
+                    mIsGoBack = false;
+                }
             }
         }
 
