@@ -459,7 +459,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
 
 
             string tempName = name;
-            // Each separator found adds 1 to the count and each folder entered adds its length;
+            // Each folder entered adds its length and that of the separator after it;
             // "a\b\x.dwg" with a and b present yields 4, leaving "x.dwg".
             while (!string.IsNullOrEmpty(tempName))
             {
@@ -471,7 +471,6 @@ namespace LANDEFEN.UI.UILib.FileDialog
                     // A "path" to be parsed.
                     pureName = tempName.Substring(0, tempPathEnd);
                     tempName = tempName.Substring(tempPathEnd + 1);
-                    parsedChars++;
                 }
                 else
                 {
@@ -492,7 +491,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
                 }
                 else if (mBuilder.NavigateTo(pureName))
                 {
-                    parsedChars += pureName.Length;
+                    parsedChars += pureName.Length + (tempPathEnd != -1 ? 1 : 0);
                 }
                 else // Include the folder not exists case
                 {
@@ -586,7 +585,6 @@ namespace LANDEFEN.UI.UILib.FileDialog
                 {
                     pureName = temp.Substring(0, tempChar);
                     temp = temp.Substring(tempChar + 1);
-                    parsedChars++;
                 }
                 else
                 {
@@ -604,7 +602,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
 
                 if (!string.IsNullOrEmpty(pureName) && mBuilder.NavigateTo(text))
                 {
-                    parsedChars += pureName.Length;
+                    parsedChars += pureName.Length + (tempChar != -1 ? 1 : 0);
                 }
                 else
                 {
