@@ -975,7 +975,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
       }
       public static int GetCode(ref Message m)
       {
-        return GetValueInternal(ref m, 0x8);
+        return GetValueInternal(ref m, 2 * IntPtr.Size);
       }
       /// <summary>
       /// Reads a 32-bit value at a byte offset into the structure that LParam points to. A null
