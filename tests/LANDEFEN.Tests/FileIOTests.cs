@@ -334,5 +334,20 @@ namespace LANDEFEN.Tests
 				Assert.StartsWith("Save changes to", messages[1]);
 			}
 		}
+
+		[Fact]
+		public void AWildcardTypedInTheOpenDialogOnlyFiltersAndTheDialogStaysForTheFile()
+		{
+			using (new KeptDocument())
+			{
+				string file = Path.Combine(mFolder, "site.irf");
+				Core.Scene.Document.SaveSceneFile(file);
+				Core.Scene.Document.ModifiedFlag = false;
+				Run(() => Menu(mProgram.Form.Menu, "File", "Open...").PerformClick(),
+					On<OpenFileDialog>(d => TypeFile(d, "*.irf")),
+					On<OpenFileDialog>(d => TypeFile(d, file)));
+				Assert.Equal(file, Core.Scene.CurrentFileName);
+			}
+		}
 	}
 }

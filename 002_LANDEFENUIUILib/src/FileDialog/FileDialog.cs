@@ -395,10 +395,12 @@ namespace LANDEFEN.UI.UILib.FileDialog
                 // Parses the given filename.
                 ParseResult parseResult = FilenameParser.Parse(this, filename, (ShellIDList)this.CurrentFolder.Clone());
 
-                // A wildcard entry only refilters the view. Because IsFilename is false for it,
-                // the dialog stays open.
+                // A wildcard entry only refilters the view, and the dialog stays open.
                 if (parseResult.IsWildcard)
+                {
                     ApplyWildcard(parseResult.RemainText);
+                    return result;
+                }
 
                 // A drive letter that does not exist is reported through the message box in the
                 // catch block below.
@@ -1852,10 +1854,11 @@ namespace LANDEFEN.UI.UILib.FileDialog
                     return;
 
                 BeginUpdate();
+                this.Items.Clear();
                 foreach (string filename in App.MRUFileList.FileList)
                 {
                     // With no filter, every MRU file is listed; otherwise only files the filter
-                    // includes. Items are appended, and existing entries are not cleared first.
+                    // includes. Existing entries are cleared first, then items are appended.
                     if ((mFilenameFilter != null && mFilenameFilter.IncludeFile(filename))
                         || mFilenameFilter == null)
                     {
@@ -3056,12 +3059,13 @@ namespace LANDEFEN.UI.UILib.FileDialog
 
             void Browser_KeyDown(object sender, KeyEventArgs e)
             {
-                GoUp(this, EventArgs.Empty);
+                if (e.KeyCode == Keys.Back)
+                    GoUp(this, EventArgs.Empty);
             }
 
             void GoUp(object sender, EventArgs args)
             {
-                // This is checked because Browser_KeyDown calls GoUp for any key. The Up button
+                // This is checked because Browser_KeyDown also calls GoUp. The Up button
                 // state is what keeps the root from being left.
                 if (mDialog.mUp.Enabled)
                 {
