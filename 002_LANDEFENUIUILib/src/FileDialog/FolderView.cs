@@ -478,7 +478,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
 			{
 				// CIDA layout is a 4-byte item count followed by an offset array. Each offset is
 				// relative to the start of the CIDA.
-				this.mPOffset = new IntPtr( mPCIDA.ToInt32() + 4 );
+				this.mPOffset = new IntPtr( mPCIDA.ToInt64() + 4 );
 			}
 		}
 
@@ -499,7 +499,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
 				int iOff = Marshal.ReadInt32( this.mPOffset,
 				0 );
 				// The first offset entry points to the parent folder PIDL.
-				return new IntPtr( mPCIDA.ToInt32() + iOff );
+				return new IntPtr( mPCIDA.ToInt64() + iOff );
 			}
 		}
 		public IntPtr this[ int index ]
@@ -515,7 +515,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
 				// for folder and then for items
 				int iOff = Marshal.ReadInt32( this.mPOffset,
 					( index + 1 ) * 4 );
-				return new IntPtr( mPCIDA.ToInt32() + iOff );
+				return new IntPtr( mPCIDA.ToInt64() + iOff );
 			}
 		}
 	}
