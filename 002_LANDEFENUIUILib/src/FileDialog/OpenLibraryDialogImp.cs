@@ -592,7 +592,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
           // The old list is disposed only when the stored folder is not the same object as the
           // requested one. On a cancelled change, CancelFolderChange trims the current folder in
           // place and returns it, so disposing it then would destroy the live value.
-          if (changedArgs.OldShellIDList != null && (object)mCurrentFolder != (object)requestedFolder)
+          if (changedArgs.OldShellIDList != null && (object)changedArgs.OldShellIDList != (object)requestedFolder)
             changedArgs.OldShellIDList.Dispose();
         }
       }
@@ -763,7 +763,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
     /// <summary>
     /// Falls back to My Documents when the initial directory is unset, missing, or unreadable. It
     /// also falls back when the CurrentFolder setter refused the folder, which is detected by the
-    /// folder and its path both differing afterwards.
+    /// folder and its path both differing afterwards, or by no folder being set.
     /// </summary>
     private void InitializeCurrentFolder()
     {
@@ -796,7 +796,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
         }
 
         this.CurrentFolder = currentFolder;
-        if ((object)this.CurrentFolder != (object)currentFolder && ShellIDList.GetPath(this.CurrentFolder) != ShellIDList.GetPath(currentFolder))
+        if ((object)this.CurrentFolder != (object)currentFolder && (this.CurrentFolder == null || ShellIDList.GetPath(this.CurrentFolder) != ShellIDList.GetPath(currentFolder)))
           this.CurrentFolder = ShellIDList.MyDocuments;
       }
       else
@@ -814,6 +814,8 @@ namespace LANDEFEN.UI.UILib.FileDialog
     private ShellIDList CancelFolderChange(ShellIDList currentFolder)
     {
       //rollback to the first non-canceled folder
+      if (currentFolder == null)
+        return null;
       ShellIDList rolledFolder = currentFolder;
       ShellIDListChangingEventArgs eventArgs = new ShellIDListChangingEventArgs(rolledFolder);
       this.OnCurrentFolderChanging(eventArgs);
