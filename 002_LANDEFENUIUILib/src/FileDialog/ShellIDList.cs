@@ -90,9 +90,9 @@ namespace LANDEFEN.UI.UILib.FileDialog
 
     public override int GetHashCode() 
     {
-      // The hash comes from the pointer, so two equal lists at different addresses can hash
-      // differently.
-      return ((IntPtr)PIDL).ToInt32();
+      // Equals compares contents through the shell, which may treat differing bytes as equal, so
+      // every list shares one hash.
+      return 0;
     }
 
     public static ShellIDList FromPath(String path)
