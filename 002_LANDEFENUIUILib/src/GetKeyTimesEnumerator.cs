@@ -53,7 +53,7 @@ namespace LANDEFEN.UI.UILib
 					return FilterFlags.ChildrenOnly;
                 }
 			}
-            else if(e is V12Object && e == mEInfo)
+            else if(e is V12Object && mEInfo != null && e == mEInfo.Element)
             {
 				// A clone is stored so later changes to mKeyTimes do not alter the cache.
 				Core.TempAppDataManager.Add((V12Object)e, Control2D.KeyTimeDataID, mKeyTimes.Clone());
