@@ -288,17 +288,26 @@ namespace LANDEFEN.UI.UILib {
       StreamReader r = new StreamReader(fileName);
       if(null != r) {
         Serializer s = new Serializer();
-        Object obj = s.Deserialize(r, typeof(ShortcutTable));
+        IDictionary hashObject = s.Deserialize(r, typeof(Hashtable)) as IDictionary;
         r.Close();
+        Object obj = null;
+        if(null != hashObject) {
+          foreach(KeyValuePair<string, ShortcutTable> kv in msShortcuts) {
+            if(kv.Value == shortcuts) {
+              obj = hashObject[kv.Key] as ShortcutTable;
+            }
+          }
+        }
 
         if(null != obj) {
-          // Unlike the dictionary loader, this one does no version check and adds shortcuts
-          // without validating their action items.
+          // Unlike the dictionary loader, this one does no version check.
           UnLinkShortcuts(shortcuts);
           shortcuts.RemoveAllShortcuts();
           AShortcut[] assts = ((ShortcutTable)obj).GetAllShortcuts();
           foreach(AShortcut a in assts) {
-            shortcuts.AddShortcut(a);
+            if(ValidateActionItemShortCut(a)) {
+              shortcuts.AddShortcut(a);
+            }
           }
         }
       }
