@@ -135,9 +135,13 @@ namespace LANDEFEN.UI.UILib
             get => textBox.Visible;    
             set {
                 textBox.Visible = value;
-                if (!ShowTextBox) {
-                    // Each call moves the list and buttons by textBox.Height from where they are
-                    // now, so it is meant to be called only when the value changes.
+                // The designer lays the dialog out with the text box shown, and the list and
+                // buttons move by textBox.Height only when the value changes.
+                if (value == textBoxShown) {
+                    return;
+                }
+                textBoxShown = value;
+                if (!value) {
                     listBox.Height += textBox.Height;
                     buttonOK.Location = new System.Drawing.Point(buttonOK.Location.X, buttonOK.Location.Y+textBox.Height);
                     buttonCancel.Location = new System.Drawing.Point(buttonCancel.Location.X, buttonCancel.Location.Y+textBox.Height);
@@ -153,6 +157,7 @@ namespace LANDEFEN.UI.UILib
         private CustomControls.V12ListBox listBox;
         private Container components;
         private ArrayList marked = new ArrayList();
+        private bool textBoxShown = true;
         private CustomControls.PushButton buttonOK;
         private CustomControls.PushButton buttonCancel;
         private CustomControls.PushButton buttonAll;
