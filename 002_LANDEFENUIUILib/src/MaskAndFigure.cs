@@ -55,7 +55,7 @@ namespace LANDEFEN.UI.UILib
         /// <summary>
         /// Records one use of a simple mask by a figure; masks owned by a block reference are
         /// skipped and never cloned. The first use of a mask sets its expected use count, later
-        /// uses add to the per-figure tally.
+        /// uses add to the per-figure tally and their extra references to the expected count.
         /// </summary>
         private void AddSimpleMask( CoreApi.SceneGraph.ISimpleViewMask simple, CoreApi.SceneGraph.Figure figure, int used)
         {
@@ -76,6 +76,7 @@ namespace LANDEFEN.UI.UILib
 
                     count = count + 1;
                     simpleusage.mFigures[figure] = count;
+                    simpleusage.mUsed += used;
                 }
             }
         }
