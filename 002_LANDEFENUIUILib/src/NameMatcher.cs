@@ -310,7 +310,7 @@ namespace LANDEFEN.UI.UILib
 
 			// Callers pass -1 for both positions when they do not want them; any other values ask
 			// for the match span.
-			bool returnPositions = startPos != -1 && endPos != -1;
+			bool returnPositions = firstCall ? (startPos != -1 && endPos != -1) : (startPos != -1 || endPos != -1);
 
 			if (firstCall && returnPositions)
 			{
@@ -535,14 +535,18 @@ namespace LANDEFEN.UI.UILib
                     break;
 
 
-                // The escape makes the next pattern character match literally through the shared
-                // step below. A trailing escape stays literal.
+                // The escape makes the next pattern character match literally; the shared step
+                // below consumes both. A trailing escape stays literal.
                 case kEscape:
 
                     if (pattern + 1 >= endPat)
                         break;
 
                     pattern++;
+
+                    if (!IsEqualWorker(*pattern, *inputString, ignoreCase))
+                        return !match;
+                    isPatternValid = true;
 
                     break;
 
