@@ -119,18 +119,22 @@ namespace LANDEFEN.UI.UILib
                 string currentDefaultFilename = Document.DefaultTemplateFile;
                 // The scene reset reads its template from the default template file. The template
                 // is therefore swapped in before Reset and the previous path is put back
-                // afterwards. If Reset throws, the restore is skipped and the template path stays
-                // replaced.
+                // afterwards, even if Reset or the zoom throws.
                 Document.DefaultTemplateFile = filename;
-                Core.Scene.Reset();
-                // Template state is checked after Reset, because Reset is what records whether the
-                // file was found or could be translated.
-                error = ReportTemplateStateErrors();
+                try
+                {
+                    Core.Scene.Reset();
+                    // Template state is checked after Reset, because Reset is what records whether the
+                    // file was found or could be translated.
+                    error = ReportTemplateStateErrors();
 
-                App.ActiveViewport.ZoomPageSize();
-
-                // Set the default file name back
-                Document.DefaultTemplateFile = currentDefaultFilename;
+                    App.ActiveViewport.ZoomPageSize();
+                }
+                finally
+                {
+                    // Set the default file name back
+                    Document.DefaultTemplateFile = currentDefaultFilename;
+                }
 
                 // The title shouldn't have the name of the file that was loaded as a template
                 App.UpdateTitleBar();        
