@@ -331,7 +331,7 @@ namespace LANDEFEN.UI.UILib.OpenImportDialog
 
                     int curSelection = GetComboBoxItemIndex(name);
 
-                    mComboBox.SelectedIndex = curSelection;
+                    mComboBox.SelectedIndex = curSelection >= 0 ? curSelection : 0;
 
                 }
 
