@@ -1200,7 +1200,7 @@ namespace LANDEFEN.UI.UILib.OpenImportDialog {
       if (string.IsNullOrEmpty(name)) {
         name = "Black line stroke";
       }
-      if (mDefaultStrokeDic.ContainsKey(name)) {
+      if (mDefaultStrokeDic.ContainsKey(name) || name == msNoneSelection) {
         mDefaultStrokeComboBox.SelectedIndex = mDefaultStrokeComboBox.Items.IndexOf(name);
       } else if(mDefaultStrokeComboBox.Items.Count > 1) {
         mDefaultStrokeComboBox.SelectedIndex = 1;
