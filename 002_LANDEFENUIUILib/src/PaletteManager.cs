@@ -133,11 +133,12 @@ namespace LANDEFEN.UI.UILib
                     if (changeType != UIContextChangeType.None)
                     {
                         // iterate over all palettes
-                        foreach(DockPaletteDesc pd in msPalettes)
+                        foreach(PaletteDesc paletteDesc in msPalettes)
                         {
+                            DockPaletteDesc pd = paletteDesc as DockPaletteDesc;
                             // if palette doesn't want to stay open
                             // close it
-                            if (!pd.SupportBlockEditor)
+                            if (pd != null && !pd.SupportBlockEditor)
                             {
                                 pd.TogglePaletteState(changeType);
                             }
@@ -1195,9 +1196,10 @@ namespace LANDEFEN.UI.UILib
 			}
 
 			Size offset = new Size(0, 0);
-			// Example: with the working area bottom at 1040, a step height of 20 and the stack
-			// bottom at 1050, the bottom ends 10 past the edge. The offset height is then max(1040
-			// - 1050 + 20, 20) = 20.
+			// The step height is negative while expanding (old minus new content height). Example:
+			// with the working area bottom at 1040, a step height of -20 and the stack bottom at
+			// 1030, the bottom would end 10 past the edge. The offset height is then max(1040 - 1030
+			// - 20, -20) = -10, a shift up by 10.
 			bool bNeedOffset = this.mWorkingArea.Bottom <= oldBottomRight.Y 
 				- currrentPalette.SizeChangingStep.Height 
 				&& this.mWorkingArea.Bottom >= oldBottomRight.Y;
