@@ -32,6 +32,10 @@ namespace LANDEFEN.UI.UILib.PerformanceTunning
 			// Shrinks the bar 10 pixels on each side and 2 pixels top and bottom, then the border
 			// is drawn 2 pixels outside the bar.
 			barRect.Inflate(-10, -2);
+			if (barRect.Width <= 0)
+			{
+				return;
+			}
 			Bitmap barImage = new Bitmap(barRect.Width, barRect.Height);
 			LayersListTreeViewItem treeItemParent = base.Parent as LayersListTreeViewItem;
 			int currentObjectsCount = treeItemParent.LayerCurrentObjectsCount;
