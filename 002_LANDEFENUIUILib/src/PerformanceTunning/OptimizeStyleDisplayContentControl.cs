@@ -196,10 +196,13 @@ namespace LANDEFEN.UI.UILib.PerformanceTunning
 
 		protected override void Dispose(bool disposing)
 		{
-			if (disposing && this.components != null)
+			if (disposing)
 			{
 				this.mPreference.PropertyValueChanged -= new CoreApi.PropertyChangedEventHandler(this.PreferencePropertyValueChangedHandler);
-				this.components.Dispose();
+				if (this.components != null)
+				{
+					this.components.Dispose();
+				}
 			}
 			base.Dispose(disposing);
 		}
