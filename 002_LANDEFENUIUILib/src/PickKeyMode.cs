@@ -153,9 +153,12 @@ namespace LANDEFEN.UI.UILib
             // the object cancels the pick.
             if (IsEligibleNode(entity) && entity == mDownEntity)
             {
-                // The event is raised without a null check, so at least one KeyChanged handler
-                // must be attached before a pick completes.
-                bh(entity);
+                // The event is raised only when at least one KeyChanged handler is attached.
+                KeyChangedHandler handler = bh;
+                if (handler != null)
+                {
+                    handler(entity);
+                }
             }
             //After picking the key pop the mode, since only key is needed.
             base.OnMouseUp(viewport, mea);
