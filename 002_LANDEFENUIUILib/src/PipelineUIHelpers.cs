@@ -1106,10 +1106,10 @@ namespace LANDEFEN.UI.UILib
 						// The previous file-loaded frame is released before a new load, so each
 						// load holds only one reference.
 						if (mBitmapFrame != null) mBitmapFrame.GetMainStorage().ReleaseRef(true);
+						mBitmapFrame = null;
 
 						string filename = (string)mSocketFilename.GetValue(Core.TimeManager.CurrentTime);
-						// An empty filename skips the load. mBitmapFrame is then returned as it
-						// was, even after its reference has been released above. A load that
+						// An empty filename skips the load, and null is returned. A load that
 						// throws gives null.
 						try
 						{
