@@ -57,6 +57,23 @@ namespace LANDEFEN.UI.UILib
 				mUI.Size = ClientSize;
 		}
 		
+		protected override void Dispose(bool disposing)
+		{
+			if(disposing)
+			{
+				RemoveNotifier();
+				MessageFilter.KeyUpEvent -= new LANDEFEN.Kernel.V12Interfaces.MessageEventHandler(UIDone);
+				MessageFilter.MouseUpEvent -= new LANDEFEN.Kernel.V12Interfaces.MessageEventHandler(UIDone);
+				if(msTimer != null)
+				{
+					msTimer.Dispose();
+					msTimer = null;
+				}
+				mProcNode = null;
+			}
+			base.Dispose(disposing);
+		}
+		
 		private void BuildUI()
 		{
 			// The old notifiers are disposed first, so no notifications from the old node reach
@@ -260,6 +277,8 @@ namespace LANDEFEN.UI.UILib
 		
 		private void UIDone(object sender, EventArgs e)
 		{
+			MessageFilter.KeyUpEvent -= new LANDEFEN.Kernel.V12Interfaces.MessageEventHandler(UIDone);
+			MessageFilter.MouseUpEvent -= new LANDEFEN.Kernel.V12Interfaces.MessageEventHandler(UIDone);
 			FireRebuildTimer();
 		}
 		
@@ -673,6 +692,10 @@ namespace LANDEFEN.UI.UILib
 				if(mControl != null)
 				{
 					mControl.Dispose();
+				}
+				if(mOrigControl != null && mOrigControl != mControl)
+				{
+					mOrigControl.Dispose();
 				}
 				foreach(Branch b in mBranches)
 				{
