@@ -257,6 +257,7 @@ namespace LANDEFEN.UI.UILib
 
                 // abort splitter change
                 Parent.Controls.Remove(mSplitterPreview);
+                App.SecondaryView.ResumeLayout();
                 mSplitterPreview = null;
                 return;
             }
