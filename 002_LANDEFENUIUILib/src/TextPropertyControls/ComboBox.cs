@@ -266,10 +266,9 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls
 		{
 			float maxLength = GetMaxTextLength(msGraphics);
 			// Room is left for the scrollbar only when there are more items than the list shows at
-			// once. With no items GetMaxTextLength returns -1, which truncates to a width of -1 or
-			// less.
+			// once. With no items GetMaxTextLength returns -1, so the width is kept at 1 or more.
 			int scrollBarWidth = (Count > MaxDropDownItems) ? SystemInformation.VerticalScrollBarWidth : 0;          
-			return (int)(maxLength + scrollBarWidth);
+			return Math.Max((int)(maxLength + scrollBarWidth), 1);
 		}
 		
 		protected virtual float GetMaxTextLength(Graphics g)
