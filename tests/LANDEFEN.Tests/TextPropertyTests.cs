@@ -275,5 +275,32 @@ namespace LANDEFEN.Tests
 			SelectionTests.Undo(1);
 			SelectionTests.Run(TextPalette.ActionID);
 		}
+
+		[Fact]
+		public void ASelectionFromTheEndOfALineToTheStartOfTheNextHoldsNoCharacterAndNothingToStack()
+		{
+			SelectionTests.Run(TextPalette.ActionID);
+			TextBox typed = UserInput.Find<TextBox>(TextTool.msCD.GetTool().OptionsUI);
+			typed.Text = "AB\nCD";
+			TextEntity text = PlaceText();
+			typed.Text = "Text";
+			Box3 box = text.GetBoundingBox();
+			float quarter = (box.Max.Y - box.Min.Y) / 4;
+			PointF from = App.ActiveViewport.MapPageToScreen(box.Min.X, box.Min.Y + quarter);
+			PointF to = App.ActiveViewport.MapPageToScreen(box.Max.X, box.Max.Y - quarter);
+			ATool.ActiveTool = TextTool.msCD.GetTool();
+			// From the start of the second line back past the end of the first.
+			SelectionTests.Drag((int)from.X + 1, (int)from.Y, (int)to.X + 20, (int)to.Y);
+			TextChannel channel = ((ATextObject)text.GetGeometry()).TextChannel;
+			Assert.Equal((0, 2, 1, 0), (channel.SelectStart.ParagraphIndex, channel.SelectStart.CharIndex, channel.SelectEnd.ParagraphIndex, channel.SelectEnd.CharIndex));
+			using (TextPropertiesHandler handler = new TextPropertiesHandler())
+			{
+				Assert.True(handler.IsEditing);
+				Assert.False(handler.GetTextProperties().CanStack);
+			}
+			ATool.ActiveTool = SelectTool.msCD.GetTool();
+			SelectionTests.Undo(1);
+			SelectionTests.Run(TextPalette.ActionID);
+		}
 	}
 }

@@ -458,7 +458,7 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls
                         IList<Char> chars = GetSelectedChars(mChannelList[0]);
                         // A selection counts as stacked only if it is exactly one character whose
                         // StackType is not Normal.
-                        tp.IsStacked = chars[0].StackType != StackType.Normal && chars.Count == 1;
+                        tp.IsStacked = chars.Count == 1 && chars[0].StackType != StackType.Normal;
                         tp.CanStack = Char.CanConvert2Stacked(chars) || tp.IsStacked;
                     }
                     // HasTrueTypeFont is taken from the whole channel, from paragraph 0 to the end
