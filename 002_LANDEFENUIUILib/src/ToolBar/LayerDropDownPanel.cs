@@ -594,6 +594,10 @@ namespace LANDEFEN.UI.UILib.ToolBar
         {
             TreeListBoxItem item = mComboBox.SelectedItem as TreeListBoxItem;
             mLastSelectedItem = item;
+            if (item == null)
+            {
+                return;
+            }
             // A highlight change only previews the layer; record is false so the followed layer
             // stays the same until the choice is committed.
             UpdateText(item.Tag as Layer, false);
