@@ -269,12 +269,11 @@ namespace LANDEFEN.UI.UILib.ToolBar
             /// </summary>
             private void OnStyleThumbnailChanged(object sender, ThumbnailChangedEventArgs e)
             {
-                Image = e.NewBitmap;
-
                 App.TopLevelForm.Invoke(
                     new MethodInvoker(
                         delegate()
                         {
+                            Image = e.NewBitmap;
                             Invalidate();
                         }
                        )
@@ -342,10 +341,11 @@ namespace LANDEFEN.UI.UILib.ToolBar
                 {
                     // It subscribes to the static style-item event only for style items, and
                     // unsubscribes when switching to a plain item. Setting a style item twice
-                    // subscribes twice.
+                    // keeps a single subscription.
                     if (value is StyleComboBoxItem)
                     {
                         mRegisterStyleItemEvent = true;
+                        StyleComboBoxItem.StyleComboBoxItemChanged -= StyleComboBoxItemStyleComboBoxItemChanged;
                         StyleComboBoxItem.StyleComboBoxItemChanged += StyleComboBoxItemStyleComboBoxItemChanged;
                     }
                     else if (mRegisterStyleItemEvent)
@@ -413,6 +413,16 @@ namespace LANDEFEN.UI.UILib.ToolBar
             public DisablePanel(ICommonComboBoxItem item)
             {
                 Item = item;
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                if (disposing && mRegisterStyleItemEvent)
+                {
+                    mRegisterStyleItemEvent = false;
+                    StyleComboBoxItem.StyleComboBoxItemChanged -= StyleComboBoxItemStyleComboBoxItemChanged;
+                }
+                base.Dispose(disposing);
             }
 
             protected override void OnPaint(PaintEventArgs e)
@@ -634,6 +644,11 @@ namespace LANDEFEN.UI.UILib.ToolBar
 
                 if (mComboBox != null && !mComboBox.IsDisposed)
                 {
+                    foreach (object item in mComboBox.CommonItems)
+                    {
+                        if (item is StyleComboBoxItem)
+                            ((StyleComboBoxItem)item).Dispose();
+                    }
                     mComboBox.Items.Clear();
                     mComboBox.Dispose();
                 }
