@@ -125,6 +125,10 @@ namespace LANDEFEN.UI.UILib.ToolBar
 				}
 			}
 			SortTools();
+			if (mTools.Count > 0 && mTools[mTools.Count - 1].NeedSeperator)
+			{// The last tool closes the last group by itself
+				needSeperatorCount--;
+			}
 
 			mToolsGroup = new List<ATool>[needSeperatorCount];
 			
