@@ -427,9 +427,9 @@ namespace LANDEFEN.UI.UILib
 							ParseChildNode(xmlNode, sampleIndex, stepIndex, ref stepNode);
 						}
 							
-						else if (sampleNode.Name == kStepCount)
+						else if (sampleNode.Name == kStepCount && xmlNode.Attributes[kSampleIndex] != null && int.Parse(xmlNode.Attributes[kSampleIndex].Value) == sampleIndex)
 						{
-							// A StepCount on any Sample, not just the matching one, can throw here
+							// Only the StepCount of the matching Sample is checked; it throws here
 							// when it is smaller than stepIndex.
 							if (int.Parse(sampleNode.Value) < stepIndex)
 								throw new System.Exception("Step index if large than step count");
