@@ -330,7 +330,7 @@ namespace LANDEFEN.UI.UILib
 				{
 					// Stored so that PanelDisposed can call DestroyUI with the same handler and
 					// objects when the panel goes away.
-					grid.Tag=new HandlerInfo(h,objs);
+					grid.Tag=new HandlerInfo(h,objs.Length>1?(object)objs:objs[0]);
 				}
 			}
 						
