@@ -47,7 +47,7 @@ namespace LANDEFEN.UI.UILib
         {
             if (string.IsNullOrEmpty(this.Text))
             {
-                Text = mConverter.ConvertTo(base.Value).ToString("F" + base.DecimalPlaces.ToString()) + mConverter.AbbreviativeName;
+                UpdateText();
                 SelectAll();
                 Focus();
                 return;
@@ -57,7 +57,7 @@ namespace LANDEFEN.UI.UILib
 
             // A bare number parses as unitless, so the current unit's abbreviation is appended to
             // make the entry read in the displayed unit.
-            if (UnitParser.TryParseUnit(Text, out converter) && (converter == Core.UnitsManager.UnitlessConverter))
+            if (mConverter != null && UnitParser.TryParseUnit(Text, out converter) && (converter == Core.UnitsManager.UnitlessConverter))
                 Text += mConverter.AbbreviativeName;
 
             // Unchanged text skips parsing, so re-committing the displayed string never rounds the
