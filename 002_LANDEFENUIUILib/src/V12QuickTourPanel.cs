@@ -118,6 +118,8 @@ namespace LANDEFEN.UI.UILib
             catch (COMException)
             {
                 mIEError = true;
+                if (mWebBrowserPanel == null)
+                    mWebBrowserPanel = new Panel();
             }
             InitializeBrush();
 
