@@ -96,14 +96,14 @@ namespace LANDEFEN.UI.UILib
 				}
 			}
 			// The last slot is never checked, and a splitter in the first slot while before the
-			// rubber would index wo[-1].
+			// rubber gets no neighbour.
 			for (int i=0; i<(wo.Length-1); i++)
 			{
 				if (mSV.Controls[wo[i]] == this)
 				{
 					if (mPreRubber)
 					{
-						mNeighbor = (IAutoLayoutControl)mSV.Controls[wo[i-1]];
+						mNeighbor = i > 0 ? (IAutoLayoutControl)mSV.Controls[wo[i-1]] : null;
 					}
 					else
 					{
@@ -124,6 +124,7 @@ namespace LANDEFEN.UI.UILib
 				}
 				mSV.Controls.Remove(mSplitterPreview);
 				mSplitterPreview = null;
+				mSV.ResumeLayout();
 				return;
 			}
 			if (mSV == null)
@@ -198,9 +199,12 @@ namespace LANDEFEN.UI.UILib
 				// Positive when dragging toward the origin. Example: base 300, drop at 250 gives
 				// diff 50. If before the rubber the sign flips, so the neighbour 200 becomes 150.
 				int diff = mSplitterBase - newBase;
-				// This returns while the preview is still shown and layout is still suspended.
+				// This returns after removing the preview and resuming layout.
 				if (mNeighbor == null)
 				{
+					mSV.Controls.Remove(mSplitterPreview);
+					mSplitterPreview = null;
+					mSV.ResumeLayout();
 					return;
 				}
 				if (mPreRubber)
