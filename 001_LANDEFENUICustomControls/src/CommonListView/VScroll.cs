@@ -70,7 +70,7 @@ namespace LANDEFEN.UI.CustomControls.CommonListView {
             Maximum = entireLength;
             Minimum = 0;
             if (Value > entireLength - currentLength) {
-                Value = entireLength - currentLength;
+                Value = System.Math.Max(0, entireLength - currentLength);
             }
         }
     }
