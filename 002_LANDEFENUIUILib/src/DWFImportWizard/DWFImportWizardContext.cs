@@ -246,12 +246,6 @@ namespace LANDEFEN.UI.UILib.DWFImportWizard
 
         public override void Reset()
         {
-            // Nothing changed, so there is nothing to reset.
-            if (!Dirty)
-            {
-                return;
-            }
-
             base.Reset();
             // Requires MultiLayoutDoc with at least one layout.
             SelectedLayout = MultiLayoutDoc.Layouts[0];
