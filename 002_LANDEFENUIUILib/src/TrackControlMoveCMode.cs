@@ -161,7 +161,7 @@ namespace LANDEFEN.UI.UILib
 				}
 			}
 			else
-				if (e.Button == MouseButtons.Middle)
+				if (e.Button == MouseButtons.Middle && mActive != ActiveMode.Move && mActive != ActiveMode.DragSelect)
 			{
 				mActive = ActiveMode.Pan;
 				mBasePoint = mTrackControl.ViewParams.Pan;
