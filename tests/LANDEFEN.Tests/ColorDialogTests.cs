@@ -250,7 +250,7 @@ namespace LANDEFEN.Tests
 		{
 			using (ColorForm form = new ColorForm())
 			{
-				Point at = ((Control)App.ActiveViewport).PointToScreen(new Point(5, 5));
+				Point at = App.ActiveViewport.PointToScreen(new Point(5, 5));
 				Color screen = Color.Empty;
 				DialogResult result = DialogResult.None;
 				WithDialogs(() => result = form.ShowForm(App.TopLevelForm),

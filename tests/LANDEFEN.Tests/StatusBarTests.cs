@@ -64,7 +64,7 @@ namespace LANDEFEN.Tests
 			Core.UndoManager.Undo();
 
 			PointF corner = viewport.MapPageToScreen(-Core.ActiveUIContext.Document.PageSize.Width / 2, -Core.ActiveUIContext.Document.PageSize.Height / 2);
-			Cursor.Position = ((Control)viewport).PointToScreen(Point.Round(corner));
+			Cursor.Position = viewport.PointToScreen(Point.Round(corner));
 			Application.DoEvents();
 			Assert.Matches(@"^-?0\.0\din, -?0\.0\din$", Bar().Items.Cast<ToolStripItem>().First(i => i.Text.EndsWith("in")).Text);
 

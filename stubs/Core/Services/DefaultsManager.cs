@@ -53,7 +53,7 @@ namespace LANDEFEN.CoreApi
 
 		public object GetDefault(string category, Type type)
 		{
-			return GetDefault(category, type, (string)null, null);
+			return GetDefault(category, type, null, null);
 		}
 
 		public object GetDefault(string category, Type type, string key)

@@ -175,7 +175,7 @@ namespace MC3DotNetWrapper
 		/// <summary>The stored answer of the opt-in dialog; true while the user was never asked.</summary>
 		private static bool TakesPart
 		{
-			get { return (bool)Core.DefaultsManager.GetDefault("CustomerInvolvement", typeof(mgMLFacade), (object)true); }
+			get { return (bool)Core.DefaultsManager.GetDefault("CustomerInvolvement", typeof(mgMLFacade), true); }
 		}
 	}
 }
