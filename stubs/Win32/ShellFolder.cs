@@ -159,10 +159,10 @@ namespace LANDEFEN.Win32Host
 			rgelt = IntPtr.Zero;
 			pceltFetched = 0;
 			if (celt < 1 || mNext >= mItems.Count)
-				return 1; // S_FALSE
+				return Win32.HRESULT.S_FALSE;
 			rgelt = ShellNamespace.Write(new byte[][] { mItems[mNext++] });
 			pceltFetched = 1;
-			return celt == 1 ? 0 : 1;
+			return celt == 1 ? Win32.HRESULT.S_OK : Win32.HRESULT.S_FALSE;
 		}
 
 		public void Skip(int celt)

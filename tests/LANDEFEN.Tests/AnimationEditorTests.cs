@@ -129,7 +129,7 @@ namespace LANDEFEN.Tests
 			TrackControl tracks = TextPropertyTests.Find<TrackControl>(palette);
 			Drag(tracks, tracks.ViewParams.XToView(0.0), 10, 0, 0);
 			Assert.True(tracks.Focused);
-			Message down = Message.Create(tracks.Handle, 0x0100, (IntPtr)Keys.Delete, IntPtr.Zero);
+			Message down = Message.Create(tracks.Handle, Win32.WM_KEYDOWN, (IntPtr)Keys.Delete, IntPtr.Zero);
 			Assert.False(new LANDEFEN.UI.CustomControls.MessageFilter().PreFilterMessage(ref down));
 			Close(opacity);
 		}

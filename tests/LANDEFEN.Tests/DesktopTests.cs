@@ -391,7 +391,7 @@ namespace LANDEFEN.Tests
 				keys[(int)Keys.ControlKey] = 0x80;
 				try
 				{
-					Message down = Message.Create(UserInput.Find<TextBox>(number).Handle, 0x0100, (IntPtr)Keys.A, IntPtr.Zero);
+					Message down = Message.Create(UserInput.Find<TextBox>(number).Handle, Win32.WM_KEYDOWN, (IntPtr)Keys.A, IntPtr.Zero);
 					Assert.False(new MessageFilter().PreFilterMessage(ref down));
 				}
 				finally
@@ -408,7 +408,7 @@ namespace LANDEFEN.Tests
 			gone.Show();
 			IntPtr handle = gone.Handle;
 			gone.Close();
-			Message down = Message.Create(handle, 0x0100, (IntPtr)Keys.Q, IntPtr.Zero);
+			Message down = Message.Create(handle, Win32.WM_KEYDOWN, (IntPtr)Keys.Q, IntPtr.Zero);
 			Assert.False(new MessageFilter().PreFilterMessage(ref down));
 		}
 
@@ -426,7 +426,7 @@ namespace LANDEFEN.Tests
 			Type xplat = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI");
 			MethodInfo post = xplat.GetMethods(BindingFlags.NonPublic | BindingFlags.Static).First(m => m.Name == "PostMessage" && m.GetParameters().Length == 4);
 			object focus = xplat.GetMethod("GetFocus", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-			post.Invoke(null, new object[] { focus, Enum.ToObject(post.GetParameters()[1].ParameterType, 0x0100), (IntPtr)Keys.Escape, IntPtr.Zero });
+			post.Invoke(null, new object[] { focus, Enum.ToObject(post.GetParameters()[1].ParameterType, Win32.WM_KEYDOWN), (IntPtr)Keys.Escape, IntPtr.Zero });
 			Application.DoEvents();
 			Assert.False((bool)active.GetValue(tracker));
 		}
@@ -788,8 +788,8 @@ namespace LANDEFEN.Tests
 				bool snap = OSnapPreferences.ObjectSnapOn;
 				foreach (Control target in new Control[] { text, panel })
 				{
-					Message down = Message.Create(target.Handle, 0x0100, (IntPtr)Keys.F3, IntPtr.Zero);
-					Message up = Message.Create(target.Handle, 0x0101, (IntPtr)Keys.F3, IntPtr.Zero);
+					Message down = Message.Create(target.Handle, Win32.WM_KEYDOWN, (IntPtr)Keys.F3, IntPtr.Zero);
+					Message up = Message.Create(target.Handle, Win32.WM_KEYUP, (IntPtr)Keys.F3, IntPtr.Zero);
 					Assert.Equal(target == panel, filter.PreFilterMessage(ref down));
 					Assert.Equal(target == panel, filter.PreFilterMessage(ref up));
 				}

@@ -212,8 +212,8 @@ namespace LANDEFEN.Tests
 			MessageFilter filter = new MessageFilter();
 			foreach (bool hidden in new[] { true, false })
 			{
-				Message down = Message.Create(view.Handle, 0x0100, (IntPtr)Keys.Tab, IntPtr.Zero);
-				Message up = Message.Create(view.Handle, 0x0101, (IntPtr)Keys.Tab, IntPtr.Zero);
+				Message down = Message.Create(view.Handle, Win32.WM_KEYDOWN, (IntPtr)Keys.Tab, IntPtr.Zero);
+				Message up = Message.Create(view.Handle, Win32.WM_KEYUP, (IntPtr)Keys.Tab, IntPtr.Zero);
 				filter.PreFilterMessage(ref down);
 				filter.PreFilterMessage(ref up);
 				Assert.Equal(hidden, App.DockPanel.Hidden);

@@ -164,14 +164,14 @@ namespace LANDEFEN.Tests
 			DrawRectangles(200, 100, 250, 140);
 			Control window = App.ActiveViewport.Controls[0];
 
-			RunWhile("Action.Tools.IsolateLayerTool", window, down, 120, 120, 0, up, 120, 120, 0, key, 0, 0, 13);
+			RunWhile("Action.Tools.IsolateLayerTool", window, down, 120, 120, 0, up, 120, 120, 0, key, 0, 0, (int)Keys.Return);
 			Assert.True(first.Visibility);
 			Assert.False(second.Visibility);
 			Run("Action.Tools.UnIsolateLayerTool");
 			Assert.True(second.Visibility);
 
 			// Each click turns a layer off at once; Esc ends the tool.
-			RunWhile("Action.Tools.TurnLayerOffTool", window, down, 220, 120, 0, up, 220, 120, 0, key, 0, 0, 27);
+			RunWhile("Action.Tools.TurnLayerOffTool", window, down, 220, 120, 0, up, 220, 120, 0, key, 0, 0, (int)Keys.Escape);
 			Assert.False(second.Visibility);
 			Assert.True(first.Visibility);
 			Assert.True(Core.ActionManager.CanEnabled);

@@ -168,7 +168,7 @@ namespace LANDEFEN.Tests
 			object tracker = typeof(Menu).GetField("tracker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(App.TopLevelForm.Menu);
 			tracker.GetType().GetMethod("OnMouseDown").Invoke(tracker, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10, 5, 0) });
 			Assert.True((bool)Field(tracker, "active"));
-			Message escape = Message.Create(tools.Handle, 0x0100, (IntPtr)Keys.Escape, IntPtr.Zero);
+			Message escape = Message.Create(tools.Handle, Win32.WM_KEYDOWN, (IntPtr)Keys.Escape, IntPtr.Zero);
 			new MessageFilter().PreFilterMessage(ref escape);
 			Assert.False((bool)Field(tracker, "active"));
 		}
