@@ -80,17 +80,17 @@ namespace LANDEFEN.UI.UILib
 			Point p3 = new Point(rightMargin, contentTop);
 			Point p4 = new Point(boxRightMargin, boxTop);
 
-			Point[] Points = { p1, p2, p3, p4 };
+			Point[] fillPoints = { p1, p2, p3, p4 };
 			Brush brush = CreateGradientBrush();
-			pea.Graphics.FillPolygon(brush, Points);
+			pea.Graphics.FillPolygon(brush, fillPoints);
 			brush.Dispose();
 			boxTop--;
 			p1 = new Point(offsetLeft, boxTop);
 			p4 = new Point(boxRightMargin, boxTop);
 
-			Point[] Points2 = { p1, p2, p3, p4 };
+			Point[] outlinePoints = { p1, p2, p3, p4 };
 			Pen pen = UIColorManager.GetPen("DarkBorderColor");
-			pea.Graphics.DrawLines(pen, Points2);
+			pea.Graphics.DrawLines(pen, outlinePoints);
 
 			DrawText(pea);
 		}
@@ -104,10 +104,10 @@ namespace LANDEFEN.UI.UILib
 		/// </summary>
 		private Color DimColor(Color col)
 		{
-			int num = 25 * 3;
-			int num2 = 100;
+			int keptPercent = 25 * 3;
+			int fullPercent = 100;
 			
-			return Color.FromArgb((int)col.A, (int)((col.R * num) / num2), (int)((col.G * num) / num2), (int)((col.B * num) / num2));
+			return Color.FromArgb((int)col.A, (int)((col.R * keptPercent) / fullPercent), (int)((col.G * keptPercent) / fullPercent), (int)((col.B * keptPercent) / fullPercent));
 		}
 
 		private Brush CreateGradientBrush()
@@ -130,7 +130,7 @@ namespace LANDEFEN.UI.UILib
 
 			// The text can be as wide as the panel less 4 pixels on each side, on one unwrapped
 			// line of header height.
-			int num6 = this.Width - (2 * (4));
+			int maxTextWidth = this.Width - (2 * (4));
 
 			Brush foreBrush;
 			if (UIColorManager.UseWindowsColors)
@@ -138,7 +138,7 @@ namespace LANDEFEN.UI.UILib
 			else
 				foreBrush = UIColorManager.GetBrush("RollupForeground");
 
-			SizeF stringSize = new SizeF((float)num6, (float)kHeaderHeight);
+			SizeF stringSize = new SizeF((float)maxTextWidth, (float)kHeaderHeight);
 			StringFormat stringFormat = new StringFormat(StringFormatFlags.NoWrap);
 			SizeF layoutSize = pea.Graphics.MeasureString(text, this.Font, stringSize, stringFormat);
 

@@ -96,13 +96,13 @@ namespace LANDEFEN.UI.UILib
                 // A nested mask's references beyond the first are added to the expected use count
                 // of each of its simple masks, but only the first time it is seen. Its value is
                 // set to null so the output step skips it.
-                int donotuse = mMaskSelected.ContainsKey(mask) ? 0 : mask.RefCount - 1;
+                int extraUses = mMaskSelected.ContainsKey(mask) ? 0 : mask.RefCount - 1;
                 mMaskSelected[mask] = null;
                 int count = mask.MaskList.Count;
                 while ( --count >= 0)
                 {
                     simple = mask.MaskList[count];
-                    AddSimpleMask( simple, figure, donotuse);
+                    AddSimpleMask( simple, figure, extraUses);
                 }
             }
         }

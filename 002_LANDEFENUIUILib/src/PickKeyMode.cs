@@ -28,15 +28,15 @@ namespace LANDEFEN.UI.UILib
 
         //Event handler delegate.
         public delegate void KeyChangedHandler(AEntityNode node);
-        private KeyChangedHandler bh;
+        private KeyChangedHandler mKeyChanged;
 
         //Event itself
         public event KeyChangedHandler KeyChanged
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { bh += value; }
+            add { mKeyChanged += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { bh -= value; }
+            remove { mKeyChanged -= value; }
         }
         #endregion
 
@@ -154,7 +154,7 @@ namespace LANDEFEN.UI.UILib
             if (IsEligibleNode(entity) && entity == mDownEntity)
             {
                 // The event is raised only when at least one KeyChanged handler is attached.
-                KeyChangedHandler handler = bh;
+                KeyChangedHandler handler = mKeyChanged;
                 if (handler != null)
                 {
                     handler(entity);

@@ -616,14 +616,14 @@ namespace LANDEFEN.UI.UILib
 			{
 				return false;
 			}
-			foreach(AUIHandler zzhandler in handlers)
+			foreach(AUIHandler registeredHandler in handlers)
 			{
-				AUIHandler handler = zzhandler;
+				AUIHandler handler = registeredHandler;
 				// A handler that is not static gets a new instance for each node, so per-node
 				// state is not shared.
 				if(handler.Static == false)
 				{
-					handler = (AUIHandler)Activator.CreateInstance(zzhandler.GetType());
+					handler = (AUIHandler)Activator.CreateInstance(registeredHandler.GetType());
 				}
 				ColumnShelfPanel sp;
 				sp = new ColumnShelfPanel(true);
@@ -633,7 +633,7 @@ namespace LANDEFEN.UI.UILib
 				if(addTab)
 				{
 					CustomTabEntry cte = new CustomTabEntry(handler);
-					cte.Text = zzhandler.TabName;
+					cte.Text = registeredHandler.TabName;
 					cte.ForeColor = UIColorManager.GetColor("SpecialTabTextColor");
 					cte.SelectedTabTextColor = UIColorManager.GetColor("SpecialSelectedTabTextColor");
 					cte.Tag = pnui.Branches;

@@ -211,11 +211,11 @@ namespace LANDEFEN.UI.UILib.DWGImportWizard
 		{
 			ILayoutInfo lLayout = null;
 
-			foreach (ILayoutInfo lLayYT in mContext.MultiLayoutDoc.Layouts)
+			foreach (ILayoutInfo lLayoutInfo in mContext.MultiLayoutDoc.Layouts)
 			{
-				if (lLayYT.IsModelSpace)
+				if (lLayoutInfo.IsModelSpace)
 				{
-					lLayout = lLayYT;
+					lLayout = lLayoutInfo;
 					break;
 				}
 			}

@@ -524,12 +524,12 @@ namespace LANDEFEN.UI.UILib.FileDialog
             parsedChars += 2;
 
             // First get server name
-            int tempName = text.IndexOf(@"\");
+            int serverEnd = text.IndexOf(@"\");
             string server;
-            if (tempName == -1)
+            if (serverEnd == -1)
                 server = text;
             else
-                server = text.Substring(0, tempName);
+                server = text.Substring(0, serverEnd);
 
             parsedChars += server.Length;
 

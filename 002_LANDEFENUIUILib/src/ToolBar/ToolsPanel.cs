@@ -135,18 +135,18 @@ namespace LANDEFEN.UI.UILib.ToolBar
 			{// Process all tools and classify them to the right groups
 				int needSeperatorCounter = 0;
 				{// A temporary container for a group
-					List<ATool> toolInflag = new List<ATool>();
+					List<ATool> currentGroup = new List<ATool>();
 					foreach (ATool tool in mTools)
 					{// Each tool will be pushed into a temporary container ( a group )
-						toolInflag.Add(tool);
+						currentGroup.Add(tool);
 						if (tool.NeedSeperator || mTools.Count - 1 == mTools.IndexOf(tool))
 						{// If it is the last tool, or it is followed by a NeedSeperator tool
 							// Copy all current group to the array
-							mToolsGroup[needSeperatorCounter] = toolInflag;
+							mToolsGroup[needSeperatorCounter] = currentGroup;
 							needSeperatorCounter++;
 
 							// Create a new temporary container
-							toolInflag = new List<ATool>();
+							currentGroup = new List<ATool>();
 						}
 					}
 				}
