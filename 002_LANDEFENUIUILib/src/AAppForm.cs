@@ -42,7 +42,7 @@ namespace LANDEFEN.UI.UILib
                     {
                         if (mPaintFrozen++ == 0)// only freeze once when freeze count =0
                         {
-                            Win32.SendMessage(Handle, (int)Win32.WM_SETREDRAW, (int)0, (int)0);
+                            Win32.SendMessage(Handle, Win32.WM_SETREDRAW, 0, 0);
                         }
                     }
                 }
@@ -53,7 +53,7 @@ namespace LANDEFEN.UI.UILib
                         return;
                     if (--mPaintFrozen == 0)// only Thaw when freeze count is 0
                     {
-                        Win32.SendMessage(Handle, (int)Win32.WM_SETREDRAW, (int)1, (int)0);
+                        Win32.SendMessage(Handle, Win32.WM_SETREDRAW, 1, 0);
                         Invalidate(true);	// need the full invalidation because the contents of the window probably changed while it was frozen
                     }
                 }
@@ -70,7 +70,7 @@ namespace LANDEFEN.UI.UILib
             {
                 if (NeedForceActivate(ref m))
                 {
-                    m.WParam = new IntPtr((int)Win32.MA_ACTIVATE);
+                    m.WParam = new IntPtr(Win32.MA_ACTIVATE);
                 }
             }
 
@@ -84,7 +84,7 @@ namespace LANDEFEN.UI.UILib
         bool NeedForceActivate(ref Message m)
         {
             int wParams = m.WParam.ToInt32();
-            if (wParams == (int)Win32.MA_ACTIVATE)
+            if (wParams == Win32.MA_ACTIVATE)
                 return false;
 
             // get the other form taking part in the activation change

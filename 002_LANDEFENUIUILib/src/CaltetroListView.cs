@@ -103,7 +103,7 @@ namespace LANDEFEN.UI.UILib
                     }
 
                     DragOverItemEventArgs arg =
-                        new DragOverItemEventArgs((ICommonListViewItem[])draggingItems.ToArray() ,
+                        new DragOverItemEventArgs(draggingItems.ToArray() ,
                                                     hitItem , e.AllowedEffect);
                     mListview.OnDragOverItem(arg);
                     e.Effect = arg.Effect;

@@ -107,7 +107,7 @@ namespace LANDEFEN.UI.UILib
 			int keptPercent = 25 * 3;
 			int fullPercent = 100;
 			
-			return Color.FromArgb((int)col.A, (int)((col.R * keptPercent) / fullPercent), (int)((col.G * keptPercent) / fullPercent), (int)((col.B * keptPercent) / fullPercent));
+			return Color.FromArgb((int)col.A, (col.R * keptPercent) / fullPercent, (col.G * keptPercent) / fullPercent, (col.B * keptPercent) / fullPercent);
 		}
 
 		private Brush CreateGradientBrush()

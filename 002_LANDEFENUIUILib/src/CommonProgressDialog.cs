@@ -451,7 +451,7 @@ namespace LANDEFEN.UI.UILib
             {
                 // DateTime ticks are 100 ns, so 10,000,000 ticks make one second. The value stays
                 // 0 until Load has set mStartTime.
-                elapsedTime = (float)((currentTime - mStartTime) / 10000000f);
+                elapsedTime = (currentTime - mStartTime) / 10000000f;
 				//to avoid flickering UI on the progress-dialog, round the elapsed time up to 1 sec once half a second has passed
 				if ( elapsedTime < 1.0f && elapsedTime >= 0.5f ) {
 					elapsedTime = 1;

@@ -133,7 +133,7 @@ namespace LANDEFEN.UI.UILib
                 int newStepSize = stepSize / 2;
 
                 // if the result of the offset is greater than t
-                if((TimeValue)mKeyTimes.GetKey((int)offsetResult) > t)
+                if((TimeValue)mKeyTimes.GetKey(offsetResult) > t)
                 {
                     // if we have more iterations then look left
                     if(newStepSize > 1)
@@ -141,7 +141,7 @@ namespace LANDEFEN.UI.UILib
                         return LookForNextKey(t, offsetResult-stepSize+1, endResult, newStepSize);
                     }
                     // else we can compare with the previous one and return it or this one
-                    while((TimeValue)mKeyTimes.GetKey((int)(--offsetResult)) > t) {}
+                    while((TimeValue)mKeyTimes.GetKey(--offsetResult) > t) {}
                     return ++offsetResult;
                 }
                 

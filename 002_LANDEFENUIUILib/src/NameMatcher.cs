@@ -41,47 +41,47 @@ namespace LANDEFEN.UI.UILib
 		/// <summary>
 		/// The '*' charactor.
 		/// </summary>                                      
-		private const char kAsterisk		= (char)'*';        // '*' charactor
+		private const char kAsterisk		= '*';        // '*' charactor
 		/// <summary>
 		/// The '?' charactor.
 		/// </summary>
-		private const char kQuestionMark	= (char)'?';        // '?' charactor
+		private const char kQuestionMark	= '?';        // '?' charactor
 		/// <summary>
 		/// The '@' charactor.
 		/// </summary>
-		private const char kAtMark			= (char)'@';        // '@' charactor
+		private const char kAtMark			= '@';        // '@' charactor
 		/// <summary>
 		/// The '#' charactor.
 		/// </summary>                                      
-		private const char kPoundMark		= (char)'#';        // '#' charactor
+		private const char kPoundMark		= '#';        // '#' charactor
 		/// <summary>
 		/// The '.' charactor.
 		/// </summary>
-		private const char kPeriodMark		= (char)'.';        // '.' charactor
+		private const char kPeriodMark		= '.';        // '.' charactor
 		/// <summary>
 		/// The ' ' charactor.
 		/// </summary>                                      
-		private const char kSpace			= (char)' ';        // ' ' charactor
+		private const char kSpace			= ' ';        // ' ' charactor
 		/// <summary>
 		/// The '[' charactor.
 		/// </summary>
-		private const char kLeftBracket		= (char)'[';        // '[' charactor
+		private const char kLeftBracket		= '[';        // '[' charactor
 		/// <summary>
 		/// The ']' charactor.
 		/// </summary>                                      
-		private const char kRightBracket	= (char)']';        // ']' charactor
+		private const char kRightBracket	= ']';        // ']' charactor
 		/// <summary>
 		/// The '-' charactor.
 		/// </summary>
-		private const char kHyphen			= (char)'-';        // '-' charactor 
+		private const char kHyphen			= '-';        // '-' charactor 
 		/// <summary>
 		/// The '`' charactor.
 		/// </summary>                                      
-		private const char kEscape			= (char)'`';        // '`' charactor
+		private const char kEscape			= '`';        // '`' charactor
 		/// <summary>
 		/// The ',' charactor.
 		/// </summary>
-		private const char kCommas			= (char)',';        // ',' charactor of Pattern
+		private const char kCommas			= ',';        // ',' charactor of Pattern
 		/// <summary>
 		/// Checks whether the pattern is valid, i.e. not null or empty.
 		/// </summary>
@@ -146,8 +146,8 @@ namespace LANDEFEN.UI.UILib
             {
                 fixed (char* pString2 = pattern)
                 {
-                    char* pInputString = (char*)pString1;
-                    char* pPattern = (char*)pString2;
+                    char* pInputString = pString1;
+                    char* pPattern = pString2;
                     char* pPatternEnd;
 
                     // Each pass tries one comma-separated alternative; the first that matches

@@ -424,20 +424,20 @@ namespace LANDEFEN.UI.UILib
 
                 switch (m.Msg)
                 {
-                    case (int)Win32.WM_KEYDOWN:
+                    case Win32.WM_KEYDOWN:
                         return KeyDownMessageHandler(ref m);
-                    case (int)Win32.WM_KEYUP:
+                    case Win32.WM_KEYUP:
                         return KeyUpMessageHandler(ref m);
-                    case (int)Win32.WM_LBUTTONDOWN:
+                    case Win32.WM_LBUTTONDOWN:
                         return MouseLeftButtonDownHandler(ref m);
-                    case (int)Win32.WM_LBUTTONUP:
+                    case Win32.WM_LBUTTONUP:
                         return MouseLeftButtonUpHandler(ref m);
-                    case (int)Win32.WM_MOUSEMOVE:
+                    case Win32.WM_MOUSEMOVE:
                         return MouseMoveHandler(ref m);
-                    case (int)Win32.WM_MBUTTONDOWN:
+                    case Win32.WM_MBUTTONDOWN:
                         return MouseMiddleButtonDownHandler(ref m);
-                    case (int)Win32.WM_RBUTTONDOWN:
-                    case (int)Win32.WM_RBUTTONDBLCLK:
+                    case Win32.WM_RBUTTONDOWN:
+                    case Win32.WM_RBUTTONDBLCLK:
                         return MouseRightButtonDownHandler(ref m);
                     default:
                         return false;
@@ -453,8 +453,8 @@ namespace LANDEFEN.UI.UILib
                 }
                 // Moves made with the middle or right button held pass through, so the viewport
                 // can still pan or orbit.
-                if (((int)m.WParam & (int)Win32.MK_MBUTTON) == (int)Win32.MK_MBUTTON
-                    || ((int)m.WParam & (int)Win32.MK_RBUTTON) == (int)Win32.MK_RBUTTON)
+                if (((int)m.WParam & Win32.MK_MBUTTON) == Win32.MK_MBUTTON
+                    || ((int)m.WParam & Win32.MK_RBUTTON) == Win32.MK_RBUTTON)
                 {
                     return false;
                 }
@@ -596,7 +596,7 @@ namespace LANDEFEN.UI.UILib
             {
                 // Enter and Escape end the mode and give focus back to the control that was active
                 // when EnterSelection ran.
-                if ((int)m.WParam == (int)Win32.VK_RETURN )
+                if ((int)m.WParam == Win32.VK_RETURN )
                 {
                     mStatus = LayerToolsStatus.Finish;
                     if (mFocusedControl != null)
@@ -605,7 +605,7 @@ namespace LANDEFEN.UI.UILib
                     }
                     return true;
                 }
-                if ((int)m.WParam == (int)Win32.VK_ESCAPE)
+                if ((int)m.WParam == Win32.VK_ESCAPE)
                 {
                     mStatus = LayerToolsStatus.Cancel;
                     if (mFocusedControl != null)
@@ -617,7 +617,7 @@ namespace LANDEFEN.UI.UILib
 
                 // Ctrl keeps the mode in Continue and is consumed; its key-up is consumed too, in
                 // KeyUpMessageHandler.
-                if ((int)m.WParam == (int)Win32.VK_CONTROL)
+                if ((int)m.WParam == Win32.VK_CONTROL)
                 {
                     mStatus = LayerToolsStatus.Continue;
                     return true;
@@ -628,7 +628,7 @@ namespace LANDEFEN.UI.UILib
 
             private bool KeyUpMessageHandler(ref Message m)
             {
-                if ((int )m.WParam == (int)Win32.VK_CONTROL)
+                if ((int )m.WParam == Win32.VK_CONTROL)
                     
                 {
                     return true;
@@ -1102,7 +1102,7 @@ namespace LANDEFEN.UI.UILib
                 get
                 {
                     CreateParams parms = base.CreateParams;
-                    parms.ClassStyle |= (int)Win32.CS_SAVEBITS;
+                    parms.ClassStyle |= Win32.CS_SAVEBITS;
                     return parms;
                 }
             }
@@ -1222,7 +1222,7 @@ namespace LANDEFEN.UI.UILib
             /// </summary>
             protected override void WndProc( ref Message m)
             {
-                if (m.Msg == (int)Win32.WM_NCHITTEST)
+                if (m.Msg == Win32.WM_NCHITTEST)
                 {
                     m.Result = new IntPtr(-1);
                     return;

@@ -255,7 +255,7 @@ namespace LANDEFEN.UI.UILib
 			
 			if(mEInfo != null && this.Owner is TrackControl)
 			{
-				ElementInfo eInfoStackPrev = ((ElementInfoStack)mEInfo).ParentInfo;
+				ElementInfo eInfoStackPrev = mEInfo.ParentInfo;
 				// The nearest non-socket ancestor is skipped, and sockets never count toward this.
 				bool skip = true;
 				while(eInfoStackPrev != null)

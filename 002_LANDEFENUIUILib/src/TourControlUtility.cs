@@ -55,7 +55,7 @@ namespace LANDEFEN.UI.UILib
 
 
 
-		int mSampleCount = (int)0;
+		int mSampleCount = 0;
 
 
 

@@ -27,14 +27,14 @@ namespace LANDEFEN.UI.UILib
 		[BoolPropertyAttribute(UIName="Resource.UI.UILib.SocketButtons",StoreInDefaults=true)]
 		public bool UseSocketButtons
 		{
-			get { return (bool)mUseSocketButtons; }
+			get { return mUseSocketButtons; }
 			set { mUseSocketButtons=value; Invalidate("UseSocketButtons"); }
 		}
 
 		[BoolPropertyAttribute(UIName="Resource.UI.UILib.UseWindowsColors",StoreInDefaults=true,RequiresRestart=true)]
 		public bool UseWindowsColors
 		{
-			get { return (bool)mUseWindowsColors; }
+			get { return mUseWindowsColors; }
 			set 
 			{ 
 				mUseWindowsColors=value;
@@ -54,7 +54,7 @@ namespace LANDEFEN.UI.UILib
 				 Increment=1,DecimalPlaces=2)]
 		public float ZoomFactor
 		{
-			get { return (float)mZoomFactor; }
+			get { return mZoomFactor; }
 			// Clamped to the same -20..20 range as the attribute, so 35 is stored as 20 and -30 as
 			// -20.
 			set { mZoomFactor=Math.Max(-20,Math.Min(20,value)); Invalidate("ZoomFactor"); }

@@ -911,7 +911,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
 
                         case ColorWheel.Wheel:       
                             // Convert Hue value to degrees.
-                            ColorDocument.HSLToRGB((int)((i * 360)/ kColorCount), 
+                            ColorDocument.HSLToRGB((i * 360)/ kColorCount, 
                                  100, 47, out r, out g, out b);
                             clr = Color.FromArgb(r, g, b);
                             brush.Color = clr;
@@ -947,7 +947,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
             {
                 lum = 37 + 100 * (i - 6 * kColorCount / 12) / (2 * kColorCount);
             }
-            ColorDocument.HSLToRGB((int)((i * 360) / kColorCount),
+            ColorDocument.HSLToRGB((i * 360) / kColorCount,
                 100, lum, out r, out g, out b);
 
             return Color.FromArgb(r, g, b);
@@ -968,7 +968,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
             {
                 lum = 50 - 100 * (i - 9 * kColorCount / 12) / (2 * kColorCount);
             }
-            ColorDocument.HSLToRGB((int)((i * 360) / kColorCount),
+            ColorDocument.HSLToRGB((i * 360) / kColorCount,
                 100, lum, out r, out g, out b);
             return Color.FromArgb(r, g, b);
         }

@@ -325,9 +325,9 @@ namespace LANDEFEN.UI.UILib.FileDialog
 
       // S_FALSE means the folder does not exist and becomes FileNotFoundException; other failures
       // become the matching exception.
-      if (hr == (int)Win32.HRESULT.S_OK)
+      if (hr == Win32.HRESULT.S_OK)
         return ShellIDList.FromPIDL(pidl);
-      else if (hr == (int)Win32.HRESULT.S_FALSE)
+      else if (hr == Win32.HRESULT.S_FALSE)
         throw new System.IO.FileNotFoundException();
       else 
         throw Marshal.GetExceptionForHR(hr);

@@ -646,12 +646,12 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls
 			BeginUpdate();
 			foreach (float value in msCustomWidthList)
 			{
-				float textWidth = (float)value;
+				float textWidth = value;
 				Add(new NumberComboBoxItem(textWidth));
 			}
 			foreach (float value in kFontWidthes)
 			{
-				float fontWidth = (float)value;
+				float fontWidth = value;
 				Add(new NumberComboBoxItem(fontWidth));
 			}			
 			EndUpdate();

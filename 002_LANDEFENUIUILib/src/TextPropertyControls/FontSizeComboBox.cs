@@ -63,14 +63,14 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls
             //add custom fontsizes
             foreach (float value in msCustomSizeList)
             {
-                var size = (float)value;
+                var size = value;
                 this.Add(new NumberComboBoxItem(size, PostFix));
             }
 
             //add fixed fontsizes
             foreach (float value in kFontSizes)
             {
-                var size = (float)value;
+                var size = value;
                 this.Add(new NumberComboBoxItem(size, PostFix));
             }
             this.EndUpdate();

@@ -20,7 +20,7 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls
             float f;
             foreach (float tracking in kTrckings)
             {
-                f = (float)tracking;
+                f = tracking;
                 Add(new NumberComboBoxItem(f));
             }
             EndUpdate();

@@ -191,7 +191,7 @@ namespace LANDEFEN.UI.UILib.ToolBar
             }
             // The slider holds a percentage from 1 to 1000, so the factor runs from 0.01 to 10;
             // for example, 250 gives 2.5.
-            float scale = ((float)(Decimal)mStrokeScale.Value) / 100f;
+            float scale = ((float)mStrokeScale.Value) / 100f;
 
             // Begin and Accept bracket the replacement so that changes to all styles undo as a
             // single step.

@@ -1093,7 +1093,7 @@ namespace LANDEFEN.UI.UILib.ToolBar
                 if (value && IsHandleCreated && Visible)
                 {
                     if (mPaintFrozen++ == 0)
-                        Win32.SendMessage(Handle, (int)Win32.WM_SETREDRAW, 0, 0);
+                        Win32.SendMessage(Handle, Win32.WM_SETREDRAW, 0, 0);
                 }
                 else if (!value)
                 {
@@ -1104,7 +1104,7 @@ namespace LANDEFEN.UI.UILib.ToolBar
 
                     if (--mPaintFrozen == 0)
                     {
-                        Win32.SendMessage(Handle, (int)Win32.WM_SETREDRAW, 1, 0);
+                        Win32.SendMessage(Handle, Win32.WM_SETREDRAW, 1, 0);
                         // Redraw is switched back on only at the outermost unfreeze. The control
                         // and its children are then invalidated, because the changes made while
                         // frozen were never painted.
