@@ -1040,9 +1040,7 @@ namespace LANDEFEN.UI.UILib
 
 			// Save the new document
 
-			bool ret = SaveFileInternal(newDoc, filename, false);
-
-			return ret;
+			return SaveFileInternal(newDoc, filename, false);
 		}
 
 		// From all the standard document sizes, find the one that most

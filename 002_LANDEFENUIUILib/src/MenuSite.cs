@@ -67,8 +67,7 @@ namespace LANDEFEN.UI.UILib
 				// The action must return an ActionGroup when invoked with null, or the cast
 				// throws.
 				ActionGroup grp=(ActionGroup)action.Invoke(null);
-				MenuItem mi=ActionGroupManager.ConvertToMenu(grp);
-				return mi;
+				return ActionGroupManager.ConvertToMenu(grp);
 			}
 		}
 

@@ -220,8 +220,7 @@ namespace LANDEFEN.UI.UILib
                 char.IsLetter(thisByte) &&
 				char.IsLetter(otherByte))
 			{
-				bool result = char.ToUpper(thisByte) == char.ToUpper(otherByte);
-				return result;
+				return char.ToUpper(thisByte) == char.ToUpper(otherByte);
 			}
 
 			return(thisByte == otherByte);

@@ -150,8 +150,7 @@ namespace LANDEFEN.UI.UILib
 
 		public double XOffsetFromView(int xOffset)
 		{
-			double val = xOffset/this.XZoom/Core.TimeManager.FrameRate;
-			return val;
+			return xOffset/this.XZoom/Core.TimeManager.FrameRate;
 		}
 
 		/// <summary>

@@ -219,8 +219,7 @@ namespace LANDEFEN.UI.UILib
             // CreateCategoryGroup uses.
             string actionID = "Actions."+catID;
 
-            ActionGroup ag = (ActionGroup)msActionItemMap[actionID];
-            return ag;
+            return (ActionGroup)msActionItemMap[actionID];
         }
         public static MenuItem ConvertToMenu(ActionGroup group)
         {

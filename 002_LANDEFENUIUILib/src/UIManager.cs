@@ -155,9 +155,7 @@ namespace LANDEFEN.UI.UILib
 
 		public static MenuSite GetMenuSite(string siteID)
 		{
-			MenuSite ms=(MenuSite)msMenuSites[siteID];
-
-			return ms;
+			return (MenuSite)msMenuSites[siteID];
 		}
 
 		/// <summary>
@@ -705,8 +703,7 @@ namespace LANDEFEN.UI.UILib
 				return null;
 
 			AProcNode owner=sock.OwningProcNode;
-			InSocket newSocket=owner.InSockets[name];
-			return newSocket;
+			return owner.InSockets[name];
 		}
 
 		public static IWidget FindWidget(Control cont,InSocket socket)

@@ -348,9 +348,7 @@ namespace LANDEFEN.UI.UILib
 	            // name is "Untitled-2".
 	            int num = NewFileData.NameCount - 1;
 
-	            string name = "Untitled-" + num;
-
-	            return name;
+	            return "Untitled-" + num;
 	        }
 
 	        return LANDEFEN.CoreApi.Core.Scene.CurrentFileName;

@@ -48,8 +48,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
         private Bitmap GetIconBitmap(string iconPath, int width, int height)
         {
             V12Icon icon = new V12Icon(iconPath, 0, width, height);
-            Bitmap iconImage = icon.Bitmap;
-            return iconImage;
+            return icon.Bitmap;
         }
 
         /// <summary>

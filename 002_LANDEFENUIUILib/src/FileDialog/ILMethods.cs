@@ -753,8 +753,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
             IntPtr pidl = idList.PIDL;
 
             IShellFolder.GetUIObjectOf(hwndOwner, 1, ref pidl, ref gType, (IntPtr)i, out ptr);
-            object comObj = Marshal.GetObjectForIUnknown(ptr);
-            return comObj;
+            return Marshal.GetObjectForIUnknown(ptr);
         }
 
         public string GetDisplayNameOf(ShellIDList idList, SHGNO uFlags)

@@ -152,8 +152,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
         {
             // The base class always returns Cancel. Subclasses override this and call
             // ShowDialogInternal.
-            OpenLibraryDialogResult res = OpenLibraryDialogResult.Cancel;
-            return res;
+            return OpenLibraryDialogResult.Cancel;
         }
 
         public event EventHandler OpenLibraryButtonClicked
