@@ -335,7 +335,7 @@ namespace LANDEFEN.UI.UILib
 					if (sc.KeypressInterval < sc.StickyKeyInterval)
 					{
 						// Ignore when Modifiers are released as part of the same command as last key press
-						if (sc.VirtKey != 0x11 && // vkCtrl
+						if (sc.VirtKey != Win32.VK_CONTROL && // vkCtrl
 							sc.VirtKey != 0x12 && // vkAlt
 							sc.VirtKey != 0x10)   // vkShift
 						{

@@ -256,7 +256,7 @@ namespace LANDEFEN.UI.UILib
                     {
                        // Virtual key 27 is Escape, which leaves the picking mode without choosing
                        // a key.
-                       case 27:
+                       case Win32.VK_ESCAPE:
                             App.CommandModeManager.PopBaseMode();
                             return true;
                     }

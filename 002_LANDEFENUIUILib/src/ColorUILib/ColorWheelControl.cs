@@ -400,7 +400,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
             Boolean processed = false;
 
             //Key down messages.
-            if (msg.Msg == 0x0100)
+            if (msg.Msg == Win32.WM_KEYDOWN)
             {
                 Int32 keyCode = (Int32)msg.WParam;
                 Keys key = (Keys)keyCode;
@@ -911,8 +911,8 @@ namespace LANDEFEN.UI.UILib.ColorUILib
 
                         case ColorWheel.Wheel:       
                             // Convert Hue value to degrees.
-                            ColorDocument.HSLToRGB((i * 360)/ kColorCount, 
-                                 100, 47, out r, out g, out b);
+                            ColorDocument.HSLToRGB((i * kMaximumHueValue)/ kColorCount, 
+                                 kMaximumSatValue, 47, out r, out g, out b);
                             clr = Color.FromArgb(r, g, b);
                             brush.Color = clr;
                             rect = wheelRect;
@@ -947,8 +947,8 @@ namespace LANDEFEN.UI.UILib.ColorUILib
             {
                 lum = 37 + 100 * (i - 6 * kColorCount / 12) / (2 * kColorCount);
             }
-            ColorDocument.HSLToRGB((i * 360) / kColorCount,
-                100, lum, out r, out g, out b);
+            ColorDocument.HSLToRGB((i * kMaximumHueValue) / kColorCount,
+                kMaximumSatValue, lum, out r, out g, out b);
 
             return Color.FromArgb(r, g, b);
         }
@@ -968,8 +968,8 @@ namespace LANDEFEN.UI.UILib.ColorUILib
             {
                 lum = 50 - 100 * (i - 9 * kColorCount / 12) / (2 * kColorCount);
             }
-            ColorDocument.HSLToRGB((i * 360) / kColorCount,
-                100, lum, out r, out g, out b);
+            ColorDocument.HSLToRGB((i * kMaximumHueValue) / kColorCount,
+                kMaximumSatValue, lum, out r, out g, out b);
             return Color.FromArgb(r, g, b);
         }
 
@@ -1025,7 +1025,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
             Int32 red;
             Int32 green;
             Int32 blue;
-            ColorDocument.HSLToRGB(mHue, 100, 50, out red, out green, out blue);
+            ColorDocument.HSLToRGB(mHue, kMaximumSatValue, 50, out red, out green, out blue);
             color[1] = Color.FromArgb(red, green, blue);
 
             //The bottom vertice color is black.
@@ -1131,7 +1131,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
         {
             // Positions the picker on the circle midway through the ring's thickness, using the
             // same clockwise screen-angle convention as CalculateDegrees and FillPie.
-            Double radians = ((Double)degrees) * Math.PI * 2 / 360;
+            Double radians = ((Double)degrees) * Math.PI * 2 / kCircleDegree;
 
             mWheelPickerPosition.X = mCenterPoint.X + (Int32)(mPickerPathRadius * Math.Cos(radians));
             mWheelPickerPosition.Y = mCenterPoint.Y + (Int32)(mPickerPathRadius * Math.Sin(radians));
@@ -1163,7 +1163,7 @@ namespace LANDEFEN.UI.UILib.ColorUILib
                 // reach the opposite half. The final modulo folds negative angles into 0..359.
                 // Screen Y grows downward, so angles run clockwise, matching FillPie and
                 // CalculateWheelPickerPosition.
-                degree = (Int32)(Math.Atan((Double)deltaY / deltaX) * 360 / (Math.PI * 2));
+                degree = (Int32)(Math.Atan((Double)deltaY / deltaX) * kCircleDegree / (Math.PI * 2));
                 if (deltaX < 0)
                 {
                     degree += 180;
