@@ -350,7 +350,6 @@ namespace LANDEFEN.UI.UILib
             // renamed before it is added so the two stay apart.
             if (!col.Contains(mStyle))
             {
-                //UI BUG 1 - 222 - Flat File : Style name is changed when a new style is created by copy/paste
                 if (SavedStyleHasStyleWithSameName(mStyle))
                 {
                     string newStyleName = Core.ActiveUIContext.NameManager.GenerateName(mStyle.Name, mStyle.NameSpaceID);

@@ -342,7 +342,6 @@ namespace LANDEFEN.UI.UILib.ColorUILib
                             s.ShowDialog(this);
                             mOpenedAfterPickedColor = s.NewColorPicked;
                     
-                            // See bug 34005
                             if (Owner != null && !Owner.IsDisposed)
                             {
                                 Owner.BringToFront();

@@ -613,7 +613,7 @@ namespace LANDEFEN.UI.UILib.FileDialog
                     mCurrentFolder = newIDList;
                     OnCurrentFolderChanged(changedArgs);
                     // This compares references, not values. It is true only if a
-                    // CurrentFolderChanged handler assigned CurrentFolder again during line 578.
+                    // CurrentFolderChanged handler assigned CurrentFolder again during the call above.
                     // In that case the old list is disposed here; otherwise it is left alone,
                     // because the history entry clones it and other holders may still use it.
                     if (changedArgs.OldShellIDList != null && (object)mCurrentFolder != (object)newIDList)
