@@ -856,7 +856,7 @@ namespace LANDEFEN.UI.CustomControls
 			}
 
 			int[] iorder = new int[order.Length];
-			int ioi = 0;
+			int nextIndex = 0;
 
 			for( int i = 0; i < order.Length; i++ ) {
 				if( i == ri ) {
@@ -868,8 +868,8 @@ namespace LANDEFEN.UI.CustomControls
 				al.ClearFlag( LastFlag );
 				al.SetFlag( FirstFlag );
 
-				iorder[ioi] = ioi;
-				ioi++;
+				iorder[nextIndex] = nextIndex;
+				nextIndex++;
 			}
 
 			// If newRubber is not in the order list, ri stays -1 and this line throws.
@@ -886,8 +886,8 @@ namespace LANDEFEN.UI.CustomControls
 				al.ClearFlag( FirstFlag );
 				al.SetFlag( LastFlag );
 
-				iorder[i] = ioi;
-				ioi++;
+				iorder[i] = nextIndex;
+				nextIndex++;
 			}
 
 			// Redraw is suspended while Controls is emptied and refilled, so the intermediate
