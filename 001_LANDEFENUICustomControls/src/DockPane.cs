@@ -1268,15 +1268,15 @@ namespace LANDEFEN.UI.CustomControls
             // is one area per gap, plus one after the last frame.
             if (mDockedFrames.Count == 0 || Hidden)
             {
-                GetVerticalDockArea();
+                AddVerticalDockArea();
             }
             else
             {
-                GetDockAreas();
+                BuildDockAreas();
             }
         }
 
-        private void GetVerticalDockArea()
+        private void AddVerticalDockArea()
         {
             DockArea area = new DockArea();
             Rectangle clientRect = Rectangle.Empty;
@@ -1292,7 +1292,7 @@ namespace LANDEFEN.UI.CustomControls
             mDockAreas.Add(area);
         }
 
-        private void GetDockAreas()
+        private void BuildDockAreas()
         {
             int areaTop = -DockParameters.DockAreaVerticalSpace;
             int areaLeft = 0;

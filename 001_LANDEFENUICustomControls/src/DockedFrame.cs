@@ -3332,7 +3332,7 @@ namespace LANDEFEN.UI.CustomControls
             if (!this.IsDisposed)
             {
                 // Each valid group should take their own dock area.
-                GetDockAreas();
+                BuildDockAreas();
 
                 // Set mDockInDraggingFinished.
                 if (dragSource.CurrentDockState == DockState.Undocked)
@@ -3349,8 +3349,8 @@ namespace LANDEFEN.UI.CustomControls
             }
         }
 
-        /// <summary>Get dock areas in this group.</summary>
-        private void GetDockAreas()
+        /// <summary>Build dock areas in this group.</summary>
+        private void BuildDockAreas()
         {
             // The first dock area starts above the header. Each palette's area then runs from the
             // previous bottom to the middle of the palette, so the upper half of a palette targets
