@@ -1205,10 +1205,10 @@ namespace LANDEFEN.UI.CustomControls
 		}
 
 		/// <summary>
-		/// The OM* methods let other code forward mouse events into this panel, so that
+		/// The ForwardMouse* methods let other code forward mouse events into this panel, so that
 		/// drag-scrolling keeps working when the pointer is over a child.
 		/// </summary>
-		internal void OMD( MouseEventArgs mea )
+		internal void ForwardMouseDown( MouseEventArgs mea )
 		{
 			this.OnMouseDown( mea );
 		}
@@ -1240,7 +1240,7 @@ namespace LANDEFEN.UI.CustomControls
 			Capture = true;
 		}
 
-		internal void OMU( MouseEventArgs mea )
+		internal void ForwardMouseUp( MouseEventArgs mea )
 		{
 			OnMouseUp( mea );
 		}
@@ -1253,7 +1253,7 @@ namespace LANDEFEN.UI.CustomControls
 			mDragging = false;
 		}
 
-		internal void OMM( MouseEventArgs mea )
+		internal void ForwardMouseMove( MouseEventArgs mea )
 		{
 			OnMouseMove( mea );
 		}
@@ -1319,9 +1319,9 @@ namespace LANDEFEN.UI.CustomControls
 			}
 		}
 
-		internal void OME( System.EventArgs mea )
+		internal void ForwardMouseEnter( System.EventArgs ea )
 		{
-			OnMouseEnter( mea );
+			OnMouseEnter( ea );
 		}
 
 		protected override void OnMouseEnter( System.EventArgs ea )
@@ -1348,9 +1348,9 @@ namespace LANDEFEN.UI.CustomControls
 			Cursor = msPanCursor;
 		}
 
-		internal void OML( System.EventArgs mea )
+		internal void ForwardMouseLeave( System.EventArgs ea )
 		{
-			OnMouseLeave( mea );
+			OnMouseLeave( ea );
 		}
 
 		protected override void OnMouseLeave( System.EventArgs ea )

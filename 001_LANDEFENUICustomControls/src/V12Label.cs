@@ -41,7 +41,7 @@ namespace LANDEFEN.UI.CustomControls
 
             MouseEventArgs reparentedMAE = new MouseEventArgs(
                 mea.Button, mea.Clicks, p2.X, p2.Y, mea.Delta);
-            panel.OMD(reparentedMAE);
+            panel.ForwardMouseDown(reparentedMAE);
         }
 
         protected override void OnMouseUp(MouseEventArgs mea)
@@ -57,7 +57,7 @@ namespace LANDEFEN.UI.CustomControls
             MouseEventArgs reparentedMAE = new MouseEventArgs(
                 mea.Button, mea.Clicks, p2.X, p2.Y, mea.Delta);
             // Mouse up is forwarded through the same panel entry as mouse down.
-            panel.OMD(reparentedMAE);
+            panel.ForwardMouseDown(reparentedMAE);
         }
 
         protected override void OnMouseMove(MouseEventArgs mea)
@@ -72,7 +72,7 @@ namespace LANDEFEN.UI.CustomControls
 
             MouseEventArgs reparentedMAE = new MouseEventArgs(
                 mea.Button, mea.Clicks, p2.X, p2.Y, mea.Delta);
-            panel.OMM(reparentedMAE);
+            panel.ForwardMouseMove(reparentedMAE);
         }
 
         protected override void OnMouseEnter(EventArgs ea)
@@ -81,7 +81,7 @@ namespace LANDEFEN.UI.CustomControls
             AutoLayoutPanel panel = this.Parent as AutoLayoutPanel;
             if (panel == null) return;
 
-            panel.OME(ea);
+            panel.ForwardMouseEnter(ea);
         }
 
         protected override void OnMouseLeave(EventArgs ea)
@@ -90,7 +90,7 @@ namespace LANDEFEN.UI.CustomControls
             AutoLayoutPanel panel = this.Parent as AutoLayoutPanel;
             if (panel == null) return;
 
-            panel.OML(ea);
+            panel.ForwardMouseLeave(ea);
         }
 
         #region IAutoLayoutControl Memebers
