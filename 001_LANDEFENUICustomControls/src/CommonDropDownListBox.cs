@@ -172,7 +172,7 @@ namespace LANDEFEN.UI.CustomControls
 			// Returns false instead of failing when the item is absent.
 			if(Items.Contains(item))
 			{
-				Items.Remove((ICommonItem)item);
+				Items.Remove(item);
 				retVal = true;
 			}
 			return retVal;

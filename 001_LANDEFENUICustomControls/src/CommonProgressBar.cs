@@ -313,9 +313,9 @@ namespace LANDEFEN.UI.CustomControls
 		private void DrawPercentage(Graphics g)
 		{
 			g.DrawRectangle(new Pen(mBorderColor, (float)1), 
-				(float)(Width / 2f - 20), (float)(Height / 2f - 8), (float)38, (float)16);
+				Width / 2f - 20, Height / 2f - 8, (float)38, (float)16);
             g.FillRectangle(new SolidBrush(Color.White), 
-                new RectangleF((float)(Width / 2f - 20), (float)(Height / 2f - 8), (float)38, (float)16));
+                new RectangleF(Width / 2f - 20, Height / 2f - 8, (float)38, (float)16));
 
             // An empty range always shows "0" followed by the percentage symbol.
             if (mMaximum - mMinimum == 0)
@@ -323,7 +323,7 @@ namespace LANDEFEN.UI.CustomControls
                 g.DrawString((mMaximum - mMinimum).ToString() + StringTable.PercentageSymbol, 
                     this.Font, 
                     new SolidBrush(this.ForeColor), 
-                    new RectangleF((float)(Width / 2f - 10), (float)(Height / 2f - 6), (float)40, (float)16)); 
+                    new RectangleF(Width / 2f - 10, Height / 2f - 6, (float)40, (float)16)); 
             }
             else if (((mValue - mMinimum) * mPercent) / (mMaximum - mMinimum) < 10)
 			{
@@ -331,7 +331,7 @@ namespace LANDEFEN.UI.CustomControls
 					+ StringTable.PercentageSymbol, 
                     this.Font, 
                     new SolidBrush(this.ForeColor), 
-                    new RectangleF((float)(Width / 2f - 10), (float)(Height / 2f - 6), (float)40, (float)16));
+                    new RectangleF(Width / 2f - 10, Height / 2f - 6, (float)40, (float)16));
 			}
 			else if (((mValue - mMinimum) * mPercent) / (mMaximum - mMinimum) < mPercent)
 			{
@@ -339,7 +339,7 @@ namespace LANDEFEN.UI.CustomControls
 					+ StringTable.PercentageSymbol, 
                     this.Font, 
                     new SolidBrush(this.ForeColor),
-                    new RectangleF((float)(Width / 2f - 13), (float)(Height / 2f - 6), (float)40, (float)16));
+                    new RectangleF(Width / 2f - 13, Height / 2f - 6, (float)40, (float)16));
 			}
 			else
 			{
@@ -347,7 +347,7 @@ namespace LANDEFEN.UI.CustomControls
 					+ StringTable.PercentageSymbol, 
                     this.Font, 
                     new SolidBrush(this.ForeColor), 
-                    new RectangleF((float)(Width / 2f - 16), (float)(Height / 2f - 6), (float)40, (float)16));
+                    new RectangleF(Width / 2f - 16, Height / 2f - 6, (float)40, (float)16));
 			}
 		}
 		#endregion //Drawing Methods

@@ -1452,7 +1452,7 @@ namespace LANDEFEN.UI.CustomControls {
         /// </summary>
         protected override void WndProc(ref Message m) {
             switch (m.Msg) {
-                case (int)WM_SETFOCUS:
+                case WM_SETFOCUS:
                     if (mUpDownEditor.CanFocus)
                     {
                         Win32.SetFocus(mUpDownEditor.Handle);
@@ -1460,7 +1460,7 @@ namespace LANDEFEN.UI.CustomControls {
                     }
                     base.WndProc(ref m);
                     break;
-                case (int)WM_KILLFOCUS:
+                case WM_KILLFOCUS:
                     // WM_KILLFOCUS skips the ContainerControl handling and goes only to the
                     // default window procedure.
                     DefWndProc(ref m);

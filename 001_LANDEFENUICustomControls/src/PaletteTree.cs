@@ -602,7 +602,7 @@ namespace LANDEFEN.UI.CustomControls
                 {
                     int dist = (int)((p.Y - p.X) * timer.Percent);
 
-                    mScrollBar.Value = (int)(p.X + dist);
+                    mScrollBar.Value = p.X + dist;
                     ScrollBarChanged(this, new System.Windows.Forms.ScrollEventArgs(ScrollEventType.SmallIncrement, 0));
                 }
 

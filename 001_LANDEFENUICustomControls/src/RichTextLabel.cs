@@ -140,11 +140,11 @@ namespace LANDEFEN.UI.CustomControls {
     protected override void WndProc(ref Message m) {
 
       // Filter the mouse messages as we don't want to send them to the control
-      if(m.Msg == (int)Win32.WM_LBUTTONDOWN ||
-         m.Msg == (int)Win32.WM_LBUTTONDBLCLK ||
-         m.Msg == (int)Win32.WM_RBUTTONDOWN ||
-         m.Msg == (int)Win32.WM_RBUTTONDBLCLK ||
-         m.Msg == (int)Win32.WM_RBUTTONUP) {
+      if(m.Msg == Win32.WM_LBUTTONDOWN ||
+         m.Msg == Win32.WM_LBUTTONDBLCLK ||
+         m.Msg == Win32.WM_RBUTTONDOWN ||
+         m.Msg == Win32.WM_RBUTTONDBLCLK ||
+         m.Msg == Win32.WM_RBUTTONUP) {
            // Do nothing...
       }
       else

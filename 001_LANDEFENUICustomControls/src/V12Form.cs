@@ -36,7 +36,7 @@ namespace LANDEFEN.UI.CustomControls
                 {
                     // The icon is taken from the manager's top-level form, and only when one
                     // exists; otherwise the resource icon stays.
-                    this.Icon = (System.Drawing.Icon)CustomControlDefaults.Manager.TopLevelForm.Icon;
+                    this.Icon = CustomControlDefaults.Manager.TopLevelForm.Icon;
                 }
 
                 if (CustomControlDefaults.TopLevelForm != null)

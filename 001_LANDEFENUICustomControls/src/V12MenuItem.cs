@@ -60,7 +60,7 @@ namespace LANDEFEN.UI.CustomControls {
 			}
 			// With a widest text of 80 and a widest accelerator of 40, the width is 80 + 40 + 20 =
 			// 140.
-			e.ItemWidth = mMaxTextWidth + mMaxAccelWidth + (int) (4 * kSepMargin);
+			e.ItemWidth = mMaxTextWidth + mMaxAccelWidth + 4 * kSepMargin;
 		}
 
 		Font GetMenuItemFont() {

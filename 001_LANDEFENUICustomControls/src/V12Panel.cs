@@ -231,7 +231,7 @@ public class V12Panel : Panel, IAutoLayoutControl, IMetaTipProvider {
 			// unfreeze at zero does nothing.
 			if (value && IsHandleCreated && Visible) {
 				if (mPaintFrozen++ == 0) {
-					Win32.SendMessage(Handle, (int) Win32.WM_SETREDRAW, 0, 0);
+					Win32.SendMessage(Handle, Win32.WM_SETREDRAW, 0, 0);
 				}
 			}
 			if (!value) {
@@ -239,7 +239,7 @@ public class V12Panel : Panel, IAutoLayoutControl, IMetaTipProvider {
 					return;
 				}
 				if (--mPaintFrozen == 0) {
-					Win32.SendMessage(Handle, (int) Win32.WM_SETREDRAW, 1, 0);
+					Win32.SendMessage(Handle, Win32.WM_SETREDRAW, 1, 0);
 					// Children are invalidated too, since all redrawing was suppressed while
 					// frozen.
 					Invalidate(true);

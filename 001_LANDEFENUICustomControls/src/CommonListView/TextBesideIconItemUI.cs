@@ -126,7 +126,7 @@ namespace LANDEFEN.UI.CustomControls.CommonListView
 
             if (item.StateImage != null)
             {
-                Image stateImg = (Image)item.StateImage;
+                Image stateImg = item.StateImage;
                 Size sizeStateIcon = (mParent.StateIconAutoSize) ? mParent.StateImageSize : stateImg.Size;
                 // Moves the state icon into the icon's bottom-right corner, e.g. a 32x32 icon with
                 // a 16x16 state icon offsets by (16,16), then StateImageOffset shifts it further.

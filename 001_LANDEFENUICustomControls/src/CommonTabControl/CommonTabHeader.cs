@@ -1032,7 +1032,7 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
 
             protected override void WndProc( ref Message m )
             {
-                if ( m.Msg == (int)Win32.WM_NCHITTEST )
+                if ( m.Msg == Win32.WM_NCHITTEST )
                 {
                     // 使鼠标不能点击预览窗口
                     m.Result = (IntPtr)(-1);
