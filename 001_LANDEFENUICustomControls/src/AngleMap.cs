@@ -148,8 +148,7 @@ namespace LANDEFEN.UI.CustomControls
 
         private float TranslateInnerAngle(float angleValue)
         {
-            float result = angleValue - mAngleSlider.BaseAngle;
-            return result;
+            return angleValue - mAngleSlider.BaseAngle;
         }
 
         private int GetDirectionCoefficient()

@@ -263,9 +263,7 @@ namespace LANDEFEN.UI.CustomControls
             float deltaY = -(y - mCircleCenterPoint.Y);
 
             float radian = (float)Math.Atan2((double)deltaY, (double)deltaX);
-            float angleValue = radian * (float)kAngleRadian;
-
-            return angleValue;
+            return radian * (float)kAngleRadian;
         }
 
         private void UpdateDirection(MouseEventArgs e)

@@ -126,9 +126,7 @@ namespace LANDEFEN.UI.CustomControls
 		private int GetHoveredItemIndex()
 		{
 			Point mouseLocation = this.PointToClient(Cursor.Position);
-			int hoverItemIndex = this.IndexFromPoint(mouseLocation);
-			
-			return hoverItemIndex;
+			return this.IndexFromPoint(mouseLocation);
 		}
 
 		#region Event handling

@@ -198,8 +198,7 @@ namespace LANDEFEN.UI.CustomControls
             }
             else
             {
-                TreeNode defaultNode = new TreeNode(actionitem);
-                return defaultNode;
+                return new TreeNode(actionitem);
             }
         }
         /// <summary>

@@ -314,8 +314,7 @@ namespace LANDEFEN.UI.CustomControls
       System.Drawing.Color c1 = System.Drawing.Color.FromArgb(253, 253, 253);
       System.Drawing.Color c2 = System.Drawing.Color.FromArgb(230, 230, 234);
       // A 90-degree angle runs the gradient from top to bottom, light to slightly darker.
-      System.Drawing.Drawing2D.LinearGradientBrush result = new System.Drawing.Drawing2D.LinearGradientBrush(bounds, c1, c2, 90);
-      return result;
+      return new System.Drawing.Drawing2D.LinearGradientBrush(bounds, c1, c2, 90);
     }
     #endregion
   }

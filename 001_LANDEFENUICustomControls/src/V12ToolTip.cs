@@ -261,8 +261,7 @@ namespace LANDEFEN.UI.CustomControls
 			Control control = sender as Control;
 			if (control == null)
 				return null;
-			TipInfo t = control.Tag as TipInfo;
-			return t;
+			return control.Tag as TipInfo;
 		}
 		private static void TipMouseLeave(object sender, EventArgs e)
 		{

@@ -79,8 +79,7 @@ namespace LANDEFEN.UI.CustomControls.CommonListView
             // Rounds up so a partly filled last row counts. Example: 23 items at 5 per row gives 5
             // rows.
             decimal v = ((decimal)no) / ((decimal)volume);
-            int result = (int)Decimal.Ceiling(v);
-            return result;
+            return (int)Decimal.Ceiling(v);
         }
 
         private int StartRow(int top)
@@ -398,8 +397,7 @@ namespace LANDEFEN.UI.CustomControls.CommonListView
         public override Rectangle GetItemTextBound(ICommonListViewItem item)
         {
             Rectangle bound = GetItemBound(item);
-            Rectangle rect = this.mParent.ActiveViewMode.ItemViewUI.GetItemTextBound(bound);
-            return rect;
+            return this.mParent.ActiveViewMode.ItemViewUI.GetItemTextBound(bound);
         }
 
         public override Rectangle GetItemBound(ICommonListViewItem item)
@@ -411,8 +409,7 @@ namespace LANDEFEN.UI.CustomControls.CommonListView
             // Example: index 7, 5 per row, margin 10, item 80x60, no scroll gives x =
             // ClientLeft+190, y = 80.
             Point p = new Point(this.mParent.ClientLeft + this.mParent.ItemMarginX + (this.mParent.ItemMarginX + this.mParent.ItemSize.Width) * col, this.mParent.ItemMarginY + (this.mParent.ItemMarginY + this.mParent.ItemSize.Height) * row - pos);
-            Rectangle r = new Rectangle(p, this.mParent.ItemSize);
-            return r;
+            return new Rectangle(p, this.mParent.ItemSize);
         }
 
         public override void EnsureVisible(ICommonListViewItem item)

@@ -64,8 +64,7 @@ namespace LANDEFEN.UI.CustomControls.CommonListView
 
         public override AItemViewUI GetItemViewUI(CommonListView parent)
         {
-            TextBelowIconItemUI un = new TextBelowIconItemUI(parent);
-            return un;
+            return new TextBelowIconItemUI(parent);
         }
     }
 
@@ -130,8 +129,7 @@ namespace LANDEFEN.UI.CustomControls.CommonListView
 
         public override AItemViewUI GetItemViewUI(CommonListView parent)
         {
-            TextBesideIconItemUI un = new TextBesideIconItemUI(parent);
-            return un;
+            return new TextBesideIconItemUI(parent);
         }
     }
 
@@ -218,8 +216,7 @@ namespace LANDEFEN.UI.CustomControls.CommonListView
 
         public override AItemViewUI GetItemViewUI(CommonListView parent)
         {
-            TextBesideIconItemUI itemUI = new TextBesideIconItemUI(parent);
-            return itemUI;
+            return new TextBesideIconItemUI(parent);
         }
     }
 }

@@ -93,8 +93,7 @@ namespace LANDEFEN.UI.CustomControls.CommonListView
         {
             int columnCount = mColumnCount;
             decimal PerColumn = (decimal)no / (decimal)columnCount;
-            int RoundUP = (int)decimal.Ceiling(PerColumn);
-            return RoundUP;
+            return (int)decimal.Ceiling(PerColumn);
         }
 
         private int StartRow(int top)

@@ -1549,8 +1549,7 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
                 path.AddLine(right, top);
                 path.AddLine(top, bottom1);
 
-                Region region = new Region(path);
-                return region;
+                return new Region(path);
             }
 
             protected override void OnPaint(PaintEventArgs e)
@@ -1727,8 +1726,7 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
             {
                 // Height follows the font: text height plus 6 pixels above and 3 below. Example: a
                 // 13-pixel font gives 22.
-                int height = Font.Height + kDistanceToBottom + kDistanceToTop;
-                return height;
+                return Font.Height + kDistanceToBottom + kDistanceToTop;
             }
 
             private int CalculatePageHeaderWidth(int totalWidth, int pageNumber)

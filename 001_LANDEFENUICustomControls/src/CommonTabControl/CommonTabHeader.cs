@@ -296,9 +296,7 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
         private int CalculatePageHeaderHeight()
         {
             // Text height plus top and bottom padding. A 13-pixel font gives 13 + 3 + 6 = 22.
-            int pageHeaderHeight = this.Font.Height + kDistanceToBottom + kDistanceToTop;
-
-            return pageHeaderHeight;
+            return this.Font.Height + kDistanceToBottom + kDistanceToTop;
         }
 
         // 修改页头宽度
@@ -536,9 +534,7 @@ namespace LANDEFEN.UI.CustomControls.CommonTabControl
             // Closing along the bottom makes the region a filled shape.
             stackedAreaPath.AddLine( pt8, pt2 );
 
-            Region stackedRegion = new Region( stackedAreaPath );
-
-            return stackedRegion;
+            return new Region( stackedAreaPath );
         }
 
         protected override void OnPaint( PaintEventArgs e )

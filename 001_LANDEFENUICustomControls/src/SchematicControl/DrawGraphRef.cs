@@ -535,8 +535,7 @@ namespace LANDEFEN.UI.CustomControls.SchematicControl
 		
 		private static IPoint2 MidPoint(IPoint2 p0, IPoint2 p1)
 		{
-			IPoint2 rv = new IPoint2((p0.x + p1.x)/2, (p0.y + p1.y)/2);
-			return rv;
+			return new IPoint2((p0.x + p1.x)/2, (p0.y + p1.y)/2);
 		}
 
 		bool drawArrowheads = true;
