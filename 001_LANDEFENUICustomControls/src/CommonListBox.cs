@@ -37,7 +37,7 @@ namespace LANDEFEN.UI.CustomControls
 		class ListBoxTooltipNativeWindow:NativeWindow
 		{
 			protected override void WndProc(ref Message m) {
-				if(m.Msg == 0x0084) {
+				if(m.Msg == Win32.WM_NCHITTEST) {
 					m.Result = (System.IntPtr) (-1);
 				}
 				else {

@@ -74,7 +74,7 @@ namespace LANDEFEN.UI.CustomControls
             {
                 switch (m.Msg)
                 {
-                    case 0x0200:     // mouse move
+                    case Win32.WM_MOUSEMOVE:
                         CheckForMessageOutOfWindow(ref m);
                         break;
                 }
