@@ -894,15 +894,15 @@ namespace LANDEFEN.UI.CustomControls
 			// empty state is never painted.
 			FreezePainting = true;
 
-			Control[] resilience = new Control[order.Length];
-			for( int i = 0; i < resilience.Length; i++ ) {
-				resilience[i] = Controls[order[i]];
+			Control[] orderedControls = new Control[order.Length];
+			for( int i = 0; i < orderedControls.Length; i++ ) {
+				orderedControls[i] = Controls[order[i]];
 			}
 
 			Controls.Clear();
 
 			for( int i = 0; i < order.Length; i++ ) {
-				Controls.Add( resilience[iorder[i]] );
+				Controls.Add( orderedControls[iorder[i]] );
 			}
 
 			PerformLayout();
