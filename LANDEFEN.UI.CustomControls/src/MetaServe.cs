@@ -21,7 +21,6 @@ namespace LANDEFEN.UI.CustomControls
         string mNodeContents = "";
         string mHelpFileLoc = "help\\metafile.xml"; //default help file
 
-        XmlTextWriter mXmlWriter;
         int mMaxLinkLen = 50;   // text charactors in link preview in Actionview Window
         // methods
         private bool InitFile()
