@@ -692,8 +692,9 @@ namespace LANDEFEN.UI.CustomControls
 			LookForProportionalSize( ref sizes );
 
 			// Children with no anchor flags are placed first, at their own LocationHint, and they
-			// consume span exactly as a leading-anchored child would. Anchored children are
-			// handled afterwards by the grid pass for the panel's style.
+			// consume span as a leading-anchored child would, or as a trailing-anchored one when
+			// their location counts back from the far edge. Anchored children are handled
+			// afterwards by the grid pass for the panel's style.
 			foreach( IAutoLayoutControl al in Controls ) {
 				if( al.TestFlag( AutoLayoutControlFlags.DontShow ) ) {
 					continue;
@@ -1149,8 +1150,11 @@ namespace LANDEFEN.UI.CustomControls
 			int next = gridX + control.SizeHint.Width;
 			int down = gridY + control.SizeHint.Height;
 
+			// A child anchored to neither end along the axis takes the span from the end that its
+			// own location counts from: the start, or the far end when it is negative.
 			if( mStyle == AutoLayoutPanelStyle.Column ) {
-				bool fromTop = control.TestFlag( AutoLayoutControlFlags.AnchorTop );
+				bool fromTop = control.TestFlag( AutoLayoutControlFlags.AnchorTop )
+						|| (!control.TestFlag( AutoLayoutControlFlags.AnchorBottom ) && control.LocationHintY >= 0);
 				if( fromTop ) {
 					SetOccupied( down-1, fromTop );
 				}
@@ -1159,7 +1163,8 @@ namespace LANDEFEN.UI.CustomControls
 				}
 			}
 			else {
-				bool fromLeft = control.TestFlag( AutoLayoutControlFlags.AnchorLeft );
+				bool fromLeft = control.TestFlag( AutoLayoutControlFlags.AnchorLeft )
+						|| (!control.TestFlag( AutoLayoutControlFlags.AnchorRight ) && control.LocationHintX >= 0);
 				if( fromLeft ) {
 					SetOccupied( next-1, fromLeft );
 				}

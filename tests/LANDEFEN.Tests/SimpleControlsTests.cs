@@ -274,5 +274,34 @@ namespace LANDEFEN.Tests
 				Assert.Equal(50m, slider.Value);
 			}
 		}
+
+		[Fact]
+		public void AutoLayoutPanelLeavesTheSpanBelowAChildPlacedAtItsTopToTheOthers()
+		{
+			// A child with no anchor, placed at the top by its own location, is followed by a child
+			// docked to the bottom and by the rubber child, which takes the span between them.
+			AutoLayoutPanel column = new AutoLayoutPanel(AutoLayoutPanelStyle.Column) { Size = new Size(200, 200) };
+			AutoLayoutPanel header = new AutoLayoutPanel(AutoLayoutPanelStyle.Row), footer = new AutoLayoutPanel(AutoLayoutPanelStyle.Row),
+				fill = new AutoLayoutPanel(AutoLayoutPanelStyle.Row);
+			column.AddControl(header);
+			header.LocationHint = new Point(0, 0);
+			header.SizeHint = new Size(200, 30);
+			column.AddControlLeftRightBottom(footer, 20);
+			column.AddControlLeftRightTopBottom(fill);
+			// The same in a row, across.
+			AutoLayoutPanel row = new AutoLayoutPanel(AutoLayoutPanelStyle.Row) { Location = new Point(250, 0), Size = new Size(200, 100) };
+			AutoLayoutPanel left = new AutoLayoutPanel(AutoLayoutPanelStyle.Column), rest = new AutoLayoutPanel(AutoLayoutPanelStyle.Column);
+			row.AddControl(left);
+			left.LocationHint = new Point(0, 0);
+			left.SizeHint = new Size(50, 100);
+			row.AddControlLeftRightTopBottom(rest);
+			using (Form form = ShowIn(column, row))
+			{
+				// The column starts 4 pixels down.
+				Assert.Equal(new Rectangle(0, 180, 200, 20), footer.Bounds);
+				Assert.Equal(new Rectangle(0, 34, 200, 146), fill.Bounds);
+				Assert.Equal(new Rectangle(50, 0, 150, 100), rest.Bounds);
+			}
+		}
 	}
 }
