@@ -223,7 +223,7 @@ namespace LANDEFEN.UI.CustomControls
 			if( mStyle != AutoLayoutPanelStyle.Column ) {
 				throw new ArgumentException( "Append on Bottom only for vertical layout" );
 			}
-			return AddControlLeftRightTop( cont, width );
+			return AddControlLeftBottom( cont, width, UIInfo.RowHeight(1) );
 		}
 
 		public IAutoLayoutControl AppendOnBottom( Control cont, float width )
@@ -231,7 +231,7 @@ namespace LANDEFEN.UI.CustomControls
 			if( mStyle != AutoLayoutPanelStyle.Column ) {
 				throw new ArgumentException( "Append on Bottom only for vertical layout" );
 			}
-			IAutoLayoutControl ret = AddControlLeftRightTop( cont, (int)(width * kPercentageConverter) );
+			IAutoLayoutControl ret = AddControlLeftBottom( cont, (int)(width * kPercentageConverter), UIInfo.RowHeight(1) );
 			ret.SetFlag( AutoLayoutControlFlags.ProportionalWidth );
 			return ret;
 		}

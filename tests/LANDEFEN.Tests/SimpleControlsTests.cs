@@ -303,5 +303,20 @@ namespace LANDEFEN.Tests
 				Assert.Equal(new Rectangle(50, 0, 150, 100), rest.Bounds);
 			}
 		}
+
+		[Fact]
+		public void AutoLayoutPanelAppendsOnTheBottomARowOfTheGivenWidth()
+		{
+			AutoLayoutPanel column = new AutoLayoutPanel(AutoLayoutPanelStyle.Column) { Size = new Size(200, 200) };
+			AutoLayoutPanel ok = new AutoLayoutPanel(AutoLayoutPanelStyle.Row), note = new AutoLayoutPanel(AutoLayoutPanelStyle.Row);
+			column.AppendOnBottom(ok, 80);
+			column.AppendOnBottom(note, 0.25f);
+			using (Form form = ShowIn(column))
+			{
+				int height = UIInfo.RowHeight(1);
+				Assert.Equal(new Rectangle(0, 200 - height, 80, height), ok.Bounds);
+				Assert.Equal(new Rectangle(0, 200 - 2 * height, 50, height), note.Bounds);
+			}
+		}
 	}
 }
