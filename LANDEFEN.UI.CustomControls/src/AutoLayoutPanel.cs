@@ -843,14 +843,25 @@ namespace LANDEFEN.UI.CustomControls
 		/// leading-only, and everything after it becomes trailing-only. Controls are then re-added
 		/// so that iteration order puts the leading children first, the rubber child last, and the
 		/// trailing children in between. Because layout fills the span in iteration order, the
-		/// rubber child is placed last and receives what remains.
+		/// rubber child is placed last of them and receives what remains. Children that are not in
+		/// the visual order (GetWindowOrder leaves them out) keep their places in Controls.
 		/// </summary>
 		public void SetRubberControl( IAutoLayoutControl newRubber )
 		{
 			int[] order = GetWindowOrder();
 			int ri = -1;
 
-			for( int i = 0; i < order.Length; i++ ) {
+			// Only the first listed entries of order name children; the others leave its tail at 0.
+			int listed = 0;
+			int rubber = RubberIndex;
+			for( int i = 0; i < Controls.Count; i++ ) {
+				IAutoLayoutControl al = (IAutoLayoutControl)Controls[i];
+				if( al.TestFlag( FirstFlag ) != al.TestFlag( LastFlag ) || i == rubber ) {
+					listed++;
+				}
+			}
+
+			for( int i = 0; i < listed; i++ ) {
 				if( Controls[order[i]] == (Control)newRubber ) {
 					ri = i;
 				}
@@ -859,7 +870,7 @@ namespace LANDEFEN.UI.CustomControls
 			int[] iorder = new int[order.Length];
 			int nextIndex = 0;
 
-			for( int i = 0; i < order.Length; i++ ) {
+			for( int i = 0; i < listed; i++ ) {
 				if( i == ri ) {
 					break;
 				}
@@ -874,14 +885,14 @@ namespace LANDEFEN.UI.CustomControls
 			}
 
 			// If newRubber is not in the order list, ri stays -1 and this line throws.
-			iorder[ri] = order.Length-1;
+			iorder[ri] = listed-1;
 			IAutoLayoutControl newAL = (IAutoLayoutControl)Controls[order[ri]];
 			newAL.SetFlag( FirstFlag );
 			newAL.SetFlag( LastFlag );
 
 			// Trailing children are re-added in reverse, so the child nearest the end edge is
 			// placed first and keeps its place at the end.
-			for( int i = order.Length-1; i > ri; i-- ) {
+			for( int i = listed-1; i > ri; i-- ) {
 				IAutoLayoutControl al;
 				al = (IAutoLayoutControl)Controls[order[i]];
 				al.ClearFlag( FirstFlag );
@@ -896,14 +907,18 @@ namespace LANDEFEN.UI.CustomControls
 			FreezePainting = true;
 
 			Control[] orderedControls = new Control[order.Length];
-			for( int i = 0; i < orderedControls.Length; i++ ) {
+			for( int i = 0; i < listed; i++ ) {
 				orderedControls[i] = Controls[order[i]];
 			}
+			Control[] oldControls = new Control[Controls.Count];
+			Controls.CopyTo( oldControls, 0 );
 
 			Controls.Clear();
 
-			for( int i = 0; i < order.Length; i++ ) {
-				Controls.Add( orderedControls[iorder[i]] );
+			// The ordered children take the places that listed children held, in their new order.
+			int next = 0;
+			foreach( Control c in oldControls ) {
+				Controls.Add( Array.IndexOf( orderedControls, c ) < 0 ? c : orderedControls[iorder[next++]] );
 			}
 
 			PerformLayout();

@@ -318,5 +318,24 @@ namespace LANDEFEN.Tests
 				Assert.Equal(new Rectangle(0, 200 - 2 * height, 50, height), note.Bounds);
 			}
 		}
+
+		[Fact]
+		public void AutoLayoutPanelKeepsAChildWithoutAnAnchorWhenTheRubberChildIsSet()
+		{
+			AutoLayoutPanel column = new AutoLayoutPanel(AutoLayoutPanelStyle.Column) { Size = new Size(200, 200) };
+			AutoLayoutPanel top = new AutoLayoutPanel(AutoLayoutPanelStyle.Row), loose = new AutoLayoutPanel(AutoLayoutPanelStyle.Row),
+				bottom = new AutoLayoutPanel(AutoLayoutPanelStyle.Row);
+			column.AddControlLeftRightTop(top, 30);
+			column.AddControl(loose);
+			column.AddControlLeftRightBottom(bottom, 20);
+			using (Form form = ShowIn(column))
+			{
+				column.SetRubberControl(top);
+				Assert.Equal(3, column.Controls.Count);
+				Assert.Contains(loose, column.Controls.Cast<Control>());
+				Assert.Same(top, column.Controls[column.RubberIndex]);
+				Assert.True(bottom.TestFlag(AutoLayoutControlFlags.AnchorBottom) && !bottom.TestFlag(AutoLayoutControlFlags.AnchorTop));
+			}
+		}
 	}
 }
