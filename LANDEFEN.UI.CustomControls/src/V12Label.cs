@@ -56,8 +56,7 @@ namespace LANDEFEN.UI.CustomControls
 
             MouseEventArgs reparentedMAE = new MouseEventArgs(
                 mea.Button, mea.Clicks, p2.X, p2.Y, mea.Delta);
-            // Mouse up is forwarded through the same panel entry as mouse down.
-            panel.ForwardMouseDown(reparentedMAE);
+            panel.ForwardMouseUp(reparentedMAE);
         }
 
         protected override void OnMouseMove(MouseEventArgs mea)

@@ -337,5 +337,22 @@ namespace LANDEFEN.Tests
 				Assert.True(bottom.TestFlag(AutoLayoutControlFlags.AnchorBottom) && !bottom.TestFlag(AutoLayoutControlFlags.AnchorTop));
 			}
 		}
+
+		[Fact]
+		public void AutoLayoutPanelGetsThePressAndTheReleaseOnItsLabel()
+		{
+			AutoLayoutPanel column = new AutoLayoutPanel(AutoLayoutPanelStyle.Column) { Size = new Size(200, 200) };
+			V12Label label = new V12Label { Text = "Name" };
+			column.AddControlLeftRightTop(label, UIInfo.RowHeight(1));
+			List<string> seen = new List<string>();
+			column.MouseDown += delegate { seen.Add("down"); };
+			column.MouseUp += delegate { seen.Add("up"); };
+			using (Form form = ShowIn(column))
+			{
+				UserInput.Mouse(label, "Down", MouseButtons.Left, 10, 5);
+				UserInput.Mouse(label, "Up", MouseButtons.Left, 10, 5);
+				Assert.Equal(new[] { "down", "up" }, seen);
+			}
+		}
 	}
 }
