@@ -148,6 +148,21 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void CancelInTheColourFormLeavesATextThatTakesItsLayersColourAsItWas()
+		{
+			SelectionTests.Run(TextPalette.ActionID);
+			TextColorComboBox colors = TextPropertyTests.Find<TextColorComboBox>(App.GetPalette(TextPalette.ActionID));
+			TextEntity text = TextPropertyTests.PlaceText();
+			TextPropertyTests.Commit(colors, 0);
+			WithDialogs(() => TextPropertyTests.Commit(colors, colors.Items.Count - 1),
+				() => Field<Button>(Open<ColorForm>(), "mCancelButton").PerformClick());
+			Assert.Equal(TextColor.ByLayerColor, ((ATextObject)text.GetGeometry()).TextChannel[0][0].Color);
+			Assert.Equal("ByLayer", colors.Text);
+			SelectionTests.UndoCreation(text);
+			SelectionTests.Run(TextPalette.ActionID);
+		}
+
+		[Fact]
 		public void ColoursTriedInTheDialogLeaveNoUndoStepsThatAddThemToTheTextColourList()
 		{
 			SelectionTests.Run(TextPalette.ActionID);

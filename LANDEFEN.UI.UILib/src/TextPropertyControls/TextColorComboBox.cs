@@ -323,15 +323,15 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls
 				if (result == DialogResult.OK)
 				{
 					currentColor = form.CurrentColor.SystemColor;
+					newColor = new TextColor(currentColor);
 				}
 				else
 				{
-					// On cancel the list goes back to the previous selection, and the result
-					// carries the initial colour unchanged.
+					// On cancel the list goes back to the previous selection, and no colour is
+					// returned.
 					SelectedIComboBoxItem = mPreSelectedItem;
 				}
 
-				newColor = new TextColor(currentColor);
 				AComboBox.msLeaving = false;
 			}
 			return newColor;
