@@ -192,10 +192,17 @@ namespace LANDEFEN.UI.UILib
 
         public void ResetCustomColor()
         {
-            // Clears all colours, defaults included, leaving only "Others" and saving an empty
-            // list.
-            mItems.Clear();
+            // Clears the colours the user added, leaving the defaults and "Others", selects the
+            // first default and saves the list.
+            foreach (ColorItem item in new List<ColorItem>(mItems))
+            {
+                if (!item.IsDefault)
+                {
+                    mItems.Remove(item);
+                }
+            }
             this.SelectedIndex = 0;
+            mLastSelectedColorIndex = SelectedIndex;
             SaveDefaults();
         }
 

@@ -9,6 +9,8 @@ using LANDEFEN.CoreApi;
 using LANDEFEN.CoreApi.SceneGraph;
 using LANDEFEN.GeomTypes.Text;
 using LANDEFEN.Host;
+using LANDEFEN.MathLib;
+using LANDEFEN.UI.UILib;
 using LANDEFEN.UI.UILib.ColorUILib;
 using LANDEFEN.UI.UILib.TextPropertyControls;
 using Xunit;
@@ -160,6 +162,20 @@ namespace LANDEFEN.Tests
 			Assert.Equal("ByLayer", colors.Text);
 			SelectionTests.UndoCreation(text);
 			SelectionTests.Run(TextPalette.ActionID);
+		}
+
+		[Fact]
+		public void ResettingAColourListsCustomColoursKeepsItsDefaults()
+		{
+			ChooseColorComboBox list = new ChooseColorComboBox("Tests.ResetCustomColor", new System.Collections.Generic.List<ColorItem> {
+				new ColorItem(new FColor(Color.Black), "Black"), new ColorItem(new FColor(Color.White), "White") });
+			list.SelectedColor = new FColor(Color.Red);
+			TextPropertyTests.Commit(list, 2);
+			list.ResetCustomColor();
+			Assert.Equal(new[] { "Black", "White" }, list.ColorItems.Select(i => i.Text));
+			// "Others" chosen and its dialog still open: the list answers with the colour chosen before.
+			list.SelectedIndex = list.Items.Count - 1;
+			Assert.Equal(Color.Black.ToArgb(), list.SelectedColor.SystemColor.ToArgb());
 		}
 
 		[Fact]
