@@ -255,11 +255,11 @@ namespace LANDEFEN.UI.CustomControls
             base.OnMouseWheel(e);
             if (e.Delta >= 0)
             {
-                mIndexIncreased = true;
+                mIndexIncreased = false;
             }
             if (e.Delta < 0)
             {
-                mIndexIncreased = false;
+                mIndexIncreased = true;
             }
         }
 

@@ -153,6 +153,23 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void ComboMenuWheeledUpwardsSkipsTheSeparatorToTheEntryAboveIt()
+		{
+			ComboDropDownMenu menu = new ComboDropDownMenu();
+			foreach (ComboDropdownMenuItem item in new ComboDropdownMenuItem[] { new ComboDropdownMenuItem("Icons"),
+				new ComboDropDownMenuSeparatorItem(), new ComboDropdownMenuItem("List"), new ComboDropdownMenuItem("Details") })
+				menu.CommonItems.Add(item);
+			menu.SelectedIndex = 3;
+			using (Form form = ShowIn(menu))
+			{
+				// Two steps of the wheel turned away from the user, with the list closed.
+				UserInput.Raise(menu, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 5, 5, 120));
+				UserInput.Raise(menu, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 5, 5, 120));
+				Assert.Equal(0, menu.SelectedIndex);
+			}
+		}
+
+		[Fact]
 		public void MenuPanelMarksTheEntryUnderThePointerAndRunsTheClickedOne()
 		{
 			MenuPanel menu = new MenuPanel { Width = 200 };
