@@ -110,11 +110,9 @@ namespace LANDEFEN.UI.CustomControls {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to OK.
+        ///   Looks up a localized string similar to Cancel.
         /// </summary>
         internal static string Cancel {
-            // The key is "Cancel" but the stored neutral text shown above reads "OK"; what users
-            // see is whatever the resource file holds for this key.
             get {
                 return ResourceManager.GetString("Cancel", resourceCulture);
             }
