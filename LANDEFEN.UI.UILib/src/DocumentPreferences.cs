@@ -22,8 +22,8 @@ public class DocumentPreferences : GlobalPreferences
         Description = LANDEFEN.UI.UILib.StringTable.GetString("DocumentPrefDesc");
         Public = false;
 
-        DefaultTemplate = LANDEFEN.CoreApi.SceneGraph.Document.GetDefaultTemplateFile();
         MaxCount = 10;
+        DefaultTemplate = LANDEFEN.CoreApi.SceneGraph.Document.GetDefaultTemplateFile();
     }
     #endregion
 

@@ -104,5 +104,31 @@ namespace LANDEFEN.Tests
 			File.Delete(template);
 			File.Delete(broken);
 		}
+
+		[Fact]
+		public void StartingKeepsTheSavedTemplateHistory()
+		{
+			string plan = Path.Combine(Path.GetTempPath(), "plan-" + System.Guid.NewGuid().ToString("N") + ".irf");
+			string site = Path.ChangeExtension(plan, ".site.irf");
+			File.WriteAllText(plan, "");
+			File.WriteAllText(site, "");
+			object kept = Core.DefaultsManager.GetDefault("Template List", typeof(DocumentPreferences));
+			string defaultTemplate = Document.DefaultTemplateFile;
+			try
+			{
+				Core.DefaultsManager.SetDefault("Template List", typeof(DocumentPreferences), "<" + plan + "><" + site + ">");
+				new DocumentPreferences(true);
+				string saved = (string)Core.DefaultsManager.GetDefault("Template List", typeof(DocumentPreferences));
+				Assert.Contains("<" + plan + ">", saved);
+				Assert.Contains("<" + site + ">", saved);
+			}
+			finally
+			{
+				Core.DefaultsManager.SetDefault("Template List", typeof(DocumentPreferences), kept);
+				Document.DefaultTemplateFile = defaultTemplate;
+				File.Delete(plan);
+				File.Delete(site);
+			}
+		}
 	}
 }
