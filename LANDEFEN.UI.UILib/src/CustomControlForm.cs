@@ -39,8 +39,6 @@ namespace LANDEFEN.UI.UILib
             Opacity = 1.0;
 
             mViewFrame = new ViewFrame(cd, false, false);
-            // The frame has no view yet at this point, so this call does not record one.
-            ViewManager.RegisterView(mViewFrame);
 
             this.AutoScaleDimensions = new System.Drawing.SizeF(5F, 13F);
 			this.ClientSize = new System.Drawing.Size(1048, 662);
@@ -65,6 +63,7 @@ namespace LANDEFEN.UI.UILib
             mViewFrame.Location = new System.Drawing.Point(0,0);
             Controls.Add(mViewFrame);
             mViewFrame.ChangeView(cd, null);
+            ViewManager.RegisterView(mViewFrame);
 
             // The frame fills the form and follows resizing through its anchors.
             mViewFrame.Size = ClientSize;
@@ -78,7 +77,6 @@ namespace LANDEFEN.UI.UILib
             if(mViewFrame == null)
             {
                 mViewFrame = new ViewFrame(cd, false, true);
-                ViewManager.RegisterView(mViewFrame);
 
                 mViewFrame.Anchor = AnchorStyles.Top|AnchorStyles.Bottom|AnchorStyles.Left|AnchorStyles.Right;
                 mViewFrame.Location = new System.Drawing.Point(0,0);
@@ -90,6 +88,7 @@ namespace LANDEFEN.UI.UILib
             Text = cd.DialogTitle;
 
             mViewFrame.ChangeView(cd, cont);
+            ViewManager.RegisterView(mViewFrame);
         }
 
         public ViewFrame ViewFrame

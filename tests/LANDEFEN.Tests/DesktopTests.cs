@@ -594,6 +594,18 @@ namespace LANDEFEN.Tests
 			form.Dispose();
 		}
 
+		[Fact]
+		public void AFloatingViewFindsItsFrameAndToolbar()
+		{
+			Menu("View", "Floating Views", "Tools").PerformClick();
+			CustomControlForm form = Application.OpenForms.OfType<CustomControlForm>().Single();
+			Control view = form.ViewFrame.View;
+			Assert.Same(form.ViewFrame, ViewManager.GetViewFrame(view));
+			Assert.NotNull(ViewManager.GetViewToolbar(view));
+			Assert.Same(form.ViewFrame.ViewToolbar, ViewManager.GetViewToolbar(view));
+			form.Close();
+		}
+
 		class Mark : RestoreObject
 		{
 			public bool Done = true;
