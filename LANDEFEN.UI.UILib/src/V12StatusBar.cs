@@ -1165,10 +1165,13 @@ namespace LANDEFEN.UI.UILib
             //
             if (Core.ActiveUIContext != null)
             {
-                // The cached document is dereferenced without a null check, so Setup assumes the
-                // active context already has a document.
+                // A context without a document leaves mCacheDocument null until a later document
+                // change, as in the context-change handler.
                 mCacheDocument = Core.ActiveUIContext.Document;
-                mCacheDocument.CanvasLengthConverterChanged += new EventHandler(DocumentCanvasLengthConverterChanged);
+                if (mCacheDocument != null)
+                {
+                    mCacheDocument.CanvasLengthConverterChanged += new EventHandler(DocumentCanvasLengthConverterChanged);
+                }
 
                 // The context-change handler is only attached when a context exists. When Setup
                 // runs from the startup event with no active context, document changes and editor
