@@ -156,6 +156,24 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void OKWithNoWordKeepsTheBlockSearchDialogOpenForTheWords()
+		{
+			SelectionTests.Run(BlocksPalette.ActionID);
+			BlocksPalette palette = (BlocksPalette)App.GetPalette(BlocksPalette.ActionID);
+			Run(() => UserInput.Find<CommonToolBarButton>(palette, b => b.Text == "Search...").PerformClick(),
+				On<SmartForm>(dialog => ColorDialogTests.Field<Button>(dialog, "mOKButton").PerformClick()),
+				On<SmartForm>(dialog =>
+				{
+					UserInput.Find<TextBox>(dialog).Text = "do";
+					ColorDialogTests.Field<Button>(dialog, "mOKButton").PerformClick();
+				}));
+			SearchFilterManager manager = SearchFilterManager.GetBlockSearchFilterManager(Core.ActiveUIContext.Document);
+			Assert.Equal("Name contains do", manager.Single().Name);
+			manager.Remove(manager.Single());
+			SelectionTests.Run(BlocksPalette.ActionID);
+		}
+
+		[Fact]
 		public void AnEqualFilterIsLeftOutAndTheDialogReplacesOneOfTheSameName()
 		{
 			Manager.Add(new StyleSearchFilter(new StyleNamePredicate("a"), "Name contains a"));

@@ -516,8 +516,8 @@ namespace LANDEFEN.UI.UILib.ContentManagement
         /// <param name="e"></param>
         virtual protected void OKButtonClickedEventHandler(object sender, System.EventArgs e)
         {
-            // DialogResult is set to OK even if validation fails or no creator is selected. In
-            // that case SearchFilter can stay null.
+            // DialogResult is set to OK only when the filter is built. If validation fails or no
+            // creator is selected, the dialog stays open.
             if (mDialog.ValidateChildren())
             {
                 // Invoke the search filter creator to create the search filter object.
@@ -530,9 +530,9 @@ namespace LANDEFEN.UI.UILib.ContentManagement
                     // We add this information to the search filter directly so that under most cases
                     // does not require the knowledge of the dialog.
                     mSearchFilter.TemporaryFilter = !mDialog.PersistentSearchFilter;
+                    mDialog.DialogResult = DialogResult.OK;
                 }
             }
-            mDialog.DialogResult = DialogResult.OK;
         }
 
         private void RadioButtonCheckChangedEventHandler(object sender, System.EventArgs e)
