@@ -241,6 +241,39 @@ namespace LANDEFEN.Tests
 		}
 
 		[Fact]
+		public void UnstackingASelectionThatStartsWithAFractionKeepsTheRestOfTheSelection()
+		{
+			SelectionTests.Run(TextPalette.ActionID);
+			TextBox typed = UserInput.Find<TextBox>(TextTool.msCD.GetTool().OptionsUI);
+			typed.Text = "AB\n1/2 ab";
+			TextEntity text = PlaceText();
+			typed.Text = "Text";
+			Box3 box = text.GetBoundingBox();
+			PointF from = App.ActiveViewport.MapPageToScreen(box.Min.X, box.Min.Y + (box.Max.Y - box.Min.Y) / 4);
+			ATool.ActiveTool = TextTool.msCD.GetTool();
+			SelectionTests.Drag((int)from.X + 1, (int)from.Y, (int)from.X + 20, (int)from.Y);
+			TextChannel channel = ((ATextObject)text.GetGeometry()).TextChannel;
+			using (TextPropertiesHandler handler = new TextPropertiesHandler())
+			{
+				// From the fraction, and from the end of the line before it, to the end of its line.
+				foreach (TextPosition start in new[] { new TextPosition(1, 0), new TextPosition(0, 2) })
+				{
+					channel.SelectStart = new TextPosition(1, 0);
+					channel.SelectEnd = new TextPosition(1, 3);
+					handler.ExecuteCommand(Command.Stack, null);
+					Assert.Equal(StackType.Fraction, channel[1][0].StackType);
+					channel.SelectStart = start;
+					channel.SelectEnd = new TextPosition(1, 4);
+					handler.ExecuteCommand(Command.Stack, null);
+					Assert.Equal(new[] { "AB", "1/2 ab" }, Enumerable.Range(0, channel.Count).Select(i => string.Concat(channel[i].Select(c => c.Value))));
+				}
+			}
+			ATool.ActiveTool = SelectTool.msCD.GetTool();
+			SelectionTests.Undo(5);
+			SelectionTests.Run(TextPalette.ActionID);
+		}
+
+		[Fact]
 		public void CharMapStartsTheCharacterMapWhateverTheWorkingFolder()
 		{
 			SelectionTests.Run(TextPalette.ActionID);

@@ -624,8 +624,7 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls
         private void Convert2Normal()
         {
             IList<Char> list = GetSelectedChars(mChannelList[0]);
-            // Only the first selected character is expanded. The rest of the selection is removed
-            // and not reinserted.
+            // Only the first selected character is expanded. The rest of the selection is kept.
             IList<Char> list2 = Char.Convert2Normanl(list[0]);
 
             Core.UndoManager.Begin();
@@ -634,7 +633,18 @@ namespace LANDEFEN.UI.UILib.TextPropertyControls
             mChannelList[0].SuspendEditingEvent();
             mChannelList[0].BeforeChannelChange();
 
-            // Remove all Selected
+            // The selection is narrowed to its first character, past any line ends it starts at, so
+            // only that character is replaced.
+            TextPosition first = mChannelList[0].SelectStart;
+            while (first.CharIndex >= mChannelList[0][first.ParagraphIndex].CharCount)
+            {
+                first = new TextPosition(first.ParagraphIndex + 1, 0);
+            }
+            mChannelList[0].SelectStart = first;
+            first.CharIndex++;
+            mChannelList[0].SelectEnd = first;
+
+            // Remove the first selected character
             RemoveAllSelectedChars(mChannelList[0]);
 
             // Add new
