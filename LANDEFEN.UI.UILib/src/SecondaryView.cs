@@ -104,9 +104,9 @@ namespace LANDEFEN.UI.UILib
             DisposeAllControls();
             Controls.Clear();
             ViewFrame frame = new ViewFrame(cd, true, true);
-            ViewManager.RegisterView(frame);
             AddControlLeftRightTopBottom(frame);
             frame.ChangeView(cd, null);
+            ViewManager.RegisterView(frame);
             SetFlagsAndSizes();
             FreezePainting = false;
         }
@@ -127,9 +127,9 @@ namespace LANDEFEN.UI.UILib
             AddControlLeftTopBottom(splitter, ViewSplitter.SplitterWidth);
 
             ViewFrame frame = new ViewFrame(cd, true, true);
-            ViewManager.RegisterView(frame);
             AddControlLeftRightTopBottom(frame);
             frame.ChangeView(cd, null);
+            ViewManager.RegisterView(frame);
             SetFlagsAndSizes();
         }
 

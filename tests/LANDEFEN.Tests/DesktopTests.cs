@@ -502,12 +502,14 @@ namespace LANDEFEN.Tests
 			viewport.Invoke();
 			Core.ActionManager["Action.CustomControls.Tools.Secondary"].Invoke();
 			Assert.Equal(new[] { "ViewFrame", "ViewSplitter", "ViewFrame" }, secondary.Controls.Cast<Control>().Select(c => c.GetType().Name));
+			Assert.Same(secondary.Controls[2], ViewManager.GetViewFrame(((ViewFrame)secondary.Controls[2]).View));
 			Button(secondary.Controls[0], "X").PerformClick();
 			Assert.Equal("Tools", ((ViewFrame)secondary.Controls.Cast<Control>().Single()).ClassDesc.Name);
 
 			SecondaryView.TileFrames = false;
 			viewport.Invoke();
 			Assert.Equal("Viewport", ((ViewFrame)secondary.Controls.Cast<Control>().Single()).ClassDesc.Name);
+			Assert.NotNull(ViewManager.GetViewToolbar(((ViewFrame)secondary.Controls[0]).View));
 			Button(secondary.Controls[0], "X").PerformClick();
 			Assert.Empty(secondary.Controls);
 			Menu("View", "Desktops", "Viewport").PerformClick();
